@@ -1,0 +1,38 @@
+using System.IO;
+using Xunit;
+
+namespace ProjectTests.Spoofatron
+{
+    public class SpoofatronTests
+    {
+        [Fact]
+        public void ReplayPrintsTheStartLinesThenAnswersCommandsFromTheLog()
+        {
+            var folder = ConsoleProcess.TempFolder();
+            File.WriteAllLines(Path.Combine(folder, "dc42.txt"), new[]
+            {
+                "100,Connecting¶120,Connected to [dc42]",
+                "devicelist 80§405,80,1,2¶410,1 device(s) found."
+            });
+            using (var spoof = new ConsoleProcess("003_Spoofatron", "Spoofatron", folder, "-d", "dc42"))
+            {
+                spoof.WaitFor("120,Connected to [dc42]");
+                spoof.Type("devicelist 80");
+                spoof.WaitFor("410,1 device(s) found.");
+                // Characters outside the kept set are dropped before the look-up.
+                spoof.Type("rdbi 80 8010!");
+                spoof.WaitFor("[Error #55] Spoofatron doesn't know that command... [rdbi 80 8010]");
+            }
+        }
+
+        [Fact]
+        public void ReplayWithoutALogSaysSoAndExitsWithOne()
+        {
+            using (var spoof = new ConsoleProcess("003_Spoofatron", "Spoofatron", ConsoleProcess.TempFolder()))
+            {
+                Assert.Equal(1, spoof.WaitForExit());
+                Assert.Contains("[Error #55] No spooflog.txt file found.", spoof.Lines[0]);
+            }
+        }
+    }
+}
