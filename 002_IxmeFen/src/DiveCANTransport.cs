@@ -4,7 +4,7 @@ using DiveCANNetwork.SLIP;
 using DiveCANNetwork.UDS;
 using IxmeFen.SelviNor.connection;
 using IxmeFen.SelviNor.@event;
-using IxmeFen.TordefenUtils;
+using Assets.Scripts.Utility;
 using System;
 using System.Diagnostics;
 using System.IO;
