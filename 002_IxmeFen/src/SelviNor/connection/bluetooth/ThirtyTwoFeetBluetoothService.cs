@@ -1,5 +1,3 @@
-using DiveCAN.com.DiveCANNetwork;
-using DiveCAN.com.DiveCANNetwork.protocol;
 using InTheHand.Net;
 using InTheHand.Net.Bluetooth;
 using InTheHand.Net.Sockets;

@@ -1,5 +1,3 @@
-using DiveCAN.com.DiveCANNetwork;
-using DiveCAN.com.DiveCANNetwork.protocol;
 using Microsoft.Win32;
 using IxmeFen.SelviNor.@event;
 using System;

@@ -10,7 +10,6 @@ using Assets.Scripts.Sync.SyncV3;
 using Assets.Scripts.UI.Helpers;
 using Assets.Scripts.UI.Screens;
 using DiveCANNetwork;
-using DiveCANNetwork.TransactionTypes;
 using Assets.Scripts.Dive;
 using Assets.Scripts.Notifications;
 using SQLite4Unity3d;
