@@ -135,21 +135,28 @@ namespace DiveCANNetwork.UDS
     }
 
     /// <summary>
-    /// Transfer data request: 0x36, the block counter, then the block (none when uploading: the
-    /// device sends the block in its reply).
+    /// Transfer data (request 0x36, reply 0x76): the block counter, then the block. An upload's
+    /// requests and a download's replies carry no block.
     /// </summary>
-    public class TransferDataMessage : UDSMessage
+    public abstract class TransferBlockMessage : UDSMessage
     {
-        public const int SERVICE_CODE = 0x36;
-
         public int BlockCounter { get; private set; }
         public byte[] Data { get; private set; }
 
-        public TransferDataMessage(int blockCounter, byte[] data = null)
+        protected TransferBlockMessage(int serviceId, int blockCounter, byte[] data)
         {
             BlockCounter = blockCounter;
             Data = data ?? new byte[0];
-            DataGram = Build(SERVICE_CODE, new byte[] { (byte)blockCounter }, Data);
+            DataGram = Build(serviceId, new byte[] { (byte)blockCounter }, Data);
+        }
+    }
+
+    public class TransferDataMessage : TransferBlockMessage
+    {
+        public const int SERVICE_CODE = 0x36;
+
+        public TransferDataMessage(int blockCounter, byte[] data = null) : base(SERVICE_CODE, blockCounter, data)
+        {
         }
 
         public static TransferDataMessage Parse(byte[] data)
@@ -158,22 +165,13 @@ namespace DiveCANNetwork.UDS
         }
     }
 
-    /// <summary>
-    /// Transfer data reply: 0x76, the block counter, then the block (none when downloading).
-    /// </summary>
-    public class TransferDataResponse : UDSMessage
+    public class TransferDataResponse : TransferBlockMessage
     {
         public const int SERVICE_CODE = 0x76;
         public const int TRANSFER_DATA = SERVICE_CODE;
 
-        public int BlockCounter { get; private set; }
-        public byte[] Data { get; private set; }
-
-        public TransferDataResponse(int blockCounter, byte[] data = null)
+        public TransferDataResponse(int blockCounter, byte[] data = null) : base(SERVICE_CODE, blockCounter, data)
         {
-            BlockCounter = blockCounter;
-            Data = data ?? new byte[0];
-            DataGram = Build(SERVICE_CODE, new byte[] { (byte)blockCounter }, Data);
         }
 
         public static TransferDataResponse Parse(byte[] data)
@@ -183,18 +181,26 @@ namespace DiveCANNetwork.UDS
     }
 
     /// <summary>
-    /// Request transfer exit: 0x37, then optional parameter records.
+    /// Request transfer exit (request 0x37, reply 0x77): optional parameter records. After a
+    /// download the reply's first is the outcome: 0 complete, 1 CRC failure, 2 version rejected.
     /// </summary>
-    public class RequestTransferExitMessage : UDSMessage
+    public abstract class TransferExitMessage : UDSMessage
+    {
+        public byte[] ParamRecords { get; private set; }
+
+        protected TransferExitMessage(int serviceId, byte[] paramRecords)
+        {
+            ParamRecords = paramRecords ?? new byte[0];
+            DataGram = Build(serviceId, null, ParamRecords);
+        }
+    }
+
+    public class RequestTransferExitMessage : TransferExitMessage
     {
         public const int SERVICE_CODE = 0x37;
 
-        public byte[] ParamRecords { get; private set; }
-
-        public RequestTransferExitMessage(byte[] paramRecords = null)
+        public RequestTransferExitMessage(byte[] paramRecords = null) : base(SERVICE_CODE, paramRecords)
         {
-            ParamRecords = paramRecords ?? new byte[0];
-            DataGram = Build(SERVICE_CODE, null, ParamRecords);
         }
 
         public static RequestTransferExitMessage Parse(byte[] data)
@@ -203,21 +209,13 @@ namespace DiveCANNetwork.UDS
         }
     }
 
-    /// <summary>
-    /// Request transfer exit reply: 0x77, then parameter records (after a download the first is
-    /// the outcome: 0 complete, 1 CRC failure, 2 version rejected).
-    /// </summary>
-    public class RequestTransferExitResponse : UDSMessage
+    public class RequestTransferExitResponse : TransferExitMessage
     {
         public const int SERVICE_CODE = 0x77;
         public const int REQUEST_TRANSFER_EXIT = SERVICE_CODE;
 
-        public byte[] ParamRecords { get; private set; }
-
-        public RequestTransferExitResponse(byte[] paramRecords = null)
+        public RequestTransferExitResponse(byte[] paramRecords = null) : base(SERVICE_CODE, paramRecords)
         {
-            ParamRecords = paramRecords ?? new byte[0];
-            DataGram = Build(SERVICE_CODE, null, ParamRecords);
         }
 
         public static RequestTransferExitResponse Parse(byte[] data)
