@@ -24,7 +24,8 @@ namespace DiveComputer
         public const uint FIRMWARE_ADDRESS = 0x10000;
         public const uint FIRMWARE_MAX_SIZE = 0x10000;
         /// <summary>
-        /// Counts the whole transfer data message, so a block carries at most 2 bytes less.
+        /// Counts the whole transfer data message, so upload blocks carry at most 2 bytes less;
+        /// download blocks of the full length are taken too, as the app's transport sends them.
         /// </summary>
         public const uint MAX_BLOCK_LENGTH = 0x102;
         private const byte END = 0xC0;
