@@ -1,0 +1,9 @@
+namespace TELRELOR_CONSOLE_SCHEMA.Commands
+{
+    /// <summary>
+    /// "pair" with DeviceID and ConnectionType.
+    /// </summary>
+    public class PairCommand : DeviceConnectionCommand
+    {
+    }
+}
