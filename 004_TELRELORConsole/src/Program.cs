@@ -338,7 +338,7 @@ namespace TELRELOR_Console
 					var stopScanResult = await _discoverer.StopScanForDevicesAsync();
 					if (stopScanResult.Success == false)
 					{
-						Console.WriteLine("Could not start scan:" + JsonConvert.SerializeObject(stopScanResult));
+						Console.WriteLine("Could not stop scan:" + JsonConvert.SerializeObject(stopScanResult));
 					}
 
 					break;

@@ -49,7 +49,7 @@ namespace ProjectTests.TELRELOR
                 Assert.Contains(console.Lines, line => line.Contains("\"Id\":\"" + CLASSIC + "\",\"Name\":\"Test Classic\",\"Bonded\":false,\"Connected\":false,\"ConnectionType\":1"));
                 // A scan stops itself once its enumeration completes.
                 console.Type("stopscan");
-                console.WaitFor("Could not start scan:");
+                console.WaitFor("Could not stop scan:");
                 console.Type("bondeddevices");
                 console.WaitFor("\"Id\": \"C0FFEE123456\"");
                 Assert.DoesNotContain(console.Lines, line => line.Contains("\"Id\": \"" + LE + "\""));
