@@ -9,7 +9,6 @@ namespace Windows.Storage.Streams
         }
 
         public byte[] Bytes { get; }
-        public uint Capacity => (uint)Bytes.Length;
         public uint Length => (uint)Bytes.Length;
     }
 }

@@ -13,7 +13,6 @@ namespace Windows.Devices.Bluetooth.GenericAttributeProfile
     {
         None = 0,
         Notify = 1,
-        Indicate = 2,
     }
 
     public enum GattWriteOption
