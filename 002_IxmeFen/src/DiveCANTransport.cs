@@ -156,6 +156,7 @@ namespace IxmeFen
                             {
                                 uint memAddress = uint.Parse(commandSplit[2], System.Globalization.NumberStyles.AllowHexSpecifier);
                                 string filePath = string.Join(" ", commandSplit, 3, commandSplit.Length - 3);
+                                beginManifestTransfer(targetAddress, memAddress, filePath);
                                 break;
                             }
                             else

@@ -58,8 +58,8 @@ namespace ProjectTests
             _process.StandardInput.Flush();
         }
 
-        /// <summary>Waits until a printed line contains the text; returns that line.</summary>
-        public string WaitFor(string text, int timeoutMs = 20000)
+        /// <summary>Waits until the nth printed line containing the text; returns that line.</summary>
+        public string WaitFor(string text, int timeoutMs = 20000, int nth = 1)
         {
             var deadline = DateTime.UtcNow.AddMilliseconds(timeoutMs);
             lock (_lines)
@@ -68,7 +68,7 @@ namespace ProjectTests
                 while (true)
                 {
                     for (; seen < _lines.Count; seen++)
-                        if (_lines[seen].Contains(text)) return _lines[seen];
+                        if (_lines[seen].Contains(text) && --nth == 0) return _lines[seen];
                     var left = deadline - DateTime.UtcNow;
                     if (left <= TimeSpan.Zero)
                         throw new TimeoutException("No line with '" + text + "' in:\n" + string.Join("\n", _lines));

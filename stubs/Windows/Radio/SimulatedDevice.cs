@@ -75,6 +75,7 @@ namespace Windows.Radio
                 case "System.Devices.Aep.ProtocolId": return ProtocolId.ToString("B");
                 case "System.Devices.Aep.IsConnected": return Aqs.Boolean(ConnectionStatus == BluetoothConnectionStatus.Connected);
                 case "System.Devices.Aep.IsPaired": return Aqs.Boolean(Bonded);
+                case "System.DeviceInterface.Bluetooth.DeviceAddress": return Address.ToString("x12");
                 default: return null;
             }
         }

@@ -26,6 +26,30 @@ namespace ProjectTests.Spoofatron
         }
 
         [Fact]
+        public void CaptureRecordsTheConnectorUntil9020ThenReplayAnswersFromTheLog()
+        {
+            var folder = ConsoleProcess.TempFolder();
+            File.WriteAllText(Path.Combine(folder, "capturemode"), "");
+            using (var spoof = new ConsoleProcess("003_Spoofatron", "Spoofatron", folder, "-d", "E4A1B2C3D4F5"))
+            {
+                spoof.WaitFor("106,Dive CAN connection to dive computer.");
+                spoof.Type("rdbi 80 8011");
+                spoof.WaitFor("CommandComplete");
+                spoof.Type("rdbi 80 9020");
+                spoof.WaitFor("Connector Killed.");
+            }
+            File.Delete(Path.Combine(folder, "capturemode"));
+            using (var spoof = new ConsoleProcess("003_Spoofatron", "Spoofatron", folder, "-d", "E4A1B2C3D4F5"))
+            {
+                spoof.WaitFor("120,Connected to [E4A1B2C3D4F5]");
+                spoof.Type("rdbi 80 8011");
+                spoof.WaitFor("521,");
+                spoof.Type("rdbi 80 9020");
+                spoof.WaitFor("[Error #55] Spoofatron doesn't know that command... [rdbi 80 9020]");
+            }
+        }
+
+        [Fact]
         public void ReplayWithoutALogSaysSoAndExitsWithOne()
         {
             using (var spoof = new ConsoleProcess("003_Spoofatron", "Spoofatron", ConsoleProcess.TempFolder()))

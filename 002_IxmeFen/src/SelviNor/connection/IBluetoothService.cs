@@ -1,5 +1,5 @@
 using InTheHand.Net;
-using InTheHand.Net.Sockets;
+using InTheHand.Net.Bluetooth;
 using System;
 using System.IO;
 

@@ -47,6 +47,11 @@ namespace Windows.Devices.Bluetooth
             return Aqs.Selector(false, "System.Devices.Aep.IsConnected", Aqs.Boolean(connectionStatus == BluetoothConnectionStatus.Connected));
         }
 
+        public static string GetDeviceSelectorFromBluetoothAddress(ulong bluetoothAddress)
+        {
+            return Aqs.Selector(false, "System.DeviceInterface.Bluetooth.DeviceAddress", bluetoothAddress.ToString("x12"));
+        }
+
         public static string GetDeviceSelectorFromPairingState(bool pairingState)
         {
             return Aqs.Selector(false, "System.Devices.Aep.IsPaired", Aqs.Boolean(pairingState));

@@ -26,12 +26,23 @@ namespace Windows.Devices.Enumeration
 
         public string Id => _device.Id;
         public string Name => _device.Name;
+        public bool IsEnabled => true;
         public IReadOnlyDictionary<string, object> Properties { get; }
         public DeviceInformationPairing Pairing { get; }
 
         public static DeviceWatcher CreateWatcher(string aqsFilter, IEnumerable<string> additionalProperties)
         {
             return new DeviceWatcher(aqsFilter, additionalProperties);
+        }
+
+        public static Task<DeviceInformationCollection> FindAllAsync()
+        {
+            return FindAllAsync(null, null);
+        }
+
+        public static Task<DeviceInformationCollection> FindAllAsync(string aqsFilter)
+        {
+            return FindAllAsync(aqsFilter, null);
         }
 
         public static Task<DeviceInformationCollection> FindAllAsync(string aqsFilter, IEnumerable<string> additionalProperties)

@@ -1,7 +1,7 @@
 // Stand-in for Windows.Devices.Bluetooth.GenericAttributeProfile.GattCharacteristic: the data
 // characteristic of a simulated device. Each written packet is [packet count, packet index,
 // payload]; the payload goes to the device's dive computer, and its reply comes back as
-// notifications in the same packet form.
+// notifications in the same packet form, on another thread.
 using System;
 using System.Linq;
 using System.Runtime.InteropServices.WindowsRuntime;
@@ -17,6 +17,7 @@ namespace Windows.Devices.Bluetooth.GenericAttributeProfile
         private const int HEADER_BYTES = 2;
         private readonly SimulatedDevice _device;
         private bool _notifying;
+        private Task _notifications = Task.CompletedTask;
 
         internal GattCharacteristic(SimulatedDevice device, GattDeviceService service, Guid uuid)
         {
@@ -55,10 +56,17 @@ namespace Windows.Devices.Bluetooth.GenericAttributeProfile
             var reply = _device.Exchange(value.ToArray().Skip(HEADER_BYTES).ToArray());
             var packetPayload = Service.Session.MaxPduSize - HEADER_BYTES;
             var packets = reply.Chunk(packetPayload).ToArray();
-            for (var i = 0; _notifying && i < packets.Length; i++)
+            // Like a radio, notifications arrive on another thread, one reply after the other.
+            lock (_device)
             {
-                var packet = new byte[] { (byte)packets.Length, (byte)i }.Concat(packets[i]).ToArray();
-                ValueChanged?.Invoke(this, new GattValueChangedEventArgs(packet.AsBuffer()));
+                _notifications = _notifications.ContinueWith(_ =>
+                {
+                    for (var i = 0; _notifying && i < packets.Length; i++)
+                    {
+                        var packet = new byte[] { (byte)packets.Length, (byte)i }.Concat(packets[i]).ToArray();
+                        ValueChanged?.Invoke(this, new GattValueChangedEventArgs(packet.AsBuffer()));
+                    }
+                }, TaskScheduler.Default);
             }
             return Task.FromResult(GattCommunicationStatus.Success);
         }
