@@ -4,7 +4,7 @@ using DiveCANNetwork.SLIP;
 using DiveCANNetwork.UDS;
 using IxmeFen.SelviNor.connection;
 using IxmeFen.SelviNor.@event;
-using IxmeFen.TordefenUtils;
+using Assets.Scripts.Utility;
 using System;
 using System.Diagnostics;
 using System.IO;
@@ -156,6 +156,7 @@ namespace IxmeFen
                             {
                                 uint memAddress = uint.Parse(commandSplit[2], System.Globalization.NumberStyles.AllowHexSpecifier);
                                 string filePath = string.Join(" ", commandSplit, 3, commandSplit.Length - 3);
+                                beginManifestTransfer(targetAddress, memAddress, filePath);
                                 break;
                             }
                             else
