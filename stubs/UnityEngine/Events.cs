@@ -72,6 +72,11 @@ namespace UnityEngine.EventSystems
         void OnUpdateSelected(BaseEventData eventData);
     }
 
+    public interface ISelectHandler : IEventSystemHandler
+    {
+        void OnSelect(BaseEventData eventData);
+    }
+
     public class BaseEventData
     {
         private readonly EventSystem _eventSystem;
@@ -96,6 +101,9 @@ namespace UnityEngine.EventSystems
 
     public abstract class UIBehaviour : MonoBehaviour
     {
+        protected virtual void Awake()
+        {
+        }
     }
 
     /// <summary>The latest enabled one is current. Each frame it sends OnUpdateSelected to the
@@ -106,9 +114,12 @@ namespace UnityEngine.EventSystems
 
         public GameObject currentSelectedGameObject { get; private set; }
 
+        /// <summary>A newly selected object gets OnSelect.</summary>
         public void SetSelectedGameObject(GameObject selected, BaseEventData pointer)
         {
+            if (selected == currentSelectedGameObject) return;
             currentSelectedGameObject = selected;
+            if (selected != null) Send<ISelectHandler>(selected, h => h.OnSelect(pointer));
         }
 
         private void OnEnable()

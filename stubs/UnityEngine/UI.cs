@@ -73,7 +73,7 @@ namespace UnityEngine.UI
     }
 
     /// <summary>Navigation is automatic: the nearest interactable selectable in the direction asked.</summary>
-    public class Selectable : UIBehaviour
+    public class Selectable : UIBehaviour, ISelectHandler
     {
         private static readonly List<Selectable> _active = new List<Selectable>();
 
@@ -98,6 +98,10 @@ namespace UnityEngine.UI
         protected virtual void OnDisable()
         {
             _active.Remove(this);
+        }
+
+        public virtual void OnSelect(BaseEventData eventData)
+        {
         }
 
         public Selectable FindSelectableOnUp()
