@@ -117,9 +117,9 @@ namespace UnityEngine.EventSystems
         /// <summary>A newly selected object gets OnSelect.</summary>
         public void SetSelectedGameObject(GameObject selected, BaseEventData pointer)
         {
-            if (selected == currentSelectedGameObject) return;
+            if (ReferenceEquals(selected, currentSelectedGameObject)) return;
             currentSelectedGameObject = selected;
-            if (selected != null) Send<ISelectHandler>(selected, h => h.OnSelect(pointer));
+            if (!(selected is null)) Send<ISelectHandler>(selected, h => h.OnSelect(pointer));
         }
 
         private void OnEnable()
@@ -129,13 +129,13 @@ namespace UnityEngine.EventSystems
 
         private void OnDisable()
         {
-            if (current == this) current = null;
+            if (ReferenceEquals(current, this)) current = null;
         }
 
         private void Update()
         {
             var selected = currentSelectedGameObject;
-            if (selected == null) return;
+            if (selected is null) return;
             Send<IUpdateSelectedHandler>(selected, h => h.OnUpdateSelected(new BaseEventData(this)));
             if (Input.GetKeyDown(KeyCode.Return) || Input.GetKeyDown(KeyCode.KeypadEnter))
             {

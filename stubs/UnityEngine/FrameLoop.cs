@@ -86,7 +86,7 @@ namespace UnityEngine
 
         private static void DestroyAll()
         {
-            foreach (var o in _objects.Where(o => o.transform.parent == null).ToList()) DestroyNow(o);
+            foreach (var o in _objects.Where(o => o.transform.parent is null).ToList()) DestroyNow(o);
         }
 
         internal static void Register(GameObject gameObject)
@@ -143,7 +143,7 @@ namespace UnityEngine
             {
                 var now = objects[i].activeInHierarchy;
                 if (now == before[i]) continue;
-                if (!now) _coroutines.RemoveAll(co => co.Owner.gameObject == objects[i]);
+                if (!now) _coroutines.RemoveAll(co => ReferenceEquals(co.Owner.gameObject, objects[i]));
                 foreach (var c in objects[i].Components.ToList())
                 {
                     if (now) Awaken(c);
@@ -195,7 +195,7 @@ namespace UnityEngine
             if (active && c is Behaviour b && b.enabled && b.Awoken) Send(b, "OnDisable");
             if (c.Awoken) Send(c, "OnDestroy");
             c.IsDestroyed = true;
-            _coroutines.RemoveAll(co => co.Owner == c);
+            _coroutines.RemoveAll(co => ReferenceEquals(co.Owner, c));
         }
 
         internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
@@ -337,7 +337,9 @@ namespace UnityEngine
 
         /// <summary>In place of a scene: each unassigned serialized field of a component or game object
         /// type gets a blank placeholder object, each collection an empty one, each event and string a
-        /// blank one. A type already being filled further up is left unassigned.</summary>
+        /// blank one. A type already being filled further up is left unassigned. Placeholders work
+        /// but compare equal to null, as unassigned references do, so the scripts' own fallbacks for
+        /// an unassigned field still apply.</summary>
         internal static void FillPlaceholders(Component component)
         {
             _filling.Push(component.GetType());
@@ -359,10 +361,13 @@ namespace UnityEngine
             if (type.IsArray) return Array.CreateInstance(type.GetElementType(), 0);
             if (type == typeof(string)) return "";
             if (IsList(type) || typeof(UnityEventBase).IsAssignableFrom(type) && !type.IsAbstract) return Activator.CreateInstance(type);
-            if (type == typeof(GameObject)) return new GameObject(name);
+            if (type == typeof(GameObject)) return new GameObject(name) { IsPlaceholder = true };
             if (!typeof(Component).IsAssignableFrom(type) || type.IsAbstract || _filling.Contains(type)) return null;
             var holder = new GameObject(name);
-            return typeof(Transform).IsAssignableFrom(type) ? holder.transform : holder.AddComponent(type);
+            var placeholder = typeof(Transform).IsAssignableFrom(type) ? holder.transform : holder.AddComponent(type);
+            holder.IsPlaceholder = true;
+            holder.Components.ForEach(c => c.IsPlaceholder = true);
+            return placeholder;
         }
     }
 

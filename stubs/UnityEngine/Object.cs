@@ -1,6 +1,6 @@
 // Stand-in for the engine's object model: Object, GameObject, Component, Behaviour, MonoBehaviour,
 // Transform, RectTransform and ScriptableObject. Objects live until destroyed; `== null` and the
-// bool conversion are true once destroyed. The lifecycle messages are sent by FrameLoop.
+// bool conversion are true once destroyed, and for the placeholders of unassigned fields. The lifecycle messages are sent by FrameLoop.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -11,6 +11,7 @@ namespace UnityEngine
     {
         private string _name;
         internal bool IsDestroyed;
+        internal bool IsPlaceholder;
 
         public string name
         {
@@ -21,25 +22,26 @@ namespace UnityEngine
         /// <summary>Removes the object at the end of the current frame.</summary>
         public static void Destroy(Object obj)
         {
-            if (!IsNull(obj)) FrameLoop.DestroyLater(obj);
+            if (!ReferenceEquals(obj, null) && !obj.IsDestroyed) FrameLoop.DestroyLater(obj);
         }
 
         public static void DestroyImmediate(Object obj)
         {
-            if (!IsNull(obj)) FrameLoop.DestroyNow(obj);
+            if (!ReferenceEquals(obj, null) && !obj.IsDestroyed) FrameLoop.DestroyNow(obj);
         }
 
         /// <summary>Copies the game object (with its children and components) that holds the original;
         /// references inside the copied hierarchy point at the copies.</summary>
         public static T Instantiate<T>(T original) where T : Object
         {
-            if (IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
+            if (ReferenceEquals(original, null) || original.IsDestroyed) throw new ArgumentException("The Object you want to instantiate is null.");
             return (T)FrameLoop.Clone(original);
         }
 
+        /// <summary>Destroyed objects and the placeholders of unassigned fields count as null.</summary>
         private static bool IsNull(Object o)
         {
-            return ReferenceEquals(o, null) || o.IsDestroyed;
+            return ReferenceEquals(o, null) || o.IsDestroyed || o.IsPlaceholder;
         }
 
         public static implicit operator bool(Object exists)
@@ -59,7 +61,7 @@ namespace UnityEngine
 
         public override bool Equals(object other)
         {
-            return other is Object o ? this == o : other == null && IsDestroyed;
+            return other is Object o ? this == o : other == null && IsNull(this);
         }
 
         public override int GetHashCode()
@@ -101,7 +103,7 @@ namespace UnityEngine
 
         public bool activeInHierarchy
         {
-            get { return ActiveSelf && !IsDestroyed && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); }
+            get { return ActiveSelf && !IsDestroyed && (transform.parent is null || transform.parent.gameObject.activeInHierarchy); }
         }
 
         public void SetActive(bool value)
@@ -119,7 +121,7 @@ namespace UnityEngine
             if (typeof(Transform).IsAssignableFrom(type)) return transform;
             foreach (RequireComponent require in type.GetCustomAttributes(typeof(RequireComponent), true))
             {
-                if (GetComponent(require.m_Type0) == null) AddComponent(require.m_Type0);
+                if (GetComponent(require.m_Type0) is null) AddComponent(require.m_Type0);
             }
             var component = (Component)Activator.CreateInstance(type, true);
             component.gameObject = this;
@@ -142,7 +144,7 @@ namespace UnityEngine
 
         public T GetComponentInParent<T>()
         {
-            for (var t = transform; t != null; t = t.parent)
+            for (var t = transform; !(t is null); t = t.parent)
             {
                 var found = t.gameObject.GetComponent<T>();
                 if (found != null) return found;
@@ -249,12 +251,12 @@ namespace UnityEngine
         {
             get
             {
-                var p = _parent == null ? Vector3.zero : _parent.position;
+                var p = _parent is null ? Vector3.zero : _parent.position;
                 return new Vector3(p.x + localPosition.x, p.y + localPosition.y, p.z + localPosition.z);
             }
             set
             {
-                var p = _parent == null ? Vector3.zero : _parent.position;
+                var p = _parent is null ? Vector3.zero : _parent.position;
                 localPosition = new Vector3(value.x - p.x, value.y - p.y, value.z - p.z);
             }
         }
@@ -267,7 +269,7 @@ namespace UnityEngine
 
         public void SetParent(Transform parent, bool worldPositionStays = true)
         {
-            if (parent == _parent) return;
+            if (ReferenceEquals(parent, _parent)) return;
             var world = position;
             FrameLoop.ChangeActive(gameObject, () =>
             {
@@ -280,7 +282,7 @@ namespace UnityEngine
 
         public void SetAsLastSibling()
         {
-            if (_parent == null) return;
+            if (_parent is null) return;
             _parent.Children.Remove(this);
             _parent.Children.Add(this);
         }

@@ -130,7 +130,7 @@ namespace UnityEngine.UI
             var from = transform.position;
             Selectable best = null;
             var bestScore = 0f;
-            foreach (var s in _active.Where(s => s != this && s.IsInteractable()))
+            foreach (var s in _active.Where(s => !ReferenceEquals(s, this) && s.IsInteractable()))
             {
                 var to = s.transform.position;
                 float x = to.x - from.x, y = to.y - from.y;
