@@ -66,7 +66,7 @@ namespace UnityEngine
         }
 
         /// <summary>True when a wantsToQuit handler refuses.</summary>
-        internal static bool AskWantsToQuit()
+        internal static bool QuitRefused()
         {
             return wantsToQuit != null && wantsToQuit.GetInvocationList().Cast<Func<bool>>().Any(ask => !ask());
         }

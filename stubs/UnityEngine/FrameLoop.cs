@@ -45,8 +45,8 @@ namespace UnityEngine
                 if (Send(b, "Start") is IEnumerator routine && b is MonoBehaviour mb) mb.StartCoroutine(routine);
             }
             foreach (var b in behaviours.Where(b => b.Started && b.isActiveAndEnabled)) Send(b, "Update");
-            foreach (var co in _coroutines.ToList().Where(c => !c.EndOfFrame && c.Ready)) Step(co);
-            foreach (var co in _coroutines.ToList().Where(c => c.EndOfFrame))
+            foreach (var co in _coroutines.ToList().Where(c => !c.EndOfFrame && c.Ready && _coroutines.Contains(c))) Step(co);
+            foreach (var co in _coroutines.ToList().Where(c => c.EndOfFrame && _coroutines.Contains(c)))
             {
                 co.EndOfFrame = false;
                 Step(co);
@@ -60,7 +60,7 @@ namespace UnityEngine
         /// the PlayerPrefs and destroys every object.</summary>
         internal static void Quit()
         {
-            if (Application.AskWantsToQuit()) return;
+            if (Application.QuitRefused()) return;
             foreach (var c in _objects.ToList().Where(o => o.activeInHierarchy).SelectMany(o => o.Components).ToList())
             {
                 if (c.Awoken) Send(c, "OnApplicationQuit");
