@@ -238,7 +238,7 @@ namespace Assets.Scripts.Utility
         /// </summary>
         public static float ConvertTankUnitsToPSI(float value, Settings.TankUnits sourceUnits)
         {
-            if (sourceUnits == Settings.TankUnits.PoundsPerSquareInch)
+            if (sourceUnits == Settings.TankUnits.PSI)
             {
                 return value;
             }

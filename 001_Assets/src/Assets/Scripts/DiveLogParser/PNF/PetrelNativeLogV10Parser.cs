@@ -1025,9 +1025,9 @@ namespace Assets.Scripts.DiveLogParser.PNF
             diveLogRecord.sensor0_data = DiveLogUtil.ParseTankMessage(sensor_0);
             // The battery bits are masked but not shifted, so the value keeps its place in bits
             // 15–12. Example 1 gives 0xD1CD & 0xF000 = 0xD000 (53248).
-            diveLogRecord.SOLLETIXSensor0Battery = sensor_0 & 0xF000; // bits 15-12
+            diveLogRecord.WAISensor0Battery = sensor_0 & 0xF000; // bits 15-12
             // Pressure is the low 12 bits doubled. Example 1 gives 0x1CD = 461, times 2 = 922.
-            diveLogRecord.SOLLETIXSensor0Pressure = (sensor_0 & 0xFFF) * 2; // bits 11-0
+            diveLogRecord.WAISensor0Pressure = (sensor_0 & 0xFFF) * 2; // bits 11-0
 
 
             // Ref: dc_board_time.c
@@ -1037,13 +1037,13 @@ namespace Assets.Scripts.DiveLogParser.PNF
             int gas_time = Convert.ToInt32(logData[offset + SOLLETIX_GAS_TIME_REMAIN_SENSOR_OFFSET]);
 
             diveLogRecord.gasTimeData = DiveLogUtil.ParseGasTimeMessage(gas_time);
-            diveLogRecord.SOLLETIXSensorGasTimeRemaining = gas_time;
+            diveLogRecord.WAISensorGasTimeRemaining = gas_time;
 
             // Ref: SmartTank_Specification.c
             int sensor_1 = Convert.ToInt32(logData[offset + SOLLETIX_SENSOR_1_1ST_BYTE_OFFSET] << 8 | logData[offset + SOLLETIX_SENSOR_1_2ND_BYTE_OFFSET]);
             diveLogRecord.sensor1_data = DiveLogUtil.ParseTankMessage(sensor_1);
-            diveLogRecord.SOLLETIXSensor1Battery = sensor_1 & 0xF000; // bits 15-12
-            diveLogRecord.SOLLETIXSensor1Pressure = (sensor_1 & 0xFFF) * 2; // bits 11-0
+            diveLogRecord.WAISensor1Battery = sensor_1 & 0xF000; // bits 15-12
+            diveLogRecord.WAISensor1Pressure = (sensor_1 & 0xFFF) * 2; // bits 11-0
 
             // ref: dc_board_time.c
             //4 digit SAC rate 5702- 57.02bar/m per min

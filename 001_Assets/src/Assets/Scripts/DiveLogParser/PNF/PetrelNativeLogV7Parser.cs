@@ -4,7 +4,6 @@ using Assets.Scripts.DiveLogParser;
 using Assets.Scripts.DiveLogParser.Metadata;
 using Assets.Scripts.DiveLogParser.Utility;
 using Assets.Scripts.Extensions;
-using Assets.Scripts.Dive;
 using System.Diagnostics.CodeAnalysis;
 using Assets.Scripts.Utility;
 

@@ -1,4 +1,3 @@
-using Assets.Scripts.Controller;
 using Assets.Scripts.DiveLogParser.Utility;
 using Assets.Scripts.Utility;
 using Assets.Scripts.DiveLogParser.Metadata;
@@ -798,7 +797,7 @@ namespace Assets.Scripts.DiveLogParser.PNF
 			// Mode 7 forces the sample unit system to imperial; otherwise samples follow the
 			// header depth unit. Mode is read earlier in this same record, so the two reads must
 			// stay in this order.
-			diveLog.DiveLogHeader.DiveSampleUnitSystem = diveLog.DiveLogHeader.Mode == 7 ? (int)UnitsCalculator.LengthUnits.Imperial : diveLog.DiveLogHeader.DepthUnitSystem;
+			diveLog.DiveLogHeader.DiveSampleUnitSystem = diveLog.DiveLogHeader.Mode == 7 ? 2 : diveLog.DiveLogHeader.DepthUnitSystem;
             return diveLog;
         }
         

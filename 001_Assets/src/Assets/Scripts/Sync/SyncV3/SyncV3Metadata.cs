@@ -81,7 +81,7 @@ namespace Assets.Scripts.Sync.SyncV3
             /// hash. obj must not be null.
             /// </summary>
             public int GetHashCode(SyncV3Metadata obj) {
-                return (int)(HashCode.Of(obj.Id).And(obj.CreatedDevice).And(obj.CreatedTime).And(obj.LastModifiedDevice).And(obj.LastModifiedServerTime));
+                return (int)(Utility.HashCode.Of(obj.Id).And(obj.CreatedDevice).And(obj.CreatedTime).And(obj.LastModifiedDevice).And(obj.LastModifiedServerTime));
             }
         }
     }

@@ -91,7 +91,7 @@ namespace Assets.Scripts.UI.DeviceCommunication {
                         return;
                     }
 
-                    var parseResult = new ManifestParser(communicationResult.Data).GetManifestRecords();
+                    var parseResult = new DiveLogParser.Utility.ManifestParser(communicationResult.Data).GetManifestRecords();
                     if (parseResult.ResultCode != ResultCode.SUCCESS) {
                         Debug.Log($"Couldn't Parse the manifests! {parseResult.ResultCode}");
                         return;

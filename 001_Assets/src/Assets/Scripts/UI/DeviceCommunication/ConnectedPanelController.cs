@@ -287,7 +287,7 @@ namespace Assets.Scripts.UI.DeviceCommunication
 						}
 						else
 						{
-							var parser = new ManifestParser(manifestResult.Data);
+							var parser = new DiveLogParser.Utility.ManifestParser(manifestResult.Data);
 							var manifestParserResult = parser.GetManifestRecords();
 
 							// Returning here leaves the loading dialog shown, and any pages

@@ -825,7 +825,7 @@ namespace Assets.Scripts.DeviceCommunication.Application.AOBT
                 }
                 else
                 {
-                    var manifestParser = new ManifestParser(manifestResult.Data);
+                    var manifestParser = new DiveLogParser.Utility.ManifestParser(manifestResult.Data);
                     var parsedManifestResult = manifestParser.GetManifestRecords();
                     if (parsedManifestResult.ResultCode != 0)
                     {

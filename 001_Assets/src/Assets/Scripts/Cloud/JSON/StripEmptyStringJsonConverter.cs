@@ -1,0 +1,35 @@
+using System;
+using Newtonsoft.Json;
+
+namespace Assets.Scripts.Cloud.JSON
+{
+    /// <summary>
+    /// Writes an empty string as null, so the cloud receives no empty values; reads strings
+    /// unchanged.
+    /// </summary>
+    public class StripEmptyStringJsonConverter : JsonConverter
+    {
+        public override bool CanConvert(Type objectType)
+        {
+            return objectType == typeof(string);
+        }
+
+        public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
+        {
+            return reader.Value as string;
+        }
+
+        public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
+        {
+            var text = value as string;
+            if (string.IsNullOrEmpty(text))
+            {
+                writer.WriteNull();
+            }
+            else
+            {
+                writer.WriteValue(text);
+            }
+        }
+    }
+}

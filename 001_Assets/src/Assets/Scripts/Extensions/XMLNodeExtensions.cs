@@ -1,0 +1,10 @@
+namespace Assets.Scripts.Extensions
+{
+    public static class XMLNodeExtensions
+    {
+        public static string ValueOrEmpty(this XMLNode node)
+        {
+            return node?.Value ?? "";
+        }
+    }
+}
