@@ -44,8 +44,8 @@ namespace ProjectTests.Spoofatron
                 spoof.WaitFor("120,Connected to [E4A1B2C3D4F5]");
                 spoof.Type("rdbi 80 8011");
                 spoof.WaitFor("521,");
-                spoof.Type("rdbi 80 9020");
-                spoof.WaitFor("[Error #55] Spoofatron doesn't know that command... [rdbi 80 9020]");
+                spoof.Type("rdbi 80 8010");
+                spoof.WaitFor("[Error #55] Spoofatron doesn't know that command... [rdbi 80 8010]");
             }
         }
 
