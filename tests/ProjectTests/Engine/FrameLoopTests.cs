@@ -130,5 +130,27 @@ namespace ProjectTests.Engine
             Assert.True(FrameLoop.HasQuit);
             RunnerBehaviour.isQuitting = false;
         }
+
+        [Fact]
+        public void WorkSpaceInitializerLoadsSettingsAndChosenUnitsSurviveARestart()
+        {
+            new GameObject("WorkSpace").AddComponent<SettingsWorkSpaceInitializer>();
+            Assert.Equal(30, Application.targetFrameRate);
+            var device = PlayerPrefs.GetString(Settings.DEVICE_UNIQUE_ID_KEY);
+            Assert.NotEmpty(device);
+            Settings.SetLengthUnits(Settings.LengthUnits.Imperial);
+            Settings.SetTankUnits(Settings.TankUnits.Bar);
+            Application.Quit();
+
+            FrameLoop.Reset();
+            Settings.LengthUnit = Settings.LengthUnits.Metric;
+            Settings.TankUnit = Settings.TankUnits.PSI;
+            new GameObject("WorkSpace").AddComponent<SettingsWorkSpaceInitializer>();
+            Assert.Equal(Settings.LengthUnits.Imperial, Settings.LengthUnit);
+            Assert.Equal("Bar", Settings.FriendlyTankUnit);
+            Assert.Equal(device, PlayerPrefs.GetString(Settings.DEVICE_UNIQUE_ID_KEY));
+            Settings.SetLengthUnits(Settings.LengthUnits.Metric);
+            Settings.SetTankUnits(Settings.TankUnits.PSI);
+        }
     }
 }

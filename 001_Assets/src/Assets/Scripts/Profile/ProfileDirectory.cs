@@ -8,7 +8,7 @@ namespace Assets.Scripts.Profile {
         /// <summary>
         /// Each user's database file has this name inside a folder named after the user.
         /// </summary>
-        public const string DATABASE_NAME = "ShearwaterDesktop.db";
+        public const string DATABASE_NAME = "TordefenDesktop.db";
 
         /// <summary>
         /// Returns the dataservice file path while making the path.
@@ -24,7 +24,7 @@ namespace Assets.Scripts.Profile {
             CreateDirectoryIfDoesNotExist(path);
             // With the default root this gives persistentDataPath, then the username, then
             // DATABASE_NAME, joined by the platform separator, e.g.
-            // root/guest/ShearwaterDesktop.db.
+            // root/guest/TordefenDesktop.db.
             return path + Path.DirectorySeparatorChar + DATABASE_NAME;
         }
 
