@@ -2,6 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Assets.Scripts.DiveLogParser.Utility;
+using Assets.Scripts.Extensions;
+using Assets.Scripts.Persistence;
+using Assets.Scripts.Persistence.LocalCache.Schema;
 
 /// <summary>
 /// One dive: the parsed header, footer, final record and samples, the user's details, and the
@@ -9,7 +12,7 @@ using Assets.Scripts.DiveLogParser.Utility;
 /// methods here rather than from the [Obsolete] fields of the parts.
 /// </summary>
 [Serializable]
-public class DiveLog
+public class DiveLog : IDateTimeProvider
 {
     /// <summary>
     /// Tank pressure getters return this when the samples hold no reading.
@@ -22,7 +25,8 @@ public class DiveLog
     public DiveLogFooter DiveLogFooter;
     public FinalLog FinalLog;
     public DiveLogDetails DiveLogDetails;
-    public List<DiveLogRecord> DiveLogRecords = new List<DiveLogRecord>();
+    public IEnumerable<DiveLogRecord> DiveLogRecords = new List<DiveLogRecord>();
+    public string FileName;
 
     public float MinimumTemperature;
     public float MaximumTemperature;
@@ -118,5 +122,59 @@ public class DiveLog
     {
         return records.Where(record => pressure(record) > 0 && string.IsNullOrEmpty(DiveLogUtil.ParseTankMessage_verbose(battery(record), pressure(record))))
             .Select(pressure);
+    }
+
+    /// <summary>
+    /// When the dive was last changed: its details' time, else the dive's start.
+    /// </summary>
+    public DateTime LastModified()
+    {
+        return DiveLogDetails?.Timestamp ?? DiveLogHeader.Timestamp.FromUnixTime();
+    }
+
+    /// <summary>
+    /// A footer without a dive time (rows stored before it was kept) takes the details' dive
+    /// length, which is in seconds.
+    /// </summary>
+    public DiveLog EnsureDiveTimeIsInSeconds()
+    {
+        if (DiveLogFooter.DiveTimeInSeconds == 0 && int.TryParse(DiveLogDetails?.DiveLengthTime, out var seconds))
+        {
+            DiveLogFooter.DiveTimeInSeconds = seconds;
+        }
+
+        return this;
+    }
+
+    /// <summary>
+    /// How many of the given samples fall within the dive's duration at its sample rate; all of
+    /// them when either is unknown.
+    /// </summary>
+    public int GetExpectedNumberOfDiveSamples(List<DiveLogRecord> displayableRecords)
+    {
+        int sampleRateMs = DiveLogHeader.SampleRateMs;
+        if (sampleRateMs <= 0 || DiveLogFooter.DiveTimeInSeconds <= 0)
+        {
+            return displayableRecords.Count;
+        }
+
+        return (int)(((long)DiveLogFooter.DiveTimeInSeconds * 1000 + sampleRateMs - 1) / sampleRateMs);
+    }
+
+    /// <summary>
+    /// A rebreather mode (CC/BO, SC/BO) shows as the one circuit the samples stayed on, e.g. OC
+    /// Tec for a dive done wholly in open circuit; other modes, and dives that switched circuit,
+    /// show the header's mode.
+    /// </summary>
+    public static int GetDisplayModeForDiveLog(DiveLog log, List<CircuitModeCacheItem> circuitModeItems)
+    {
+        int mode = log.DiveLogHeader.Mode;
+        if (mode != DiveLogHeader.MODE_CC_BO_1 && mode != DiveLogHeader.MODE_CC_BO_2 && mode != DiveLogHeader.MODE_SC_BO)
+        {
+            return mode;
+        }
+
+        var modes = CircuitModeCacheItem.GetHeaderModes(circuitModeItems).Distinct().ToList();
+        return modes.Count == 1 && modes[0] != DiveLogHeader.MODE_UNKNOWN ? modes[0] : mode;
     }
 }

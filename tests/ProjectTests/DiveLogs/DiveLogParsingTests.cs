@@ -22,7 +22,7 @@ namespace ProjectTests.DiveLogs
         /// records 0x20-0x25 (max depth 31.5, 1234 s), then the 128-byte final record. V11 and
         /// V12 add opening and closing record 6.
         /// </summary>
-        private static byte[] PnfLog(int version, int sampleRateMs, params int[] depths)
+        internal static byte[] PnfLog(int version, int sampleRateMs, params int[] depths)
         {
             var records = new List<byte[]>
             {

@@ -483,7 +483,7 @@ namespace Assets.Scripts.Profile {
         public void ImportLocalDivesFromGuest(ProfileModel profileModel, Action<int> onSuccess, Action<int, string, string> onFailure, Action<float, float> onProgress) {
 
             DataService guestDataService = new DataService(ProfileDirectory.GetDataServicePath("guest"));
-            ShearwaterCloudDataServiceSyncable guestCache = new ShearwaterCloudDataServiceSyncable(guestDataService);
+            TordefenCloudDataServiceSyncable guestCache = new TordefenCloudDataServiceSyncable(guestDataService);
 
             var syncable = LocalCacheToSyncableAdaptor.SyncableInstance.GetSyncable();
             syncable.Progress += delegate (object sender, Assets.Scripts.UI.Helpers.ProgressEvent progressEvent) {

@@ -237,7 +237,7 @@ namespace Assets.Scripts.DiveLogParser.Utility
         /// Parses bytes read from a dive computer: the decider picks the parser, the metadata comes
         /// from a file name built of serial, dive number and start time, and the format is kept as
         /// the logs' DbVersion. The serial is set on every log, as only V7 and V8 read it from
-        /// the metadata.
+        /// the metadata; each log gets its id and the file name.
         /// </summary>
         public static List<DiveLog> ParseRawDiveLog(byte[] logBytes, uint serialNumber, string model, int diveNumber,
             DateTime diveStart, string hardwareType, uint format)
@@ -254,9 +254,20 @@ namespace Assets.Scripts.DiveLogParser.Utility
             {
                 diveLog.FinalLog.ComputerSerialNum = serialNumber;
                 diveLog.DiveLogHeader.ComputerSerialNumber = serialNumber;
+                diveLog.DiveID = MakeDiveId(serialNumber, diveLog.DiveLogHeader.Timestamp);
+                diveLog.FileName = filename;
             }
 
             return diveLogs;
+        }
+
+        /// <summary>
+        /// A dive is its computer's serial (high half) and its start time in Unix seconds (low
+        /// half), so the same dive read again gets the same id.
+        /// </summary>
+        private static long MakeDiveId(uint serialNumber, uint diveStartUnixTime)
+        {
+            return ((long)serialNumber << 32) | diveStartUnixTime;
         }
 
         /// <summary>

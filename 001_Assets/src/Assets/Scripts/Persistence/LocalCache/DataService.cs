@@ -2,16 +2,12 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Assets.Scripts.Dive.DiveLogInterfaces;
 using Assets.Scripts.Extensions;
 using Assets.Scripts.Persistence.LocalCache.Extensions;
 using Assets.Scripts.Persistence.LocalCache.Schema;
 using Assets.Scripts.Sync.SyncV3;
 using Assets.Scripts.UI.Helpers;
-using Assets.Scripts.UI.Screens;
 using DiveCANNetwork;
-using Assets.Scripts.Dive;
-using Assets.Scripts.Notifications;
 using SQLite4Unity3d;
 using UnityEngine;
 
@@ -566,6 +562,38 @@ namespace Assets.Scripts.Persistence.LocalCache
             }
 
             onSuccess();
+        }
+
+        public List<DiveLog> GetDiveLogsByIds(List<long> ids)
+        {
+            return QueryByIds<dive_logs>("select * from dive_logs where diveId in ({0})", ids)
+                .Select(PopulateWithDetailsAndRecordsWithRaw).ToList();
+        }
+
+        public List<DiveLogDetails> GetDiveLogDetailsByIds(List<long> ids)
+        {
+            return QueryByIds<dive_details>("select * from dive_details where DiveId in ({0})", ids)
+                .Select(details => details.ToDiveLogDetails(null, details.DiveId)).ToList();
+        }
+
+        public List<DeletedLogs> GetDeletesByIds(List<long> ids)
+        {
+            return QueryByIds<DeletedLogs>("select * from DeletedLogs where DiveID in ({0})", ids);
+        }
+
+        /// <summary>
+        /// Runs the query once per SQLITE_LIMIT_VARIABLE_NUMBER ids, each id a parameter.
+        /// </summary>
+        private List<T> QueryByIds<T>(string sql, List<long> ids) where T : new()
+        {
+            var rows = new List<T>();
+            for (var start = 0; start < ids.Count; start += SQLITE_LIMIT_VARIABLE_NUMBER)
+            {
+                var batch = ids.Skip(start).Take(SQLITE_LIMIT_VARIABLE_NUMBER).Cast<object>().ToArray();
+                rows.AddRange(_connection.Query<T>(string.Format(sql, string.Join(",", batch.Select(id => "?"))), batch));
+            }
+
+            return rows;
         }
 
         public IEnumerable<DeletedLogs> GetDeletedLogs()

@@ -10,24 +10,24 @@ using Debug = UnityEngine.Debug;
 
 namespace Assets.Scripts.Persistence.LocalCache.Legacy
 {
-    public class ShearwaterDesktopDataService : IProgressProvider
+    public class TordefenDesktopDataService : IProgressProvider
     {
 
         private readonly SQLiteConnection _connection;
         private readonly TaskRunner _taskRunner = TaskRunner.Instance;
-        public ShearwaterDesktopDataService(string pathToDatabase)
+        public TordefenDesktopDataService(string pathToDatabase)
         {
             Debug.Log("Database PATH: " + pathToDatabase);
             // Opens read-write and creates the file if it does not exist, so a wrong path yields
             // an empty database rather than an error.
-            _connection = new SQLiteConnection(pathToDatabase, SQLiteOpenFlags.ReadWrite | SQLiteOpenFlags.Create);
+            _connection = new SQLiteConnection(pathToDatabase, SQLiteOpenFlags.ReadWrite | SQLiteOpenFlags.Create, false);
         }
 
         public IEnumerable<DiveLog> GetSWDDiveLogs()
         {
             // Loads every log with its records and details in one pass; returns an empty list when
             // the table has no rows.
-            var result = _connection.Table<Schema.shearwaterDesktop.dive_logs>();
+            var result = _connection.Table<Schema.tordefenDesktop.dive_logs>();
             var list = new List<DiveLog>() ;
             foreach (var shearwaterDesktoplog in result)
             {
@@ -58,7 +58,7 @@ namespace Assets.Scripts.Persistence.LocalCache.Legacy
             return diveMode;
         }
 
-        private DiveLog ImportShearwaterDesktopLogDetailsAndRecords(Schema.shearwaterDesktop.dive_logs log)
+        private DiveLog ImportShearwaterDesktopLogDetailsAndRecords(Schema.tordefenDesktop.dive_logs log)
         {
             if (log == null)
                 return null;
@@ -69,10 +69,10 @@ namespace Assets.Scripts.Persistence.LocalCache.Legacy
                 .Where(x => x.diveLogId == log.diveId)
                 .OrderBy(x => x.currentTime)
                 .ToList()
-                .Select(dive_log_records => dive_log_records.ToDiveLogRecordFromShearwaterDesktop()).ToList();
+                .Select(dive_log_records => dive_log_records.ToDiveLogRecordFromTordefenDesktop()).ToList();
             var swdDiveLogRecord = SWDDivelogRecords.FirstOrDefault();
 
-            var DiveLogFromDiveLogsTable = log.ToShearwaterDiveLog();
+            var DiveLogFromDiveLogsTable = log.ToTordefenDiveLog();
             //We need the Mode from dive records since its not being set from the dive_logs table, it always gets set from the dive_log_records table
             var mode = GetDiveMode(swdDiveLogRecord?.CircuitMode ?? 0, swdDiveLogRecord?.CircuitSwitchType ?? 0);
             DiveLogFromDiveLogsTable.DiveLogHeader.Mode = mode;

@@ -1,5 +1,6 @@
 using System;
 using Newtonsoft.Json;
+using Assets.Scripts.Cloud.JSON;
 using SQLite4Unity3d;
 
 namespace Assets.Scripts.Persistence.LocalCache.Schema

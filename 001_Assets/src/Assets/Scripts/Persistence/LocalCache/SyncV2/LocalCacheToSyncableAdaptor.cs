@@ -390,7 +390,8 @@ namespace Assets.Scripts.Persistence.LocalCache.SyncV2
         }
 
 
-        private void InvalidateRecordList(IEnumerable<long> ids, bool invalidateAll = false)
+        private void InvalidateRecordList(IEnumerable<long> ids, bool invalidateAll = false,
+            InvalidateEvent<long>.ChangeSources changeSource = InvalidateEvent<long>.ChangeSources.Local)
         {
             if (invalidateAll)
             {
@@ -403,7 +404,8 @@ namespace Assets.Scripts.Persistence.LocalCache.SyncV2
             var invalidateEvent = new InvalidateEvent<long>()
             {
                 Ids = ids,
-                InvalidateAll = invalidateAll
+                InvalidateAll = invalidateAll,
+                ChangeSource = changeSource
             };
             if (Invalidated != null)
             {
@@ -422,7 +424,7 @@ namespace Assets.Scripts.Persistence.LocalCache.SyncV2
         /// </summary>
         public List<DiveLog> GetDiveLogList(string optionalRoot)
         {
-            return GetDiveLogList(null);
+            return GetDiveLogList((Func<DiveLog, bool>)null);
         }
 
         public DeleteList GetCurrentDeleteList()
@@ -446,6 +448,77 @@ namespace Assets.Scripts.Persistence.LocalCache.SyncV2
             ReloadDivesForCurrentUser();
         }
         
+        /// <summary>
+        /// A server-driven write: stored with the server's time, no listeners told.
+        /// </summary>
+        public void AddOrUpdate(DiveLog diveLog, DateTime lastModifiedServerDataTime)
+        {
+            _tordefenCloudDataServiceSyncable.items[diveLog.DiveID] = diveLog;
+            _tordefenCloudDataServiceSyncable.GetConnection().AddOrUpdateDiveLogAndDetails(diveLog, lastModifiedServerDataTime);
+            _diveListCache?.SetDiveLog(_tordefenCloudDataServiceSyncable.GetConnection(), diveLog.DiveID);
+        }
+
+        public void CacheServiceAddOrUpdate(List<DiveLog> diveLogs, List<DateTime> lastModifiedServerDataTime,
+            Action<int, int> progressCallback = null)
+        {
+            for (var i = 0; i < diveLogs.Count; i++)
+            {
+                AddOrUpdate(diveLogs[i], lastModifiedServerDataTime[i]);
+                progressCallback?.Invoke(i, diveLogs.Count);
+            }
+        }
+
+        /// <summary>
+        /// A server-driven details write: stored with the server's time, no listeners told.
+        /// </summary>
+        public void UpdateDiveLogDetails(DiveLogDetails details, DateTime lastModifiedServerDataTime)
+        {
+            if (_tordefenCloudDataServiceSyncable.items.TryGetValue(details.DiveID, out var diveLog))
+            {
+                diveLog.DiveLogDetails = details;
+            }
+
+            _tordefenCloudDataServiceSyncable.GetConnection().AddOrUpdateDiveLogDetails(details, lastModifiedServerDataTime);
+            _diveListCache?.UpdateDetails(details);
+        }
+
+        public void CacheServiceUpdateDiveLogDetails(List<DiveLogDetails> details, List<DateTime> lastModifiedServerDataTime,
+            Action<int, int> progressCallback)
+        {
+            for (var i = 0; i < details.Count; i++)
+            {
+                UpdateDiveLogDetails(details[i], lastModifiedServerDataTime[i]);
+                progressCallback?.Invoke(i, details.Count);
+            }
+        }
+
+        public void InvalidateDiveIds(IEnumerable<long> ids,
+            InvalidateEvent<long>.ChangeSources changeSource = InvalidateEvent<long>.ChangeSources.Local)
+        {
+            InvalidateRecordList(ids, false, changeSource);
+        }
+
+        /// <summary>
+        /// Reloads the dive list from the store and forgets the cached samples.
+        /// </summary>
+        public void RebuildCache()
+        {
+            _diveListCache.Clear();
+            _diveListCache.Setup(_tordefenCloudDataServiceSyncable);
+            _rawDiveLogRecordsCacheId = -1;
+        }
+
+        /// <summary>
+        /// Drops dives from the list cache only; the store keeps them.
+        /// </summary>
+        public void RemoveFromCache(List<long> diveLogIds)
+        {
+            foreach (var diveLogId in diveLogIds)
+            {
+                _diveListCache?.Remove(diveLogId);
+            }
+        }
+
         public event EventHandler<InvalidateEvent<long>> Invalidated;
 
     }

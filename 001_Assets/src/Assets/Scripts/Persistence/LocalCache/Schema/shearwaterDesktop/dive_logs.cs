@@ -1,4 +1,4 @@
-namespace Assets.Scripts.Persistence.LocalCache.Schema.shearwaterDesktop
+namespace Assets.Scripts.Persistence.LocalCache.Schema.tordefenDesktop
 {
 	/// <summary>
 	/// Local cache schema for a Desktop only - not the same as the "Mobile" dive_logs schema!
