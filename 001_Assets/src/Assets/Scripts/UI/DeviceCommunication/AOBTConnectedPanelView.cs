@@ -14,7 +14,7 @@ using SimpleFileBrowser;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
-using WaitFrameExtenions = Assets.Scripts.Utility.IEnumeratorAwaitExtensions;
+using WaitFrameExtenions = global::IEnumeratorAwaitExtensions;
 
 namespace Assets.Scripts.UI.DeviceCommunication
 {

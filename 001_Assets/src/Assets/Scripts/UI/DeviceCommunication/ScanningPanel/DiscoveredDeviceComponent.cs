@@ -1,7 +1,6 @@
 using Assets.Scripts.DeviceCommunication.Discovery;
 using Assets.Scripts.UI.DeviceCommunication.ScanningPanel.DeviceList;
 using MaterialUI;
-using OrderedRecyclerView;
 using System;
 using UnityEngine;
 using UnityEngine.EventSystems;

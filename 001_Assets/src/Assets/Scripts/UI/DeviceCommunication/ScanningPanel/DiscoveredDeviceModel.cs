@@ -1,6 +1,5 @@
 using System;
 using MaterialUI;
-using OrderedRecyclerView;
 using UnityEngine;
 
 namespace Assets.Scripts.UI.DeviceCommunication.ScanningPanel
