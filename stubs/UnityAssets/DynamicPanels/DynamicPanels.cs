@@ -1,6 +1,6 @@
 // Stand-in for the DynamicPanels asset package (dockable tabbed panels on a canvas). Nothing is
-// drawn: a canvas holds its panels (the Panel components below it), a panel its tabs in order and
-// which is active, and the layout (each panel's position, size, active tab and tab ids) is saved
+// drawn: a canvas holds its panels (the Panel components below it), a panel its tabs in order (their
+// contents under it) and which is active, and the layout (each panel's position, size, active tab and tab ids) is saved
 // to and restored from bytes.
 using System.Collections.Generic;
 using System.IO;
@@ -58,9 +58,11 @@ namespace DynamicPanels
             get { return tabIndex >= 0 && tabIndex < Tabs.Count ? Tabs[tabIndex] : null; }
         }
 
+        /// <summary>Adds a tab showing the content, which moves under this panel.</summary>
         public PanelTab AddTab(string id, RectTransform content)
         {
             var tab = new PanelTab { ID = id, Content = content };
+            content.SetParent(transform, false);
             Tabs.Add(tab);
             ActiveTab = _activeTab;
             return tab;
@@ -113,6 +115,7 @@ namespace DynamicPanels
                     if (i == panels.Count) panels.Add(canvas.AddPanel());
                     var panel = panels[i];
                     panel.Tabs.InsertRange(0, placed);
+                    placed.ForEach(t => t.Content.SetParent(panel.transform, false));
                     var rect = (RectTransform)panel.transform;
                     rect.anchoredPosition = position;
                     rect.sizeDelta = size;

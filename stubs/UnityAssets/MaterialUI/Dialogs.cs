@@ -95,14 +95,34 @@ namespace MaterialUI
         }
     }
 
-    public class DialogAlert : MaterialDialog
+    /// <summary>A dialog with a title and OK / cancel buttons; cancel calls its handler and closes.</summary>
+    public abstract class DialogWithButtons : MaterialDialog
     {
-        [SerializeField] private Text m_BodyText;
         public DialogTitleSection titleSection = new DialogTitleSection();
         public string affirmativeButtonText;
         public string dismissiveButtonText;
-        private Action _onAffirmativeButtonClicked;
         private Action _onDismissiveButtonClicked;
+
+        protected void SetUp(string titleText, ImageData icon, string affirmativeButtonText, Action onDismissiveButtonClicked, string dismissiveButtonText)
+        {
+            titleSection.SetTitle(titleText, icon);
+            this.affirmativeButtonText = affirmativeButtonText;
+            this.dismissiveButtonText = dismissiveButtonText;
+            _onDismissiveButtonClicked = onDismissiveButtonClicked;
+            Initialize();
+        }
+
+        public void DismissiveButtonClicked()
+        {
+            _onDismissiveButtonClicked?.Invoke();
+            Hide();
+        }
+    }
+
+    public class DialogAlert : DialogWithButtons
+    {
+        [SerializeField] private Text m_BodyText;
+        private Action _onAffirmativeButtonClicked;
 
         public Text bodyText
         {
@@ -112,23 +132,13 @@ namespace MaterialUI
         public void Initialize(string bodyText, Action onAffirmativeButtonClicked, string affirmativeButtonText, string titleText, ImageData icon, Action onDismissiveButtonClicked, string dismissiveButtonText)
         {
             m_BodyText.text = bodyText;
-            titleSection.SetTitle(titleText, icon);
-            this.affirmativeButtonText = affirmativeButtonText;
-            this.dismissiveButtonText = dismissiveButtonText;
             _onAffirmativeButtonClicked = onAffirmativeButtonClicked;
-            _onDismissiveButtonClicked = onDismissiveButtonClicked;
-            Initialize();
+            SetUp(titleText, icon, affirmativeButtonText, onDismissiveButtonClicked, dismissiveButtonText);
         }
 
         public void AffirmativeButtonClicked()
         {
             _onAffirmativeButtonClicked?.Invoke();
-            Hide();
-        }
-
-        public void DismissiveButtonClicked()
-        {
-            _onDismissiveButtonClicked?.Invoke();
             Hide();
         }
     }
@@ -179,28 +189,20 @@ namespace MaterialUI
         }
     }
 
-    public class DialogCheckboxList : MaterialDialog
+    public class DialogCheckboxList : DialogWithButtons
     {
-        public DialogTitleSection titleSection = new DialogTitleSection();
         public string[] options = new string[0];
         public bool[] selectedIndexes = new bool[0];
-        public string affirmativeButtonText;
-        public string dismissiveButtonText;
         private Action<bool[]> _onAffirmativeButtonClicked;
-        private Action _onDismissiveButtonClicked;
         private Action _onNeutralButtonClicked;
 
         public void Initialize(string[] options, Action<bool[]> onAffirmativeButtonClicked, string affirmativeButtonText, string titleText, ImageData icon, Action onDismissiveButtonClicked, string dismissiveButtonText, Action onNeutralButtonClicked)
         {
             this.options = options;
             selectedIndexes = new bool[options.Length];
-            titleSection.SetTitle(titleText, icon);
-            this.affirmativeButtonText = affirmativeButtonText;
-            this.dismissiveButtonText = dismissiveButtonText;
             _onAffirmativeButtonClicked = onAffirmativeButtonClicked;
-            _onDismissiveButtonClicked = onDismissiveButtonClicked;
             _onNeutralButtonClicked = onNeutralButtonClicked;
-            Initialize();
+            SetUp(titleText, icon, affirmativeButtonText, onDismissiveButtonClicked, dismissiveButtonText);
         }
 
         /// <summary>A click on an option ticks or clears its box.</summary>
@@ -215,38 +217,24 @@ namespace MaterialUI
             Hide();
         }
 
-        public void DismissiveButtonClicked()
-        {
-            _onDismissiveButtonClicked?.Invoke();
-            Hide();
-        }
-
         public void NeutralButtonClicked()
         {
             _onNeutralButtonClicked?.Invoke();
         }
     }
 
-    public class DialogRadioList : MaterialDialog
+    public class DialogRadioList : DialogWithButtons
     {
-        public DialogTitleSection titleSection = new DialogTitleSection();
         public string[] options = new string[0];
         public int selectedIndex;
-        public string affirmativeButtonText;
-        public string dismissiveButtonText;
         private Action<int> _onAffirmativeButtonClicked;
-        private Action _onDismissiveButtonClicked;
 
         public void Initialize(string[] options, Action<int> onAffirmativeButtonClicked, string affirmativeButtonText, string titleText, ImageData icon, Action onDismissiveButtonClicked, string dismissiveButtonText, int selectedIndexStart = 0)
         {
             this.options = options;
             selectedIndex = selectedIndexStart;
-            titleSection.SetTitle(titleText, icon);
-            this.affirmativeButtonText = affirmativeButtonText;
-            this.dismissiveButtonText = dismissiveButtonText;
             _onAffirmativeButtonClicked = onAffirmativeButtonClicked;
-            _onDismissiveButtonClicked = onDismissiveButtonClicked;
-            Initialize();
+            SetUp(titleText, icon, affirmativeButtonText, onDismissiveButtonClicked, dismissiveButtonText);
         }
 
         public void OnItemClick(int index)
@@ -257,12 +245,6 @@ namespace MaterialUI
         public void AffirmativeButtonClicked()
         {
             _onAffirmativeButtonClicked?.Invoke(selectedIndex);
-            Hide();
-        }
-
-        public void DismissiveButtonClicked()
-        {
-            _onDismissiveButtonClicked?.Invoke();
             Hide();
         }
     }
@@ -295,16 +277,20 @@ namespace MaterialUI
         }
     }
 
-    /// <summary>The date picker: <see cref="date"/> is what the user has picked so far.</summary>
-    public class DialogDatePicker : MaterialDialog
+    /// <summary>The date and time pickers. Both buttons answer: OK with the value picked, cancel with
+    /// the value the picker opened with.</summary>
+    public abstract class DialogDateTimePicker : MaterialDialog
     {
-        public DateTime date;
         public Color accentColor;
+        private DateTime _openedWith;
         private Action<DateTime> _onAffirmativeClicked;
 
-        public void Initialize(int year, int month, int day, Action<DateTime> onAffirmativeClicked, Color accentColor)
+        /// <summary>What the user has picked so far.</summary>
+        protected abstract DateTime picked { get; set; }
+
+        protected void Open(DateTime value, Action<DateTime> onAffirmativeClicked, Color accentColor)
         {
-            date = new DateTime(year, month, Math.Min(day, DateTime.DaysInMonth(year, month)));
+            picked = _openedWith = value;
             this.accentColor = accentColor;
             _onAffirmativeClicked = onAffirmativeClicked;
             Initialize();
@@ -312,40 +298,46 @@ namespace MaterialUI
 
         public void AffirmativeButtonClicked()
         {
-            _onAffirmativeClicked?.Invoke(date);
+            _onAffirmativeClicked?.Invoke(picked);
             Hide();
         }
 
         public void DismissiveButtonClicked()
         {
+            _onAffirmativeClicked?.Invoke(_openedWith);
             Hide();
         }
     }
 
-    /// <summary>The time picker: <see cref="time"/> is what the user has picked so far.</summary>
-    public class DialogTimePicker : MaterialDialog
+    public class DialogDatePicker : DialogDateTimePicker
+    {
+        public DateTime date;
+
+        protected override DateTime picked
+        {
+            get { return date; }
+            set { date = value; }
+        }
+
+        public void Initialize(int year, int month, int day, Action<DateTime> onAffirmativeClicked, Color accentColor)
+        {
+            Open(new DateTime(year, month, Math.Min(day, DateTime.DaysInMonth(year, month))), onAffirmativeClicked, accentColor);
+        }
+    }
+
+    public class DialogTimePicker : DialogDateTimePicker
     {
         public DateTime time;
-        public Color accentColor;
-        private Action<DateTime> _onAffirmativeClicked;
+
+        protected override DateTime picked
+        {
+            get { return time; }
+            set { time = value; }
+        }
 
         public void Initialize(DateTime time, Action<DateTime> onAffirmativeClicked, Color accentColor)
         {
-            this.time = time;
-            this.accentColor = accentColor;
-            _onAffirmativeClicked = onAffirmativeClicked;
-            Initialize();
-        }
-
-        public void AffirmativeButtonClicked()
-        {
-            _onAffirmativeClicked?.Invoke(time);
-            Hide();
-        }
-
-        public void DismissiveButtonClicked()
-        {
-            Hide();
+            Open(time, onAffirmativeClicked, accentColor);
         }
     }
 
