@@ -6,7 +6,6 @@ using System.Xml;
 using System.Xml.Serialization;
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.UI.Extensions;
 using System.Runtime.CompilerServices;
 
 [GeneratedCode("xsd", "4.6.1055.0")]
