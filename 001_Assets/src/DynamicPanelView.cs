@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using Assets.Scripts.Extensions;
+using Assets.PygmyMonkey.FileBrowser.Scripts;
 using DynamicPanels;
 using UnityEngine;
 
