@@ -8,7 +8,7 @@ using DiveCANNetwork.DiveCAN;
 using DiveCANNetwork.SLIP;
 using DiveCANNetwork.UDS;
 
-namespace DiveComputer
+namespace DiveComputerSimulator
 {
     /// <summary>
     /// A dive computer alone on its DiveCAN bus: it answers at the gateway address 0x80 and at its

@@ -1,7 +1,7 @@
 // Stand-in for a remote Bluetooth device in range of the simulated radio: its address, name, link
 // type, class of device, PIN and bonding, its connection state and the dive computer behind it.
 using System;
-using DiveComputer;
+using DiveComputerSimulator;
 using Windows.Devices.Bluetooth;
 
 namespace Windows.Radio

@@ -5,7 +5,7 @@ using System.Text;
 using DiveCANNetwork.DiveCAN;
 using DiveCANNetwork.SLIP;
 using DiveCANNetwork.UDS;
-using DiveComputer;
+using DiveComputerSimulator;
 using Xunit;
 
 namespace ProjectTests.DiveCAN
