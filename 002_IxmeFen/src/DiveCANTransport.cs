@@ -362,6 +362,7 @@ namespace IxmeFen
         {
             if (_deviceConnection != null)
             {
+                StopOnCompleteTimer();
                 StartOnCompleteTimer();
                 _transportState = TransportState.DeviceList;
                 _deviceListState = DeviceListState.QueryBusDevices;
@@ -1101,9 +1102,13 @@ namespace IxmeFen
             }
 
             // Restarting after each reply makes the 10-second limit apply to the gap between
-            // replies, not to the whole listing.
-            StopOnCompleteTimer();
-            StartOnCompleteTimer();
+            // replies, not to the whole listing. A reply that ended the command has stopped the
+            // timer, and it stays stopped.
+            if (_onCompleteTimer != null && _onCompleteTimer.Enabled)
+            {
+                StopOnCompleteTimer();
+                StartOnCompleteTimer();
+            }
         }
 
         /// <summary>

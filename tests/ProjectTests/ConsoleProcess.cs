@@ -16,6 +16,12 @@ namespace ProjectTests
         private readonly List<string> _lines = new List<string>();
 
         public ConsoleProcess(string project, string program, string workingDirectory, params string[] args)
+            : this(project, program, workingDirectory, new Dictionary<string, string>(), args)
+        {
+        }
+
+        /// <summary>Also sets variables for this process only (others may change the test's own).</summary>
+        public ConsoleProcess(string project, string program, string workingDirectory, IDictionary<string, string> environment, params string[] args)
         {
             var info = new ProcessStartInfo(ProgramPath(project, program))
             {
@@ -26,6 +32,7 @@ namespace ProjectTests
                 UseShellExecute = false
             };
             foreach (var arg in args) info.ArgumentList.Add(arg);
+            foreach (var variable in environment) info.Environment[variable.Key] = variable.Value;
             _process = new Process { StartInfo = info };
             _process.OutputDataReceived += (s, e) => { if (e.Data != null) lock (_lines) { _lines.Add(e.Data); Monitor.PulseAll(_lines); } };
             _process.ErrorDataReceived += (s, e) => { if (e.Data != null) lock (_lines) { _lines.Add("[stderr] " + e.Data); Monitor.PulseAll(_lines); } };

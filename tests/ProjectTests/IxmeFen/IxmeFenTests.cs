@@ -1,5 +1,7 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using Xunit;
 
 namespace ProjectTests.IxmeFen
@@ -36,6 +38,41 @@ namespace ProjectTests.IxmeFen
                 connector.WaitFor("410,1 device(s) found.");
                 connector.WaitFor("CommandComplete");
             }
+        }
+
+        [Fact]
+        public void ListingEndsWithoutALaterTimeout()
+        {
+            using (var connector = Connect(ConsoleProcess.TempFolder(), "-d", LE_ADDRESS))
+            {
+                connector.Type("devicelist 80");
+                connector.WaitFor("CommandComplete");
+                // Past the transport's 10 s limit between device-list replies.
+                Thread.Sleep(11000);
+                Assert.DoesNotContain(connector.Lines, line => line.StartsWith("[Error"));
+                Assert.Single(connector.Lines, "CommandComplete");
+            }
+        }
+
+        [Fact]
+        public void ABondedClassicDeviceIsReachedOverItsSerialPort()
+        {
+            const string CLASSIC_ADDRESS = "5E6F1A2B3C4D";
+            var folder = ConsoleProcess.TempFolder();
+            var devices = Path.Combine(folder, "devices.csv");
+            File.WriteAllText(devices, CLASSIC_ADDRESS + ",Bonded Classic,classic,526084,0000,true\n");
+            var environment = new Dictionary<string, string> { { "TORDEFEN_BLUETOOTH_DEVICES", devices } };
+            using (var connector = new ConsoleProcess("002_IxmeFen", "IxmeFen", folder, environment, "-d", CLASSIC_ADDRESS))
+            {
+                connector.WaitFor("120,Connected to [" + CLASSIC_ADDRESS + "]");
+                connector.Type("devicelist 80");
+                connector.WaitFor("410,1 device(s) found.");
+                connector.Type("rdbi 01 8010");
+                connector.WaitFor("521,");
+                connector.Type("upload 01 600 300 dive.bin");
+                connector.WaitFor("205,Download from dive computer complete.");
+            }
+            Assert.Equal(Memory(0x600, 0x300), File.ReadAllBytes(Path.Combine(folder, "dive.bin")));
         }
 
         [Fact]
