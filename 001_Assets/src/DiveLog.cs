@@ -34,6 +34,20 @@ public class DiveLog : IDateTimeProvider
     public float AverageDepth;
 
     /// <summary>
+    /// The computer that logged the dive: the paired one with the dive's serial number, else one
+    /// known only by that serial number.
+    /// </summary>
+    public DiveComputer DiveComputer
+    {
+        get
+        {
+            var serialNumber = DiveLogDetails?.SerialNumber;
+            return PairedDiveComputers.instance.List().FirstOrDefault(x => x.SerialNumber == serialNumber)
+                   ?? new DiveComputer { SerialNumber = serialNumber };
+        }
+    }
+
+    /// <summary>
     /// The samples; records kept only as raw bytes (events, validity maps) are left out.
     /// </summary>
     public IEnumerable<DiveLogRecord> DisplayableDiveLogRecords

@@ -4,7 +4,7 @@ using Assets.Scripts.Printing.Model;
 using Assets.Scripts.Utility;
 using System.Linq;
 using IxmeFen;
-using Sellelia.PlayerPrefsExtensions.Scripts.ManifestParser.Utility;
+using Assets.Scripts.ManifestParser.Utility;
 using System.Collections.Generic;
 using System.Globalization;
 

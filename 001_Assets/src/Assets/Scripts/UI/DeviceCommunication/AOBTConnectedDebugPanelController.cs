@@ -16,7 +16,7 @@ using Assets.Scripts.Persistence.LocalCache;
 using Assets.Scripts.UDS;
 using Assets.Scripts.Utility;
 using Newtonsoft.Json;
-using Sellelia.PlayerPrefsExtensions.Scripts.ManifestParser.Utility;
+using Assets.Scripts.ManifestParser.Utility;
 using UnityEngine;
 using UnityEngine.Networking;
 

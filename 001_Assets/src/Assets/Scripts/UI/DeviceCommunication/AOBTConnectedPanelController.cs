@@ -15,7 +15,7 @@ using Assets.Scripts.DivesListUi;
 using Assets.Scripts.Menus.Timesync;
 using MaterialUI;
 using Newtonsoft.Json;
-using Sellelia.PlayerPrefsExtensions.Scripts.ManifestParser.Utility;
+using Assets.Scripts.ManifestParser.Utility;
 using UnityEngine;
 
 namespace Assets.Scripts.UI.DeviceCommunication

@@ -10,7 +10,7 @@ using Assets.Scripts.DiveLogParser.Variable_Classes;
 using Assets.Scripts.Extensions;
 using Assets.Scripts.Persistence.LocalCache;
 using Assets.Scripts.Utility.UIMapping;
-using Sellelia.PlayerPrefsExtensions.Scripts.ManifestParser.Utility;
+using Assets.Scripts.ManifestParser.Utility;
 using UnityEngine;
 
 namespace Assets.Scripts.UI.DeviceCommunication

@@ -18,7 +18,7 @@ using Assets.Scripts.UI.DeviceCommunication;
 using Assets.Scripts.UI.DeviceCommunication.Dto;
 using Assets.Scripts.Utility;
 using Assets.Scripts.Utility.UIMapping;
-using Sellelia.PlayerPrefsExtensions.Scripts.ManifestParser.Utility;
+using Assets.Scripts.ManifestParser.Utility;
 using UnityEngine;
 
 namespace Assets.Scripts.DeviceCommunication.Application.AOBT

@@ -6,7 +6,7 @@ using Assets.Scripts.UDS;
 using Assets.Scripts.UI.DeviceCommunication.ScanningPanel.LinkedDevicesList;
 using Assets.Scripts.UI.Helpers;
 using MaterialUI;
-using Sellelia.PlayerPrefsExtensions.Scripts.ManifestParser.Utility;
+using Assets.Scripts.ManifestParser.Utility;
 using System;
 using UnityEngine;
 using Assets.Scripts.Extensions;

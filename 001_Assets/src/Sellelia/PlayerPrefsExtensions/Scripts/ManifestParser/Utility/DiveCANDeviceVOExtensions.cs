@@ -1,11 +1,10 @@
 using UnityEngine;
-using ShearwaterCloudTELRELOR.ManifestVO.TELRELOR_CONSOLE_SCHEMA;
 using IxmeFen;
 using System.Globalization;
 using System;
 using System.Text.RegularExpressions;
 
-namespace Sellelia.PlayerPrefsExtensions.Scripts.ManifestParser.Utility
+namespace Assets.Scripts.ManifestParser.Utility
 {
     public static class DiveCANDeviceVOExtensions
     {
@@ -27,7 +26,7 @@ namespace Sellelia.PlayerPrefsExtensions.Scripts.ManifestParser.Utility
         /// default. RequiresKeepAlive switches on the names returned here, so renaming a model
         /// changes its keep-alive result.
         /// </summary>
-        public static string ModelName(string hardwareType)
+        public static string ModelName(this string hardwareType)
         {
 #pragma warning disable IDE0072
             switch (hardwareType)
