@@ -1,7 +1,5 @@
 using Assets.Scripts.DiveLogStatistics.Common;
 using Assets.Scripts.UI.GUI.Mobile;
-using Assets.Scripts.UI.GUI.Mobile.Footer;
-using Assets.Scripts.UI.GUI.Mobile.Header;
 using UnityEngine;
 using UnityEngine.UI;
 using Assets.Scripts.UI.GUI;

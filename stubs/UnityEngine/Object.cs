@@ -312,5 +312,27 @@ namespace UnityEngine
         {
             get { return new Rect(-sizeDelta.x / 2f, -sizeDelta.y / 2f, sizeDelta.x, sizeDelta.y); }
         }
+
+        /// <summary>The lower left corner relative to the anchors; setting it keeps the upper right
+        /// corner where it is.</summary>
+        public Vector2 offsetMin
+        {
+            get { return new Vector2(localPosition.x - sizeDelta.x / 2f, localPosition.y - sizeDelta.y / 2f); }
+            set { SetCorners(value, offsetMax); }
+        }
+
+        /// <summary>The upper right corner relative to the anchors; setting it keeps the lower left
+        /// corner where it is.</summary>
+        public Vector2 offsetMax
+        {
+            get { return new Vector2(localPosition.x + sizeDelta.x / 2f, localPosition.y + sizeDelta.y / 2f); }
+            set { SetCorners(offsetMin, value); }
+        }
+
+        private void SetCorners(Vector2 min, Vector2 max)
+        {
+            sizeDelta = new Vector2(max.x - min.x, max.y - min.y);
+            localPosition = new Vector3((min.x + max.x) / 2f, (min.y + max.y) / 2f, localPosition.z);
+        }
     }
 }

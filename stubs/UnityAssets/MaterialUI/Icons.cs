@@ -93,6 +93,12 @@ namespace MaterialUI
             if (graphic is VectorImage vectorImage) vectorImage.vectorImageData = imageData?.vectorImageData;
         }
 
+        /// <summary>Calls the action with the argument unless the action is null.</summary>
+        public static void InvokeIfNotNull<T>(this System.Action<T> action, T argument)
+        {
+            if (action != null) action(argument);
+        }
+
         public static Color WithAlpha(this Color color, float alpha)
         {
             return new Color(color.r, color.g, color.b, alpha);

@@ -60,6 +60,11 @@ namespace SLS.Widgets.Table
             return _rows.FindIndex(d => d.uid == uid);
         }
 
+        public int IndexOf(Datum datum)
+        {
+            return _rows.IndexOf(datum);
+        }
+
         public bool Contains(string uid)
         {
             return IndexOf(uid) >= 0;

@@ -1,4 +1,6 @@
 using System;
+using System.Globalization;
+using Assets.Scripts.UI;
 
 namespace Assets.Scripts.Utility
 {
@@ -13,6 +15,44 @@ namespace Assets.Scripts.Utility
         public static float Round2DecimalPlaces(float value)
         {
             return (float)Math.Round(value, 2);
+        }
+
+        /// <summary>
+        /// A depth given in the unit system it was logged in (Settings.LengthUnits), converted to
+        /// the user's length unit, with that unit: 31.5 m for an imperial user gives "103.3 ft".
+        /// </summary>
+        public static string AutomaticConverterString(float value, int unitSystem, int decimals = 1)
+        {
+            var converted = UnitConverter.ConvertDepth(value, unitSystem, (int)Settings.LengthUnit);
+            return Math.Round(converted, decimals).ToString("F" + decimals, CultureInfo.InvariantCulture) + " " + Settings.FriendlyLengthUnit;
+        }
+
+        /// <summary>
+        /// 3725 seconds gives "1:02:05", 754 gives "12:34".
+        /// </summary>
+        public static string FriendlyTimeFromSeconds(int seconds)
+        {
+            var time = TimeSpan.FromSeconds(seconds);
+            return time.TotalHours >= 1
+                ? string.Format(CultureInfo.InvariantCulture, "{0}:{1:00}:{2:00}", (int)time.TotalHours, time.Minutes, time.Seconds)
+                : string.Format(CultureInfo.InvariantCulture, "{0}:{1:00}", time.Minutes, time.Seconds);
+        }
+
+        /// <summary>
+        /// A depth already in the user's length unit, coloured as a value with its unit:
+        /// 31.46 gives "31.5 m".
+        /// </summary>
+        public static string FriendlyDepthWithUIStandardsFrom(double depth)
+        {
+            return UIStandards.ApplyValueColour(depth.ToString("0.0", CultureInfo.InvariantCulture) + " ") + UIStandards.ApplyUnitsColour(Settings.FriendlyLengthUnit);
+        }
+
+        /// <summary>
+        /// FriendlyTimeFromSeconds coloured as a value.
+        /// </summary>
+        public static string FriendlyTimeFromSecondsWithUIStandards(double seconds)
+        {
+            return UIStandards.ApplyValueColour(FriendlyTimeFromSeconds((int)Math.Round(seconds)));
         }
     }
 }

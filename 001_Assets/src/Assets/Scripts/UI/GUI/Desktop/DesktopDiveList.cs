@@ -17,6 +17,8 @@ using UnityEngine.EventSystems;
 
 namespace Assets.Scripts.UI.GUI.Desktop
 {
+    using Table = SLS.Widgets.Table.Table;
+
     public class DesktopDiveList : MonoBehaviour
     {
         private const string ASC_ORDER = "UP";
