@@ -91,7 +91,7 @@ namespace Assets.Scripts.UI.GUI.Mobile
             }
             
             var customOptionDataList = PopulateCustomOptionDataList(logList, diveComputerList);
-            MobileDiveList.Initialize(customOptionDataList, OpenDiveDetails, ALL_DIVES_TITLE_STRING);
+            MobileDiveList.Initialize(customOptionDataList, OpenDiveDetails, ALL_DIVES_TITLE_STRING, null);
         }
 
         private static List<MobileDiveListItemModel> PopulateCustomOptionDataList(IEnumerable<DiveLog> diveList, IEnumerable<DiveComputer> diveComputerList)
