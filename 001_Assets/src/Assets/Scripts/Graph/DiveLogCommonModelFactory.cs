@@ -1,5 +1,4 @@
 using Assets.Scripts.Graph.AxesSeries;
-using static Assets.Scripts.DiveLogParser.Constants.ValueConstants;
 using Line = OxyPlot.Series.LineSeries;
 
 namespace Assets.Scripts.Graph {

@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Assets.Scripts.DiveLogParser.Mappers;
-using Assets.Scripts.Graph.Extensions;
 using Assets.Scripts.Graph.Helpers;
 using OxyPlot;
 using OxyPlot.Annotations;

@@ -6,10 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using Assets.Scripts.Graph.Graphs.DataModels.Profiles;
-using Assets.Scripts.Graph.Graphs.DataModels.Gases;
 using Assets.Scripts.Graph.LayerManager.DiveProfileModel.FlatModels;
-using Assets.Scripts.Graph.DataModel.FlatModels;
 using TELRELORXmlDeserializer.UDDF;
 
 namespace Assets.Scripts.Persistence.UDDF.Extensions
