@@ -68,7 +68,7 @@ namespace Assets.Scripts.DeviceCommunication.Application.AOBT
             };
             _legacyCommunicator.OnProgress += (sender, args) =>
             {
-                if (args.Direction == TransferDirection.Send)
+                if (args.Direction == TransferProgressEventArgs.TransferDirection.UPLOAD)
                 {
                     // Legacy send progress is ignored until a firmware update state exists.
                     if (_firmwareUpdateState == null)return;
@@ -83,7 +83,7 @@ namespace Assets.Scripts.DeviceCommunication.Application.AOBT
                 }
 
                 // A zero total is excluded so the percentage never divides by zero.
-                if (args.Direction == TransferDirection.Receive && _divesDownloadState!=null
+                if (args.Direction == TransferProgressEventArgs.TransferDirection.DOWNLOAD && _divesDownloadState!=null
                                                                 && _divesDownloadState.TotalDivestoDownload>0)
                 {
                     // CurrentDive is 1-based, so finished dives count as CurrentDive-1 and the

@@ -214,7 +214,7 @@ namespace Assets.Scripts.UI.DeviceCommunication.ScanningPanel
             _scanningPanelView.OnTransferProgress(new LinkedDeviceModel()
             {
                 deviceId = device.DeviceId,
-                ProgressStatus = transferProgress.Direction == TransferProgressEventArgs.TransferDirection.DOWNLOAD ? ProgressStatus.DOWNLOAD : ProgressStatus.UPLOAD,
+                ProgressStatus = transferProgress.Direction == TransferProgressEventArgs.TransferDirection.DOWNLOAD ? ProgressStatus.DOWNLOADING : ProgressStatus.UPLOADING,
                 Progress = new Tuple<float, float>(transferProgress.Complete, transferProgress.Total)
             });
         }

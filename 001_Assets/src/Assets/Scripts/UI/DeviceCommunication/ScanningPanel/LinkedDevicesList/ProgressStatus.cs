@@ -1,6 +1,4 @@
-using Assets.Scripts.DeviceCommunication.Linked.RemoteDevices;
 using Assets.Scripts.Persistence;
-using Assets.Scripts.Persistence.DeviceFirmware;
 using Assets.Scripts.Utility;
 using UnityEngine;
 using UnityEngine.UI;
