@@ -69,6 +69,15 @@ public class DiveLog : IDateTimeProvider
         return string.IsNullOrEmpty(edited) ? DiveLogHeader.DiveNumber.ToString() : edited;
     }
 
+    /// <summary>
+    /// The name the dive's exports are saved under, as dive log files are named:
+    /// SERIAL_DIVENUMBER_yyyyMMddHHmmss (serial in hex, the start in UTC).
+    /// </summary>
+    public string GetName()
+    {
+        return DiveLogUtil.MakeFileName((uint)GetSerialNumber(), DiveLogHeader.DiveNumber, DiveLogHeader.Timestamp.FromUnixTime());
+    }
+
 #pragma warning disable 618
     public int GetLogVersion()
     {

@@ -265,7 +265,7 @@ namespace Assets.Scripts.DiveLogParser.Utility
         /// A dive is its computer's serial (high half) and its start time in Unix seconds (low
         /// half), so the same dive read again gets the same id.
         /// </summary>
-        private static long MakeDiveId(uint serialNumber, uint diveStartUnixTime)
+        public static long MakeDiveId(uint serialNumber, uint diveStartUnixTime)
         {
             return ((long)serialNumber << 32) | diveStartUnixTime;
         }

@@ -1,9 +1,11 @@
+using Assets.Scripts.DiveLogParser.Utility;
 using Assets.Scripts.Extensions;
 using Assets.Scripts.Utility;
 using DiveCAN;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using Assets.Scripts.Graph.Graphs.DataModels.Profiles;
@@ -23,6 +25,8 @@ namespace Assets.Scripts.Persistence.UDDF.Extensions
         /// </summary>
         public static uddf ToUDDF(this DiveLog diveLog)
         {
+            // The average depth below is worked out from the samples, as the detail views do first.
+            diveLog.CalculateTemperatureAndDepthStats(diveLog.DisplayableDiveLogRecords);
             manufacturerType shearwater = new manufacturerType
             {
                 id = "Tidewell_Marine_Ltd",
@@ -164,7 +168,8 @@ namespace Assets.Scripts.Persistence.UDDF.Extensions
             int computerSerialNumber = 0;
             try
             {
-                if (!int.TryParse(uddf.diver.owner.equipment.divecomputer.First().serialnumber, out computerSerialNumber))
+                // The export writes the serial in hexadecimal.
+                if (!int.TryParse(uddf.diver.owner.equipment.divecomputer.First().serialnumber, NumberStyles.HexNumber, CultureInfo.InvariantCulture, out computerSerialNumber))
                 {
                     computerSerialNumber = uddf.diver.owner.equipment.divecomputer.First().name.GetHashCode();
                 }
@@ -219,13 +224,21 @@ namespace Assets.Scripts.Persistence.UDDF.Extensions
                     divelog.DiveLogRecords = records;
                     divelog.DiveLogHeader = new DiveLogHeader
                     {
-                        DiveNumber = Int32.Parse(dive.informationbeforedive.divenumber),
+                        // A dive without a number gets 0.
+                        DiveNumber = Int32.TryParse(dive.informationbeforedive.divenumber, out int diveNumber) ? diveNumber : 0,
                         ComputerSerialNumber = computerSerialNumber,
                     };
                     // Imported depths stay in the file's metres, and every imported header gets
                     // unit system 0.
                     divelog.DiveLogHeader.DepthUnitSystem = 0;
                     divelog.DiveLogHeader.Timestamp = dive.informationbeforedive.datetime.ToUnixTimeStamp();
+                    // The spacing of the samples gives the sample rate; a single sample stands one
+                    // interval after the start, as the export writes it.
+                    float sampleInterval = dive.samples.Length > 1 ? dive.samples[1].divetime - dive.samples[0].divetime : dive.samples.FirstOrDefault()?.divetime ?? 0;
+                    divelog.DiveLogHeader.SampleRateMs = (int)Math.Round(UnitConverter.SecondsToMs(sampleInterval));
+                    // The same id a parsed dive gets, so a dive exported and imported again meets
+                    // its stored self.
+                    divelog.DiveID = DiveLogUtil.MakeDiveId((uint)computerSerialNumber, divelog.DiveLogHeader.Timestamp);
                     if(dive.tankdata != null && dive.tankdata.Length > 0)
                     {
                         // Air-integration mode is on only when the first tank reports a starting
