@@ -13,7 +13,7 @@ namespace Assets.Scripts.UI.ViewState.DiveLogFilters
     /// model) contains it, ignoring case. <c>property op value</c> compares one property:
     /// text properties site, location, buddy, notes, computer, mode take = and != (whole value,
     /// ignoring case) and : (contains); number properties number, depth (in the user's length
-    /// unit), time (minutes), year and date (yyyy-MM-dd) take = != &lt; &lt;= &gt; &gt;= (: as =).
+    /// unit, to one decimal), time (minutes), year and date (yyyy-MM-dd) take = != &lt; &lt;= &gt; &gt;= (: as =).
     /// </summary>
     public class TextDiveLogFilter : IDiveLogFilter
     {
@@ -30,7 +30,7 @@ namespace Assets.Scripts.UI.ViewState.DiveLogFilters
         private static readonly Dictionary<string, Func<DiveLog, double>> NumberProperties = new Dictionary<string, Func<DiveLog, double>>
         {
             { "number", log => double.TryParse(log.GetDiveNumber(), NumberStyles.Float, CultureInfo.InvariantCulture, out var number) ? number : 0 },
-            { "depth", log => UnitConverter.ConvertDepth(log.DiveLogFooter.MaxDiveDepth, log.DiveLogHeader.DepthUnitSystem, (int)Settings.LengthUnit) },
+            { "depth", log => Math.Round(UnitConverter.ConvertDepth(log.DiveLogFooter.MaxDiveDepth, log.DiveLogHeader.DepthUnitSystem, (int)Settings.LengthUnit), 1) },
             { "time", log => log.DiveLogFooter.DiveTimeInSeconds / 60.0 },
             { "year", log => log.DiveLogDetails.DiveDate.Year },
             { "date", log => log.DiveLogDetails.DiveDate.Date.ToOADate() }
