@@ -41,6 +41,11 @@ namespace Assets.Scripts.DeviceCommunication.Application.AOBT
                 // a message id at offset 1.
                 return (new AOBTParseResult<byte[]>() { Success = false, ErrorCode = Errors.CANNOT_PARSE_MESSAGE_TOO_SHORT, ErrorMessage = "Cannot Parse Message: too short" });
             }
+            // A handler error reply (message id 128) parses the same under every handler.
+            if (rawBytes[Constants.OFFSET_MESSAGE_ID] == Constants.ERROR_MESSAGE)
+            {
+                return Common.ParseHandlerError(rawBytes);
+            }
             // Any handler byte outside 0 to 7 ends here, with error code 3.
             if (!HandlerParsingDictionary.ContainsKey(rawBytes[Constants.OFFSET_HANDLER_ID]))
             {

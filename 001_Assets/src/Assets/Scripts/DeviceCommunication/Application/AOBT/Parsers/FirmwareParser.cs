@@ -25,7 +25,9 @@ namespace Assets.Scripts.DeviceCommunication.Application.AOBT.Parsers
                 {0x0F, ParseDataBlockPacket},
                 {0x10, ParseBlockDownloadAcknowledge},
                 {0x11, ParseDataDownloadReset},
-                {0x12, ParseDataDownloadResetAcknowledge}
+                {0x12, ParseDataDownloadResetAcknowledge},
+                {0x13, ParseRequestApplyFirmwareUpdate},
+                {0x14, ParseRequestApplyFirmwareUpdateReply}
             };
 
         /// <summary>
@@ -274,6 +276,19 @@ namespace Assets.Scripts.DeviceCommunication.Application.AOBT.Parsers
                 Success = true,
                 Message = resultMessage
             };
+        }
+
+        /// <summary>
+        /// The apply request and its reply carry only the two header bytes.
+        /// </summary>
+        private static AOBTParseResult<SimpleAOBTMessage> ParseRequestApplyFirmwareUpdate(byte[] arg)
+        {
+            return Common.ParseSimpleAOBTMessage(arg);
+        }
+
+        private static AOBTParseResult<SimpleAOBTMessage> ParseRequestApplyFirmwareUpdateReply(byte[] arg)
+        {
+            return Common.ParseSimpleAOBTMessage(arg);
         }
 
         /// <summary>

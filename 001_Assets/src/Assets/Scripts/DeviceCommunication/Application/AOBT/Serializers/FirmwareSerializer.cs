@@ -9,7 +9,7 @@ namespace Assets.Scripts.DeviceCommunication.Application.AOBT.Serializers
 	public static class FirmwareSerializer
 	{
 		/// <summary>
-		/// Keys are firmware message ids 9 to 18; Serialize returns null for any other id.
+		/// Keys are firmware message ids 9 to 20; Serialize returns null for any other id.
 		/// </summary>
 		public static Dictionary<byte, Func<IAOBTMessage, byte[]>> MessageSerializingDictionary = new Dictionary<byte, Func<IAOBTMessage, byte[]>> {
 																	{ 9, SerializeQuerySupportedFirmwareTargets },
@@ -21,8 +21,23 @@ namespace Assets.Scripts.DeviceCommunication.Application.AOBT.Serializers
 																	{ 15, SerializeDataBlockPacket },
 																	{ 16, SerializeBlockDownloadAck },
 																	{ 17, SerializeDataDownloadReset },
-																	{ 18, SerializeDataDownloadResetAck}
+																	{ 18, SerializeDataDownloadResetAck},
+																	{ 19, SerializeRequestApplyFirmwareUpdate },
+																	{ 20, SerializeRequestApplyFirmwareUpdateReply }
 																  };
+
+		/// <summary>
+		/// The apply request and its reply are the two header bytes only.
+		/// </summary>
+		private static byte[] SerializeRequestApplyFirmwareUpdate(IAOBTMessage arg)
+		{
+			return new byte[] { arg.HandlerId, arg.MessageId };
+		}
+
+		private static byte[] SerializeRequestApplyFirmwareUpdateReply(IAOBTMessage arg)
+		{
+			return new byte[] { arg.HandlerId, arg.MessageId };
+		}
 
 		private static byte[] SerializeDataDownloadResetAck(IAOBTMessage arg)
 		{

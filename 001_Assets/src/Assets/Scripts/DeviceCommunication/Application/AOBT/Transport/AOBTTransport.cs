@@ -104,7 +104,7 @@ namespace Assets.Scripts.DeviceCommunication.Application.AOBT.Transport {
 			try {
 				var queryAvailableHandlers = new SimpleAOBTMessage() {
 					HandlerId = HandlerIds.EXEC,
-					MessageId = AOBTExecHandlerMessageIds.EXEC_HANDLER_ENUMERATION
+					MessageId = AOBTExecHandlerMessageIds.QueryHandlers
 				};
 
 				var sendResult =
