@@ -1,5 +1,6 @@
 // Stand-in for a dive computer (a device that cannot be had here): it holds a memory image and
-// answers SLIP-framed DiveCAN frames through the project's own SLIP, link and UDS classes.
+// answers SLIP-framed DiveCAN frames through the project's own SLIP, link and UDS classes, and
+// AOBT frames (SimulatedDiveComputerAOBT.cs).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -15,7 +16,7 @@ namespace DiveComputerSimulator
     /// bus id 0x01, replying from the address it was sent to. Memory address N is Memory[N]: the
     /// log area is the whole image (manifest page at 0), firmware goes to FIRMWARE_ADDRESS.
     /// </summary>
-    public class SimulatedDiveComputer
+    public partial class SimulatedDiveComputer
     {
         public const string IMAGE_VARIABLE = "TORDEFEN_DIVECOMPUTER_IMAGE";
         public const string DEFAULT_IMAGE = "DiveComputerImage.bin";
@@ -64,7 +65,7 @@ namespace DiveComputerSimulator
             _identifiers[0x8000] = new byte[] { BUS_ID };
             _identifiers[0x8100 + BUS_ID] = Concat(new byte[] { 0x01 }, Encoding.ASCII.GetBytes("Tordefen Dive Computer"));
             _identifiers[0x8010] = Encoding.ASCII.GetBytes("3A5C19F2");
-            _identifiers[0x8011] = Encoding.ASCII.GetBytes("V92");
+            _identifiers[0x8011] = Encoding.ASCII.GetBytes("V" + _firmwareVersion);
             _identifiers[0x8012] = new byte[] { 0x00 };
             _identifiers[0x8020] = Concat(new byte[] { 0x01 }, Concat(BigEndian(FIRMWARE_ADDRESS), BigEndian(FIRMWARE_MAX_SIZE)));
             _identifiers[0x8021] = Concat(new byte[] { 0x01 }, Concat(BigEndian(0), BigEndian((uint)Memory.Length)));
@@ -84,13 +85,17 @@ namespace DiveComputerSimulator
             {
                 byte[] frame = _received.GetRange(0, end + 1).ToArray();
                 _received.RemoveRange(0, end + 1);
-                DiveCANLinkMessage message = DiveCANLinkMessage.Parse(SLIPUtil.Decode(frame));
+                byte[] decoded = SLIPUtil.Decode(frame);
+                if (IsAOBTFrame(decoded))
+                {
+                    replies.AddRange(ReceiveAOBT(decoded));
+                    continue;
+                }
+                DiveCANLinkMessage message = DiveCANLinkMessage.Parse(decoded);
                 if (message == null || (message.TargetAddress != GATEWAY_ADDRESS && message.TargetAddress != BUS_ID))
                 {
                     continue;
                 }
-                // Other message types are AOBT frames: the AOBT handler is not written yet, so
-                // until it is they get no reply.
                 if (message.MessageType == DiveCANLinkMessage.MESSAGE_TYPE_UDS && message.Data.Length > 0)
                 {
                     byte[] reply = AnswerUDS(message.Data);
