@@ -25,8 +25,7 @@ namespace DiveComputerSimulator
         public const uint FIRMWARE_ADDRESS = 0x10000;
         public const uint FIRMWARE_MAX_SIZE = 0x10000;
         /// <summary>
-        /// Counts the whole transfer data message, so upload blocks carry at most 2 bytes less;
-        /// download blocks of the full length are taken too, as the app's transport sends them.
+        /// Counts the whole transfer data message, so blocks carry at most 2 bytes less.
         /// </summary>
         public const uint MAX_BLOCK_LENGTH = 0x102;
         private const byte END = 0xC0;
@@ -231,7 +230,7 @@ namespace DiveComputerSimulator
             byte[] block = new byte[0];
             if (_transfer == Transfer.Download)
             {
-                if (transferData.Data.Length > MAX_BLOCK_LENGTH || _transferPos + transferData.Data.Length > _transferData.Length)
+                if (transferData.Data.Length > MAX_BLOCK_LENGTH - 2 || _transferPos + transferData.Data.Length > _transferData.Length)
                 {
                     return Refuse(request, TRANSFER_DATA_SUSPENDED);
                 }

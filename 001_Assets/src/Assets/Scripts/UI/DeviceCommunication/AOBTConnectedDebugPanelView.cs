@@ -286,7 +286,7 @@ namespace Assets.Scripts.UI.DeviceCommunication
                 // Checkbox order follows the filtered list built above.
                 _manifestListDialog = DialogManager.ShowCheckboxList(
                     manifestCheckboxStrings.ToArray(),
-                    (bool[] selectedIndices) => OnDivesToDownloadSelected(selectedIndices, manifestRecords),
+                    (bool[] selectedIndices) => OnDivesToDownloadSelected(selectedIndices, undownloadedDives),
                     OK_STRING,
                     SELECT_DIVES_STRING,
                     MaterialIconHelper.GetIcon(MaterialIconEnum.PLAYLIST_ADD),

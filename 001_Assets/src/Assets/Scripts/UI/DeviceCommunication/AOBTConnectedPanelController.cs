@@ -169,7 +169,7 @@ namespace Assets.Scripts.UI.DeviceCommunication
 
             //iso passed, send to aobt impl.
 
-            _connectedPanelView.ShowLoadingDialog();
+            _connectedPanelView.ShowLoadingDialog(0, 0);
 
             var result = await _connectedDevice.Communicator.SendFirmwareUpdateAsync(iso.FirmwareBytes);
 

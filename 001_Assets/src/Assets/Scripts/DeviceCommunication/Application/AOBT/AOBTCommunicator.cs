@@ -15,7 +15,6 @@ using Assets.Scripts.Extensions;
 using Assets.Scripts.Persistence.LocalCache;
 using Assets.Scripts.UDS;
 using Assets.Scripts.UI.DeviceCommunication;
-using Assets.Scripts.UI.DeviceCommunication.Dto;
 using Assets.Scripts.Utility;
 using Assets.Scripts.Utility.UIMapping;
 using Sellelia.PlayerPrefsExtensions.Scripts.ManifestParser.Utility;
@@ -23,12 +22,17 @@ using UnityEngine;
 
 namespace Assets.Scripts.DeviceCommunication.Application.AOBT
 {
-    public class AOBTCommunicator : IDiveComputerCommunicator
+    public class AOBTCommunicator : IDiveComputerCommunicator, IAOBTCommunicator
     {
         private readonly IDiveComputerDataLink _deviceConnection;
         private ILocalCache _localCache;
 
         private IDiveComputerCommunicator _legacyCommunicator { get; }
+
+        public IDiveComputerCommunicator LegacyCommunicator
+        {
+            get { return _legacyCommunicator; }
+        }
 
         private ConnectedComputerInfoDto _connectedComputerInfoCache;
 
@@ -190,6 +194,7 @@ namespace Assets.Scripts.DeviceCommunication.Application.AOBT
 
                 LogManager.Trace("checking for Firmware!");
                 await new WaitForEndOfFrame();
+                await InstallLatestFirmware();
             }
         }
 
@@ -487,6 +492,24 @@ namespace Assets.Scripts.DeviceCommunication.Application.AOBT
             return wrapInDiveComputerResponse(aobtResponse);
         }
 
+        public Task<DiveComputerResponse<PrepForDataDownloadReply>> PrepForDataDownloadAsync()
+        {
+            return DebugPrepForDataDownloadAsync();
+        }
+
+        /// <summary>
+        /// One block of test data in the block and packet sizes the device asks for.
+        /// </summary>
+        public async Task<DiveComputerResponse<BlockDownloadAcknowledge>> SendDataBlockAsync()
+        {
+            var information = await AOBTTransport.QueryFirmwareDownloadInformationAsync(_deviceConnection);
+            if (!information.Success)
+            {
+                return new DiveComputerResponse<BlockDownloadAcknowledge>().PropagateErrorFrom(information);
+            }
+            return await DebugSendDataBlockAsync(information.Response.MaxPacketPayloadSize, information.Response.BlockSize);
+        }
+
         public async Task<DiveComputerResponse<DataDownloadResetAcknowledge>> ResetDataDownload()
         {
             var aobtResponse = await AOBTTransport.DataDownloadResetAsync(this._deviceConnection);
@@ -499,7 +522,7 @@ namespace Assets.Scripts.DeviceCommunication.Application.AOBT
         /// Install firmware if there's a version mismatch or a firmware download is in progress.
         /// </summary>
         public async Task<DiveComputerResponse<FirmwareDownloadInformation>> InstallFirmwareIfNeeded(
-            FirmwareInformation newestApplicableFirmware, byte[] firmwareBytes, byte firmwareTarget)
+            FirmwareInformation newestApplicableFirmware, byte[] firmwareBytes, byte firmwareTarget = Constants.Targets.FIRMWARE_TARGET_BOTH_CPUS)
         {
             // get targets and firmware download info
             var firmwareTargetsResponse = await AOBTTransport.SendQueryFirmwareTargets(_deviceConnection);

@@ -12,7 +12,6 @@ using Assets.Scripts.DeviceCommunication.DataLink;
 using Assets.Scripts.DeviceCommunication.Helpers;
 using Assets.Scripts.Extensions;
 using DiveCANNetwork.SLIP;
-using UnityExtensions;
 
 namespace Assets.Scripts.DeviceCommunication.Application.AOBT.Transport {
 	public class AOBTTransport {

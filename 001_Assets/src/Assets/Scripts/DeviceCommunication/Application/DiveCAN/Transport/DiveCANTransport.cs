@@ -6,12 +6,10 @@ using System.Collections.Generic;
 using DiveCANNetwork.UDS;
 using Assets.Scripts.UDS;
 using UnityEngine.UI;
-using Assets.Scripts.Domain.UDS;
 using Assets.Scripts.DeviceCommunication.TELRELOR;
 using Assets.Scripts.DeviceCommunication.Application;
 using Assets.Scripts.DeviceCommunication.DataLink;
 using Assets.Scripts.DeviceCommunication.Helpers;
-using Assets.Scripts.DeviceCommunication.DataLink.IrDA;
 using DiveCANNetwork;
 using DiveCANNetwork.DiveCAN;
 using DiveCANNetwork.SLIP;
@@ -158,9 +156,10 @@ namespace Assets.Scripts.DeviceCommunication.Application.DiveCAN.Transport
             // RequestTransferExit.
             while (totalBytesSent < dataBytes.Length)
             {
-                // Each block is the smaller of the device's MaxBlockLength and the bytes still
-                // left. For example, 1000 bytes with a limit of 256 go as 256, 256, 256 and 232.
-                var blockIndex = (int)Math.Min(maxBlockLength, dataBytes.Length - totalBytesSent);
+                // MaxBlockLength counts the whole transfer data message, so each block is the
+                // smaller of MaxBlockLength less its 2 header bytes and the bytes still left. For
+                // example, 1000 bytes with a limit of 258 go as 256, 256, 256 and 232.
+                var blockIndex = (int)Math.Min(maxBlockLength - 2, dataBytes.Length - totalBytesSent);
                 var blocktoSend = new ArraySegment<byte>(dataBytes, totalBytesSent, blockIndex).ToArray();
 
                 TransferDataMessage transferDataMessage = new TransferDataMessage(transferBlockCounter, blocktoSend);
