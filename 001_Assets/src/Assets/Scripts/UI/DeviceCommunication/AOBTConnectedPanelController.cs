@@ -12,7 +12,7 @@ using Assets.Scripts.DeviceCommunication.Helpers;
 using Assets.Scripts.DiveLogParser.Variable_Classes;
 using MaterialUI;
 using Newtonsoft.Json;
-using Sellelia.PlayerPrefsExtensions.Scripts.ManifestParser.Utility;
+using Assets.Scripts.ManifestParser.Utility;
 using UnityEngine;
 
 namespace Assets.Scripts.UI.DeviceCommunication

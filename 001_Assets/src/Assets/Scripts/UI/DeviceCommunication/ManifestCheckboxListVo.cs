@@ -27,7 +27,7 @@ namespace Assets.Scripts.UI.DeviceCommunication
         {
             return ManifestRecords.Select(dto => dto.ManifestRecord).Select(record =>
                 $"{DIVE_NUMBER_STRING}{record.DiveNumber} {DiveLogUtil.FromUnixTime(record.StartTime).ToString(DATE_FORMAT)} " +
-                $"{UnitFormatter.AutomaticConverterString(record.MaxDepth, record.UnitSystem)} ({UnitFormatter.FriendlyTimeFromSeconds(record.DiveTimeInSeconds)})").ToArray();
+                $"{UnitFormatter.AutomaticConverterString(record.MaxDepth, record.UnitSystem)} ({UnitFormatter.FriendlyTimeFromSeconds((int)record.DiveTimeInSeconds)})").ToArray();
         }
     }
 }

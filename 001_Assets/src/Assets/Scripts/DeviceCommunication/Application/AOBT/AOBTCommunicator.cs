@@ -17,7 +17,7 @@ using Assets.Scripts.UDS;
 using Assets.Scripts.UI.DeviceCommunication;
 using Assets.Scripts.Utility;
 using Assets.Scripts.Utility.UIMapping;
-using Sellelia.PlayerPrefsExtensions.Scripts.ManifestParser.Utility;
+using Assets.Scripts.ManifestParser.Utility;
 using UnityEngine;
 
 namespace Assets.Scripts.DeviceCommunication.Application.AOBT
@@ -72,7 +72,7 @@ namespace Assets.Scripts.DeviceCommunication.Application.AOBT
             };
             _legacyCommunicator.OnProgress += (sender, args) =>
             {
-                if (args.Direction == TransferDirection.Send)
+                if (args.Direction == TransferProgressEventArgs.TransferDirection.UPLOAD)
                 {
                     // Legacy send progress is ignored until a firmware update state exists.
                     if (_firmwareUpdateState == null)return;
@@ -87,7 +87,7 @@ namespace Assets.Scripts.DeviceCommunication.Application.AOBT
                 }
 
                 // A zero total is excluded so the percentage never divides by zero.
-                if (args.Direction == TransferDirection.Receive && _divesDownloadState!=null
+                if (args.Direction == TransferProgressEventArgs.TransferDirection.DOWNLOAD && _divesDownloadState!=null
                                                                 && _divesDownloadState.TotalDivestoDownload>0)
                 {
                     // CurrentDive is 1-based, so finished dives count as CurrentDive-1 and the
@@ -519,10 +519,19 @@ namespace Assets.Scripts.DeviceCommunication.Application.AOBT
 
 
         /// <summary>
+        /// For both processors, as InstallLatestFirmware installs.
+        /// </summary>
+        public Task<DiveComputerResponse<FirmwareDownloadInformation>> InstallFirmwareIfNeeded(
+            FirmwareInformation newestApplicableFirmware, byte[] firmwareBytes)
+        {
+            return InstallFirmwareIfNeeded(newestApplicableFirmware, firmwareBytes, Constants.Targets.FIRMWARE_TARGET_BOTH_CPUS);
+        }
+
+        /// <summary>
         /// Install firmware if there's a version mismatch or a firmware download is in progress.
         /// </summary>
         public async Task<DiveComputerResponse<FirmwareDownloadInformation>> InstallFirmwareIfNeeded(
-            FirmwareInformation newestApplicableFirmware, byte[] firmwareBytes, byte firmwareTarget = Constants.Targets.FIRMWARE_TARGET_BOTH_CPUS)
+            FirmwareInformation newestApplicableFirmware, byte[] firmwareBytes, byte firmwareTarget)
         {
             // get targets and firmware download info
             var firmwareTargetsResponse = await AOBTTransport.SendQueryFirmwareTargets(_deviceConnection);

@@ -7,7 +7,7 @@ using Assets.Scripts.DeviceCommunication.Application;
 using Assets.Scripts.DeviceCommunication.Application.DiveCAN.Transport;
 using Assets.Scripts.DeviceCommunication.DataLink;
 using DiveCANNetwork.UDS;
-using Sellelia.PlayerPrefsExtensions.Scripts.ManifestParser.Utility;
+using Assets.Scripts.ManifestParser.Utility;
 
 namespace Assets.Scripts.DeviceCommunication.Helpers.Communicators
 {

@@ -6,7 +6,7 @@ using Assets.Scripts.UDS;
 using Assets.Scripts.UI.DeviceCommunication.ScanningPanel.LinkedDevicesList;
 using Assets.Scripts.UI.Helpers;
 using MaterialUI;
-using Sellelia.PlayerPrefsExtensions.Scripts.ManifestParser.Utility;
+using Assets.Scripts.ManifestParser.Utility;
 using System;
 using UnityEngine;
 using Assets.Scripts.Extensions;
@@ -214,7 +214,7 @@ namespace Assets.Scripts.UI.DeviceCommunication.ScanningPanel
             _scanningPanelView.OnTransferProgress(new LinkedDeviceModel()
             {
                 deviceId = device.DeviceId,
-                ProgressStatus = transferProgress.Direction == TransferProgressEventArgs.TransferDirection.DOWNLOAD ? ProgressStatus.DOWNLOAD : ProgressStatus.UPLOAD,
+                ProgressStatus = transferProgress.Direction == TransferProgressEventArgs.TransferDirection.DOWNLOAD ? ProgressStatus.DOWNLOADING : ProgressStatus.UPLOADING,
                 Progress = new Tuple<float, float>(transferProgress.Complete, transferProgress.Total)
             });
         }

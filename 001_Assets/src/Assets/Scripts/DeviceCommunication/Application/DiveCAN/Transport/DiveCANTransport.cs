@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using DiveCANNetwork.UDS;
 using Assets.Scripts.UDS;
 using UnityEngine.UI;
-using Assets.Scripts.DeviceCommunication.TELRELOR;
 using Assets.Scripts.DeviceCommunication.Application;
 using Assets.Scripts.DeviceCommunication.DataLink;
 using Assets.Scripts.DeviceCommunication.Helpers;
