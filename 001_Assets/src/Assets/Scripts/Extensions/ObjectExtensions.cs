@@ -7,9 +7,19 @@ namespace Assets.Scripts.Extensions
     /// </summary>
     public static class ObjectExtensions
     {
+        /// <summary>
+        /// Members that cannot be written (a loop back to an object already written, a getter
+        /// that throws) are left out rather than failing the log line.
+        /// </summary>
+        private static readonly JsonSerializerSettings LogSettings = new JsonSerializerSettings
+        {
+            ReferenceLoopHandling = ReferenceLoopHandling.Ignore,
+            Error = (sender, args) => args.ErrorContext.Handled = true
+        };
+
         public static string ToJson(this object obj, Formatting formatting = Formatting.None)
         {
-            return JsonConvert.SerializeObject(obj, formatting);
+            return JsonConvert.SerializeObject(obj, formatting, LogSettings);
         }
     }
 }

@@ -6,10 +6,10 @@ using TELRELOR_CONSOLE_SCHEMA;
 namespace Assets.Scripts.DeviceCommunication.Connection
 {
     /// <summary>
-    /// Outcome of a connect: on success ConnectedDevice is a ConnectedAOBTDevice (protocol 2) or a
-    /// ConnectedOneTimeDevice.
+    /// Reply to "connect" (device, link type and protocol); on success ConnectedDevice is a
+    /// ConnectedAOBTDevice (protocol 2) or a ConnectedOneTimeDevice.
     /// </summary>
-    public class ConnectToDiveComputerResult : OperationResult, IResponseDTO
+    public class ConnectToDiveComputerResult : TELRELOR_CONSOLE_SCHEMA.DeviceCommunication.Connection.ConnectionResult, IResponseDTO
     {
         public IConnectedDevice ConnectedDevice { get; set; }
     }

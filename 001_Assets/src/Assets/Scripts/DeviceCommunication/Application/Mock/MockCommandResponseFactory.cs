@@ -3,7 +3,6 @@ using Assets.Scripts.DeviceCommunication.Helpers;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using static Assets.Scripts.DeviceCommunication.Application.DiveComputerCommandControl;
 
 namespace Assets.Scripts.DeviceCommunication.Application.Mock {
     /// <summary>

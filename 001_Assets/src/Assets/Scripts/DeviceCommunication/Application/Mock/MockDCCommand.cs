@@ -2,7 +2,6 @@ using Assets.Scripts.DeviceCommunication.DataLink.Mock;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using static Assets.Scripts.DeviceCommunication.Application.DiveComputerCommandControl;
 
 namespace Assets.Scripts.DeviceCommunication.Application.Mock {
     /// <summary>

@@ -4,8 +4,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using Assets.Scripts.DeviceCommunication.Application;
 using Assets.Scripts.DeviceCommunication.Application.Mock;
-using Assets.Scripts.DeviceCommunication.ConnectionTypes;
-using Assets.Scripts.DeviceCommunication.Devices.DiveComputers;
 using Assets.Scripts.DeviceCommunication.Helpers;
 using Assets.Scripts.DeviceCommunication.PlatformHelpers.Windows10;
 using Assets.Scripts.DeviceCommunication.TELRELORTestCore.Batch;

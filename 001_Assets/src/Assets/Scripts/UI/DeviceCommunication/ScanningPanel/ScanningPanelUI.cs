@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using Assets.Scripts.DeviceCommunication.Application;
 using Assets.Scripts.DeviceCommunication.Discovery;
+using Assets.Scripts.UI.DeviceCommunication.ScanningPanel.DeviceList;
 using Assets.Scripts.UI.Helpers;
 using MaterialUI;
 using UnityEngine;
@@ -23,17 +25,17 @@ namespace Assets.Scripts.UI.DeviceCommunication.ScanningPanel
 
         private Action _onStopScanAction;
 
-        private Action<BTDevicePanelData> _onDeviceSelectedAction;
+        private Action<DiscoveredDeviceModel> _onDeviceSelectedAction;
 
         private bool _everEnabled;
 
-        public void Initialize(Action<BTDevicePanelData> onDeviceSelected, Action onStartScanAction,
+        public void Initialize(Action<DiscoveredDeviceModel> onDeviceSelected, Action onStartScanAction,
             Action onStopScanAction)
         {
             _onStartScanAction = onStartScanAction;
             _onStopScanAction = onStopScanAction;
             _onDeviceSelectedAction = onDeviceSelected;
-            DetectedDeviceList.Initialize(new BTDevicePanelDataList(), _onDeviceSelectedAction);
+            DetectedDeviceList.Initialize(new List<DiscoveredDeviceModel>(), _onDeviceSelectedAction);
         }
 
         public void Open()
@@ -96,7 +98,7 @@ namespace Assets.Scripts.UI.DeviceCommunication.ScanningPanel
             {
                 imageData = SWDiveComputerImageHelper.Instance.GetImageData(device.Name);
             }
-            DetectedDeviceList.AddItemToList(new BTDevicePanelData()
+            DetectedDeviceList.AddItemToList(new DiscoveredDeviceModel()
             {
                 deviceId = device.Id,
                 diveComputerText = device.Name,
@@ -115,7 +117,7 @@ namespace Assets.Scripts.UI.DeviceCommunication.ScanningPanel
             {
                 imageData = SWDiveComputerImageHelper.Instance.GetImageData(device.Name);
             }
-            DetectedDeviceList.UpdateItem(new BTDevicePanelData()
+            DetectedDeviceList.UpdateItem(new DiscoveredDeviceModel()
             {
                 deviceId = device.Id,
                 diveComputerText = device.Name,
@@ -128,7 +130,7 @@ namespace Assets.Scripts.UI.DeviceCommunication.ScanningPanel
         public void OnDeviceRemoved(DiscoveredDevice device)
         {
             // Only the id is filled in; the other fields stay at their defaults.
-            DetectedDeviceList.Remove(new BTDevicePanelData {deviceId = device.Id});
+            DetectedDeviceList.Remove(new DiscoveredDeviceModel {deviceId = device.Id});
         }
 
         public void OnDeviceConnected(ConnectedOneTimeDevice oneTimeDevice)
