@@ -33,5 +33,14 @@ namespace Assets.Scripts.Extensions
         {
             return new DateTime(dateTime.Ticks - dateTime.Ticks % TimeSpan.TicksPerSecond, dateTime.Kind);
         }
+
+        /// <summary>
+        /// The date and time for a default file name, with no characters a file system refuses,
+        /// e.g. 2026-01-01 09-30-00.
+        /// </summary>
+        public static string ToFileSafeDate(this DateTime dateTime)
+        {
+            return dateTime.ToString("yyyy-MM-dd HH-mm-ss");
+        }
     }
 }

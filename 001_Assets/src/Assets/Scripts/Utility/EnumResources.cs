@@ -1,0 +1,18 @@
+namespace Assets.Scripts.Utility
+{
+    /// <summary>
+    /// Codes stored in the dive logs, as enums.
+    /// </summary>
+    public static class EnumResources
+    {
+        /// <summary>
+        /// The header's deco model byte (DiveLogHeader.DECO_MODEL_*).
+        /// </summary>
+        public enum DecoModels
+        {
+            GradientFactor = DiveLogHeader.DECO_MODEL_GF,
+            VPMB = DiveLogHeader.DECO_MODEL_VPMB,
+            VPMB_GFS = DiveLogHeader.DECO_MODEL_VPMB_GFS
+        }
+    }
+}
