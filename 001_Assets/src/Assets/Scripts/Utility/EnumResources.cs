@@ -1,12 +1,12 @@
 namespace Assets.Scripts.Utility
 {
     /// <summary>
-    /// Codes stored in the dive logs, as enums.
+    /// Codes the logs store, by name.
     /// </summary>
     public static class EnumResources
     {
         /// <summary>
-        /// The header's deco model byte (DiveLogHeader.DECO_MODEL_*).
+        /// The header's DecoModel (DiveLogHeader.DECO_MODEL_*).
         /// </summary>
         public enum DecoModels
         {
