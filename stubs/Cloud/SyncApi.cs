@@ -61,6 +61,8 @@ namespace TordefenCloud
                     return Results.Json(new { ServerTime = DateTime.UtcNow, UnprocessedIds = new List<string>() });
                 }));
 
+            app.MapGet("/version", () => Results.Json(new { Version = "3" }));
+
             app.MapPost("/sync/repair", (HttpContext context) =>
                 WithUser(store, context, null, (user, ignored) =>
                 {
