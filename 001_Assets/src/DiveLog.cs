@@ -34,6 +34,20 @@ public class DiveLog : IDateTimeProvider
     public float AverageDepth;
 
     /// <summary>
+    /// The computer that logged the dive: the paired one with the dive's serial number, else one
+    /// known only by that serial number.
+    /// </summary>
+    public DiveComputer DiveComputer
+    {
+        get
+        {
+            var serialNumber = DiveLogDetails?.SerialNumber;
+            return PairedDiveComputers.instance.List().FirstOrDefault(x => x.SerialNumber == serialNumber)
+                   ?? new DiveComputer { SerialNumber = serialNumber };
+        }
+    }
+
+    /// <summary>
     /// The samples; records kept only as raw bytes (events, validity maps) are left out.
     /// </summary>
     public IEnumerable<DiveLogRecord> DisplayableDiveLogRecords
@@ -67,6 +81,15 @@ public class DiveLog : IDateTimeProvider
     {
         string edited = DiveLogDetails?.DiveNumber?.Value;
         return string.IsNullOrEmpty(edited) ? DiveLogHeader.DiveNumber.ToString() : edited;
+    }
+
+    /// <summary>
+    /// The name the dive's exports are saved under, as dive log files are named:
+    /// SERIAL_DIVENUMBER_yyyyMMddHHmmss (serial in hex, the start in UTC).
+    /// </summary>
+    public string GetName()
+    {
+        return DiveLogUtil.MakeFileName((uint)GetSerialNumber(), DiveLogHeader.DiveNumber, DiveLogHeader.Timestamp.FromUnixTime());
     }
 
 #pragma warning disable 618
