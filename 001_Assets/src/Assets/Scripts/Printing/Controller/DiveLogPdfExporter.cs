@@ -19,6 +19,16 @@ namespace Assets.Scripts.Printing.Controller {
         }
 
         /// <summary>
+        /// The error codes as the menu reads them.
+        /// </summary>
+        public enum DiveLogExporterError {
+            GENERIC_ERROR = ErrorCode.GENERIC_ERROR,
+            SHARING_VIOLATION = ErrorCode.SHARING_VIOLATION,
+            TEMPLATE_NOT_FOUND = ErrorCode.TEMPLATE_NOT_FOUND,
+            NO_DIVE_LOGS_ADDED = ErrorCode.NO_DIVE_LOGS_ADDED
+        }
+
+        /// <summary>
         /// Coroutine: yields once per dive so the UI can redraw progress. Exactly one of onFail or
         /// onSuccess is called, and nothing further runs after onFail.
         /// </summary>

@@ -117,7 +117,7 @@ namespace Assets.Scripts.Printing.Printer.Pdf {
                 return false;
             }
             var plotPdf = new MemoryStream();
-            new OxyPlot.PdfExporter { Width = box.Width, Height = box.Height }.Export(plotModel, plotPdf);
+            new global::OxyPlot.PdfExporter { Width = box.Width, Height = box.Height }.Export(plotModel, plotPdf);
             plotPdf.Position = 0;
             // The plot's page stays open until the document is written, which copies it.
             var plot = XPdfForm.FromStream(plotPdf);

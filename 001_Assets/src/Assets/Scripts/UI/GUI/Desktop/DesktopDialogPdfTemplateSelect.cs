@@ -25,20 +25,20 @@ namespace Assets.Scripts.UI.GUI.Desktop
         public static readonly Dictionary<string, PdfPageLayoutOptionModel> PageLayoutOptionsDictionary =
             new Dictionary<string, PdfPageLayoutOptionModel>
             {
-                {"Letter", new PdfPageLayoutOptionModel {Label = "Letter", FileName = "ShearwaterLetter"}},
-                {"A4", new PdfPageLayoutOptionModel {Label = "A4", FileName = "ShearwaterA4"}},
+                {"Letter", new PdfPageLayoutOptionModel {Label = "Letter", FileName = "TordefenLetter"}},
+                {"A4", new PdfPageLayoutOptionModel {Label = "A4", FileName = "TordefenA4"}},
                 {
                     "PersonalOrganizer", new PdfPageLayoutOptionModel
                     {
                         Label = "Personal Organizer - 96mm x 172mm",
-                        FileName = "ShearwaterPersonal"
+                        FileName = "TordefenPersonal"
                     }
                 },
                 {
                     "Binder", new PdfPageLayoutOptionModel
                     {
                         Label = "Binder - 118mm x 188mm",
-                        FileName = "ShearwaterBinder"
+                        FileName = "TordefenBinder"
                     }
                 }
             };
