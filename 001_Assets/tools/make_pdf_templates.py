@@ -36,7 +36,7 @@ def template(width, height):
     field("dive_plot", margin, top - plot, width - margin, top, "/FT /Btn /Ff 65536")
     top -= plot + height * 0.01
     notes = height * 0.12
-    row = (top - margin - notes - height * 0.01) / ((len(FIELDS) + 1) // 2)
+    row = (top - margin - notes) / ((len(FIELDS) + 1) // 2 + 1)
     column = (width - 2 * margin) / 2
     for i, name in enumerate(FIELDS):
         x = margin + (i % 2) * column

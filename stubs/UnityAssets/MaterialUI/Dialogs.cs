@@ -4,6 +4,7 @@
 // would (AffirmativeButtonClicked, DismissiveButtonClicked, OnItemClick ...).
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -438,10 +439,17 @@ namespace MaterialUI
             return dialog;
         }
 
-        /// <summary>A dialog of the project's own kind; the prefab's name names its object.</summary>
+        /// <summary>A dialog of the project's own kind; the prefab's name names its object. As in the
+        /// package's prefabs, each of its buttons is a MaterialUI button (a MaterialButton beside it).</summary>
         public static T CreateCustomDialog<T>(string dialogPrefabPath) where T : MaterialDialog
         {
-            return Create<T>(dialogPrefabPath);
+            var dialog = Create<T>(dialogPrefabPath);
+            foreach (var field in typeof(T).GetFields(BindingFlags.Public | BindingFlags.Instance))
+            {
+                if (field.GetValue(dialog) is Button button && ReferenceEquals(button.GetComponent<MaterialButton>(), null))
+                    button.gameObject.AddComponent<MaterialButton>();
+            }
+            return dialog;
         }
 
         private static T Create<T>(string name = null) where T : MaterialDialog

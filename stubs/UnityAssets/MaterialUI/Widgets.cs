@@ -69,6 +69,9 @@ namespace MaterialUI
         {
             // The engine's abstract Graphic gets no placeholder: the icon is an image.
             if (m_Icon == null) m_Icon = gameObject.AddComponent<Image>();
+            // Unassigned, the button is the one on the same object, as in the package's prefabs.
+            var button = GetComponent<Button>();
+            if (m_ButtonObject == null && !ReferenceEquals(button, null)) m_ButtonObject = button;
         }
     }
 

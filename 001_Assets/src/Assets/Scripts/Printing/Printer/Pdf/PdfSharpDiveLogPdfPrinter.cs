@@ -117,10 +117,10 @@ namespace Assets.Scripts.Printing.Printer.Pdf {
                 return false;
             }
             var plotPdf = new MemoryStream();
+            // The exporter closes the stream it writes.
             new global::OxyPlot.PdfExporter { Width = box.Width, Height = box.Height }.Export(plotModel, plotPdf);
-            plotPdf.Position = 0;
             // The plot's page stays open until the document is written, which copies it.
-            var plot = XPdfForm.FromStream(plotPdf);
+            var plot = XPdfForm.FromStream(new MemoryStream(plotPdf.ToArray()));
             _plots.Add(plot);
             gfx.DrawImage(plot, box);
             return true;
