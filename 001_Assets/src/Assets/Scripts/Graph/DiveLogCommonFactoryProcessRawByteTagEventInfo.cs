@@ -73,7 +73,7 @@ namespace Assets.Scripts.Graph
             {
                 Type = LineAnnotationType.Vertical,
                 TextOrientation = AnnotationTextOrientation.Horizontal,
-                TextHorizontalAlignment = OxyPlot.HorizontalAlignment.Left,
+                TextHorizontalAlignment = global::OxyPlot.HorizontalAlignment.Left,
                 TextPadding = 8,
                 X = time.TotalSeconds,
                 XAxisKey = "TIME",

@@ -1,3 +1,4 @@
+using Assets.OxyPlot.Scripts.VectrocityOxyplot.Series;
 using System.Collections.Generic;
 using Assets.Scripts.Graph.Helpers;
 using Assets.Scripts.UI.Helpers;
@@ -5,7 +6,6 @@ using Assets.Scripts.Utility;
 using OxyPlot;
 using OxyPlot.Series;
 using UnityEngine;
-using Settings = Assets.Scripts.UI.Screens.Core.Settings;
 
 namespace Assets.Scripts.Graph.AxesSeries
 {

@@ -2,7 +2,6 @@ using Assets.OxyPlot.Scripts.VectrocityOxyplot.Series;
 using Assets.Scripts.Utility;
 using OxyPlot;
 using OxyPlot.Axes;
-using Settings = Assets.Scripts.UI.Screens.Core.Settings;
 
 namespace Assets.Scripts.Graph.AxesSeries
 {
@@ -101,7 +100,7 @@ namespace Assets.Scripts.Graph.AxesSeries
                 MinorGridlineThickness = context.GridLineModel.MinorGridLineThickness,
                 MajorGridlineColor = context.GridLineModel.Colour.MajorGridLineColour,
                 MinorGridlineColor = context.GridLineModel.Colour.MinorGridLineColour,
-                Unit = UI.Screens.Core.Settings.FriendlyLengthUnit,
+                Unit = Settings.FriendlyLengthUnit,
                 AxislineThickness = context.DefaultAxisThickness,
                 IsAxisVisible = true
             });

@@ -36,6 +36,7 @@ namespace Assets.Scripts.Graph.AxesSeries
             _data.GF99CurrentSet = new List<DataPoint>();
             _data.GF99ValidDataPointSets = new List<List<DataPoint>>();
             _data.GF99AiMessagePoints = new List<AiLineSeries.AiMessagePoint>();
+            _data.MaxGf99 = 0f;
         }
 
         public void AssembleSeries(DiveLogContextModel context)
@@ -85,7 +86,6 @@ namespace Assets.Scripts.Graph.AxesSeries
             // Every sample, message ones included, goes into Points; this also keeps IsUsed true
             // for any dive with samples.
             _data.GF99Series.Points.Add(new DataPoint(interval, record.Gf99));
-            _data.MaxGf99 = _data.Gf99 > _data.MaxGf99 ? _data.Gf99 : _data.MaxGf99;
         }
 
         public void CompleteAxes(DiveLogContextModel context)
