@@ -54,5 +54,13 @@ namespace Assets.Scripts.Utility
         {
             return UIStandards.ApplyValueColour(FriendlyTimeFromSeconds((int)Math.Round(seconds)));
         }
+
+        /// <summary>
+        /// The time of day in the user's time format: 14:05 gives "2:05 PM" (AMPM) or "14:05".
+        /// </summary>
+        public static string FormatTime(DateTime dateTime, Settings.TimeUnits timeFormat)
+        {
+            return dateTime.ToString(timeFormat == Settings.TimeUnits.AMPM ? "h:mm tt" : "HH:mm", CultureInfo.InvariantCulture);
+        }
     }
 }
