@@ -49,7 +49,7 @@ namespace ProjectTests.DiveCAN
         [Theory]
         [InlineData(SimulatedDiveComputer.GATEWAY_ADDRESS, 0x8000, "01")]
         [InlineData(SimulatedDiveComputer.GATEWAY_ADDRESS, 0x8101, "01-54-6F-72")]
-        [InlineData(SimulatedDiveComputer.BUS_ID, 0x8021, "01-00-00-00-00-00-00-0F-20")]
+        [InlineData(SimulatedDiveComputer.BUS_ID, 0x8021, "01-00-00-00-00-00-00-0F-40")]
         [InlineData(SimulatedDiveComputer.BUS_ID, 0x8050, "0C-0D")]
         public void ReadDataByIdentifierAnswersTheDeviceRecords(int target, int identifier, string expectedStart)
         {
