@@ -19,7 +19,7 @@ namespace ProjectTests.Graph
 {
     /// <summary>The dive profile graph (job A7), built as the DiveGraph panel and GraphManager build it.</summary>
     [Collection("Engine")]
-    public class DiveGraphTests
+    public class DiveGraphTests : IDisposable
     {
         private static readonly DateTime Start = new DateTime(2026, 1, 1, 9, 30, 0, DateTimeKind.Utc);
         private const int Oc = 0x10, Cc = 0x00;
@@ -31,6 +31,12 @@ namespace ProjectTests.Graph
         {
             Environment.SetEnvironmentVariable("TORDEFEN_PERSISTENT_DATA_PATH", _root);
             FrameLoop.Reset();
+            Dispose();
+        }
+
+        /// <summary>The units and graph settings are static: each test starts and leaves them at their defaults.</summary>
+        public void Dispose()
+        {
             Settings.SetLengthUnits(Settings.LengthUnits.Metric);
             Settings.TankUnit = Settings.TankUnits.PSI;
             Settings.GraphTechnicalDivePlotToggleState = 0;
