@@ -115,7 +115,8 @@ namespace TELRELOR_Console
 
 		/// <summary>
 		/// Reads one JSON command per line. A line that fails to parse or names an unknown command
-		/// yields null and the loop keeps going. Only a parsed command named "quit" ends it.
+		/// yields null and the loop keeps going. Only a parsed command named "quit", or the end of the
+		/// input, ends it.
 		/// </summary>
 		private static void JsonInterfaceLoop()
 		{
@@ -124,6 +125,7 @@ namespace TELRELOR_Console
 			do
 			{
 				string  input   = Console.ReadLine();
+				if (input == null) break;
 				// Replies are matched to requests by ReceiptNumber, not by order. Commands run
 				// without being awaited and can finish out of order.
 				command = ParseJsonCommand(input);

@@ -24,6 +24,14 @@ namespace Assets.Scripts.DiveLogParser.Variable_Classes
         public int Version;
 
         /// <summary>
+        /// Where the dive sits in the device memory: its opening record's address in hex.
+        /// </summary>
+        public string FileLocation
+        {
+            get { return OpeningRecordAddress.ToString("X8"); }
+        }
+
+        /// <summary>
         /// Bytes from the opening record to the end of the closing records: what a download of
         /// this dive reads from the device memory.
         /// </summary>

@@ -15,7 +15,6 @@ using Assets.Scripts.Extensions;
 using Assets.Scripts.Persistence.LocalCache;
 using Assets.Scripts.UDS;
 using Assets.Scripts.UI.DeviceCommunication;
-using Assets.Scripts.UI.DeviceCommunication.Dto;
 using Assets.Scripts.Utility;
 using Assets.Scripts.Utility.UIMapping;
 using Assets.Scripts.ManifestParser.Utility;
@@ -23,12 +22,17 @@ using UnityEngine;
 
 namespace Assets.Scripts.DeviceCommunication.Application.AOBT
 {
-    public class AOBTCommunicator : IDiveComputerCommunicator
+    public class AOBTCommunicator : IDiveComputerCommunicator, IAOBTCommunicator
     {
         private readonly IDiveComputerDataLink _deviceConnection;
         private ILocalCache _localCache;
 
         private IDiveComputerCommunicator _legacyCommunicator { get; }
+
+        public IDiveComputerCommunicator LegacyCommunicator
+        {
+            get { return _legacyCommunicator; }
+        }
 
         private ConnectedComputerInfoDto _connectedComputerInfoCache;
 
@@ -190,6 +194,7 @@ namespace Assets.Scripts.DeviceCommunication.Application.AOBT
 
                 LogManager.Trace("checking for Firmware!");
                 await new WaitForEndOfFrame();
+                await InstallLatestFirmware();
             }
         }
 
@@ -487,6 +492,24 @@ namespace Assets.Scripts.DeviceCommunication.Application.AOBT
             return wrapInDiveComputerResponse(aobtResponse);
         }
 
+        public Task<DiveComputerResponse<PrepForDataDownloadReply>> PrepForDataDownloadAsync()
+        {
+            return DebugPrepForDataDownloadAsync();
+        }
+
+        /// <summary>
+        /// One block of test data in the block and packet sizes the device asks for.
+        /// </summary>
+        public async Task<DiveComputerResponse<BlockDownloadAcknowledge>> SendDataBlockAsync()
+        {
+            var information = await AOBTTransport.QueryFirmwareDownloadInformationAsync(_deviceConnection);
+            if (!information.Success)
+            {
+                return new DiveComputerResponse<BlockDownloadAcknowledge>().PropagateErrorFrom(information);
+            }
+            return await DebugSendDataBlockAsync(information.Response.MaxPacketPayloadSize, information.Response.BlockSize);
+        }
+
         public async Task<DiveComputerResponse<DataDownloadResetAcknowledge>> ResetDataDownload()
         {
             var aobtResponse = await AOBTTransport.DataDownloadResetAsync(this._deviceConnection);
@@ -494,6 +517,15 @@ namespace Assets.Scripts.DeviceCommunication.Application.AOBT
             return wrapInDiveComputerResponse(aobtResponse);
         }
 
+
+        /// <summary>
+        /// For both processors, as InstallLatestFirmware installs.
+        /// </summary>
+        public Task<DiveComputerResponse<FirmwareDownloadInformation>> InstallFirmwareIfNeeded(
+            FirmwareInformation newestApplicableFirmware, byte[] firmwareBytes)
+        {
+            return InstallFirmwareIfNeeded(newestApplicableFirmware, firmwareBytes, Constants.Targets.FIRMWARE_TARGET_BOTH_CPUS);
+        }
 
         /// <summary>
         /// Install firmware if there's a version mismatch or a firmware download is in progress.

@@ -1,0 +1,68 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Assets.Scripts.DeviceCommunication.Application.Mock;
+using Assets.Scripts.DeviceCommunication.Connection;
+using Assets.Scripts.DeviceCommunication.Connection.Windows;
+using Assets.Scripts.DeviceCommunication.Discovery;
+using Assets.Scripts.DeviceCommunication.Discovery.Mock;
+using Assets.Scripts.DeviceCommunication.Discovery.Windows;
+using Assets.Scripts.DeviceCommunication.PlatformHelpers.Windows10;
+using Assets.Scripts.Persistence.LocalCache;
+using Newtonsoft.Json;
+
+namespace Assets.Scripts.DeviceCommunication
+{
+    /// <summary>
+    /// The device layer of the desktop app: one TELRELORDaemon (the console in JSON mode) with the
+    /// Windows discoverer and connector over it, and the background reconnect of bonded devices.
+    /// When the mock setting names a file, its dive computers are discovered in place of the radio's.
+    /// </summary>
+    public class DeviceCommunicationPlatform
+    {
+        /// <summary>
+        /// The environment variable that names a JSON file of mock dive computers:
+        /// {"DiveComputers":[...], "BondedDiveComputers":[...]}, each with ConnectionId,
+        /// Description, ConnectionType and ConnectionProtocol.
+        /// </summary>
+        public const string MOCK_DIVE_COMPUTERS_SETTING = "TORDEFEN_MOCK_DIVE_COMPUTERS";
+
+        private class MockDiveComputers
+        {
+            public List<MockDiveComputer> DiveComputers { get; set; } = new List<MockDiveComputer>();
+            public List<MockDiveComputer> BondedDiveComputers { get; set; } = new List<MockDiveComputer>();
+        }
+
+        public TELRELORDaemon Daemon { get; }
+        public IDeviceDiscoverer DeviceDiscoverer { get; }
+        public IDeviceConnector DeviceConnector { get; }
+        public BackgroundReconnectController BackgroundReconnectController { get; }
+
+        public DeviceCommunicationPlatform(ILocalCache localCache)
+        {
+            Daemon = new TELRELORDaemon();
+            DeviceConnector = new Windows10DeviceConnectorAdaptor(Daemon, localCache);
+
+            var mockFile = Environment.GetEnvironmentVariable(MOCK_DIVE_COMPUTERS_SETTING);
+            if (string.IsNullOrEmpty(mockFile))
+            {
+                DeviceDiscoverer = new Windows10DeviceDiscovererAdaptor(Daemon);
+            }
+            else
+            {
+                var mock = JsonConvert.DeserializeObject<MockDiveComputers>(File.ReadAllText(mockFile));
+                DeviceDiscoverer = new MockDeviceDiscoverer(mock.DiveComputers, mock.BondedDiveComputers);
+            }
+
+            BackgroundReconnectController = new BackgroundReconnectController(DeviceDiscoverer, DeviceConnector);
+        }
+
+        /// <summary>
+        /// Ends the console; the app calls this as it quits.
+        /// </summary>
+        public void Shutdown()
+        {
+            Daemon.Stop();
+        }
+    }
+}
