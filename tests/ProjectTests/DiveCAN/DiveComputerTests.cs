@@ -90,9 +90,10 @@ namespace ProjectTests.DiveCAN
         {
             byte[] firmware = Encoding.ASCII.GetBytes(string.Concat(Enumerable.Repeat("firmware image ", 40)));
             uint maxBlockLength = RequestDownloadResponse.Parse(Ask(new RequestDownloadMessage(0x00, SimulatedDiveComputer.FIRMWARE_ADDRESS, (uint)firmware.Length))).MaxBlockLength;
-            for (int pos = 0, counter = 1; pos < firmware.Length; pos += (int)maxBlockLength, counter++)
+            int blockData = (int)maxBlockLength - 2; // the block length counts the service id and the block counter
+            for (int pos = 0, counter = 1; pos < firmware.Length; pos += blockData, counter++)
             {
-                byte[] block = firmware.Skip(pos).Take((int)maxBlockLength).ToArray();
+                byte[] block = firmware.Skip(pos).Take(blockData).ToArray();
                 Assert.Equal(counter, TransferDataResponse.Parse(Ask(new TransferDataMessage(counter, block))).BlockCounter);
             }
             Assert.Equal(new byte[] { 0x00 }, RequestTransferExitResponse.Parse(Ask(new RequestTransferExitMessage())).ParamRecords);
