@@ -17,6 +17,12 @@ namespace ProjectTests.Selection
             FrameLoop.Reset();
             Settings.LengthUnit = Settings.LengthUnits.Metric;
             Settings.sortSetting = Settings.SORT_SETTINGS.Number_DESC;
+            return Reopen();
+        }
+
+        /// <summary>The same user's store opened anew.</summary>
+        public static LocalCacheToSyncableAdaptor Reopen()
+        {
             return (LocalCacheToSyncableAdaptor)LocalCacheToSyncableAdaptor.SyncableInstance;
         }
 
