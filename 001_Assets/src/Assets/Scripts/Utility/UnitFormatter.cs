@@ -54,5 +54,17 @@ namespace Assets.Scripts.Utility
         {
             return UIStandards.ApplyValueColour(FriendlyTimeFromSeconds((int)Math.Round(seconds)));
         }
+
+        /// <summary>
+        /// The date in the given date format and the time in 12 or 24 hours: 2026-02-03 14:05
+        /// with MDY and AMPM gives "02/03/2026 2:05 PM".
+        /// </summary>
+        public static string FormatDateTimeString(DateTime value, Settings.TimeUnits timeFormat, Settings.DateTimeUnits dateFormat)
+        {
+            var date = dateFormat == Settings.DateTimeUnits.YMD ? Settings.YEAR_MONTH_DAY
+                : dateFormat == Settings.DateTimeUnits.DMY ? Settings.DAY_MONTH_YEAR : Settings.MONTH_DAY_YEAR;
+            var time = timeFormat == Settings.TimeUnits.HRS24 ? "HH:mm" : "h:mm tt";
+            return value.ToString(date + " " + time, CultureInfo.InvariantCulture);
+        }
     }
 }
