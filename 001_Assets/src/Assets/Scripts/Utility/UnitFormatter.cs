@@ -21,9 +21,9 @@ namespace Assets.Scripts.Utility
         /// A depth given in the unit system it was logged in (Settings.LengthUnits), converted to
         /// the user's length unit, with that unit: 31.5 m for an imperial user gives "103.3 ft".
         /// </summary>
-        public static string AutomaticConverterString(float value, int unitSystem, int decimals = 1)
+        public static string AutomaticConverterString(double value, int unitSystem, int decimals = 1)
         {
-            var converted = UnitConverter.ConvertDepth(value, unitSystem, (int)Settings.LengthUnit);
+            var converted = UnitConverter.ConvertDepth((float)value, unitSystem, (int)Settings.LengthUnit);
             return Math.Round(converted, decimals).ToString("F" + decimals, CultureInfo.InvariantCulture) + " " + Settings.FriendlyLengthUnit;
         }
 
