@@ -6,7 +6,8 @@ ManifestRecordVersion2Parser; block type 0xA5A5, unused records all 0xFF). From 
 PNF v10 dives of 32-byte records: opening 0x10-0x17 (0x10 0xFF starts a log, the version 0x0A
 sits in opening record 4 byte 16, the sample rate in ms in opening record 5 bytes 23-24),
 samples 0x01 (depth in tenths at bytes 1-2), closing 0x20-0x27 (dive number, max depth,
-dive time, end time). A manifest record's closing address is that of the dive's last record.
+dive time, end time). A manifest record's closing address is that of the dive's first closing
+record.
 """
 import struct
 
@@ -40,7 +41,7 @@ for number, start, depths in dives:
     manifest += record(0xA5, [(1, 'B', 0xA5), (2, 'H', number), (4, 'I', start),
                               (8, 'I', start + seconds), (12, 'I', seconds),
                               (16, 'H', max(depths)), (18, 'H', number), (20, 'I', address),
-                              (24, 'I', address + len(log) - 32), (29, 'B', 18), (31, 'B', 2)])
+                              (24, 'I', address + len(log) - 8 * 32), (29, 'B', 18), (31, 'B', 2)])
     logs += log
     address += len(log)
 manifest += b'\xff' * (1536 - len(manifest))

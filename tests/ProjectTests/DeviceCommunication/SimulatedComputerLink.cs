@@ -23,8 +23,15 @@ namespace ProjectTests.DeviceCommunication
 
         public int ConnectionType => 2;
 
+        /// <summary>How many sends reached the computer.</summary>
+        public int Sent { get; private set; }
+
+        public DateTime LastSent { get; private set; }
+
         public Task<DataLinkSendResult> SendAsync(byte[] bytes)
         {
+            Sent++;
+            LastSent = DateTime.Now;
             var frame = new List<byte>();
             foreach (var b in Computer.Receive(bytes))
             {
