@@ -11,6 +11,11 @@ namespace UnityEngine
             throw AndroidJNI.NotOnAndroid();
         }
 
+        public void Call(string methodName, params object[] args)
+        {
+            throw AndroidJNI.NotOnAndroid();
+        }
+
         public T Call<T>(string methodName, params object[] args)
         {
             throw AndroidJNI.NotOnAndroid();
