@@ -2,7 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using Assets.Scripts.DeviceCommunication;
 using Assets.Scripts.DeviceCommunication.Application;
+using Assets.Scripts.DeviceCommunication.Connection;
 using Assets.Scripts.DeviceCommunication.Application.AOBT;
 using Assets.Scripts.DeviceCommunication.DataLink;
 using Assets.Scripts.DeviceCommunication.Helpers.Communicators;
@@ -24,25 +26,19 @@ namespace ProjectTests.DeviceCommunication
         public ComputerInfoTests()
         {
             Environment.SetEnvironmentVariable("TORDEFEN_PERSISTENT_DATA_PATH", ConsoleProcess.TempFolder());
-            Environment.SetEnvironmentVariable("TORDEFEN_FIRMWARE_URL", null);
+            Environment.SetEnvironmentVariable("TORDEFEN_CLOUD_URL", null);
             FrameLoop.Reset();
         }
 
         /// <summary>The AOBT debug panel as the scene lays it out: ten debug buttons.</summary>
-        public static (AOBTConnectedDebugPanelView, List<Button>) DebugPanel(IDiveComputerDataLink link)
+        public static (AOBTConnectedDebugPanelView, List<Button>) DebugPanel(ConnectedAOBTDevice device)
         {
             var view = new GameObject("Debug").AddComponent<AOBTConnectedDebugPanelView>();
             var buttons = Enumerable.Range(0, 10).Select(i => new GameObject("Debug" + i).AddComponent<Button>()).ToList();
             view.GetType().GetField("DebugButtons", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(view, buttons);
             var controller = new AOBTConnectedDebugPanelController();
             controller.Initialize(Store(), id => { }, view);
-            controller.DisplayConnectedLinkedDevice(new ConnectedAOBTDevice
-            {
-                DeviceId = "E4A1B2C3D4F5",
-                ConnectionType = 2,
-                ConnectionProtocol = 2,
-                Communicator = new AOBTCommunicator(link, new BluetoothCommunicator(link), Store(), false)
-            });
+            controller.DisplayConnectedLinkedDevice(device);
             RunUntil(() => (Field<Text>(view, "ConnectedText").text ?? "").StartsWith("Connected"));
             return (view, buttons);
         }
@@ -59,7 +55,18 @@ namespace ProjectTests.DeviceCommunication
         public void DebugPanelShowsTheDevicesRepliesItsInfoAndDownloadsTheDivesItLists()
         {
             var link = new SimulatedComputerLink();
-            var (view, buttons) = DebugPanel(link);
+            UseDebugPanel(new ConnectedAOBTDevice
+            {
+                DeviceId = "E4A1B2C3D4F5",
+                ConnectionType = 2,
+                ConnectionProtocol = 2,
+                Communicator = new AOBTCommunicator(link, new BluetoothCommunicator(link), Store(), false)
+            });
+        }
+
+        private static void UseDebugPanel(ConnectedAOBTDevice device)
+        {
+            var (view, buttons) = DebugPanel(device);
             Assert.Equal("Connected to Perdix (0C-0D) Bluetooth LE", Field<Text>(view, "ConnectedText").text);
 
             Assert.Contains("\"MessageProtocolVersion\": 1", Press(view, buttons[0]));

@@ -29,7 +29,7 @@ namespace ProjectTests.DeviceCommunication
         public DiveDownloadTests()
         {
             Environment.SetEnvironmentVariable("TORDEFEN_PERSISTENT_DATA_PATH", ConsoleProcess.TempFolder());
-            Environment.SetEnvironmentVariable("TORDEFEN_FIRMWARE_URL", null);
+            Environment.SetEnvironmentVariable("TORDEFEN_CLOUD_URL", null);
             FrameLoop.Reset();
         }
 

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Net.Http;
 using System.Threading.Tasks;
+using Assets.Scripts.Cloud;
 using Assets.Scripts.Firmware;
 using Firmware;
 using Newtonsoft.Json;
@@ -10,13 +11,12 @@ namespace Assets.Scripts.DataManagers
 {
     /// <summary>
     /// Reads the firmware server: the firmware list of a dive computer model (its FWID code, e.g.
-    /// "0C-0D") and the firmware files it names. The variable TORDEFEN_FIRMWARE_URL gives the
-    /// server's address; list requests go to ADDRESS/firmware/list?hardwareType=FWID and return a
+    /// "0C-0D") and the firmware files it names. The server is the cloud's (CloudService
+    /// .ServerAddress); list requests go to ADDRESS/firmware/list?hardwareType=FWID and return a
     /// JSON array of FirmwareInformation.
     /// </summary>
     public static class FirmwareHelper
     {
-        public const string FIRMWARE_URL_VARIABLE = "TORDEFEN_FIRMWARE_URL";
         public const int NO_SERVER_SET = 1;
         public const int REQUEST_FAILED = 2;
         public const int BAD_LIST = 3;
@@ -28,10 +28,10 @@ namespace Assets.Scripts.DataManagers
         /// </summary>
         public static async Task<RefreshFirmwareResponse> GetFirmwareListForDiveComputer(string firmwareIdCode, bool forceRefresh)
         {
-            string server = Environment.GetEnvironmentVariable(FIRMWARE_URL_VARIABLE);
+            string server = CloudService.ServerAddress;
             if (string.IsNullOrEmpty(server))
             {
-                return new RefreshFirmwareResponse { Success = false, ErrorCode = NO_SERVER_SET, ErrorMessage = $"{FIRMWARE_URL_VARIABLE} is not set" };
+                return new RefreshFirmwareResponse { Success = false, ErrorCode = NO_SERVER_SET, ErrorMessage = "No cloud server is set" };
             }
             string url = server.TrimEnd('/') + "/firmware/list?hardwareType=" + Uri.EscapeDataString(firmwareIdCode ?? "");
             try
