@@ -89,6 +89,17 @@ namespace UnityEngine
             foreach (var o in _objects.Where(o => o.transform.parent is null).ToList()) DestroyNow(o);
         }
 
+        internal static IEnumerable<Component> AllComponents()
+        {
+            return _objects.ToList().SelectMany(o => o.Components).Where(c => !c.IsDestroyed).ToList();
+        }
+
+        /// <summary>The saved fields of the component's type (see SerializedFields), by name.</summary>
+        internal static FieldInfo SerializedField(Type type, string name)
+        {
+            return SerializedFields(type).FirstOrDefault(f => f.Name == name);
+        }
+
         internal static void Register(GameObject gameObject)
         {
             _objects.Add(gameObject);
@@ -160,7 +171,7 @@ namespace UnityEngine
 
         internal static void DestroyLater(Object obj)
         {
-            if (!_pendingDestroy.Contains(obj)) _pendingDestroy.Add(obj);
+            if (!_pendingDestroy.Any(o => ReferenceEquals(o, obj))) _pendingDestroy.Add(obj);
         }
 
         internal static void DestroyNow(Object obj)
@@ -172,8 +183,8 @@ namespace UnityEngine
                 var active = go.activeInHierarchy;
                 foreach (var c in go.Components.ToList()) DestroyComponent(c, active);
                 go.IsDestroyed = true;
-                go.transform.parent?.Children.Remove(go.transform);
-                _objects.Remove(go);
+                go.transform.parent?.Children.RemoveAll(t => ReferenceEquals(t, go.transform));
+                _objects.RemoveAll(o => ReferenceEquals(o, go));
             }
             else if (obj is Transform)
             {
@@ -182,7 +193,7 @@ namespace UnityEngine
             else if (obj is Component c)
             {
                 DestroyComponent(c, c.gameObject.activeInHierarchy);
-                c.gameObject.Components.Remove(c);
+                c.gameObject.Components.RemoveAll(o => ReferenceEquals(o, c));
             }
             else
             {

@@ -4,6 +4,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -36,6 +37,18 @@ namespace UnityEngine
         {
             if (ReferenceEquals(original, null) || original.IsDestroyed) throw new ArgumentException("The Object you want to instantiate is null.");
             return (T)FrameLoop.Clone(original);
+        }
+
+        /// <summary>The live components of the type on every game object, placeholders included
+        /// (they stand for the scene's objects), in creation order.</summary>
+        public static Object[] FindObjectsOfType(Type type)
+        {
+            return FrameLoop.AllComponents().Where(type.IsInstanceOfType).ToArray();
+        }
+
+        public static T[] FindObjectsOfType<T>() where T : Object
+        {
+            return FrameLoop.AllComponents().OfType<T>().ToArray();
         }
 
         /// <summary>Destroyed objects and the placeholders of unassigned fields count as null.</summary>
@@ -273,7 +286,7 @@ namespace UnityEngine
             var world = position;
             FrameLoop.ChangeActive(gameObject, () =>
             {
-                _parent?.Children.Remove(this);
+                _parent?.Children.RemoveAll(t => ReferenceEquals(t, this));
                 _parent = parent;
                 parent?.Children.Add(this);
             });
@@ -283,7 +296,7 @@ namespace UnityEngine
         public void SetAsLastSibling()
         {
             if (_parent is null) return;
-            _parent.Children.Remove(this);
+            _parent.Children.RemoveAll(t => ReferenceEquals(t, this));
             _parent.Children.Add(this);
         }
 

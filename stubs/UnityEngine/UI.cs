@@ -97,7 +97,7 @@ namespace UnityEngine.UI
 
         protected virtual void OnDisable()
         {
-            _active.Remove(this);
+            _active.RemoveAll(s => ReferenceEquals(s, this));
         }
 
         public virtual void OnSelect(BaseEventData eventData)
