@@ -8,11 +8,8 @@ using Assets.Scripts.DeviceCommunication;
 using Assets.Scripts.DeviceCommunication.Application;
 using Assets.Scripts.DeviceCommunication.Application.AOBT;
 using Assets.Scripts.DeviceCommunication.Discovery;
-using Assets.Scripts.DeviceCommunication.Exceptions;
 using Assets.Scripts.DeviceCommunication.Helpers;
 using Assets.Scripts.DiveLogParser.Variable_Classes;
-using Assets.Scripts.DivesListUi;
-using Assets.Scripts.Menus.Timesync;
 using MaterialUI;
 using Newtonsoft.Json;
 using Assets.Scripts.ManifestParser.Utility;
@@ -169,7 +166,7 @@ namespace Assets.Scripts.UI.DeviceCommunication
 
             //iso passed, send to aobt impl.
 
-            _connectedPanelView.ShowLoadingDialog();
+            _connectedPanelView.ShowLoadingDialog(0, 0);
 
             var result = await _connectedDevice.Communicator.SendFirmwareUpdateAsync(iso.FirmwareBytes);
 
