@@ -89,6 +89,19 @@ namespace UnityEngine
             foreach (var o in _objects.Where(o => o.transform.parent is null).ToList()) DestroyNow(o);
         }
 
+        /// <summary>A new component of the type; one whose class has only constructors with
+        /// arguments is made without them, as the engine does (its base classes' initializers run).</summary>
+        internal static Component Create(Type type)
+        {
+            var flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+            if (type.GetConstructor(flags, null, Type.EmptyTypes, null) != null) return (Component)Activator.CreateInstance(type, true);
+            var component = System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
+            var baseType = type.BaseType;
+            while (baseType.GetConstructor(flags, null, Type.EmptyTypes, null) == null) baseType = baseType.BaseType;
+            baseType.GetConstructor(flags, null, Type.EmptyTypes, null).Invoke(component, null);
+            return (Component)component;
+        }
+
         internal static IEnumerable<Component> AllComponents()
         {
             return _objects.ToList().SelectMany(o => o.Components).Where(c => !c.IsDestroyed).ToList();
@@ -287,7 +300,7 @@ namespace UnityEngine
             map[from] = to;
             foreach (var c in source.Components.Where(c => !(c is Transform)))
             {
-                var cc = (Component)Activator.CreateInstance(c.GetType(), true);
+                var cc = Create(c.GetType());
                 cc.gameObject = copy;
                 copy.Components.Add(cc);
                 map[c] = cc;

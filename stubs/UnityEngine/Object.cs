@@ -136,7 +136,7 @@ namespace UnityEngine
             {
                 if (GetComponent(require.m_Type0) is null) AddComponent(require.m_Type0);
             }
-            var component = (Component)Activator.CreateInstance(type, true);
+            var component = FrameLoop.Create(type);
             component.gameObject = this;
             Components.Add(component);
             FrameLoop.FillPlaceholders(component);

@@ -42,7 +42,8 @@ namespace Assets.Scripts
         }
 
         /// <summary>
-        /// One setting item per SettingsConstIds id, each named by its Settings property.
+        /// One setting item per SettingsConstIds id, each named by its Settings property: its title
+        /// and value, and a list of the choices that opens when it is clicked.
         /// </summary>
         private static void BuildSettingsMenu(GameObject menu)
         {
@@ -54,6 +55,8 @@ namespace Assets.Scripts
                 item.SetActive(false);
                 var property = item.AddComponent<SettingPropertyMaster>();
                 JsonUtility.FromJsonOverwrite("{\"_propertyId\":\"" + id + "\"}", property);
+                item.AddComponent<PromptWidgetMaterialUiIntSelection>();
+                item.AddComponent<InputSelectionWidget>();
                 item.transform.SetParent(menu.transform, false);
                 item.SetActive(true);
             }
