@@ -45,7 +45,7 @@ namespace Assets.Scripts
         /// One setting item per SettingsConstIds id, each named by its Settings property: its title
         /// and value, and a list of the choices that opens when it is clicked.
         /// </summary>
-        private static void BuildSettingsMenu(GameObject menu)
+        internal static void BuildSettingsMenu(GameObject menu)
         {
             var ids = new StringInList(typeof(SettingsConstIds)).List.Where(id => id != SettingsConstIds.None);
             foreach (var id in ids)

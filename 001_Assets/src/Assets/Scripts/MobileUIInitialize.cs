@@ -21,12 +21,19 @@ namespace Assets.Scripts
         public void Initialize(ILocalCache localCache, SelectionState selectionState,
             DiveLogStatisticsController statsController, MonoBehaviour coroutineRunner)
         {
+            // The statistics card prefab carries its card view, as its saved content would.
+            var cardPrefab = _statisticsView.StatsMobileRenderPrefabPackage.StatsCategoryPrefab;
+            if (cardPrefab.GetComponent<StatCategoryView>() == null)
+            {
+                cardPrefab.AddComponent<StatCategoryView>();
+            }
             statsController.Initialize(_statisticsView, new MobileStatisticRowsFactory(), localCache, selectionState);
             _statsWindowController.Initialize(statsController);
 
             _moreWindowController.Initialize(_settingsWindow);
             _settingsWindow.Initialize(_moreWindowController);
             _aboutWindow.Initialize(_moreWindowController);
+            DesktopUIInitialize.BuildSettingsMenu(_settingsWindow.gameObject);
             _settingsWindow.Close();
             _aboutWindow.Close();
         }
