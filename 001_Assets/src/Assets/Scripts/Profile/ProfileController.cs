@@ -11,7 +11,6 @@ using Assets.Scripts.Persistence.LocalCache;
 using Assets.Scripts.Cloud.JSON;
 using Assets.Scripts.Utility;
 using System.Security;
-using Assets.Scripts.Models.Service;
 using Assets.Scripts.Persistence.LocalCache.SyncV2;
 using Assets.Scripts.UI.GUI.LanguageSource;
 using Assets.Scripts.Sync;

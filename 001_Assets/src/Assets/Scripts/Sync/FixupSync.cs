@@ -31,7 +31,7 @@ namespace Assets.Scripts.Sync
         /// This overload never sets the key, so it runs on every call until the other overload
         /// marks the user done.
         /// </summary>
-        public static void FixupRepairMetadata(ProfileModel model, object fixupReport)
+        public static void FixupRepairMetadata(ProfileModel model, object fixupReport = null)
         {
             if (PlayerPrefs.HasKey(PLAYERPREFS_PERFORMED_METADATA_REPAIR + model.Username))
                 return;

@@ -1,6 +1,5 @@
 using Assets.Scripts.Persistence;
 using Assets.Scripts.Persistence.LocalCache;
-using Assets.Scripts.Sync.SyncV2;
 using Assets.Scripts.Sync.SyncV3;
 using Assets.Scripts.Sync.SyncV4;
 using Assets.Scripts.UI.Helpers;

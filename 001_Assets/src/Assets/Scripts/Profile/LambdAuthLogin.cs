@@ -2,11 +2,12 @@ using System;
 using System.Net.Http;
 using System.Threading;
 using System.Threading.Tasks;
+using Assets.Scripts.Cloud;
 using Assets.Scripts.Cloud.JSON;
 using Newtonsoft.Json;
 using Credentials = Amazon.SecurityToken.Model.Credentials;
 
-namespace Assets.Scripts.Cloud
+namespace Assets.Scripts.Profile
 {
     /// <summary>
     /// The client of the cloud's sign-in service (at the address CloudService.ServerAddress

@@ -1,0 +1,84 @@
+using System;
+using MaterialUI;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Assets.Scripts.Profile.Common
+{
+    /// <summary>
+    /// Forgotten password form: asks the cloud to mail a password reset to the email, then hands
+    /// back to the login panel with that email.
+    /// </summary>
+    public class RecoverPasswordPanelController : MonoBehaviour
+    {
+        public InputField EmailInputField;
+        public Text FeedbackTextForUser;
+        public CircularProgressIndicator ProgressIndicator;
+        public Button SendButton;
+        public Button BackButton;
+        public FormSubmissionController FormSubmissionController;
+
+        private const string MUST_BE_VALID_EMAIL_STRING = "Please ensure you have written a valid email address";
+        private const string NO_CONNECTION_STRING = "Unable to contact server. \nPlease check your internet connection and try again";
+        private const string RECOVER_ERROR_DEFAULT_STRING = "The password reset email could not be sent. Please check the email address and try again.";
+        public const string RECOVER_SENT_TITLE_STRING = "Email Sent";
+        public const string RECOVER_SENT_BODY_STRING = "We sent you an email to reset your password. Please check your email, as well as the spam folder.";
+
+        private Action<string, Action, Action<int, string>> _onForgotPasswordAction;
+        private Action<ProfileModel> _onDone;
+
+        public void Initialize(Action<string, Action, Action<int, string>> onForgotPasswordAction, Action<ProfileModel> onDone)
+        {
+            _onForgotPasswordAction = onForgotPasswordAction;
+            _onDone = onDone;
+            SendButton.onClick.AddListener(OnSendButtonClicked);
+            BackButton.onClick.AddListener(() => _onDone(ProfileModelFactory.CreateProfile(EmailInputField.text.ToLower())));
+            SetLoadingState(false);
+        }
+
+        private void OnSendButtonClicked()
+        {
+            var email = EmailInputField.text;
+            if (string.IsNullOrEmpty(email) || !email.Contains("@"))
+            {
+                FeedbackTextForUser.text = MUST_BE_VALID_EMAIL_STRING;
+                return;
+            }
+
+            SetLoadingState(true);
+            _onForgotPasswordAction(email, () =>
+            {
+                SetLoadingState(false);
+                DialogManager.ShowAlert(RECOVER_SENT_BODY_STRING, () => { }, "OK", RECOVER_SENT_TITLE_STRING, MaterialIconHelper.GetIcon(MaterialIconEnum.EMAIL));
+                _onDone(ProfileModelFactory.CreateProfile(email.ToLower()));
+            }, (errorCode, reason) =>
+            {
+                SetLoadingState(false);
+                Debug.LogError(reason);
+                FeedbackTextForUser.text = $"\n[Error: {errorCode}] " +
+                    (errorCode == ForgotPasswordResponse.SERVER_CANNOT_BE_CONTACTED_ERROR_CODE ? NO_CONNECTION_STRING : RECOVER_ERROR_DEFAULT_STRING);
+            });
+        }
+
+        public void Open(string email)
+        {
+            EmailInputField.text = email;
+            FeedbackTextForUser.text = string.Empty;
+            gameObject.SetActive(true);
+            FormSubmissionController?.Open();
+        }
+
+        public void Close()
+        {
+            gameObject.SetActive(false);
+        }
+
+        private void SetLoadingState(bool loadingState)
+        {
+            ProgressIndicator.gameObject.SetActive(loadingState);
+            EmailInputField.interactable = !loadingState;
+            SendButton.interactable = !loadingState;
+            BackButton.interactable = !loadingState;
+        }
+    }
+}

@@ -1,0 +1,79 @@
+using System;
+using MaterialUI;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Assets.Scripts.Profile.Common
+{
+    /// <summary>
+    /// Shown when the cloud no longer accepts a signed-in user's session: the user signs in again
+    /// with their password, or logs out.
+    /// </summary>
+    public class SessionExpiredPanelController : MonoBehaviour
+    {
+        public Text UsernameText;
+        public InputField PasswordInputField;
+        public Text FeedbackTextForUser;
+        public CircularProgressIndicator ProgressIndicator;
+        public Button SignInButton;
+        public Button LogOutButton;
+        public FormSubmissionController FormSubmissionController;
+
+        public const string SESSION_EXPIRED_STRING = "Your session has expired. Please sign in again.";
+        private const string PASSWORD_CANNOT_BE_EMPTY_STRING = "Please ensure you have written a password";
+        private const string INCORRECT_PASSWORD_ERROR_STRING = "I'm sorry, but the password you entered is incorrect.";
+        private const string LOGIN_ERROR_DEFAULT_ERROR_STRING = "There was an unexpected error trying to login. Please try again.";
+        private const int LOGIN_INCORRECT_PASSWORD_ERROR_CODE = 2;
+
+        private Action<string, bool, Action<ProfileModel>, Action<int, string>> _onLoginAction;
+
+        public void Initialize(Action onLogOutButtonClicked, Action<string, bool, Action<ProfileModel>, Action<int, string>> onLoginAction)
+        {
+            _onLoginAction = onLoginAction;
+            LogOutButton.onClick.AddListener(() => onLogOutButtonClicked());
+            SignInButton.onClick.AddListener(OnSignInButtonClicked);
+            SetLoadingState(false);
+        }
+
+        private void OnSignInButtonClicked()
+        {
+            var password = PasswordInputField.text;
+            if (string.IsNullOrEmpty(password))
+            {
+                FeedbackTextForUser.text = PASSWORD_CANNOT_BE_EMPTY_STRING;
+                return;
+            }
+
+            SetLoadingState(true);
+            _onLoginAction(password, true, profileModel => SetLoadingState(false), (errorCode, reason) =>
+            {
+                SetLoadingState(false);
+                Debug.LogError(reason);
+                FeedbackTextForUser.text = $"\n[Error: {errorCode}] " +
+                    (errorCode == LOGIN_INCORRECT_PASSWORD_ERROR_CODE ? INCORRECT_PASSWORD_ERROR_STRING : LOGIN_ERROR_DEFAULT_ERROR_STRING);
+            });
+        }
+
+        public void Open(ProfileModel profileModel)
+        {
+            UsernameText.text = profileModel.Username;
+            PasswordInputField.text = string.Empty;
+            FeedbackTextForUser.text = SESSION_EXPIRED_STRING;
+            gameObject.SetActive(true);
+            FormSubmissionController?.Open();
+        }
+
+        public void Close()
+        {
+            gameObject.SetActive(false);
+        }
+
+        private void SetLoadingState(bool loadingState)
+        {
+            ProgressIndicator.gameObject.SetActive(loadingState);
+            PasswordInputField.interactable = !loadingState;
+            SignInButton.interactable = !loadingState;
+            LogOutButton.interactable = !loadingState;
+        }
+    }
+}
