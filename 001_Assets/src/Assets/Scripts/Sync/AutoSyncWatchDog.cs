@@ -55,10 +55,10 @@ namespace Assets.Scripts.Sync
 
             syncThreadController.OnSyncFlowStart += OnSyncFlowStart;
             syncThreadController.OnSyncFlowSuccess += OnSyncFlowSuccessUpdate;
-            // The timer is built with the auto-save note delay, but TriggerAutoSyncTimer restarts
-            // it with the local change delay, so that later value governs edit-driven syncs.
+            // The timer is built with the local change delay, the one TriggerAutoSyncTimer also
+            // restarts it with; a start without a delay reuses it.
             _autoSyncTimer = new AutoSyncTimer(AutoSyncTimeElapsedCallback, //On timer elapsed, go do my thing 
-                SettingsSelectionDisplayInformation.AutoSaveNoteDelayData.TimeMsFromIndex(Settings.AutoSyncLocalChangeDelayIndex));
+                SettingsSelectionDisplayInformation.AutoSyncLocalChangeDelayData.TimeMsFromIndex(Settings.AutoSyncLocalChangeDelayIndex));
             _autoSyncPollTimer = new AutoSyncPollTimer(SettingsSelectionDisplayInformation.AutoSyncPollFrequencyData.TimeMsFromIndex(Settings.AutoSyncPollFrequencyIndex), PollTimerElapsedCallback);
 
             Settings.SettingsChanged += OnSettingChange;
@@ -70,6 +70,8 @@ namespace Assets.Scripts.Sync
             // Subscribe to the AppSync handlers before the observer is made, so a message arriving
             // early has a handler on this side too.
             _syncStatusObserver = new SyncStatusObserver(syncThreadController, _autoAppSync.Subscriber);
+
+            SetupQuitAndLogoutResponseAndDisplay();
         }
 
         private void SetupQuitAndLogoutResponseAndDisplay()
@@ -310,6 +312,12 @@ namespace Assets.Scripts.Sync
 
         private void PollTimerElapsedCallback(PendingTaskTimer.TimerResult result, Exception e)
         {
+            EventProcessor.instance.QueueEvent(() =>
+            {
+                if (_currentProfileModel == null || _currentProfileModel.IsGuest || !_currentProfileModel.IsWorkingOnline)
+                    return;
+                SyncStatusService.GetUserSyncStatus(_currentProfileModel.Credentials, OnSyncStatusReceived, OnSyncStatusFailed);
+            });
         }
 
         private void OnAutoAppSyncData(string json)

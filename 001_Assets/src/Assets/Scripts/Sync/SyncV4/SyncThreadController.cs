@@ -144,7 +144,6 @@ namespace Assets.Scripts.Sync.SyncV4
                 processContext.ProcessMessageStatus = $"{ERROR_SYNC_FAIL}: {processContext.SyncV3Result.GetSyncFailureReasons()}";
 
                 await new WaitForEndOfFrame();
-                OnSyncFlowError?.Invoke(processContext);
                 SetSyncState(processContext, SyncThreadState.Idle);
             }
 
