@@ -138,7 +138,7 @@ namespace ProjectTests.Printing
         }
 
         [Fact]
-        public void LockedOutputAndMissingTemplateGiveTheirMessages()
+        public void LockedOutputMissingTemplateAndFieldlessTemplateGiveTheirMessages()
         {
             var locked = Path.Combine(_root, "open.pdf");
             using (var other = new FileStream(locked, FileMode.Create, FileAccess.ReadWrite, FileShare.None))
@@ -158,6 +158,20 @@ namespace ProjectTests.Printing
             Assert.Equal(DesktopFileMenuController.PDF_ERROR_TITLE, missing.titleSection.title);
             Assert.StartsWith("Sorry, the template file 'TordefenLetter.pdf' could not be found.", missing.bodyText.text);
             Assert.False(File.Exists(Path.Combine(_root, "out.pdf")));
+
+            // A template without form fields prints its plain page per dive, and the alert says so.
+            var plain = Path.Combine(_root, "plain.pdf");
+            using (var document = new PdfDocument())
+            {
+                document.AddPage();
+                document.Save(plain);
+            }
+            var dialog = OpenTemplateDialog();
+            dialog.SetState(1);
+            dialog.CustomTemplateFilePath = plain;
+            var result = Export(dialog, Path.Combine(_root, "out.pdf"));
+            Assert.Contains("-" + DesktopFileMenuController.PDF_MESSAGE_RESULT_PROBLEM_NO_FIELDS, result.bodyText.text);
+            using (var printed = PdfReader.Open(Path.Combine(_root, "out.pdf"), PdfDocumentOpenMode.Import)) Assert.Equal(2, printed.PageCount);
         }
     }
 }
