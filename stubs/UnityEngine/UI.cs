@@ -255,6 +255,13 @@ namespace UnityEngine.UI
             }
         }
 
+        /// <summary>Selects the option (kept within the options) without raising onValueChanged.</summary>
+        public void SetValueWithoutNotify(int input)
+        {
+            if (_options.Count == 0) return;
+            _value = Mathf.Clamp(input, 0, _options.Count - 1);
+        }
+
         public void AddOptions(List<string> options)
         {
             _options.AddRange(options.Select(o => new OptionData(o)));
@@ -296,6 +303,12 @@ namespace UnityEngine.UI
 
         public CharacterValidation characterValidation;
         public LineType lineType;
+
+        /// <summary>Checks a typed character: the returned one is inserted, '\0' drops it. Setting
+        /// text from code does not pass through it, as in the engine.</summary>
+        public delegate char OnValidateInput(string text, int charIndex, char addedChar);
+
+        public OnValidateInput onValidateInput { get; set; }
 
         public SubmitEvent onEndEdit
         {

@@ -93,6 +93,24 @@ namespace MaterialUI
             if (graphic is VectorImage vectorImage) vectorImage.vectorImageData = imageData?.vectorImageData;
         }
 
+        /// <summary>Calls the action unless it is null.</summary>
+        public static void InvokeIfNotNull(this System.Action action)
+        {
+            if (action != null) action();
+        }
+
+        /// <summary>The component T on the first descendant (depth first) named name, or null.</summary>
+        public static T GetChildByName<T>(this GameObject gameObject, string name) where T : Component
+        {
+            return System.Linq.Enumerable.FirstOrDefault(gameObject.GetComponentsInChildren<T>(true),
+                c => c.gameObject != gameObject && c.name == name);
+        }
+
+        public static T GetChildByName<T>(this Component component, string name) where T : Component
+        {
+            return component.gameObject.GetChildByName<T>(name);
+        }
+
         /// <summary>Calls the action with the argument unless the action is null.</summary>
         public static void InvokeIfNotNull<T>(this System.Action<T> action, T argument)
         {

@@ -5,7 +5,6 @@ namespace Assets.Scripts.UI
     using System;
     using System.Collections.Generic;
     using System.Linq;
-    using global::UI;
     using GUI;
     using GUI.Mobile.Details;
     using DiveDetails.Config;
@@ -145,9 +144,8 @@ namespace Assets.Scripts.UI
             ChangeDiveTimeField.GetComponent<UnityEngine.UI.Button>().onClick.AddListener(OnChangeDiveTimePicker);
             ChangeDiveDateButton.GetComponent<UnityEngine.UI.Button>().onClick.AddListener(OnChangeDiveDate);
 
-            // The localCache argument is replaced by the shared adaptor instance, so the window
-            // always reads and writes through that singleton.
-            _localCache = LocalCacheToSyncableAdaptor.Instance;
+            // The window reads and writes through the adaptor it is given, whose Invalidated
+            // events keep it in step.
             _localCache.Invalidated += LocalCacheOnInvalidated;
 
             Settings.SettingsChanged += SettingsChanged;

@@ -6,7 +6,7 @@ using Assets.Scripts.Persistence.LocalCache;
 using Assets.Scripts.UI.ViewState;
 using Assets.Scripts.Utility;
 using JetBrains.Annotations;
-using Shared;
+using NotNullAttribute = JetBrains.Annotations.NotNullAttribute;
 using UnityEngine;
 
 namespace Assets.Scripts.UI.GUI.Desktop.Panels.Gases

@@ -1,8 +1,7 @@
 using System;
-using Assets.Scripts.UI.Standards;
 using Assets.Scripts.UI.ViewState;
 using JetBrains.Annotations;
-using Shared;
+using NotNullAttribute = JetBrains.Annotations.NotNullAttribute;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -5,7 +5,7 @@ using Assets.Scripts.Autocomplete.View.Desktop;
 using Assets.Scripts.Persistence.LocalCache;
 using Assets.Scripts.UI.ViewState;
 using JetBrains.Annotations;
-using Shared;
+using NotNullAttribute = JetBrains.Annotations.NotNullAttribute;
 using UnityEngine;
 
 namespace Assets.Scripts.UI.GUI.Desktop.Panels.Gear

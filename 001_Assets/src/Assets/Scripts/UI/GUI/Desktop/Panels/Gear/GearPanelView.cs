@@ -2,9 +2,8 @@ using System;
 using Assets.Scripts.Autocomplete.Controller;
 using Assets.Scripts.Autocomplete.Model;
 using Assets.Scripts.Autocomplete.View.Common;
-using Assets.Scripts.UI.Standards;
 using JetBrains.Annotations;
-using Shared;
+using NotNullAttribute = JetBrains.Annotations.NotNullAttribute;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,0 +1,84 @@
+using System.Collections;
+using Assets.Scripts.Autocomplete.Model;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+namespace Assets.Scripts.Autocomplete.View.Desktop
+{
+    /// <summary>
+    /// Sits on an input field: while the user types it lists the model's suggestions below the
+    /// field; picking one fills the field and saves it, as ending the edit saves the typed text.
+    /// </summary>
+    public class DesktopAutoCompleteComponent : MonoBehaviour
+    {
+        /// <summary>
+        /// The list stays a moment after the edit ends, so a click on a suggestion still lands.
+        /// </summary>
+        private const float HideDelaySeconds = 0.25f;
+
+        private InputField _inputField;
+        private DesktopAutoCompleteComponentModel _model;
+
+        public DesktopSuggestionsView SuggestionsView { get; private set; }
+
+        public void Initialize(InputField inputField, DesktopAutoCompleteComponentModel model)
+        {
+            _inputField = inputField;
+            _model = model;
+
+            var suggestionsObject = new GameObject("Suggestions");
+            suggestionsObject.transform.SetParent(inputField.transform, false);
+            SuggestionsView = suggestionsObject.AddComponent<DesktopSuggestionsView>();
+            SuggestionsView.Initialize(OnSuggestionSelected);
+            SuggestionsView.Hide();
+
+            _inputField.onValueChanged.AddListener(OnTextChanged);
+            _inputField.onEndEdit.AddListener(OnEndEdit);
+        }
+
+        /// <summary>
+        /// Only text the user types (the field has the focus) brings up suggestions; text set
+        /// from the dive shown does not.
+        /// </summary>
+        private void OnTextChanged(string text)
+        {
+            if (EventSystem.current == null || EventSystem.current.currentSelectedGameObject != _inputField.gameObject)
+            {
+                return;
+            }
+
+            var suggestions = _model.GetSuggestions(text);
+            if (suggestions.Count == 0)
+            {
+                SuggestionsView.Hide();
+                return;
+            }
+
+            SuggestionsView.UpdateSuggestionList(suggestions);
+            SuggestionsView.Show();
+        }
+
+        private void OnEndEdit(string text)
+        {
+            _model.OnValueEdited(text);
+            if (gameObject.activeInHierarchy)
+            {
+                StartCoroutine(HideAfterDelay());
+            }
+        }
+
+        private IEnumerator HideAfterDelay()
+        {
+            yield return new WaitForSeconds(HideDelaySeconds);
+            SuggestionsView.Hide();
+        }
+
+        private void OnSuggestionSelected(string suggestion)
+        {
+            SuggestionsView.Hide();
+            _inputField.text = suggestion;
+            _model.OnValueEdited(suggestion);
+        }
+    }
+}
