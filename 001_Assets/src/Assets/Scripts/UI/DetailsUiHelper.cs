@@ -53,7 +53,7 @@ namespace Assets.Scripts.UI
         /// </summary>
         public static void UpdateUnattendedInputField(InputField inputField, string value)
         {
-            if (EventSystem.current != null && EventSystem.current.currentSelectedGameObject == inputField.gameObject)
+            if (EventSystem.current != null && ReferenceEquals(EventSystem.current.currentSelectedGameObject, inputField.gameObject))
             {
                 return;
             }

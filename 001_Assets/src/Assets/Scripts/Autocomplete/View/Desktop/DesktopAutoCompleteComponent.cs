@@ -43,7 +43,7 @@ namespace Assets.Scripts.Autocomplete.View.Desktop
         /// </summary>
         private void OnTextChanged(string text)
         {
-            if (EventSystem.current == null || EventSystem.current.currentSelectedGameObject != _inputField.gameObject)
+            if (EventSystem.current == null || !ReferenceEquals(EventSystem.current.currentSelectedGameObject, _inputField.gameObject))
             {
                 return;
             }
