@@ -6,6 +6,7 @@ using Assets.Scripts.Autocomplete.View.Desktop;
 using Assets.Scripts.DiveLogParser.Utility;
 using Assets.Scripts.Persistence.LocalCache.SyncV2;
 using Assets.Scripts.UI.GUI.Desktop;
+using Assets.Scripts.UI.GUI.Desktop.Panels.Computer;
 using Assets.Scripts.UI.GUI.Desktop.Panels.Environment;
 using Assets.Scripts.UI.GUI.Desktop.Panels.Gases;
 using Assets.Scripts.UI.GUI.Desktop.Panels.Gear;
@@ -91,7 +92,10 @@ namespace ProjectTests.DiveDetails
             gear.Initialize(store, selection, autoComplete);
             var (problems, problemsView) = Panel<ProblemsPanelController, ProblemsPanelView>((c, v) => c.ProblemsPanelView = v);
             problems.Initialize(store, selection);
-            var overlays = new[] { summaryView.DisableOverlay, environmentView.DisableOverlay, gasesView.DisableOverlay, gearView.DisableOverlay, problemsView.DisableOverlay };
+            var (computer, computerView) = Panel<ComputerPanelController, ComputerPanelView>((c, v) => c.ComputerPanelView = v);
+            computer.Initialize(store, selection);
+            computerView.DisableOverlay.SetActive(true);
+            var overlays = new[] { summaryView.DisableOverlay, environmentView.DisableOverlay, gasesView.DisableOverlay, gearView.DisableOverlay, problemsView.DisableOverlay, computerView.DisableOverlay };
             Assert.All(overlays, overlay => Assert.True(overlay.activeSelf));
 
             selection.SelectedDives = new List<long> { first };
@@ -101,6 +105,8 @@ namespace ProjectTests.DiveDetails
             Assert.Contains("103.3", summaryView.MaxDepthText.text);
             Assert.Contains("ft", summaryView.MaxDepthText.text);
             Assert.Equal("2026-02-12", summaryView.ChangeDiveDateText.text);
+            Assert.Contains("1A2B3C4D", computerView.CompInfoGroup1ValuesText.text);
+            Assert.Contains("PSI", gasesView.Tank1PressureStartUnitsText.text);
 
             Edit(summaryView.SiteInputField, "Blue Hole");
             Edit(summaryView.BuddyInputField, "Ann");
