@@ -155,7 +155,7 @@ namespace Assets.Scripts.UI
             // The trailing separator is kept so the path names the folder itself.
             var defaultTemplatesPath = Path.Combine(Application.streamingAssetsPath, $"{PDF_TEMPLATES_FOLDER}{Path.DirectorySeparatorChar}");
             var dialogPdfTemplateSelect = MaterialUI.DialogManager.CreateCustomDialog<DesktopDialogPdfTemplateSelect>("DesktopDialogPdfTemplateSelect");
-            dialogPdfTemplateSelect.Initialize(selectedDivesCount, selectedIndex, lastUsedTemplatePath, defaultTemplatesPath, onSelectTemplateFromFile:  () =>
+            dialogPdfTemplateSelect.Initialize(selectedDivesCount, selectedIndex, lastUsedTemplatePath, defaultTemplatesPath, onCustomTemplateSelectFileButtonClicked:  () =>
             {
                 SelectPdfTemplatePathFromFileBrowser(selectedTemplateFilePath =>
                 {
@@ -164,13 +164,13 @@ namespace Assets.Scripts.UI
                     // path is also kept for the next time.
                     dialogPdfTemplateSelect.CustomTemplateFilePath = selectedTemplateFilePath;
                 });
-                }, onSelectedTemplate: (selectedOptionIndex, templateFilePath) =>
+                }, onAffirmativeClicked: (selectedOptionIndex, templateFilePath) =>
             {
                 // The option index is saved only when a template is confirmed; cancelling leaves
                 // the previous choice.
                 PlayerPrefs.SetInt(PDF_PREVIOUS_SELECTION_INDEX_KEY, selectedOptionIndex);
                 OnExportToPdfWithTemplate(templateFilePath);
-            }, onCancel: () =>
+            }, onCancelClicked: () =>
             {
             });
             dialogPdfTemplateSelect.Show();
