@@ -1,8 +1,13 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Assets.Scripts.UI.GUI.CommonUI.SettingsSelection;
 using Assets.Scripts.UI.GUI.Mobile;
+using Assets.Scripts.UI.GUI.Desktop.Panels.DiveGraph;
+using Assets.Scripts.UI.ViewState;
+using Assets.Scripts.Persistence.LocalCache.SyncV2;
+using ProjectTests.Selection;
 using DynamicPanels;
 using Host;
 using MaterialUI;
@@ -54,7 +59,12 @@ namespace ProjectTests.App
         [Fact]
         public void SettingsWidgetsChangeUnitsAndDateFormatAndTheLayoutIsSavedOnQuitAndRestored()
         {
+            var id = TestDives.Add(LocalCacheToSyncableAdaptor.SyncableInstance, 42, new DateTime(2026, 1, 31, 9, 30, 0), 0x1A2B3C4D, 31.5f, 1234);
             Start(false);
+            SelectionState.Instance.SelectedDives = new List<long> { id };
+            var graph = Find<DiveGraphPanelController>().DiveGraphView;
+            Assert.Equal("2026-01-31", graph.DateHeader.text);
+            Assert.EndsWith("m", graph.MaxDepthHeader.text);
             Assert.Equal(600f, ((RectTransform)Panels()[0].transform).sizeDelta.x);
 
             Run("call DropdownMenuView@_settingsMenuView Open", "call InputSelectionWidget@LengthUnit _button", "answer 1",
@@ -62,7 +72,8 @@ namespace ProjectTests.App
             Assert.Equal(Settings.LengthUnits.Imperial, Settings.LengthUnit);
             Assert.Equal("ft", Settings.FriendlyLengthUnit);
             Assert.Equal("Feet", Find<SettingPropertyMaster>("LengthUnit").SelectionName);
-            Assert.Equal("31/01/2026", Settings.FormatDateString(new DateTime(2026, 1, 31)));
+            Assert.Equal("31/01/2026", graph.DateHeader.text);
+            Assert.EndsWith("ft", graph.MaxDepthHeader.text);
             Assert.Empty(DialogManager.showing);
             Assert.Equal(960f, ((RectTransform)Panels()[0].transform).sizeDelta.x);
 
@@ -75,6 +86,8 @@ namespace ProjectTests.App
             Assert.Equal(Settings.LengthUnits.Imperial, Settings.LengthUnit);
             Assert.Equal(Settings.DateTimeUnits.DMY, Settings.DateFormat);
             Assert.Equal(960f, ((RectTransform)Panels()[0].transform).sizeDelta.x);
+            Settings.LengthUnit = Settings.LengthUnits.Metric;
+            Settings.DateFormat = Settings.DateTimeUnits.YMD;
         }
     
         [Fact]

@@ -32,7 +32,7 @@ namespace Assets.Scripts
         {
             var dataService = new DataService(AccountManager.Instance.GetCurrentDataPath() + "/" + DATABASE_NAME);
             LocalCache = new LocalCacheToSyncableAdaptor(new TordefenCloudDataServiceSyncable(dataService));
-            SelectionState = SelectionState.Instance;
+            SelectionState = new SelectionState();
             StatisticsController = new DiveLogStatisticsController();
 
             if (Application.isMobilePlatform)

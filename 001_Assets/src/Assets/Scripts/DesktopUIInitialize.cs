@@ -4,6 +4,7 @@ using Assets.Scripts.DiveLogStatistics.Desktop;
 using Assets.Scripts.Persistence.LocalCache;
 using Assets.Scripts.UI.GUI.CommonUI.SettingsSelection;
 using Assets.Scripts.UI.GUI.Desktop.HeaderMenu;
+using Assets.Scripts.UI.GUI.Desktop.Panels.DiveGraph;
 using Assets.Scripts.UI.ViewState;
 using DynamicPanels;
 using UnityEngine;
@@ -21,9 +22,11 @@ namespace Assets.Scripts
         /// </summary>
         public const string DiveListTab = "DiveList";
         public const string StatisticsTab = "Statistics";
+        public const string DiveGraphTab = "DiveGraph";
 
         [SerializeField] private DynamicPanelView _dynamicPanelView;
         [SerializeField] private DesktopDiveLogStatisticsView _statisticsView;
+        [SerializeField] private DiveGraphPanelController _diveGraphPanelController;
         [SerializeField] private DropdownMenuView _layoutMenuView;
         [SerializeField] private DropdownMenuView _connectMenuView;
         [SerializeField] private DropdownMenuView _settingsMenuView;
@@ -32,11 +35,13 @@ namespace Assets.Scripts
             DiveLogStatisticsController statsController, MonoBehaviour coroutineRunner)
         {
             statsController.Initialize(_statisticsView, new DesktopStatisticRowsFactory(), localCache, selectionState);
+            _diveGraphPanelController.Initialize(localCache, selectionState);
 
             // The panels start as one; DynamicPanelView then lays them out as saved.
             var panel = _dynamicPanelView.canvas.AddPanel();
             panel.AddTab(DiveListTab, (RectTransform)new GameObject(DiveListTab).transform);
             panel.AddTab(StatisticsTab, (RectTransform)_statisticsView.transform);
+            panel.AddTab(DiveGraphTab, (RectTransform)_diveGraphPanelController.transform);
 
             BuildSettingsMenu(_settingsMenuView.gameObject);
         }
