@@ -100,9 +100,29 @@ namespace ProjectTests.Selection
             filter.FilterInputField.text = "bay";
             filter.OnFilterChanged();
             Assert.Equal("3,1", Numbers());
+
+            var details = _store.GetDiveLog(_ids[1]).DiveLogDetails;
+            details.Notes.Value = "edited while filtered out";
+            _store.UpdateDiveLogDetails(details);
+            Eventually(() => Numbers() == "3,1");
+            details.Location.Value = "Bay";
+            _store.UpdateDiveLogDetails(details);
+            Eventually(() => Numbers() == "3,1,2");
+
             filter.FilterInputField.text = "";
             filter.OnFilterChanged();
             Assert.Equal("3,2,1", Numbers());
+        }
+
+        /// <summary>A single dive's change reaches the table from a background task.</summary>
+        private static void Eventually(System.Func<bool> condition)
+        {
+            for (var i = 0; i < 100 && !condition(); i++)
+            {
+                System.Threading.Thread.Sleep(20);
+                FrameLoop.Tick();
+            }
+            Assert.True(condition());
         }
     }
 }

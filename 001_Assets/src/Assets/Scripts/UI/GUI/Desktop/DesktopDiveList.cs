@@ -262,7 +262,7 @@ namespace Assets.Scripts.UI.GUI.Desktop
                 List<long> list = invalidateEvent.Ids.ToList();
                 // Only incoming rows whose uid is a dirty id are kept, keyed by uid. A dirty id
                 // that still exists in the cache but fails the current filter has no entry, and
-                // the lookup below throws for it.
+                // its row leaves the list as a deleted one does.
                 Dictionary<string, Datum> datumLookupByDirtyIds = (from x in incomingDatum.Where(delegate (Datum x)
                                                                    {
                                                                        long result = long.Parse(x.uid);
@@ -272,13 +272,12 @@ namespace Assets.Scripts.UI.GUI.Desktop
                 foreach (long dirtyId in invalidateEvent.Ids)
                 {
                     DiveLog diveLog = _localCache.GetDiveLog(dirtyId);
-                    if (diveLog == null)
+                    if (diveLog == null || !datumLookupByDirtyIds.TryGetValue(dirtyId.ToString(), out Datum row))
                     {
                         removeRows.Add(dirtyId.ToString());
                         continue;
                     }
                     int rowIndex = Table.data.IndexOf(dirtyId.ToString());
-                    Datum row = datumLookupByDirtyIds[dirtyId.ToString()];
                     if (rowIndex != -1)
                     {
                         updateRows.Add(row);
