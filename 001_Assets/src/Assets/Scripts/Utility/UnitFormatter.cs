@@ -56,6 +56,14 @@ namespace Assets.Scripts.Utility
         }
 
         /// <summary>
+        /// The time of day in the user's time format: 14:05 gives "2:05 PM" (AMPM) or "14:05".
+        /// </summary>
+        public static string FormatTime(DateTime dateTime, Settings.TimeUnits timeFormat)
+        {
+            return dateTime.ToString(timeFormat == Settings.TimeUnits.AMPM ? "h:mm tt" : "HH:mm", CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>
         /// The date in the given date format and the time in 12 or 24 hours: 2026-02-03 14:05
         /// with MDY and AMPM gives "02/03/2026 2:05 PM".
         /// </summary>
