@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Xml;
 using Assets.Scripts.Persistence.LocalCache;
 using Assets.Scripts.UI.GUI.CommonUI.SettingsSelection;
@@ -29,11 +30,18 @@ namespace Assets.Scripts.UI
         private static readonly Dictionary<InputField, float> _autoSaveDueTimes = new Dictionary<InputField, float>();
 
         /// <summary>
-        /// Selects the option whose text matches value (case and surrounding spaces ignored), the
-        /// blank first option when none does, without raising onValueChanged.
+        /// Gives the dropdown the options (unless it holds them already) and selects the one whose
+        /// text matches value (case and surrounding spaces ignored), the blank first option when
+        /// none does, without raising onValueChanged.
         /// </summary>
         public static void SetupDropdown(Dropdown dropdown, List<string> options, string value)
         {
+            if (!dropdown.options.Select(option => option.text).SequenceEqual(options))
+            {
+                dropdown.ClearOptions();
+                dropdown.AddOptions(options);
+            }
+
             var wanted = (value ?? "").Trim();
             var index = options.FindIndex(option => string.Equals(option.Trim(), wanted, StringComparison.OrdinalIgnoreCase));
             dropdown.SetValueWithoutNotify(Math.Max(index, 0));

@@ -119,7 +119,7 @@ namespace Assets.Scripts.Utility
         /// <summary>
         /// An unknown model code is shown as GF rather than causing an error.
         /// </summary>
-        public static string DecoModelString(int decoModel)
+        public static string DecoModelString(this int decoModel)
         {
             switch (decoModel)
             { 
@@ -137,7 +137,7 @@ namespace Assets.Scripts.Utility
         /// A VPM-B conservatism above zero gets a leading "+", and zero or below shows "0". Any
         /// model other than the two VPM-B ones shows GF low/high, for example "30/70".
         /// </summary>
-        public static string GetConservatismString(DiveLog diveLog)
+        public static string GetConservatismString(this DiveLog diveLog)
         {
             string vpmConservativeStr = (diveLog.DiveLogHeader.VpmbConservatism > 0 ? "+" + diveLog.DiveLogHeader.VpmbConservatism : "0");
             switch (diveLog.DiveLogHeader.DecoModel)
