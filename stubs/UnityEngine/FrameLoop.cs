@@ -89,6 +89,30 @@ namespace UnityEngine
             foreach (var o in _objects.Where(o => o.transform.parent is null).ToList()) DestroyNow(o);
         }
 
+        /// <summary>A new component of the type; one whose class has only constructors with
+        /// arguments is made without them, as the engine does (its base classes' initializers run).</summary>
+        internal static Component Create(Type type)
+        {
+            var flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+            if (type.GetConstructor(flags, null, Type.EmptyTypes, null) != null) return (Component)Activator.CreateInstance(type, true);
+            var component = System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
+            var baseType = type.BaseType;
+            while (baseType.GetConstructor(flags, null, Type.EmptyTypes, null) == null) baseType = baseType.BaseType;
+            baseType.GetConstructor(flags, null, Type.EmptyTypes, null).Invoke(component, null);
+            return (Component)component;
+        }
+
+        internal static IEnumerable<Component> AllComponents()
+        {
+            return _objects.ToList().SelectMany(o => o.Components).Where(c => !c.IsDestroyed).ToList();
+        }
+
+        /// <summary>The saved fields of the component's type (see SerializedFields), by name.</summary>
+        internal static FieldInfo SerializedField(Type type, string name)
+        {
+            return SerializedFields(type).FirstOrDefault(f => f.Name == name);
+        }
+
         internal static void Register(GameObject gameObject)
         {
             _objects.Add(gameObject);
@@ -160,7 +184,7 @@ namespace UnityEngine
 
         internal static void DestroyLater(Object obj)
         {
-            if (!_pendingDestroy.Contains(obj)) _pendingDestroy.Add(obj);
+            if (!_pendingDestroy.Any(o => ReferenceEquals(o, obj))) _pendingDestroy.Add(obj);
         }
 
         internal static void DestroyNow(Object obj)
@@ -172,8 +196,8 @@ namespace UnityEngine
                 var active = go.activeInHierarchy;
                 foreach (var c in go.Components.ToList()) DestroyComponent(c, active);
                 go.IsDestroyed = true;
-                go.transform.parent?.Children.Remove(go.transform);
-                _objects.Remove(go);
+                go.transform.parent?.Children.RemoveAll(t => ReferenceEquals(t, go.transform));
+                _objects.RemoveAll(o => ReferenceEquals(o, go));
             }
             else if (obj is Transform)
             {
@@ -182,7 +206,7 @@ namespace UnityEngine
             else if (obj is Component c)
             {
                 DestroyComponent(c, c.gameObject.activeInHierarchy);
-                c.gameObject.Components.Remove(c);
+                c.gameObject.Components.RemoveAll(o => ReferenceEquals(o, c));
             }
             else
             {
@@ -276,7 +300,7 @@ namespace UnityEngine
             map[from] = to;
             foreach (var c in source.Components.Where(c => !(c is Transform)))
             {
-                var cc = (Component)Activator.CreateInstance(c.GetType(), true);
+                var cc = Create(c.GetType());
                 cc.gameObject = copy;
                 copy.Components.Add(cc);
                 map[c] = cc;

@@ -1,6 +1,5 @@
 using Assets.Scripts.Persistence;
 using Assets.Scripts.Persistence.LocalCache;
-using Assets.Scripts.Sync.SyncV2;
 using Assets.Scripts.Sync.SyncV3;
 using Assets.Scripts.Sync.SyncV4;
 using Assets.Scripts.UI.Helpers;
@@ -145,7 +144,6 @@ namespace Assets.Scripts.Sync.SyncV4
                 processContext.ProcessMessageStatus = $"{ERROR_SYNC_FAIL}: {processContext.SyncV3Result.GetSyncFailureReasons()}";
 
                 await new WaitForEndOfFrame();
-                OnSyncFlowError?.Invoke(processContext);
                 SetSyncState(processContext, SyncThreadState.Idle);
             }
 
