@@ -7,6 +7,7 @@ using Assets.Scripts.DiveLogParser.Utility;
 using Assets.Scripts.Persistence.LocalCache.SyncV2;
 using Assets.Scripts.UI.GUI.Desktop;
 using Assets.Scripts.UI.GUI.Desktop.Panels.Computer;
+using Assets.Scripts.UI.GUI.Desktop.Panels.DiveGraph;
 using Assets.Scripts.UI.GUI.Desktop.Panels.Environment;
 using Assets.Scripts.UI.GUI.Desktop.Panels.Gases;
 using Assets.Scripts.UI.GUI.Desktop.Panels.Gear;
@@ -95,7 +96,10 @@ namespace ProjectTests.DiveDetails
             var (computer, computerView) = Panel<ComputerPanelController, ComputerPanelView>((c, v) => c.ComputerPanelView = v);
             computer.Initialize(store, selection);
             computerView.DisableOverlay.SetActive(true);
-            var overlays = new[] { summaryView.DisableOverlay, environmentView.DisableOverlay, gasesView.DisableOverlay, gearView.DisableOverlay, problemsView.DisableOverlay, computerView.DisableOverlay };
+            var (graph, graphView) = Panel<DiveGraphPanelController, DiveGraphPanelView>((c, v) => c.DiveGraphView = v);
+            graph.Initialize(store, selection);
+            graphView.DisableOverlay.SetActive(true);
+            var overlays = new[] { summaryView.DisableOverlay, environmentView.DisableOverlay, gasesView.DisableOverlay, gearView.DisableOverlay, problemsView.DisableOverlay, computerView.DisableOverlay, graphView.DisableOverlay };
             Assert.All(overlays, overlay => Assert.True(overlay.activeSelf));
 
             selection.SelectedDives = new List<long> { first };
@@ -106,6 +110,8 @@ namespace ProjectTests.DiveDetails
             Assert.Contains("ft", summaryView.MaxDepthText.text);
             Assert.Equal("2026-02-12", summaryView.ChangeDiveDateText.text);
             Assert.Contains("1A2B3C4D", computerView.CompInfoGroup1ValuesText.text);
+            Assert.Equal("42", graphView.DiveNumberHeader.text);
+            Assert.NotNull(graphView.GraphManager.PlotModel);
             Assert.Contains("PSI", gasesView.Tank1PressureStartUnitsText.text);
 
             Edit(summaryView.SiteInputField, "Blue Hole");
@@ -151,6 +157,7 @@ namespace ProjectTests.DiveDetails
             selection.SelectedDives = new List<long> { first, second };
             Assert.All(overlays, overlay => Assert.True(overlay.activeSelf));
             Assert.False(summaryView.SiteInputField.interactable);
+            Assert.Null(graphView.GraphManager.PlotModel);
             selection.SelectedDives = new List<long>();
             Assert.All(overlays, overlay => Assert.True(overlay.activeSelf));
         }
