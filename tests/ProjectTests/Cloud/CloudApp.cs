@@ -49,8 +49,12 @@ namespace ProjectTests.Cloud
             }
         }
 
+        private bool _stopped;
+
         public void Dispose()
         {
+            if (_stopped) return;
+            _stopped = true;
             _process.Dispose();
             Environment.SetEnvironmentVariable(CloudService.SERVER_ADDRESS_VARIABLE, null);
         }
