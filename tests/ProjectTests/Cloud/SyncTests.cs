@@ -1,7 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Assets.Scripts.Cloud;
 using Assets.Scripts.DiveLogParser.Utility;
+using Assets.Scripts.Profile;
+using Assets.Scripts.Sync;
 using Assets.Scripts.Sync.SyncV3;
 using Assets.Scripts.Sync.SyncV4;
 using Assets.Scripts.UI.Helpers;
@@ -118,6 +121,95 @@ namespace ProjectTests.Cloud
                     var context = SyncNow(b);
                     Assert.True(context.SyncV3Result.StatusCode == 0, context.SyncV3Result + " " + string.Join(",", context.SyncV3Result.GetSyncFailureReasons()));
                     Assert.Equal(dive.DiveID, context.SyncV3Result.LocalChangeReport.DeletesChanged.Single().Id);
+                    Assert.Empty(b.LocalCache.GetDiveLogList());
+                }
+            }
+        }
+    
+
+        [Fact]
+        public void AutoSyncStartsAfterALocalEditAndOnThePushMessage()
+        {
+            using (var cloud = new CloudStandIn())
+            using (var a = SignedIn(cloud, _deviceA, signUp: true, autoSync: true))
+            {
+                var runs = new List<SyncProcessContext>();
+                a.SyncThread.OnSyncFlowSuccess += runs.Add;
+                a.Until(() => runs.Count == 1);
+                var local = Dive(3);
+                a.LocalCache.AddOrUpdate(local);
+                Assert.Equal(1, UserSyncPersistentState.GetSyncChangeCount(Email));
+                a.Until(() => runs.Count == 2, 40);
+                Assert.Equal(local.DiveID, runs[1].SyncV3Result.RemoteChangeReport.DiveLogsChanged.Single().Id);
+                Assert.Equal(0, UserSyncPersistentState.GetSyncChangeCount(Email));
+
+                // Another device of the user uploads a dive and announces it on the push channel.
+                var remote = Dive(4);
+                var session = CloudService.Send(System.Net.Http.HttpMethod.Post, "/auth/login",
+                    new { Username = Email, Password = Password, DeviceId = "other" }, null).Result.Body;
+                var credentials = new ServiceCredentials { UserName = Email, Token = (string)session["token"] };
+                var other = new CloudService();
+                var metadata = other.GetDiveLogSyncMetadataSinceAsync(credentials, DateTime.MinValue).Result;
+                var now = DateTime.UtcNow;
+                var meta = new SyncV3Metadata { Id = remote.DiveID, CreatedTime = now, LastModifiedServerTime = now, CreatedDevice = "other", LastModifiedDevice = "other" };
+                Assert.Equal(0, other.SetDiveLogsAsync(metadata.Token, new List<SyncV3Metadata> { meta }, new List<DiveLog> { remote }).Result.ErrorCode);
+                Assert.Equal(0, CloudService.Send(System.Net.Http.HttpMethod.Post, "/sync/status",
+                    new { DeviceId = "other", LastModifiedDateTime = now }, credentials.Token).Result.ErrorCode);
+
+                a.Until(() => runs.Count == 3, 40);
+                Assert.Equal(remote.DiveID, runs[2].SyncV3Result.LocalChangeReport.DiveLogsChanged.Single().Id);
+                Assert.NotNull(a.LocalCache.GetDiveLog(remote.DiveID));
+            }
+        }
+
+        [Fact]
+        public void CloudErrorFailsTheSyncOnceWithItsReason()
+        {
+            using (var cloud = new CloudStandIn())
+            using (var a = SignedIn(cloud, _deviceA, signUp: true))
+            {
+                // The password is reset elsewhere, which ends this device's session on the cloud.
+                var recovered = false;
+                a.Profiles.ForgotPassword(Email, () => recovered = true, (code, reason) => { });
+                a.Until(() => recovered);
+                var code = cloud.Mail("password reset mail to " + Email).Split(' ').Last();
+                Assert.Equal(0, CloudService.Send(System.Net.Http.HttpMethod.Post, "/auth/reset",
+                    new { Email, Code = code, Password = "new secret" }, null).Result.ErrorCode);
+
+                var errors = 0;
+                a.SyncThread.OnSyncFlowError += context => errors++;
+                var failed = SyncNow(a);
+                Assert.Equal(1, failed.SyncV3Result.StatusCode);
+                Assert.Equal(401, failed.SyncV3Result.SyncFailReason.Code);
+                Assert.Equal(SyncThreadController.SYNC_MESSAGE_FAIL, failed.ProcessMessageStatus);
+                a.Alert(ProfileDialogues.COULD_NOT_SYNC_STRING);
+                for (var frame = 0; frame < 30; frame++) UnityEngine.FrameLoop.Tick(1f / 60);
+                Assert.Equal(1, errors);
+                Assert.Equal(0, a.Sync.ActiveSyncContextCount);
+            }
+        }
+
+        [Fact]
+        public void IdsTheCloudLeavesUnprocessedFailTheSyncBeforeAnyWrite()
+        {
+            // The stand-in answers one item per fetch: seven dives outlast the five retries.
+            using (var cloud = new CloudStandIn("--batch-limit", "1"))
+            {
+                using (var a = SignedIn(cloud, _deviceA, signUp: true))
+                {
+                    foreach (var dive in Enumerable.Range(10, 7).Select(Dive))
+                    {
+                        dive.DiveLogDetails = new DiveLogDetails(dive.DiveID);
+                        dive.DiveLogDetails.Site.Value = "Reef";
+                        a.LocalCache.AddOrUpdate(dive);
+                    }
+                    Assert.Equal(0, SyncNow(a).SyncV3Result.StatusCode);
+                }
+                using (var b = SignedIn(cloud, _deviceB))
+                {
+                    var context = SyncNow(b);
+                    Assert.Equal(SyncV3Result.LOCAL_CHANGE_FAILED, context.SyncV3Result.StatusCode);
+                    Assert.NotNull(context.SyncV3Result.LocalChangeReport.DetailsFailureReason);
                     Assert.Empty(b.LocalCache.GetDiveLogList());
                 }
             }
