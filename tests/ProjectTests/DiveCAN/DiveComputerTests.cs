@@ -49,7 +49,7 @@ namespace ProjectTests.DiveCAN
         [Theory]
         [InlineData(SimulatedDiveComputer.GATEWAY_ADDRESS, 0x8000, "01")]
         [InlineData(SimulatedDiveComputer.GATEWAY_ADDRESS, 0x8101, "01-54-6F-72")]
-        [InlineData(SimulatedDiveComputer.BUS_ID, 0x8021, "01-00-00-00-00-00-00-0F-20")]
+        [InlineData(SimulatedDiveComputer.BUS_ID, 0x8021, "01-00-00-00-00-00-00-0F-40")]
         [InlineData(SimulatedDiveComputer.BUS_ID, 0x8050, "0C-0D")]
         public void ReadDataByIdentifierAnswersTheDeviceRecords(int target, int identifier, string expectedStart)
         {
@@ -90,9 +90,10 @@ namespace ProjectTests.DiveCAN
         {
             byte[] firmware = Encoding.ASCII.GetBytes(string.Concat(Enumerable.Repeat("firmware image ", 40)));
             uint maxBlockLength = RequestDownloadResponse.Parse(Ask(new RequestDownloadMessage(0x00, SimulatedDiveComputer.FIRMWARE_ADDRESS, (uint)firmware.Length))).MaxBlockLength;
-            for (int pos = 0, counter = 1; pos < firmware.Length; pos += (int)maxBlockLength, counter++)
+            int blockData = (int)maxBlockLength - 2; // the block length counts the service id and the block counter
+            for (int pos = 0, counter = 1; pos < firmware.Length; pos += blockData, counter++)
             {
-                byte[] block = firmware.Skip(pos).Take((int)maxBlockLength).ToArray();
+                byte[] block = firmware.Skip(pos).Take(blockData).ToArray();
                 Assert.Equal(counter, TransferDataResponse.Parse(Ask(new TransferDataMessage(counter, block))).BlockCounter);
             }
             Assert.Equal(new byte[] { 0x00 }, RequestTransferExitResponse.Parse(Ask(new RequestTransferExitMessage())).ParamRecords);

@@ -12,7 +12,6 @@ using Assets.Scripts.DeviceCommunication.DataLink;
 using Assets.Scripts.DeviceCommunication.Helpers;
 using Assets.Scripts.Extensions;
 using DiveCANNetwork.SLIP;
-using UnityExtensions;
 
 namespace Assets.Scripts.DeviceCommunication.Application.AOBT.Transport {
 	public class AOBTTransport {
@@ -104,7 +103,7 @@ namespace Assets.Scripts.DeviceCommunication.Application.AOBT.Transport {
 			try {
 				var queryAvailableHandlers = new SimpleAOBTMessage() {
 					HandlerId = HandlerIds.EXEC,
-					MessageId = AOBTExecHandlerMessageIds.EXEC_HANDLER_ENUMERATION
+					MessageId = AOBTExecHandlerMessageIds.QueryHandlers
 				};
 
 				var sendResult =
