@@ -65,6 +65,12 @@ namespace ProjectTests.DeviceCommunication
             Assert.StartsWith("All dives have been downloaded.", Field<Text>(view, "OptionText").text);
             Assert.Equal(3, Store().GetDiveLogList().Count);
 
+            // Shown on the panel: the languages the server offers for this computer, its firmware.
+            panel.DisplayConnectedLinkedDevice(new ConnectedAOBTDevice { DeviceId = "E4A1B2C3D4F5", ConnectionType = 2, ConnectionProtocol = 2, Communicator = communicator });
+            RunUntil(() => view.LanguageDropDown.options.Count > 0);
+            Assert.Equal("English", view.LanguageDropDown.options.Single().text);
+            Assert.Equal("Current FW: 92\nFW ID: 0C-0D", Field<Text>(view, "AdvancedStatusText").text);
+
             var information = communicator.QueryFirmwareDownloadInformationAsync();
             RunUntil(() => information.IsCompleted);
             Assert.Equal((byte)DownloadState.FirmwareDownloaded, information.Result.Data.Status);

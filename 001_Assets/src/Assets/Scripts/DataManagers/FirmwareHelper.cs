@@ -31,7 +31,7 @@ namespace Assets.Scripts.DataManagers
             string server = CloudService.ServerAddress;
             if (string.IsNullOrEmpty(server))
             {
-                return new RefreshFirmwareResponse { Success = false, ErrorCode = NO_SERVER_SET, ErrorMessage = "No cloud server is set" };
+                return new RefreshFirmwareResponse { Success = false, ErrorCode = NO_SERVER_SET, ErrorMessage = "No cloud server is set", FirmwareInformationList = new List<FirmwareInformation>() };
             }
             string url = server.TrimEnd('/') + "/firmware/list?hardwareType=" + Uri.EscapeDataString(firmwareIdCode ?? "");
             try
@@ -40,13 +40,13 @@ namespace Assets.Scripts.DataManagers
                 var list = JsonConvert.DeserializeObject<List<FirmwareInformation>>(json);
                 if (list == null)
                 {
-                    return new RefreshFirmwareResponse { Success = false, ErrorCode = BAD_LIST, ErrorMessage = "Empty firmware list reply" };
+                    return new RefreshFirmwareResponse { Success = false, ErrorCode = BAD_LIST, ErrorMessage = "Empty firmware list reply", FirmwareInformationList = new List<FirmwareInformation>() };
                 }
                 return new RefreshFirmwareResponse { Success = true, FirmwareInformationList = list };
             }
             catch (Exception e) when (e is HttpRequestException || e is TaskCanceledException || e is JsonException)
             {
-                return new RefreshFirmwareResponse { Success = false, ErrorCode = REQUEST_FAILED, ErrorMessage = e.Message };
+                return new RefreshFirmwareResponse { Success = false, ErrorCode = REQUEST_FAILED, ErrorMessage = e.Message, FirmwareInformationList = new List<FirmwareInformation>() };
             }
         }
 

@@ -5,8 +5,8 @@ using Assets.Scripts.DeviceCommunication.Helpers;
 namespace Assets.Scripts.Firmware
 {
     /// <summary>
-    /// The firmware list the firmware server offers; FirmwareInformationList stays null when
-    /// Success is false.
+    /// The firmware list the firmware server offers; empty when Success is false, as the AOBT
+    /// panel reads it unchecked.
     /// </summary>
     public class RefreshFirmwareResponse : IResponseDTO
     {
