@@ -54,14 +54,21 @@ namespace ProjectTests.DeviceCommunication
         [Fact]
         public void DebugPanelShowsTheDevicesRepliesItsInfoAndDownloadsTheDivesItLists()
         {
-            var link = new SimulatedComputerLink();
-            UseDebugPanel(new ConnectedAOBTDevice
+            // The app's own connection: the TELRELOR console daemon on the simulated radio.
+            var platform = new DeviceCommunicationPlatform(Store());
+            try
             {
-                DeviceId = "E4A1B2C3D4F5",
-                ConnectionType = 2,
-                ConnectionProtocol = 2,
-                Communicator = new AOBTCommunicator(link, new BluetoothCommunicator(link), Store(), false)
-            });
+                ConnectToDiveComputerResult connected = null;
+                platform.DeviceConnector.DiveComputerConnectResult += (sender, result) => connected = result;
+                platform.DeviceConnector.ConnectToDevice("E4A1B2C3D4F5", 2);
+                RunUntil(() => connected != null);
+                Assert.True(connected.Success, connected.ErrorMessage);
+                UseDebugPanel(Assert.IsType<ConnectedAOBTDevice>(connected.ConnectedDevice));
+            }
+            finally
+            {
+                platform.Shutdown();
+            }
         }
 
         private static void UseDebugPanel(ConnectedAOBTDevice device)
