@@ -114,6 +114,10 @@ namespace ProjectTests.DeviceCommunication
             RunUntil(() => DialogManager.showing.OfType<DialogCheckboxList>().Count(d => d != list) == 1);
             Assert.StartsWith("Dive #1 ", DialogManager.showing.OfType<DialogCheckboxList>().Last().options.Single());
 
+            Field<Button>(view, "GetInfoButton").onClick.Invoke();
+            RunUntil(() => DialogManager.showing.OfType<DialogAlert>().Any());
+            Assert.Equal("Perdix\nBluetooth LE\nSerial:3A5C19F2\nFW V92 English\nFWID 0C-0D", DialogManager.showing.OfType<DialogAlert>().Single().bodyText.text);
+
             Field<Button>(view, "DisconnectButton").onClick.Invoke();
             RunUntil(() => disconnected != null);
             Assert.Equal("E4A1B2C3D4F5", disconnected);
