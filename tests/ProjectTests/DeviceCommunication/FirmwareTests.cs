@@ -31,6 +31,7 @@ namespace ProjectTests.DeviceCommunication
             FrameLoop.Reset();
             var folder = ConsoleProcess.TempFolder();
             File.WriteAllBytes(Path.Combine(folder, "0C-0D_English_V93.aes"), _firmware);
+            File.WriteAllBytes(Path.Combine(folder, "0C-0D_English_V90.aes"), new byte[10]);
             File.WriteAllBytes(Path.Combine(folder, "0E-0E_English_V94.aes"), new byte[10]);
             _cloud = new ConsoleProcess("stubs/Cloud", "TordefenCloud", folder, "--firmware", folder);
             var listening = _cloud.WaitFor("listening on ");
@@ -68,7 +69,7 @@ namespace ProjectTests.DeviceCommunication
             // Shown on the panel: the languages the server offers for this computer, its firmware.
             panel.DisplayConnectedLinkedDevice(new ConnectedAOBTDevice { DeviceId = "E4A1B2C3D4F5", ConnectionType = 2, ConnectionProtocol = 2, Communicator = communicator });
             RunUntil(() => view.LanguageDropDown.options.Count > 0);
-            Assert.Equal("English", view.LanguageDropDown.options.Single().text);
+            Assert.Equal(new[] { "English", "English" }, view.LanguageDropDown.options.Select(o => o.text));
             Assert.Equal("Current FW: 92\nFW ID: 0C-0D", Field<Text>(view, "AdvancedStatusText").text);
 
             var information = communicator.QueryFirmwareDownloadInformationAsync();
@@ -117,8 +118,8 @@ namespace ProjectTests.DeviceCommunication
             Field<Button>(view, "UpdateFirmwareButton").onClick.Invoke();
             RunUntil(() => DialogManager.showing.OfType<DialogRadioList>().Any());
             var versions = DialogManager.showing.OfType<DialogRadioList>().Single();
-            Assert.Equal(new[] { "English (V93)" }, versions.options);
-            versions.OnItemClick(0);
+            Assert.Equal(new[] { "English (V90)", "English (V93)" }, versions.options);
+            versions.OnItemClick(1);
             versions.AffirmativeButtonClicked();
             RunUntil(() => disconnected != null);
 

@@ -224,11 +224,10 @@ namespace Assets.Scripts.DeviceCommunication.Application.AOBT
             else
             {
                 LogManager.Trace($"Downloading info for {serverFirmwaresByDiveComputer.FirmwareInformationList.Count} firmwares.");
-                // The language match is case-insensitive. Entries are ordered ascending by the
-                // version string and the first one is taken.
+                // The language match is case-insensitive. The highest version number is taken.
                 var latestFirmwareInformation = serverFirmwaresByDiveComputer.FirmwareInformationList
                     .Where(info => info.Language.ToLowerInvariant().Equals(_connectedComputerInfoCache.FirmwareLanguage.ToLowerInvariant()))
-                    .OrderBy(info => info.Version)
+                    .OrderByDescending(info => FirmwareVersionToInt(info.Version))
                     .FirstOrDefault();
                 if (latestFirmwareInformation == null)
                 {
