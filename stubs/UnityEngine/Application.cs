@@ -71,6 +71,12 @@ namespace UnityEngine
             return wantsToQuit != null && wantsToQuit.GetInvocationList().Cast<Func<bool>>().Any(ask => !ask());
         }
 
+        /// <summary>A new run has no quit handlers of the run before.</summary>
+        internal static void ForgetQuitHandlers()
+        {
+            wantsToQuit = null;
+        }
+
         private static string Setting(string name, string fallback)
         {
             var value = Environment.GetEnvironmentVariable(name);

@@ -71,7 +71,8 @@ namespace UnityEngine
         }
 
         /// <summary>Starts afresh, as a new run of the program: destroys every object, stops every
-        /// coroutine, sets the time to zero and loads the PlayerPrefs again from their file.</summary>
+        /// coroutine, forgets the quit handlers, sets the time to zero and loads the PlayerPrefs again from
+        /// their file.</summary>
         public static void Reset()
         {
             DestroyAll();
@@ -82,6 +83,7 @@ namespace UnityEngine
             Time.Reset();
             Input.EndFrame();
             PlayerPrefs.Unload();
+            Application.ForgetQuitHandlers();
         }
 
         private static void DestroyAll()
