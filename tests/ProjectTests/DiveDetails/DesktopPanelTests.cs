@@ -163,6 +163,26 @@ namespace ProjectTests.DiveDetails
         }
 
         [Fact]
+        public void TypedNotesSaveThemselvesOnceTheAutosaveDelayHasPassed()
+        {
+            Settings.AutoSaveNoteIntervalIndex = 1;
+            var store = Store();
+            var id = AddDive(store, 5);
+            var selection = new SelectionState();
+            var (summary, view) = Panel<DiveSummaryPanelController, DiveSummaryPanelView>((c, v) => c.DiveSummaryPanelView = v);
+            summary.Initialize(store, selection, new DesktopAutoCompleteController(store));
+            selection.SelectedDives = new List<long> { id };
+
+            view.NotesInputField.text = "Drift";
+            FrameLoop.Tick(6f);
+            Assert.Null(Store().GetDiveLog(id).DiveLogDetails.Notes.Value);
+            view.NotesInputField.text = "Drift dive";
+            FrameLoop.Tick(6f);
+            FrameLoop.Tick(5f);
+            Assert.Equal("Drift dive", Store().GetDiveLog(id).DiveLogDetails.Notes.Value);
+        }
+
+        [Fact]
         public void TypingIntoSiteOffersTheEarlierSitesAndPickingOneStoresIt()
         {
             var store = Store();

@@ -76,9 +76,9 @@ namespace Assets.Scripts.Autocomplete.View.Desktop
 
         private void OnSuggestionSelected(string suggestion)
         {
-            SuggestionsView.Hide();
             _inputField.text = suggestion;
             _model.OnValueEdited(suggestion);
+            SuggestionsView.Hide();
         }
     }
 }
