@@ -30,6 +30,7 @@ namespace ProjectTests.DiveDetails
         {
             Settings.SetLengthUnits(Settings.LengthUnits.Imperial);
             var store = DesktopPanelTests.Store();
+            DesktopPanelTests.AddDive(store, 41, "Reef");
             var id = DesktopPanelTests.AddDive(store, 42, "Blue Hole");
             var details = new GameObject("Details").AddComponent<MobileDetailsController>();
             details.HeaderObject = new GameObject("Header");
@@ -56,7 +57,10 @@ namespace ProjectTests.DiveDetails
             Assert.True(editor.gameObject.activeSelf);
             Assert.Equal("Site:", editor.TitleText.text);
             Assert.Equal("Blue Hole", editor.InputField.text);
-            editor.InputField.text = "Reef";
+            Assert.False(editor.SuggestionsView.gameObject.activeSelf);
+            editor.InputField.text = "R";
+            Assert.Equal(new[] { "Reef" }, editor.SuggestionsView.Suggestions);
+            editor.SuggestionsView.gameObject.GetComponentsInChildren<UnityEngine.UI.Button>(false)[0].onClick.Invoke();
             editor.OkButton.onClick.Invoke();
             Assert.False(editor.gameObject.activeSelf);
             Assert.Equal("Reef", details.SiteInputFieldData.InputField.text);

@@ -19,6 +19,12 @@ namespace Assets.Scripts.Autocomplete.Controller
         public const string AUTOCOMPLETE_FIELD_TANK_SIZE = DiveLogDetailFieldIds.TankSize;
         public const string AUTOCOMPLETE_FIELD_WEIGHT = DiveLogDetailFieldIds.Weight;
 
+        private static readonly string[] AutoCompleteFields =
+        {
+            AUTOCOMPLETE_FIELD_LOCATION, AUTOCOMPLETE_FIELD_SITE, AUTOCOMPLETE_FIELD_BUDDY,
+            AUTOCOMPLETE_FIELD_VISIBILITY, AUTOCOMPLETE_FIELD_TANK_SIZE, AUTOCOMPLETE_FIELD_WEIGHT
+        };
+
         private readonly ILocalCache _localCache;
 
         protected AutoCompleteController(ILocalCache localCache)
@@ -29,15 +35,17 @@ namespace Assets.Scripts.Autocomplete.Controller
         /// <summary>
         /// The distinct non-blank values of the field across the cached dives that start with
         /// typedText (case ignored), the most used first, without typedText itself: with "Reef",
-        /// "Reef" and "Red Sea" stored, "re" gives "Reef", "Red Sea".
+        /// "Reef" and "Red Sea" stored, "re" gives "Reef", "Red Sea". Fields other than the
+        /// AUTOCOMPLETE_FIELD_ ones get none.
         /// </summary>
         public List<string> GetSuggestions(string fieldId, string typedText)
         {
-            var getXmlNode = DiveDetailsXmlNodeAction.GetXmlNodeAction(fieldId);
-            if (getXmlNode == null)
+            if (!AutoCompleteFields.Contains(fieldId))
             {
                 return new List<string>();
             }
+
+            var getXmlNode = DiveDetailsXmlNodeAction.GetXmlNodeAction(fieldId);
 
             var typed = (typedText ?? "").Trim();
             return _localCache.GetDiveLogList()

@@ -117,6 +117,8 @@ namespace Assets.Scripts.UI.DiveDetails
         {
             _cache = cache;
             _state = state;
+            _autoCompleteController = new MobileAutoCompleteController(cache);
+            UserInputFieldPanel.AutoCompleteController = _autoCompleteController;
             DiveDetailsConfig.Initialize();
             InitializeInputFields();
 

@@ -1,5 +1,6 @@
 using System.Collections;
 using Assets.Scripts.Autocomplete.Model;
+using Assets.Scripts.Autocomplete.View.Common;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -20,7 +21,7 @@ namespace Assets.Scripts.Autocomplete.View.Desktop
         private InputField _inputField;
         private DesktopAutoCompleteComponentModel _model;
 
-        public DesktopSuggestionsView SuggestionsView { get; private set; }
+        public SuggestionsListView SuggestionsView { get; private set; }
 
         public void Initialize(InputField inputField, DesktopAutoCompleteComponentModel model)
         {
@@ -29,7 +30,7 @@ namespace Assets.Scripts.Autocomplete.View.Desktop
 
             var suggestionsObject = new GameObject("Suggestions");
             suggestionsObject.transform.SetParent(inputField.transform, false);
-            SuggestionsView = suggestionsObject.AddComponent<DesktopSuggestionsView>();
+            SuggestionsView = suggestionsObject.AddComponent<SuggestionsListView>();
             SuggestionsView.Initialize(OnSuggestionSelected);
             SuggestionsView.Hide();
 

@@ -1,17 +1,16 @@
 using System;
 using System.Collections.Generic;
-using Assets.Scripts.Autocomplete.View.Common;
 using Assets.Scripts.UI.DiveDetails;
 using UnityEngine;
 using UnityEngine.UI;
 
-namespace Assets.Scripts.Autocomplete.View.Desktop
+namespace Assets.Scripts.Autocomplete.View.Common
 {
     /// <summary>
-    /// The suggestion list under an autocomplete field: one button a suggestion; a click hands its
-    /// text to the select callback.
+    /// The suggestion list of an autocomplete field (under a desktop field, in the mobile popup
+    /// editor): one button a suggestion; a click hands its text to the select callback.
     /// </summary>
-    public class DesktopSuggestionsView : MonoBehaviour, ISuggestionsController
+    public class SuggestionsListView : MonoBehaviour, ISuggestionsController
     {
         private static readonly Color DeselectedColour = Color.white;
         private static readonly Color SelectedColour = new Color(0.9f, 0.9f, 0.9f, 1f);
