@@ -5,6 +5,7 @@ using Assets.Scripts.Graph;
 using Assets.Scripts.Graph.AxesSeries;
 using OxyPlot;
 using OxyPlot.Axes;
+using OxyPlot.Series;
 using UnityEngine;
 
 /// <summary>
@@ -26,6 +27,8 @@ public class GraphManager : MonoBehaviour
     public const string O2MvKey = "O2mV";
     public const string GasMixesKey = "GasMixes";
     public const string ModeMessageKey = "ModeMessage";
+    public const string TemperatureKey = "Temperature";
+    public const string AscentKey = "Ascent";
 
     /// <summary>
     /// The series the technical dive plots setting turns on.
@@ -106,6 +109,16 @@ public class GraphManager : MonoBehaviour
         Toggle(PressureKey);
     }
 
+    public void ToggleTempGraph()
+    {
+        Toggle(TemperatureKey);
+    }
+
+    public void ToggleAscentGraph()
+    {
+        Toggle(AscentKey);
+    }
+
     private void Toggle(string key)
     {
         if (PlotModel == null)
@@ -140,7 +153,9 @@ public class GraphManager : MonoBehaviour
             {BatteryKey, new DiveLogPlotSeriesBattery()},
             {O2MvKey, new DiveLogPlotSeriesO2Mv()},
             {GasMixesKey, new DiveLogPlotSeriesGasMixes()},
-            {ModeMessageKey, new DiveLogPlotSeriesModeMessage()}
+            {ModeMessageKey, new DiveLogPlotSeriesModeMessage()},
+            {TemperatureKey, new RecordLineBuilder("Temperature", OxyColors.Orange, record => record.WaterTemperature)},
+            {AscentKey, new RecordLineBuilder("Ascent Rate", OxyColors.LightGreen, record => record.AscentRate)}
         };
     }
 
@@ -225,5 +240,71 @@ public class GraphManager : MonoBehaviour
                 AxislineThickness = context.DefaultAxisThickness
             });
         }
+    }
+
+    /// <summary>
+    /// A hidden line of one record value as recorded, on its own hidden right-hand axis, for the
+    /// toggles that have no builder of their own (water temperature, ascent rate).
+    /// </summary>
+    private class RecordLineBuilder : IDiveLogPlotSeriesBuilder, IDiveLogPlotAxesAssembler
+    {
+        private readonly string _title;
+        private readonly OxyColor _colour;
+        private readonly Func<DiveLogRecord, double> _value;
+        private LineSeries _series;
+
+        public RecordLineBuilder(string title, OxyColor colour, Func<DiveLogRecord, double> value)
+        {
+            _title = title;
+            _colour = colour;
+            _value = value;
+        }
+
+        public void Init(DiveLogContextModel context)
+        {
+        }
+
+        public void AssembleSeries(DiveLogContextModel context)
+        {
+            _series = new LineSeries
+            {
+                Title = _title,
+                Color = _colour,
+                XAxisKey = SharedConstants.TimeItem,
+                YAxisKey = _title,
+                StrokeThickness = context.DefaultLineThickness,
+                LineJoin = context.LineJoin,
+                IsVisible = false
+            };
+            context.PlotModel.Series.Add(_series);
+        }
+
+        public void AddSample(DiveLogContextModel context, DiveLogRecord record, float interval)
+        {
+            _series.Points.Add(new DataPoint(interval, _value(record)));
+        }
+
+        public void CompleteAxes(DiveLogContextModel context)
+        {
+        }
+
+        public void AssembleAxis(DiveLogContextModel context, float maxIntervalInSeconds)
+        {
+            context.PlotModel.Axes.Add(new LinearAxis
+            {
+                Position = AxisPosition.Right,
+                Title = _title,
+                Key = _title,
+                IsAxisVisible = false
+            });
+        }
+
+        public bool IsVisible
+        {
+            get { return _series.IsVisible; }
+            set { _series.IsVisible = value; }
+        }
+
+        public bool IsUsed => _series.Points.Count > 0;
     }
 }
