@@ -71,6 +71,7 @@ namespace ProjectTests.DeviceCommunication
             RunUntil(() => view.LanguageDropDown.options.Count > 0);
             Assert.Equal(new[] { "English", "English" }, view.LanguageDropDown.options.Select(o => o.text));
             Assert.Equal("Current FW: 92\nFW ID: 0C-0D", Field<Text>(view, "AdvancedStatusText").text);
+            Assert.Contains("Upload of v93 complete.", Field<Text>(view, "OptionText").text);
 
             var information = communicator.QueryFirmwareDownloadInformationAsync();
             RunUntil(() => information.IsCompleted);

@@ -682,12 +682,13 @@ namespace Assets.Scripts.DeviceCommunication.Application.AOBT
             var finalResult = await AOBTTransport.QueryFirmwareDownloadInformationAsync(this._deviceConnection);
             if (finalResult.Success && finalResult.Response.Status == (byte)DownloadState.FirmwareDownloaded)
             {
-                OnFirmwareProgress?.Invoke(this, new FirmwareProgress()
+                _firmwareUpdateState = new FirmwareProgress()
                 {
                     PercentComplete = 100,
                     Status = FirmwareProgressStatus.READY_TO_INSTALL,
                     Version = firmwareDownloadInformation.DownloadingFirmwareVersion
-                });
+                };
+                OnFirmwareProgress?.Invoke(this, _firmwareUpdateState);
                 LogManager.Trace("We're done!!");
                 return finalResult;
             }
