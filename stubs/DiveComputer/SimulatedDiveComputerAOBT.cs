@@ -42,6 +42,7 @@ namespace DiveComputerSimulator
         /// </summary>
         public const ushort FIRMWARE_BLOCK_SIZE = 1024;
         public const ushort MAX_PACKET_PAYLOAD = 200;
+        public const uint FIRMWARE_PACKAGE_MAX_SIZE = 0x100000;
 
         private int _firmwareVersion = 92;
         private byte _downloadStatus = NOT_PREPARED;
@@ -179,7 +180,7 @@ namespace DiveComputerSimulator
                 return HandlerError(HANDLER_FIRMWARE, message[1], PAYLOAD_TOO_SMALL);
             }
             uint size = (uint)(message[5] << 24 | message[6] << 16 | message[7] << 8 | message[8]);
-            if (size == 0 || size > FIRMWARE_MAX_SIZE)
+            if (size == 0 || size > FIRMWARE_PACKAGE_MAX_SIZE)
             {
                 return DownloadReply(14, PREP_ERROR);
             }
