@@ -42,6 +42,7 @@ namespace ProjectTests.App
             foreach (var line in lines)
             {
                 var frames = _commands.Run(line);
+                Assert.Null(_commands.LastError);
                 for (var i = 0; i < frames; i++) FrameLoop.Tick(0.05f);
             }
         }
@@ -67,7 +68,7 @@ namespace ProjectTests.App
             Assert.EndsWith("m", graph.MaxDepthHeader.text);
             Assert.Equal(600f, ((RectTransform)Panels()[0].transform).sizeDelta.x);
 
-            Run("call DropdownMenuView@_settingsMenuView Open", "call InputSelectionWidget@LengthUnit _button", "answer 1",
+            Run("call DropdownMenuView@SettingsMenu Open", "call InputSelectionWidget@LengthUnit _button", "answer 1",
                 "call InputSelectionWidget@DateFormat _button", "answer 1", "call DynamicPanelView LoadTordefenCloudLayout");
             Assert.Equal(Settings.LengthUnits.Imperial, Settings.LengthUnit);
             Assert.Equal("ft", Settings.FriendlyLengthUnit);

@@ -1,6 +1,10 @@
+using Assets.Scripts.Cloud;
 using Assets.Scripts.DiveLogStatistics.Common;
 using Assets.Scripts.Persistence.LocalCache;
 using Assets.Scripts.Persistence.LocalCache.SyncV2;
+using Assets.Scripts.Profile;
+using Assets.Scripts.Sync;
+using Assets.Scripts.Sync.SyncV4;
 using Assets.Scripts.UI.ViewState;
 using UnityEngine;
 
@@ -8,8 +12,10 @@ namespace Assets.Scripts
 {
     /// <summary>
     /// The app's composition root, on the scene's root object: loads the settings, opens the active
-    /// user's dive store, creates the shared state and hands it to the platform's UIInitialize
-    /// (desktop, or mobile when Application.isMobilePlatform).
+    /// user's dive store, creates the shared state, the profiles (with the guest) and the profile
+    /// controller with its cloud, sign-in and sync collaborators, hands them to the platform's
+    /// UIInitialize (desktop, or mobile when Application.isMobilePlatform) and makes the last user
+    /// active.
     /// </summary>
     public class AppInitializer : MonoBehaviour
     {
@@ -18,6 +24,10 @@ namespace Assets.Scripts
         public ILocalCache LocalCache { get; private set; }
         public SelectionState SelectionState { get; private set; }
         public DiveLogStatisticsController StatisticsController { get; private set; }
+        public UserProfiles UserProfiles { get; private set; }
+        public ProfileController ProfileController { get; private set; }
+
+        private AutoSyncWatchDog _autoSyncWatchDog;
 
         /// <summary>
         /// Settings load before any other component starts.
@@ -34,15 +44,26 @@ namespace Assets.Scripts
             LocalCache = new LocalCacheToSyncableAdaptor(new TordefenCloudDataServiceSyncable(dataService));
             SelectionState = new SelectionState();
             StatisticsController = new DiveLogStatisticsController();
+            UserProfiles = new UserProfiles();
+            UserProfiles.Initialize();
 
-            if (Application.isMobilePlatform)
-            {
-                gameObject.AddComponent<MobileUIInitialize>().Initialize(LocalCache, SelectionState, StatisticsController, this);
-            }
-            else
-            {
-                gameObject.AddComponent<DesktopUIInitialize>().Initialize(LocalCache, SelectionState, StatisticsController, this);
-            }
+            var cloudService = new CloudService();
+            var lambdAuthLogin = new LambdAuthLogin();
+            var syncThreadController = new SyncThreadController(cloudService, LocalCache);
+            var syncController = new SyncController(syncThreadController, LocalCache, cloudService);
+            ProfileController = new ProfileController();
+
+            UIInitialize ui = Application.isMobilePlatform
+                ? (UIInitialize)gameObject.AddComponent<MobileUIInitialize>()
+                : gameObject.AddComponent<DesktopUIInitialize>();
+            var profileView = ui.Initialize(LocalCache, UserProfiles, SelectionState, StatisticsController, ProfileController, this);
+
+            ProfileController.Initialize(cloudService, lambdAuthLogin, LocalCache, profileView, UserProfiles, SelectionState,
+                syncController, syncThreadController);
+            _autoSyncWatchDog = new AutoSyncWatchDog(ProfileController, syncController, syncThreadController, UserProfiles, LocalCache);
+            ProfileController.DetermineActiveUser(
+                profile => LogManager.Trace("Active profile: " + profile.Username),
+                (code, reason) => LogManager.Trace("Active profile failed: " + code + " " + reason, LogManager.LOGLEVEL.ERROR));
         }
     }
 }

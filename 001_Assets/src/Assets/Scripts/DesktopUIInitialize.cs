@@ -1,21 +1,38 @@
 using System.Linq;
+using Assets.Scripts.Autocomplete.Controller.Desktop;
+using Assets.Scripts.DeviceCommunication;
 using Assets.Scripts.DiveLogStatistics.Common;
 using Assets.Scripts.DiveLogStatistics.Desktop;
 using Assets.Scripts.Persistence.LocalCache;
+using Assets.Scripts.Profile;
+using Assets.Scripts.Profile.Desktop;
+using Assets.Scripts.UI.DeviceCommunication;
+using Assets.Scripts.UI.DeviceCommunication.ConnectPanelParent;
+using Assets.Scripts.UI.DeviceCommunication.ScanningPanel;
+using Assets.Scripts.UI.GUI.CommonUI;
 using Assets.Scripts.UI.GUI.CommonUI.SettingsSelection;
+using Assets.Scripts.UI.GUI.Desktop;
 using Assets.Scripts.UI.GUI.Desktop.HeaderMenu;
+using Assets.Scripts.UI.GUI.Desktop.Panels.Computer;
 using Assets.Scripts.UI.GUI.Desktop.Panels.DiveGraph;
+using Assets.Scripts.UI.GUI.Desktop.Panels.Environment;
+using Assets.Scripts.UI.GUI.Desktop.Panels.Gases;
+using Assets.Scripts.UI.GUI.Desktop.Panels.Gear;
+using Assets.Scripts.UI.GUI.Desktop.Panels.Problems;
+using Assets.Scripts.UI.GUI.Desktop.Panels.Summary;
+using Assets.Scripts.UI.GUI.Table;
 using Assets.Scripts.UI.ViewState;
-using DynamicPanels;
 using UnityEngine;
 
 namespace Assets.Scripts
 {
     /// <summary>
-    /// Builds the desktop UI: the dockable panels and their layout, the statistics, and the
-    /// header's Layout and Settings menus.
+    /// Builds the desktop UI: the dive list, the detail panels, the graph and the statistics as
+    /// tabs of the dockable panels (laid out as saved), the header's Layout, Connect and Settings
+    /// menus, the device communication view, the sync toast and the no-dives tips; returns the
+    /// header's profile view.
     /// </summary>
-    public class DesktopUIInitialize : MonoBehaviour
+    public class DesktopUIInitialize : MonoBehaviour, UIInitialize
     {
         /// <summary>
         /// The tabs of the dockable panels, by the ids the layout files name.
@@ -23,27 +40,102 @@ namespace Assets.Scripts
         public const string DiveListTab = "DiveList";
         public const string StatisticsTab = "Statistics";
         public const string DiveGraphTab = "DiveGraph";
+        public const string SummaryTab = "Summary";
+        public const string EnvironmentTab = "Environment";
+        public const string GasesTab = "Gases";
+        public const string GearTab = "Gear";
+        public const string ProblemsTab = "Problems";
+        public const string ComputerTab = "Computer";
 
-        [SerializeField] private DynamicPanelView _dynamicPanelView;
-        [SerializeField] private DesktopDiveLogStatisticsView _statisticsView;
-        [SerializeField] private DiveGraphPanelController _diveGraphPanelController;
-        [SerializeField] private DropdownMenuView _layoutMenuView;
-        [SerializeField] private DropdownMenuView _connectMenuView;
-        [SerializeField] private DropdownMenuView _settingsMenuView;
+        private DynamicPanelView _dynamicPanelView;
+        private DesktopDiveList _diveList;
+        private DesktopDiveLogStatisticsView _statisticsView;
+        private DiveGraphPanelController _diveGraphPanelController;
+        private DiveSummaryPanelController _summaryPanelController;
+        private EnvironmentPanelController _environmentPanelController;
+        private GasesPanelController _gasesPanelController;
+        private GearPanelController _gearPanelController;
+        private ProblemsPanelController _problemsPanelController;
+        private ComputerPanelController _computerPanelController;
+        private DesktopProfileView _profileView;
+        private DropdownMenuView _layoutMenuView;
+        private DropdownMenuView _connectMenuView;
+        private DropdownMenuView _settingsMenuView;
+        private ConnectedPanelView _connectedPanelView;
+        private AOBTConnectedPanelView _aobtConnectedPanelView;
+        private AOBTConnectedDebugPanelView _aobtConnectedDebugPanelView;
+        private ScanningPanelView _scanningPanelView;
+        private ConnectPanelParentView _connectPanelParentView;
+        private ToastStatusController _toastStatusController;
+        private NoDivesTipsUI _noDivesTips;
 
-        public void Initialize(ILocalCache localCache, SelectionState selectionState,
-            DiveLogStatisticsController statsController, MonoBehaviour coroutineRunner)
+        private DeviceCommunicationPlatform _deviceCommunicationPlatform;
+
+        public DeviceCommunicationViewController DeviceCommunicationViewController { get; private set; }
+
+        public IProfileView Initialize(ILocalCache localCache, UserProfiles userProfiles, SelectionState selectionState,
+            DiveLogStatisticsController statsController, ProfileController profileController, MonoBehaviour coroutineRunner)
         {
+            UIObjects.Assigned(ref _diveList);
+            UIObjects.Assigned(ref _statisticsView);
+            UIObjects.Assigned(ref _diveGraphPanelController);
+            UIObjects.Assigned(ref _summaryPanelController);
+            UIObjects.Assigned(ref _environmentPanelController);
+            UIObjects.Assigned(ref _gasesPanelController);
+            UIObjects.Assigned(ref _gearPanelController);
+            UIObjects.Assigned(ref _problemsPanelController);
+            UIObjects.Assigned(ref _computerPanelController);
+            UIObjects.Assigned(ref _profileView);
+            UIObjects.Assigned(ref _connectedPanelView);
+            UIObjects.Assigned(ref _aobtConnectedPanelView);
+            UIObjects.Assigned(ref _aobtConnectedDebugPanelView);
+            UIObjects.Assigned(ref _scanningPanelView);
+            UIObjects.Assigned(ref _connectPanelParentView);
+            UIObjects.Assigned(ref _toastStatusController);
+            UIObjects.Assigned(ref _noDivesTips);
+            UIObjects.Assigned(ref _dynamicPanelView);
+            UIObjects.Assigned(ref _layoutMenuView, "LayoutMenu");
+            UIObjects.Assigned(ref _connectMenuView, "ConnectMenu");
+            UIObjects.Assigned(ref _settingsMenuView, "SettingsMenu");
+            // The dive list's column object carries its column set, as its saved content would.
+            if (_diveList.ColumnComponentGameObject.GetComponent<DesktopDiveList.IColumnComponent>() == null)
+            {
+                _diveList.ColumnComponentGameObject.AddComponent<DiveListColumnComponent>();
+            }
+            _diveList.Initialize(localCache, selectionState);
             statsController.Initialize(_statisticsView, new DesktopStatisticRowsFactory(), localCache, selectionState);
             _diveGraphPanelController.Initialize(localCache, selectionState);
+            var autoCompleteController = new DesktopAutoCompleteController(localCache);
+            _summaryPanelController.Initialize(localCache, selectionState, autoCompleteController);
+            _environmentPanelController.Initialize(localCache, selectionState, autoCompleteController);
+            _gasesPanelController.Initialize(localCache, selectionState);
+            _gearPanelController.Initialize(localCache, selectionState, autoCompleteController);
+            _problemsPanelController.Initialize(localCache, selectionState);
+            _computerPanelController.Initialize(localCache, selectionState);
 
             // The panels start as one; DynamicPanelView then lays them out as saved.
             var panel = _dynamicPanelView.canvas.AddPanel();
-            panel.AddTab(DiveListTab, (RectTransform)new GameObject(DiveListTab).transform);
+            panel.AddTab(DiveListTab, (RectTransform)_diveList.transform);
             panel.AddTab(StatisticsTab, (RectTransform)_statisticsView.transform);
             panel.AddTab(DiveGraphTab, (RectTransform)_diveGraphPanelController.transform);
+            panel.AddTab(SummaryTab, (RectTransform)_summaryPanelController.transform);
+            panel.AddTab(EnvironmentTab, (RectTransform)_environmentPanelController.transform);
+            panel.AddTab(GasesTab, (RectTransform)_gasesPanelController.transform);
+            panel.AddTab(GearTab, (RectTransform)_gearPanelController.transform);
+            panel.AddTab(ProblemsTab, (RectTransform)_problemsPanelController.transform);
+            panel.AddTab(ComputerTab, (RectTransform)_computerPanelController.transform);
+
+            _deviceCommunicationPlatform = new DeviceCommunicationPlatform(localCache);
+            DeviceCommunicationViewController = new DeviceCommunicationViewController();
+            DeviceCommunicationViewController.Initialize(_connectedPanelView, _aobtConnectedPanelView, _aobtConnectedDebugPanelView,
+                _scanningPanelView, _connectPanelParentView, localCache, _deviceCommunicationPlatform.BackgroundReconnectController,
+                _deviceCommunicationPlatform.DeviceConnector, _deviceCommunicationPlatform.DeviceDiscoverer, false);
 
             BuildSettingsMenu(_settingsMenuView.gameObject);
+            // The toast follows the sync status by itself; it takes no sync controller.
+            _toastStatusController.Init(null);
+            _noDivesTips.Initialize(localCache, userProfiles, selectionState, profileController);
+            return _profileView;
         }
 
         /// <summary>
@@ -65,6 +157,14 @@ namespace Assets.Scripts
                 item.transform.SetParent(menu.transform, false);
                 item.SetActive(true);
             }
+        }
+
+        /// <summary>
+        /// Ends the device layer's console with the app.
+        /// </summary>
+        private void OnApplicationQuit()
+        {
+            _deviceCommunicationPlatform?.Shutdown();
         }
     }
 }

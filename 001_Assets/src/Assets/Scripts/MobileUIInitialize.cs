@@ -1,41 +1,110 @@
+using Assets.Scripts.DeviceCommunication;
 using Assets.Scripts.DiveLogStatistics.Common;
 using Assets.Scripts.DiveLogStatistics.Mobile;
 using Assets.Scripts.Persistence.LocalCache;
+using Assets.Scripts.Profile;
+using Assets.Scripts.Profile.Mobile;
+using Assets.Scripts.UI.DeviceCommunication;
+using Assets.Scripts.UI.DeviceCommunication.ConnectPanelParent;
+using Assets.Scripts.UI.DeviceCommunication.ScanningPanel;
 using Assets.Scripts.UI.GUI.Mobile;
 using Assets.Scripts.UI.ViewState;
+using MaterialUI;
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace Assets.Scripts
 {
     /// <summary>
-    /// Builds the mobile UI: the statistics window, More, with Settings and About behind it.
+    /// Builds the mobile UI: the bottom tabs (dive list, statistics, connect, profile, More) with
+    /// Settings and About behind More; returns the header's profile view.
     /// </summary>
-    public class MobileUIInitialize : MonoBehaviour
+    public class MobileUIInitialize : MonoBehaviour, UIInitialize
     {
-        [SerializeField] private MobileDiveLogStatisticsView _statisticsView;
-        [SerializeField] private StatsWindowController _statsWindowController;
-        [SerializeField] private MoreWindowController _moreWindowController;
-        [SerializeField] private SettingsWindow _settingsWindow;
-        [SerializeField] private AboutWindow _aboutWindow;
+        private const int TabCount = 5;
 
-        public void Initialize(ILocalCache localCache, SelectionState selectionState,
-            DiveLogStatisticsController statsController, MonoBehaviour coroutineRunner)
+        private HomeNavigationControllerAOBT _navigation;
+        private DiveListPanelController _diveListPanelController;
+        private MobileDiveLogStatisticsView _statisticsView;
+        private AboutWindow _aboutWindow;
+        private MobileProfileView _profileView;
+        private ConnectedPanelView _connectedPanelView;
+        private AOBTConnectedPanelView _aobtConnectedPanelView;
+        private AOBTConnectedDebugPanelView _aobtConnectedDebugPanelView;
+        private ScanningPanelView _scanningPanelView;
+        private ConnectPanelParentView _connectPanelParentView;
+
+        private DeviceCommunicationPlatform _deviceCommunicationPlatform;
+
+        public DeviceCommunicationViewController DeviceCommunicationViewController { get; private set; }
+
+        public IProfileView Initialize(ILocalCache localCache, UserProfiles userProfiles, SelectionState selectionState,
+            DiveLogStatisticsController statsController, ProfileController profileController, MonoBehaviour coroutineRunner)
         {
+            UIObjects.Assigned(ref _navigation);
+            UIObjects.Assigned(ref _diveListPanelController);
+            UIObjects.Assigned(ref _statisticsView);
+            UIObjects.Assigned(ref _aboutWindow);
+            UIObjects.Assigned(ref _profileView);
+            UIObjects.Assigned(ref _connectedPanelView);
+            UIObjects.Assigned(ref _aobtConnectedPanelView);
+            UIObjects.Assigned(ref _aobtConnectedDebugPanelView);
+            UIObjects.Assigned(ref _scanningPanelView);
+            UIObjects.Assigned(ref _connectPanelParentView);
+            // One profile menu behind both the profile tab and the header.
+            _profileView.mobileProfileMenuController = _navigation.mobileProfileWindow;
+            // The tab bar's five icons and labels, in tab order.
+            if (_navigation.BottomIconButtons.Length == 0)
+            {
+                _navigation.BottomIconButtons = new MaterialButton[TabCount];
+                _navigation.BottomIconTexts = new Text[TabCount];
+                for (var i = 0; i < TabCount; i++)
+                {
+                    var tab = new GameObject("Tab" + i);
+                    tab.transform.SetParent(_navigation.transform, false);
+                    _navigation.BottomIconButtons[i] = tab.AddComponent<MaterialButton>();
+                    _navigation.BottomIconTexts[i] = new GameObject("Label").AddComponent<Text>();
+                    _navigation.BottomIconTexts[i].transform.SetParent(tab.transform, false);
+                }
+            }
             // The statistics card prefab carries its card view, as its saved content would.
             var cardPrefab = _statisticsView.StatsMobileRenderPrefabPackage.StatsCategoryPrefab;
             if (cardPrefab.GetComponent<StatCategoryView>() == null)
             {
                 cardPrefab.AddComponent<StatCategoryView>();
             }
-            statsController.Initialize(_statisticsView, new MobileStatisticRowsFactory(), localCache, selectionState);
-            _statsWindowController.Initialize(statsController);
 
-            _moreWindowController.Initialize(_settingsWindow);
-            _settingsWindow.Initialize(_moreWindowController);
-            _aboutWindow.Initialize(_moreWindowController);
-            DesktopUIInitialize.BuildSettingsMenu(_settingsWindow.gameObject);
-            _settingsWindow.Close();
+            // The dive details screen's header, which the scene gives it.
+            var details = _diveListPanelController.DetailsController;
+            if (!details.HeaderObject)
+            {
+                details.HeaderObject = new GameObject("DiveDetailsHeader");
+                details.HeaderObject.transform.SetParent(details.transform, false);
+            }
+            _diveListPanelController.Initialize(localCache, selectionState);
+            statsController.Initialize(_statisticsView, new MobileStatisticRowsFactory(), localCache, selectionState);
+
+            _deviceCommunicationPlatform = new DeviceCommunicationPlatform(localCache);
+            DeviceCommunicationViewController = new DeviceCommunicationViewController();
+            DeviceCommunicationViewController.Initialize(_connectedPanelView, _aobtConnectedPanelView, _aobtConnectedDebugPanelView,
+                _scanningPanelView, _connectPanelParentView, localCache, _deviceCommunicationPlatform.BackgroundReconnectController,
+                _deviceCommunicationPlatform.DeviceConnector, _deviceCommunicationPlatform.DeviceDiscoverer, false);
+
+            _navigation.Initialize(_diveListPanelController, statsController, DeviceCommunicationViewController);
+            _aboutWindow.Initialize(_navigation.MoreWindowController);
+            DesktopUIInitialize.BuildSettingsMenu(_navigation.SettingsWindow.gameObject);
+            _navigation.OpenDiveListWindow();
+            _navigation.SettingsWindow.Close();
             _aboutWindow.Close();
+            return _profileView;
+        }
+
+        /// <summary>
+        /// Ends the device layer's console with the app.
+        /// </summary>
+        private void OnApplicationQuit()
+        {
+            _deviceCommunicationPlatform?.Shutdown();
         }
     }
 }

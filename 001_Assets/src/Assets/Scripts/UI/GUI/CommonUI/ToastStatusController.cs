@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Assets.Scripts.Profile.Common;
+using Assets.Scripts.Sync;
 using Assets.Scripts.Sync.SyncV4;
 using Assets.Scripts.UI.GUI.CommonWidgets;
 using Assets.Scripts.UI.GUI.Dives;

@@ -1,0 +1,20 @@
+using UnityEngine;
+
+namespace Assets.Scripts
+{
+    /// <summary>
+    /// The UI builders' views, in place of the scene's objects: a new object with the view on it
+    /// (the view's own unassigned fields get the engine's blank placeholders).
+    /// </summary>
+    internal static class UIObjects
+    {
+        public static T Assigned<T>(ref T field, string name = null) where T : Component
+        {
+            if (field == null)
+            {
+                field = new GameObject(name ?? typeof(T).Name).AddComponent<T>();
+            }
+            return field;
+        }
+    }
+}
