@@ -3,7 +3,10 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Assets.Scripts.UI.GUI.CommonUI.SettingsSelection;
+using Assets.Scripts;
+using Assets.Scripts.UI.GUI.Desktop;
 using Assets.Scripts.UI.GUI.Mobile;
+using ProjectTests.DiveLogs;
 using Assets.Scripts.UI.GUI.Desktop.Panels.DiveGraph;
 using Assets.Scripts.UI.ViewState;
 using Assets.Scripts.Persistence.LocalCache.SyncV2;
@@ -47,6 +50,18 @@ namespace ProjectTests.App
             }
         }
 
+        /// <summary>Runs frames until the condition holds (the dive list refreshes on worker tasks).</summary>
+        private static void WaitFor(Func<bool> condition)
+        {
+            var watch = System.Diagnostics.Stopwatch.StartNew();
+            while (!condition() && watch.Elapsed < TimeSpan.FromSeconds(10))
+            {
+                FrameLoop.Tick(0.05f);
+                System.Threading.Thread.Sleep(10);
+            }
+            Assert.True(condition());
+        }
+
         private static T Find<T>(string objectName = null) where T : Component
         {
             return (T)HostCommands.Find(typeof(T).Name + (objectName == null ? "" : "@" + objectName));
@@ -55,6 +70,38 @@ namespace ProjectTests.App
         private static Panel[] Panels()
         {
             return Find<DynamicPanelView>().canvas.Panels.ToArray();
+        }
+
+        [Fact]
+        public void StartsAsGuestWithTheStoreAndTheImportedDiveListedExportsItAndQuitSaves()
+        {
+            var log = Path.Combine(_root, "1A2B3C4D_42_20260101093000.swlogdata");
+            File.WriteAllBytes(log, DiveLogParsingTests.PnfLog(10, 2000, 100, 250, 120));
+            var csv = Path.Combine(_root, "dive.csv");
+            Start(false);
+            var app = Find<AppInitializer>();
+            Assert.True(app.UserProfiles.GetLastActiveUser().IsGuest);
+            Assert.True(File.Exists(Path.Combine(_root, "guest", "TordefenDesktop.db")));
+            var table = Find<DesktopDiveList>().Table;
+            Assert.Equal(0, table.data.Count);
+
+            Environment.SetEnvironmentVariable("TORDEFEN_FILE_BROWSER_PICK", log);
+            Run("call HeaderMenu FileButton", "call DesktopFileMenuController BrowseForSwlogzpFiles", "tick 5");
+            Assert.Contains("Imported 1 dive", ((DialogAlert)DialogManager.showing.Last()).bodyText.text);
+            Run("answer ok");
+            WaitFor(() => table.data.Count == 1);
+            Assert.Equal(app.LocalCache.GetDiveLogList().Single().DiveID.ToString(), table.data[0].uid);
+
+            Environment.SetEnvironmentVariable("TORDEFEN_FILE_BROWSER_PICK", csv);
+            Run("call Table@Table ClickCell 0 1", "call HeaderMenu FileButton", "call HeaderMenu FileButton", "call DesktopFileMenuController ExportAsCSV", "tick 5");
+            Environment.SetEnvironmentVariable("TORDEFEN_FILE_BROWSER_PICK", null);
+            Assert.Contains("42", File.ReadAllLines(csv)[1]);
+            Assert.Contains("exported", ((DialogAlert)DialogManager.showing.Last()).bodyText.text);
+            Run("answer cancel", "quit");
+
+            Assert.True(FrameLoop.HasQuit);
+            Assert.Contains("\"savedEmail\":\"guest\"", File.ReadAllText(Path.Combine(_root, "PlayerPrefs.json")));
+            Assert.True(File.Exists(Path.Combine(_root, "guest", "currentLayout.Layout")));
         }
 
         [Fact]

@@ -4,7 +4,10 @@ using Assets.Scripts.DeviceCommunication;
 using Assets.Scripts.DiveLogStatistics.Common;
 using Assets.Scripts.DiveLogStatistics.Desktop;
 using Assets.Scripts.Persistence.LocalCache;
+using Assets.Scripts.Export;
+using Assets.Scripts.Persistence.DAN;
 using Assets.Scripts.Profile;
+using Assets.Scripts.UI;
 using Assets.Scripts.Profile.Desktop;
 using Assets.Scripts.UI.DeviceCommunication;
 using Assets.Scripts.UI.DeviceCommunication.ConnectPanelParent;
@@ -28,9 +31,9 @@ namespace Assets.Scripts
 {
     /// <summary>
     /// Builds the desktop UI: the dive list, the detail panels, the graph and the statistics as
-    /// tabs of the dockable panels (laid out as saved), the header's Layout, Connect and Settings
-    /// menus, the device communication view, the sync toast and the no-dives tips; returns the
-    /// header's profile view.
+    /// tabs of the dockable panels (laid out as saved), the header menu with its File, Layout,
+    /// Connect, Profile and Settings menus, the device communication view, the sync toast and the
+    /// no-dives tips; returns the header's profile view.
     /// </summary>
     public class DesktopUIInitialize : MonoBehaviour, UIInitialize
     {
@@ -48,6 +51,8 @@ namespace Assets.Scripts
         public const string ComputerTab = "Computer";
 
         private DynamicPanelView _dynamicPanelView;
+        private HeaderMenu _headerMenu;
+        private DesktopFileMenuController _fileMenuController;
         private DesktopDiveList _diveList;
         private DesktopDiveLogStatisticsView _statisticsView;
         private DiveGraphPanelController _diveGraphPanelController;
@@ -94,6 +99,8 @@ namespace Assets.Scripts
             UIObjects.Assigned(ref _toastStatusController);
             UIObjects.Assigned(ref _noDivesTips);
             UIObjects.Assigned(ref _dynamicPanelView);
+            UIObjects.Assigned(ref _headerMenu);
+            UIObjects.Assigned(ref _fileMenuController);
             UIObjects.Assigned(ref _layoutMenuView, "LayoutMenu");
             UIObjects.Assigned(ref _connectMenuView, "ConnectMenu");
             UIObjects.Assigned(ref _settingsMenuView, "SettingsMenu");
@@ -130,6 +137,17 @@ namespace Assets.Scripts
             DeviceCommunicationViewController.Initialize(_connectedPanelView, _aobtConnectedPanelView, _aobtConnectedDebugPanelView,
                 _scanningPanelView, _connectPanelParentView, localCache, _deviceCommunicationPlatform.BackgroundReconnectController,
                 _deviceCommunicationPlatform.DeviceConnector, _deviceCommunicationPlatform.DeviceDiscoverer, false);
+
+            var eventProcessor = gameObject.AddComponent<EventProcessor>();
+            _fileMenuController.Initialize(coroutineRunner, localCache, eventProcessor, new CSVExporter(), new UDDFExporter(),
+                new BriviNorExporter(), new DL7Exporter(), userProfiles);
+            _connectMenuView.OnOpen = DeviceCommunicationViewController.Open;
+            _connectMenuView.OnClose = DeviceCommunicationViewController.Close;
+            // The header's Layout, Connect and Settings buttons open the dropdowns on these objects.
+            _headerMenu.LayoutObject = _layoutMenuView.gameObject;
+            _headerMenu.ConnectObject = _connectMenuView.gameObject;
+            _headerMenu.SettingsObject = _settingsMenuView.gameObject;
+            _headerMenu.Initialize(_fileMenuController, _profileView.DesktopProfileMenuController);
 
             BuildSettingsMenu(_settingsMenuView.gameObject);
             // The toast follows the sync status by itself; it takes no sync controller.
