@@ -6,6 +6,7 @@ using Assets.Scripts.UI.GUI.CommonUI.SettingsSelection;
 using Assets.Scripts;
 using Assets.Scripts.UI.GUI.Desktop;
 using Assets.Scripts.UI.GUI.Mobile;
+using Assets.Scripts.UI.DeviceCommunication.ConnectPanelParent;
 using ProjectTests.DiveLogs;
 using Assets.Scripts.UI.GUI.Desktop.Panels.DiveGraph;
 using Assets.Scripts.UI.ViewState;
@@ -139,15 +140,30 @@ namespace ProjectTests.App
         }
     
         [Fact]
-        public void MobileMoreOpensSettingsAndAboutAndTheirBackButtonsReturnToMore()
+        public void MobileTabsOpenTheirWindowsAndMoreOpensSettingsAndAbout()
         {
             Start(true);
-            var more = Find<MoreWindowController>();
-            var settings = Find<SettingsWindow>();
+            var navigation = Find<HomeNavigationControllerAOBT>();
+            var more = navigation.MoreWindowController;
+            var settings = navigation.SettingsWindow;
             var about = Find<AboutWindow>();
+            var diveList = Find<DiveListPanelController>();
+            Assert.True(diveList.gameObject.activeSelf);
             Assert.False(settings.gameObject.activeSelf);
 
-            Run("call MoreWindowController SettingsButton");
+            Run("call HomeNavigationControllerAOBT StatsButton");
+            Assert.True(navigation.StatsWindowController.gameObject.activeSelf);
+            Assert.False(diveList.gameObject.activeSelf);
+            Run("call HomeNavigationControllerAOBT ConnectButton");
+            Assert.False(navigation.StatsWindowController.gameObject.activeSelf);
+            Assert.True(Find<ConnectPanelParentView>().gameObject.activeSelf);
+            Run("call HomeNavigationControllerAOBT ProfileButton");
+            Assert.True(navigation.mobileProfileWindow.LoginPanel.gameObject.activeSelf);
+            Assert.False(Find<ConnectPanelParentView>().gameObject.activeSelf);
+            Run("call HomeNavigationControllerAOBT MoreButton");
+            Assert.True(more.gameObject.activeSelf);
+
+            Run("call MoreWindowController@MoreWindowController SettingsButton");
             Assert.True(settings.gameObject.activeSelf);
             Run("call SettingsWindow BackButton");
             Assert.False(settings.gameObject.activeSelf);
@@ -160,8 +176,15 @@ namespace ProjectTests.App
             Assert.False(about.gameObject.activeSelf);
             Assert.True(more.gameObject.activeSelf);
 
-            Run("call MoreWindowController SettingsButton", "call InputSelectionWidget@TankUnit _button", "answer 1");
+            Run("call MoreWindowController@MoreWindowController SettingsButton", "call InputSelectionWidget@TankUnit _button", "answer 1");
             Assert.Equal(Settings.TankUnits.Bar, Settings.TankUnit);
+            Run("call HomeNavigationControllerAOBT DiveListButton");
+            Assert.True(diveList.gameObject.activeSelf);
+            Assert.False(more.gameObject.activeSelf);
+            Assert.False(settings.gameObject.activeSelf);
+            Settings.TankUnit = Settings.TankUnits.PSI;
+            Run("quit");
+            Assert.True(FrameLoop.HasQuit);
         }
     }
 }

@@ -36,6 +36,8 @@ namespace Assets.Scripts
         {
             gameObject.AddComponent<SettingsWorkSpaceInitializer>();
             gameObject.AddComponent<RunnerBehaviour>();
+            // Runs on the main thread what the device layer and the file menu hand over from others.
+            gameObject.AddComponent<EventProcessor>();
         }
 
         private void Start()

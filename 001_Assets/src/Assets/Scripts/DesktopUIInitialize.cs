@@ -138,8 +138,7 @@ namespace Assets.Scripts
                 _scanningPanelView, _connectPanelParentView, localCache, _deviceCommunicationPlatform.BackgroundReconnectController,
                 _deviceCommunicationPlatform.DeviceConnector, _deviceCommunicationPlatform.DeviceDiscoverer, false);
 
-            var eventProcessor = gameObject.AddComponent<EventProcessor>();
-            _fileMenuController.Initialize(coroutineRunner, localCache, eventProcessor, new CSVExporter(), new UDDFExporter(),
+            _fileMenuController.Initialize(coroutineRunner, localCache, EventProcessor.instance, new CSVExporter(), new UDDFExporter(),
                 new BriviNorExporter(), new DL7Exporter(), userProfiles);
             _connectMenuView.OnOpen = DeviceCommunicationViewController.Open;
             _connectMenuView.OnClose = DeviceCommunicationViewController.Close;
@@ -178,9 +177,9 @@ namespace Assets.Scripts
         }
 
         /// <summary>
-        /// Ends the device layer's console with the app.
+        /// Ends the device layer's console with the UI (when the app quits).
         /// </summary>
-        private void OnApplicationQuit()
+        private void OnDestroy()
         {
             _deviceCommunicationPlatform?.Shutdown();
         }

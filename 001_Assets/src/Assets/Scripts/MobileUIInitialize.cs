@@ -100,9 +100,9 @@ namespace Assets.Scripts
         }
 
         /// <summary>
-        /// Ends the device layer's console with the app.
+        /// Ends the device layer's console with the UI (when the app quits).
         /// </summary>
-        private void OnApplicationQuit()
+        private void OnDestroy()
         {
             _deviceCommunicationPlatform?.Shutdown();
         }
