@@ -3,7 +3,11 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Assets.Scripts.UI.GUI.CommonUI.SettingsSelection;
+using Assets.Scripts;
+using Assets.Scripts.UI.GUI.Desktop;
 using Assets.Scripts.UI.GUI.Mobile;
+using Assets.Scripts.UI.DeviceCommunication.ConnectPanelParent;
+using ProjectTests.DiveLogs;
 using Assets.Scripts.UI.GUI.Desktop.Panels.DiveGraph;
 using Assets.Scripts.UI.ViewState;
 using Assets.Scripts.Persistence.LocalCache.SyncV2;
@@ -42,8 +46,21 @@ namespace ProjectTests.App
             foreach (var line in lines)
             {
                 var frames = _commands.Run(line);
+                Assert.Null(_commands.LastError);
                 for (var i = 0; i < frames; i++) FrameLoop.Tick(0.05f);
             }
+        }
+
+        /// <summary>Runs frames until the condition holds (the dive list refreshes on worker tasks).</summary>
+        private static void WaitFor(Func<bool> condition)
+        {
+            var watch = System.Diagnostics.Stopwatch.StartNew();
+            while (!condition() && watch.Elapsed < TimeSpan.FromSeconds(10))
+            {
+                FrameLoop.Tick(0.05f);
+                System.Threading.Thread.Sleep(10);
+            }
+            Assert.True(condition());
         }
 
         private static T Find<T>(string objectName = null) where T : Component
@@ -57,6 +74,38 @@ namespace ProjectTests.App
         }
 
         [Fact]
+        public void StartsAsGuestWithTheStoreAndTheImportedDiveListedExportsItAndQuitSaves()
+        {
+            var log = Path.Combine(_root, "1A2B3C4D_42_20260101093000.swlogdata");
+            File.WriteAllBytes(log, DiveLogParsingTests.PnfLog(10, 2000, 100, 250, 120));
+            var csv = Path.Combine(_root, "dive.csv");
+            Start(false);
+            var app = Find<AppInitializer>();
+            Assert.True(app.UserProfiles.GetLastActiveUser().IsGuest);
+            Assert.True(File.Exists(Path.Combine(_root, "guest", "TordefenDesktop.db")));
+            var table = Find<DesktopDiveList>().Table;
+            Assert.Equal(0, table.data.Count);
+
+            Environment.SetEnvironmentVariable("TORDEFEN_FILE_BROWSER_PICK", log);
+            Run("call HeaderMenu FileButton", "call DesktopFileMenuController BrowseForSwlogzpFiles", "tick 5");
+            Assert.Contains("Imported 1 dive", ((DialogAlert)DialogManager.showing.Last()).bodyText.text);
+            Run("answer ok");
+            WaitFor(() => table.data.Count == 1);
+            Assert.Equal(app.LocalCache.GetDiveLogList().Single().DiveID.ToString(), table.data[0].uid);
+
+            Environment.SetEnvironmentVariable("TORDEFEN_FILE_BROWSER_PICK", csv);
+            Run("call Table@Table ClickCell 0 1", "call HeaderMenu FileButton", "call HeaderMenu FileButton", "call DesktopFileMenuController ExportAsCSV", "tick 5");
+            Environment.SetEnvironmentVariable("TORDEFEN_FILE_BROWSER_PICK", null);
+            Assert.Contains("42", File.ReadAllLines(csv)[1]);
+            Assert.Contains("exported", ((DialogAlert)DialogManager.showing.Last()).bodyText.text);
+            Run("answer cancel", "quit");
+
+            Assert.True(FrameLoop.HasQuit);
+            Assert.Contains("\"savedEmail\":\"guest\"", File.ReadAllText(Path.Combine(_root, "PlayerPrefs.json")));
+            Assert.True(File.Exists(Path.Combine(_root, "guest", "currentLayout.Layout")));
+        }
+
+        [Fact]
         public void SettingsWidgetsChangeUnitsAndDateFormatAndTheLayoutIsSavedOnQuitAndRestored()
         {
             var id = TestDives.Add(LocalCacheToSyncableAdaptor.SyncableInstance, 42, new DateTime(2026, 1, 31, 9, 30, 0), 0x1A2B3C4D, 31.5f, 1234);
@@ -67,7 +116,7 @@ namespace ProjectTests.App
             Assert.EndsWith("m", graph.MaxDepthHeader.text);
             Assert.Equal(600f, ((RectTransform)Panels()[0].transform).sizeDelta.x);
 
-            Run("call DropdownMenuView@_settingsMenuView Open", "call InputSelectionWidget@LengthUnit _button", "answer 1",
+            Run("call DropdownMenuView@SettingsMenu Open", "call InputSelectionWidget@LengthUnit _button", "answer 1",
                 "call InputSelectionWidget@DateFormat _button", "answer 1", "call DynamicPanelView LoadTordefenCloudLayout");
             Assert.Equal(Settings.LengthUnits.Imperial, Settings.LengthUnit);
             Assert.Equal("ft", Settings.FriendlyLengthUnit);
@@ -91,15 +140,30 @@ namespace ProjectTests.App
         }
     
         [Fact]
-        public void MobileMoreOpensSettingsAndAboutAndTheirBackButtonsReturnToMore()
+        public void MobileTabsOpenTheirWindowsAndMoreOpensSettingsAndAbout()
         {
             Start(true);
-            var more = Find<MoreWindowController>();
-            var settings = Find<SettingsWindow>();
+            var navigation = Find<HomeNavigationControllerAOBT>();
+            var more = navigation.MoreWindowController;
+            var settings = navigation.SettingsWindow;
             var about = Find<AboutWindow>();
+            var diveList = Find<DiveListPanelController>();
+            Assert.True(diveList.gameObject.activeSelf);
             Assert.False(settings.gameObject.activeSelf);
 
-            Run("call MoreWindowController SettingsButton");
+            Run("call HomeNavigationControllerAOBT StatsButton");
+            Assert.True(navigation.StatsWindowController.gameObject.activeSelf);
+            Assert.False(diveList.gameObject.activeSelf);
+            Run("call HomeNavigationControllerAOBT ConnectButton");
+            Assert.False(navigation.StatsWindowController.gameObject.activeSelf);
+            Assert.True(Find<ConnectPanelParentView>().gameObject.activeSelf);
+            Run("call HomeNavigationControllerAOBT ProfileButton");
+            Assert.True(navigation.mobileProfileWindow.LoginPanel.gameObject.activeSelf);
+            Assert.False(Find<ConnectPanelParentView>().gameObject.activeSelf);
+            Run("call HomeNavigationControllerAOBT MoreButton");
+            Assert.True(more.gameObject.activeSelf);
+
+            Run("call MoreWindowController@MoreWindowController SettingsButton");
             Assert.True(settings.gameObject.activeSelf);
             Run("call SettingsWindow BackButton");
             Assert.False(settings.gameObject.activeSelf);
@@ -112,8 +176,15 @@ namespace ProjectTests.App
             Assert.False(about.gameObject.activeSelf);
             Assert.True(more.gameObject.activeSelf);
 
-            Run("call MoreWindowController SettingsButton", "call InputSelectionWidget@TankUnit _button", "answer 1");
+            Run("call MoreWindowController@MoreWindowController SettingsButton", "call InputSelectionWidget@TankUnit _button", "answer 1");
             Assert.Equal(Settings.TankUnits.Bar, Settings.TankUnit);
+            Run("call HomeNavigationControllerAOBT DiveListButton");
+            Assert.True(diveList.gameObject.activeSelf);
+            Assert.False(more.gameObject.activeSelf);
+            Assert.False(settings.gameObject.activeSelf);
+            Settings.TankUnit = Settings.TankUnits.PSI;
+            Run("quit");
+            Assert.True(FrameLoop.HasQuit);
         }
     }
 }
