@@ -151,6 +151,7 @@ namespace ProjectTests.Cloud
         /// <summary>The app's static events outlive a run; a new run starts without the old handlers.</summary>
         private static void ClearStaticHandlers()
         {
+            typeof(Application).GetField("wantsToQuit", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
             foreach (var type in new[] { typeof(ProfileController), typeof(LambdAuthLogin), typeof(SyncStatusObserver), typeof(UserSyncPersistentState), typeof(Settings), typeof(ProfileDialogues), typeof(ProfileDialogMessages) })
             {
                 foreach (var field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).Where(f => typeof(Delegate).IsAssignableFrom(f.FieldType)))
