@@ -132,10 +132,12 @@ namespace Assets.Scripts.UI.DeviceCommunication.ScanningPanel
 
         /// <summary>
         /// Shows a linked device as connected or when it was last seen. NO_CHANGE keeps the
-        /// transfer the row shows.
+        /// transfer the row shows. Linked devices are reported from the device's own work, off the
+        /// frame loop, so the row changes at the end of the frame.
         /// </summary>
-        public void AOBTDeviceUpdated(LinkedDeviceModel device)
+        public async void AOBTDeviceUpdated(LinkedDeviceModel device)
         {
+            await new WaitForEndOfFrame();
             if (device.ProgressStatus == ProgressStatus.NO_CHANGE && linkedDeviceList.Items.TryGetValue(device.deviceId, out var row))
             {
                 var shown = (LinkedDeviceModel)row.DiscoveredDeviceModel;
@@ -147,10 +149,12 @@ namespace Assets.Scripts.UI.DeviceCommunication.ScanningPanel
         }
 
         /// <summary>
-        /// A transfer's progress on a linked device's row, e.g. "Downloading 25%".
+        /// A transfer's progress on a linked device's row, e.g. "Downloading 25%"; like the linked
+        /// devices, at the end of the frame.
         /// </summary>
-        public void OnTransferProgress(LinkedDeviceModel progress)
+        public async void OnTransferProgress(LinkedDeviceModel progress)
         {
+            await new WaitForEndOfFrame();
             if (!linkedDeviceList.Items.TryGetValue(progress.deviceId, out var row)) return;
             var device = (LinkedDeviceModel)row.DiscoveredDeviceModel;
             device.ProgressStatus = progress.ProgressStatus;
