@@ -51,7 +51,7 @@ namespace ProjectTests.DeviceLayer
         public void Dispose()
         {
             _platform?.Shutdown();
-            Environment.SetEnvironmentVariable(FirmwareHelper.FIRMWARE_URL_VARIABLE, null);
+            Environment.SetEnvironmentVariable(global::Assets.Scripts.Cloud.CloudService.SERVER_ADDRESS_VARIABLE, null);
             Environment.SetEnvironmentVariable(DeviceCommunicationPlatform.MOCK_DIVE_COMPUTERS_SETTING, null);
         }
 
@@ -184,7 +184,7 @@ namespace ProjectTests.DeviceLayer
             var server = new HttpListener();
             server.Prefixes.Add("http://127.0.0.1:" + port + "/");
             server.Start();
-            Environment.SetEnvironmentVariable(FirmwareHelper.FIRMWARE_URL_VARIABLE, "http://127.0.0.1:" + port);
+            Environment.SetEnvironmentVariable(global::Assets.Scripts.Cloud.CloudService.SERVER_ADDRESS_VARIABLE, "http://127.0.0.1:" + port);
             Task.Run(() =>
             {
                 while (server.IsListening)
