@@ -19,9 +19,6 @@ public class PairedDiveComputers
     /// </summary>
     public event EventHandler OnListChanged;
 
-    private string _loadedKey;
-    private List<DiveComputer> _diveComputers = new List<DiveComputer>();
-
     private static string Key
     {
         get { return AccountManager.Instance.GetCurrentDataPath() + PAIRED_DIVE_COMPUTERS_KEY; }
@@ -32,17 +29,10 @@ public class PairedDiveComputers
     /// </summary>
     public IEnumerable<DiveComputer> List()
     {
-        var key = Key;
-        if (_loadedKey != key)
-        {
-            _loadedKey = key;
-            var json = PlayerPrefs.GetString(key, string.Empty);
-            _diveComputers = string.IsNullOrEmpty(json)
-                ? new List<DiveComputer>()
-                : JsonConvert.DeserializeObject<List<DiveComputer>>(json);
-        }
-
-        return _diveComputers.ToList();
+        var json = PlayerPrefs.GetString(Key, string.Empty);
+        return string.IsNullOrEmpty(json)
+            ? new List<DiveComputer>()
+            : JsonConvert.DeserializeObject<List<DiveComputer>>(json);
     }
 
     /// <summary>
@@ -53,8 +43,7 @@ public class PairedDiveComputers
     {
         var list = List().Where(x => x.SerialNumber != diveComputer.SerialNumber).ToList();
         list.Add(diveComputer);
-        _diveComputers = list;
-        PlayerPrefs.SetString(_loadedKey, JsonConvert.SerializeObject(list));
+        PlayerPrefs.SetString(Key, JsonConvert.SerializeObject(list));
         PlayerPrefs.Save();
         OnListChanged?.Invoke(this, EventArgs.Empty);
     }
