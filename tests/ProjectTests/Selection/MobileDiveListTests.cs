@@ -1,5 +1,6 @@
 using System.Linq;
 using Assets.Scripts.Persistence.LocalCache.SyncV2;
+using Assets.Scripts.UI.DiveDetails;
 using Assets.Scripts.UI.GUI.Mobile;
 using Assets.Scripts.UI.ViewState;
 using MaterialUI;
@@ -62,6 +63,16 @@ namespace ProjectTests.Selection
         {
             var panel = new GameObject("DiveListPanel").AddComponent<DiveListPanelController>();
             panel.MobileDiveList = _list;
+            panel.DetailsController = new GameObject("Details").AddComponent<MobileDetailsController>();
+            panel.DetailsController.HeaderObject = new GameObject("Header");
+            var details = panel.DetailsController;
+            foreach (var tankField in new[] { details.Tank1PressureStart_InputFieldData, details.Tank1PressureEnd_InputFieldData, details.Tank1AverageSac_InputFieldData,
+                         details.Tank2PressureStart_InputFieldData, details.Tank2PressureEnd_InputFieldData, details.Tank2AverageSac_InputFieldData })
+            {
+                var units = new GameObject("Units");
+                units.AddComponent<Text>();
+                units.transform.SetParent(tankField.InputField.transform);
+            }
             panel.Initialize(_store, _state);
             return panel;
         }
@@ -82,6 +93,35 @@ namespace ProjectTests.Selection
 
             Rows()[1].Button.onClick.Invoke();
             Assert.Equal(new[] { _ids[2] }, _state.SelectedDives);
+            Assert.True(panel.DetailsController.gameObject.activeSelf);
+            Assert.Equal("Dive #3", panel.DetailsController.DiveInfoTitleHeader.text);
+        }
+
+        [Fact]
+        public void TheDeleteButtonDeletesTheSelectedDivesFromTheStoreAndReturnsToTheList()
+        {
+            var panel = Panel();
+            var navigation = new GameObject("Tabs").AddComponent<HomeNavigationControllerAOBT>();
+            navigation.BottomIconButtons = Enumerable.Range(0, 5).Select(i => new GameObject("Tab" + i).AddComponent<MaterialButton>()).ToArray();
+            navigation.BottomIconTexts = Enumerable.Range(0, 5).Select(i => new GameObject("Label" + i).AddComponent<Text>()).ToArray();
+            navigation.Initialize(panel, new global::Assets.Scripts.DiveLogStatistics.Common.DiveLogStatisticsController(), null);
+            navigation.DeleteDiveButton.Initialize(navigation.OpenDiveListWindow, _store);
+            panel.Close();
+
+            _state.SelectedDives = new System.Collections.Generic.List<long> { _ids[0], _ids[2] };
+            navigation.DeleteDiveButton.DeleteButton.onClick.Invoke();
+            var question = (DialogAlert)DialogManager.showing.Last();
+            Assert.Equal("Delete the 2 selected dives?", question.bodyText.text);
+            question.DismissiveButtonClicked();
+            Assert.Equal(3, _store.GetDiveLogList().Count);
+
+            navigation.DeleteDiveButton.DeleteButton.onClick.Invoke();
+            Assert.Single(DialogManager.showing);
+            ((DialogAlert)DialogManager.showing.Last()).AffirmativeButtonClicked();
+            Assert.Equal(new[] { _ids[1] }, TestDives.Reopen().GetDiveLogList().Select(d => d.DiveID));
+            Assert.Empty(_state.SelectedDives);
+            Assert.True(panel.gameObject.activeSelf);
+            Assert.Equal("#2", Numbers());
         }
 
         [Fact]

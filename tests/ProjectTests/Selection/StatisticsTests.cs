@@ -6,7 +6,9 @@ using Assets.Scripts.DiveLogStatistics.Common;
 using Assets.Scripts.DiveLogStatistics.Desktop;
 using Assets.Scripts.DiveLogStatistics.Mobile;
 using Assets.Scripts.Persistence.LocalCache.SyncV2;
+using Assets.Scripts.UI.GUI.Mobile;
 using Assets.Scripts.UI.ViewState;
+using MaterialUI;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -106,13 +108,16 @@ namespace ProjectTests.Selection
             view.StatsMobileRenderPrefabPackage = prefabs;
             var controller = new DiveLogStatisticsController();
             controller.Initialize(view, new MobileStatisticRowsFactory(), _store, _state);
-            var window = screen.AddComponent<StatsWindowController>();
-            window.Initialize(controller);
-            window.Close();
+            var navigation = new GameObject("Tabs").AddComponent<HomeNavigationControllerAOBT>();
+            navigation.BottomIconButtons = Enumerable.Range(0, 5).Select(i => new GameObject("Tab" + i).AddComponent<MaterialButton>()).ToArray();
+            navigation.BottomIconTexts = Enumerable.Range(0, 5).Select(i => new GameObject("Label" + i).AddComponent<Text>()).ToArray();
+            navigation.StatsWindowController = screen.AddComponent<StatsWindowController>();
+            navigation.Initialize(new GameObject("DiveList").AddComponent<DiveListPanelController>(), controller, null);
+            screen.SetActive(false);
 
             _state.SelectedDives = new List<long> { _ids[1], _ids[2] };
             view.CategoryDropdown.value = view.CategoryDropdown.options.FindIndex(o => o.text == "Location");
-            window.Open();
+            navigation.StatsButton.onClick.Invoke();
             FrameLoop.Tick();
 
             Assert.True(screen.activeSelf);

@@ -24,15 +24,22 @@ namespace Assets.Scripts.UI.GUI.Mobile
 
         private Action _onDivesDeleted;
         private ILocalCache _localCache;
+        private bool _listening;
 
         /// <summary>
-        /// Without a store the app-wide local cache is used.
+        /// Without a store the app-wide local cache (LocalCacheToSyncableAdaptor.Instance) is used.
+        /// Calling it again replaces the callback and the store.
         /// </summary>
         public void Initialize(Action onDivesDeleted, ILocalCache localCache = null)
         {
+            if (!_listening)
+            {
+                DeleteButton.onClick.AddListener(OnDeleteClicked);
+                _listening = true;
+            }
+
             _onDivesDeleted = onDivesDeleted;
             _localCache = localCache;
-            DeleteButton.onClick.AddListener(OnDeleteClicked);
         }
 
         /// <summary>
