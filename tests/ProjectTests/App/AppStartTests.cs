@@ -23,7 +23,7 @@ namespace ProjectTests.App
     /// <summary>The app as the host example starts it (composition root on a root object, frame
     /// loop), driven through its handlers with the host's commands.</summary>
     [Collection("Engine")]
-    public class AppStartTests
+    public class AppStartTests : IDisposable
     {
         private readonly string _root = ConsoleProcess.TempFolder();
         private readonly HostCommands _commands = new HostCommands();
@@ -32,6 +32,14 @@ namespace ProjectTests.App
         {
             Environment.SetEnvironmentVariable("TORDEFEN_PERSISTENT_DATA_PATH", _root);
             FrameLoop.Reset();
+        }
+
+        /// <summary>A process ends with its app; here the next tests go on in the same process, so the
+        /// started app's dive lists stop hearing the process-wide paired computer list.</summary>
+        public void Dispose()
+        {
+            typeof(PairedDiveComputers).GetField("OnListChanged", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                .SetValue(PairedDiveComputers.instance, null);
         }
 
         private static void Start(bool mobile)
