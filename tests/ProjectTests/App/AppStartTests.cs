@@ -100,6 +100,10 @@ namespace ProjectTests.App
             Run("answer ok");
             WaitFor(() => table.data.Count == 1);
             Assert.Equal(app.LocalCache.GetDiveLogList().Single().DiveID.ToString(), table.data[0].uid);
+            Run("type FilterDivesByText FilterInputField nowhere");
+            WaitFor(() => table.data.Count == 0);
+            Run("type FilterDivesByText FilterInputField");
+            WaitFor(() => table.data.Count == 1);
 
             Environment.SetEnvironmentVariable("TORDEFEN_FILE_BROWSER_PICK", csv);
             Run("call Table@Table ClickCell 0 1", "call HeaderMenu FileButton", "call HeaderMenu FileButton", "call DesktopFileMenuController ExportAsCSV", "tick 5");

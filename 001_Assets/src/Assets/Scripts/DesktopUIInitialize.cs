@@ -54,6 +54,7 @@ namespace Assets.Scripts
         private HeaderMenu _headerMenu;
         private DesktopFileMenuController _fileMenuController;
         private DesktopDiveList _diveList;
+        private FilterDivesByText _filter;
         private DesktopDiveLogStatisticsView _statisticsView;
         private DiveGraphPanelController _diveGraphPanelController;
         private DiveSummaryPanelController _summaryPanelController;
@@ -82,6 +83,7 @@ namespace Assets.Scripts
             DiveLogStatisticsController statsController, ProfileController profileController, MonoBehaviour coroutineRunner)
         {
             UIObjects.Assigned(ref _diveList);
+            UIObjects.Assigned(ref _filter);
             UIObjects.Assigned(ref _statisticsView);
             UIObjects.Assigned(ref _diveGraphPanelController);
             UIObjects.Assigned(ref _summaryPanelController);
@@ -110,6 +112,8 @@ namespace Assets.Scripts
                 _diveList.ColumnComponentGameObject.AddComponent<DiveListColumnComponent>();
             }
             _diveList.Initialize(localCache, selectionState);
+            // The filter box above the list filters as its edit ends.
+            _filter.FilterInputField.onEndEdit.AddListener(text => _filter.OnFilterChanged());
             statsController.Initialize(_statisticsView, new DesktopStatisticRowsFactory(), localCache, selectionState);
             _diveGraphPanelController.Initialize(localCache, selectionState);
             var autoCompleteController = new DesktopAutoCompleteController(localCache);
