@@ -7,6 +7,8 @@ using Assets.Scripts.Profile;
 using Assets.Scripts.Sync;
 using Assets.Scripts.Sync.SyncV3;
 using Assets.Scripts.Sync.SyncV4;
+using Assets.Scripts.UI.GUI.CommonUI;
+using Assets.Scripts.UI.GUI.LanguageSource;
 using Assets.Scripts.UI.Helpers;
 using ProjectTests.DiveLogs;
 using Xunit;
@@ -133,12 +135,16 @@ namespace ProjectTests.Cloud
             using (var cloud = new CloudStandIn())
             using (var a = SignedIn(cloud, _deviceA, signUp: true, autoSync: true))
             {
+                var toasts = new UnityEngine.GameObject("toasts").AddComponent<ToastStatusController>();
+                toasts.Init(a.SyncThread);
+                var toast = (ToastStatus)typeof(ToastStatusController).GetField("_toastStatus", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(toasts);
                 var runs = new List<SyncProcessContext>();
                 a.SyncThread.OnSyncFlowSuccess += runs.Add;
                 a.Until(() => runs.Count == 1);
                 var local = Dive(3);
                 a.LocalCache.AddOrUpdate(local);
                 Assert.Equal(1, UserSyncPersistentState.GetSyncChangeCount(Email));
+                Assert.Equal(LanguageSourceCommon.SyncStatusLocalPending, toast.Text);
                 a.Until(() => runs.Count == 2, 40);
                 Assert.Equal(local.DiveID, runs[1].SyncV3Result.RemoteChangeReport.DiveLogsChanged.Single().Id);
                 Assert.Equal(0, UserSyncPersistentState.GetSyncChangeCount(Email));
@@ -156,6 +162,7 @@ namespace ProjectTests.Cloud
                 Assert.Equal(0, CloudService.Send(System.Net.Http.HttpMethod.Post, "/sync/status",
                     new { DeviceId = "other", LastModifiedDateTime = now }, credentials.Token).Result.ErrorCode);
 
+                a.Until(() => toast.Text == LanguageSourceCommon.SyncStatusRemotePending);
                 a.Until(() => runs.Count == 3, 40);
                 Assert.Equal(remote.DiveID, runs[2].SyncV3Result.LocalChangeReport.DiveLogsChanged.Single().Id);
                 Assert.NotNull(a.LocalCache.GetDiveLog(remote.DiveID));

@@ -1,9 +1,8 @@
 using System;
 using Assets.Scripts.Profile;
-using Assets.Scripts.Sync.SyncV4;
 using Sre.AppSyncLite;
 
-namespace Assets.Scripts.Sync
+namespace Assets.Scripts.Sync.SyncV4
 {
     /// <summary>
     /// Sums up the sync state for the status display: raises syncStatusChange when a sync
