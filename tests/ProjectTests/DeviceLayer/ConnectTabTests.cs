@@ -7,6 +7,7 @@ using System.Reflection;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
+using Assets.Scripts.Cloud;
 using Assets.Scripts.DataManagers;
 using Assets.Scripts.DeviceCommunication;
 using Assets.Scripts.DeviceCommunication.Discovery.Mock;
@@ -51,7 +52,7 @@ namespace ProjectTests.DeviceLayer
         public void Dispose()
         {
             _platform?.Shutdown();
-            Environment.SetEnvironmentVariable(global::Assets.Scripts.Cloud.CloudService.SERVER_ADDRESS_VARIABLE, null);
+            Environment.SetEnvironmentVariable(CloudService.SERVER_ADDRESS_VARIABLE, null);
             Environment.SetEnvironmentVariable(DeviceCommunicationPlatform.MOCK_DIVE_COMPUTERS_SETTING, null);
         }
 
@@ -184,7 +185,7 @@ namespace ProjectTests.DeviceLayer
             var server = new HttpListener();
             server.Prefixes.Add("http://127.0.0.1:" + port + "/");
             server.Start();
-            Environment.SetEnvironmentVariable(global::Assets.Scripts.Cloud.CloudService.SERVER_ADDRESS_VARIABLE, "http://127.0.0.1:" + port);
+            Environment.SetEnvironmentVariable(CloudService.SERVER_ADDRESS_VARIABLE, "http://127.0.0.1:" + port);
             Task.Run(() =>
             {
                 while (server.IsListening)
