@@ -1,13 +1,9 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
-using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
-using Assets.Scripts.DataManagers;
 using Assets.Scripts.DeviceCommunication;
 using Assets.Scripts.DeviceCommunication.Discovery.Mock;
 using Assets.Scripts.Persistence.LocalCache.SyncV2;
@@ -15,6 +11,7 @@ using Assets.Scripts.UI.DeviceCommunication;
 using Assets.Scripts.UI.DeviceCommunication.ConnectPanelParent;
 using Assets.Scripts.UI.DeviceCommunication.ScanningPanel;
 using Assets.Scripts.UI.DeviceCommunication.ScanningPanel.DeviceList;
+using ProjectTests.Cloud;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -51,7 +48,6 @@ namespace ProjectTests.DeviceLayer
         public void Dispose()
         {
             _platform?.Shutdown();
-            Environment.SetEnvironmentVariable(FirmwareHelper.FIRMWARE_URL_VARIABLE, null);
             Environment.SetEnvironmentVariable(DeviceCommunicationPlatform.MOCK_DIVE_COMPUTERS_SETTING, null);
         }
 
@@ -165,37 +161,13 @@ namespace ProjectTests.DeviceLayer
             Assert.False(_aobtPanel.gameObject.activeSelf);
 
             // A linked device that is connected opens its AOBT panel without connecting again; the
-            // panel lists the firmware that the (here empty) firmware server offers.
-            using (var firmwareServer = EmptyFirmwareServer())
+            // panel lists the firmware that the cloud's firmware server offers.
+            using (new CloudStandIn())
             {
                 Linked.Items[LE].OnPointerClick(null);
                 RunUntil(() => _aobtPanel.gameObject.activeSelf, "the AOBT panel");
                 Assert.False(_scanning.gameObject.activeSelf);
             }
-        }
-
-        /// <summary>A loopback firmware server whose firmware lists are empty.</summary>
-        private static HttpListener EmptyFirmwareServer()
-        {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            var port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            var server = new HttpListener();
-            server.Prefixes.Add("http://127.0.0.1:" + port + "/");
-            server.Start();
-            Environment.SetEnvironmentVariable(FirmwareHelper.FIRMWARE_URL_VARIABLE, "http://127.0.0.1:" + port);
-            Task.Run(() =>
-            {
-                while (server.IsListening)
-                {
-                    var context = server.GetContext();
-                    var body = Encoding.UTF8.GetBytes("[]");
-                    context.Response.OutputStream.Write(body, 0, body.Length);
-                    context.Response.Close();
-                }
-            });
-            return server;
         }
 
         [Fact]

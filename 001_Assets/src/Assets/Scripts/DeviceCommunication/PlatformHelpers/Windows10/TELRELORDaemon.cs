@@ -29,6 +29,7 @@ namespace Assets.Scripts.DeviceCommunication.PlatformHelpers.Windows10
         public const string CONSOLE_PROGRAM_NAME = "TELRELOR_Console";
 
         private readonly object _lock = new object();
+        private readonly object _writeLock = new object();
         private readonly Dictionary<int, TaskCompletionSource<JToken>> _pendingReplies = new Dictionary<int, TaskCompletionSource<JToken>>();
         private Process _process;
         private int _lastReceiptNumber;
@@ -125,8 +126,11 @@ namespace Assets.Scripts.DeviceCommunication.PlatformHelpers.Windows10
             {
                 if (!process.HasExited)
                 {
-                    process.StandardInput.WriteLine(JsonConvert.SerializeObject(new Command { CommandName = "quit" }));
-                    process.StandardInput.Flush();
+                    lock (_writeLock)
+                    {
+                        process.StandardInput.WriteLine(JsonConvert.SerializeObject(new Command { CommandName = "quit" }));
+                        process.StandardInput.Flush();
+                    }
                     if (!process.WaitForExit(1000)) process.Kill();
                 }
             }
@@ -153,10 +157,14 @@ namespace Assets.Scripts.DeviceCommunication.PlatformHelpers.Windows10
             try
             {
                 Start();
-                lock (_lock)
+                Process process;
+                lock (_lock) process = _process;
+                // Writes have their own lock, so a write held up by a full pipe never keeps the
+                // reader from handing out replies.
+                lock (_writeLock)
                 {
-                    _process.StandardInput.WriteLine(JsonConvert.SerializeObject(command));
-                    _process.StandardInput.Flush();
+                    process.StandardInput.WriteLine(JsonConvert.SerializeObject(command));
+                    process.StandardInput.Flush();
                 }
             }
             catch (Exception e)
