@@ -11,6 +11,7 @@ using Assets.Scripts.UI.DeviceCommunication;
 using Assets.Scripts.UI.DeviceCommunication.ConnectPanelParent;
 using Assets.Scripts.UI.DeviceCommunication.ScanningPanel;
 using Assets.Scripts.UI.DeviceCommunication.ScanningPanel.DeviceList;
+using Assets.Scripts.UI.DeviceCommunication.ScanningPanel.LinkedDevicesList;
 using ProjectTests.Cloud;
 using UnityEngine;
 using UnityEngine.UI;
@@ -159,6 +160,10 @@ namespace ProjectTests.DeviceLayer
             RunUntil(() => Shown(Linked, LE) == "Connected", "the linked AOBT device");
             Assert.True(_platform.BackgroundReconnectController.connectedLinkedDevices.ContainsKey(LE));
             Assert.False(_aobtPanel.gameObject.activeSelf);
+            // The row's info and the automatic sync's dives come over the one link at once.
+            var row = (LinkedDeviceModel)Linked.Items[LE].DiscoveredDeviceModel;
+            Assert.Equal(("Perdix", "0C-0D"), (row.diveComputerText, row.FirmwareInfo));
+            RunUntil(() => ((LocalCacheToSyncableAdaptor)LocalCacheToSyncableAdaptor.SyncableInstance).GetDiveLogList().Count == 3, "the synced dives");
 
             // A linked device that is connected opens its AOBT panel without connecting again; the
             // panel lists the firmware that the cloud's firmware server offers.

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
 using Assets.Scripts.DeviceCommunication.Application;
 using Assets.Scripts.DeviceCommunication.Application.DiveCAN.Transport;
@@ -60,6 +61,12 @@ namespace Assets.Scripts.DeviceCommunication.Helpers.Communicators
         private readonly IDiveComputerDataLink _dataLink;
         private string _firmwareIdCode;
         private int _manifestPage;
+
+        /// <summary>
+        /// The transport reads whichever frame comes next, so a request waits for the one before it
+        /// to have its reply (the automatic sync and the scanning panel ask at the same time).
+        /// </summary>
+        private readonly SemaphoreSlim _oneRequestAtATime = new SemaphoreSlim(1);
 
         public event EventHandler<DisconnectResult> OnDisconnected;
         public event EventHandler<TransferProgressEventArgs> OnProgress;
@@ -190,7 +197,7 @@ namespace Assets.Scripts.DeviceCommunication.Helpers.Communicators
             {
                 return new DiveComputerResponse<bool>().PropagateErrorFrom(area);
             }
-            var download = await DiveCANTransport.DownloadAsync(DIVE_COMPUTER_ADDRESS, DiveCANTransport.DATA_FORMAT_DEFAULT, area.Data.Item1, firmwareBytes, _dataLink, RaiseProgress);
+            var download = await OneAtATime(() => DiveCANTransport.DownloadAsync(DIVE_COMPUTER_ADDRESS, DiveCANTransport.DATA_FORMAT_DEFAULT, area.Data.Item1, firmwareBytes, _dataLink, RaiseProgress));
             return Convert(download, done => done);
         }
 
@@ -255,7 +262,20 @@ namespace Assets.Scripts.DeviceCommunication.Helpers.Communicators
 
         private Task<DiveCANResponse<ReadDataByIdentifierResponse>> ReadAsync(int identifier)
         {
-            return DiveCANTransport.SendRDBIAsync(DIVE_COMPUTER_ADDRESS, identifier, _dataLink);
+            return OneAtATime(() => DiveCANTransport.SendRDBIAsync(DIVE_COMPUTER_ADDRESS, identifier, _dataLink));
+        }
+
+        private async Task<T> OneAtATime<T>(Func<Task<T>> request)
+        {
+            await _oneRequestAtATime.WaitAsync();
+            try
+            {
+                return await request();
+            }
+            finally
+            {
+                _oneRequestAtATime.Release();
+            }
         }
 
         /// <summary>
@@ -280,7 +300,7 @@ namespace Assets.Scripts.DeviceCommunication.Helpers.Communicators
         /// </summary>
         private async Task<DiveComputerResponse<byte[]>> UploadAsync(uint address, uint size, int dataFormat)
         {
-            var upload = await DiveCANTransport.UploadAsync(DIVE_COMPUTER_ADDRESS, dataFormat, address, size, _dataLink, RaiseProgress);
+            var upload = await OneAtATime(() => DiveCANTransport.UploadAsync(DIVE_COMPUTER_ADDRESS, dataFormat, address, size, _dataLink, RaiseProgress));
             return Convert(upload, bytes => dataFormat == DiveCANTransport.DATA_FORMAT_DEFAULT ? bytes.Take((int)size).ToArray() : bytes);
         }
 
