@@ -50,6 +50,7 @@ namespace ProjectTests.DeviceLayer
         {
             _platform?.Shutdown();
             Environment.SetEnvironmentVariable(DeviceCommunicationPlatform.MOCK_DIVE_COMPUTERS_SETTING, null);
+            Environment.SetEnvironmentVariable("TORDEFEN_BLUETOOTH_DEVICES", null);
         }
 
         /// <summary>The connect tab opened as the app opens it: scanning starts.</summary>
@@ -157,7 +158,8 @@ namespace ProjectTests.DeviceLayer
 
             _scanning.Open();
             Discovered.Items[LE].OnPointerClick(null);
-            RunUntil(() => Shown(Linked, LE) == "Connected", "the linked AOBT device");
+            // The row may show the automatic sync's download progress by the time it is listed.
+            RunUntil(() => Linked.Items.TryGetValue(LE, out var listed) && ((LinkedDeviceModel)listed.DiscoveredDeviceModel).Connected, "the linked AOBT device");
             Assert.True(_platform.BackgroundReconnectController.connectedLinkedDevices.ContainsKey(LE));
             Assert.False(_aobtPanel.gameObject.activeSelf);
             // The row's info and the automatic sync's dives come over the one link at once.
