@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Threading;
 
 namespace ProjectTests
@@ -32,6 +33,8 @@ namespace ProjectTests
                 UseShellExecute = false
             };
             foreach (var arg in args) info.ArgumentList.Add(arg);
+            // The settings other tests set for the app meanwhile are not this program's.
+            foreach (var key in info.Environment.Keys.Where(key => key.StartsWith("TORDEFEN_")).ToList()) info.Environment.Remove(key);
             foreach (var variable in environment) info.Environment[variable.Key] = variable.Value;
             _process = new Process { StartInfo = info };
             _process.OutputDataReceived += (s, e) => { if (e.Data != null) lock (_lines) { _lines.Add(e.Data); Monitor.PulseAll(_lines); } };

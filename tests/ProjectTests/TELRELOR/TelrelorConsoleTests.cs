@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Xunit;
@@ -27,12 +28,15 @@ namespace ProjectTests.TELRELOR
                 CLASSIC + ",Test Classic,classic,526084,0000,false",
                 "0A0B0C0D0E0F,Test Headset,classic,2360324,0000,true",
             });
-            Environment.SetEnvironmentVariable("TORDEFEN_BLUETOOTH_DEVICES", devices);
+            _environment = new Dictionary<string, string> { { "TORDEFEN_BLUETOOTH_DEVICES", devices } };
         }
 
-        private static ConsoleProcess Start(params string[] args)
+        /// <summary>Only this class's consoles see its devices file (other tests' programs run meanwhile).</summary>
+        private readonly Dictionary<string, string> _environment;
+
+        private ConsoleProcess Start(params string[] args)
         {
-            return new ConsoleProcess("004_TELRELORConsole", "TELRELOR_Console", ConsoleProcess.TempFolder(), args);
+            return new ConsoleProcess("004_TELRELORConsole", "TELRELOR_Console", ConsoleProcess.TempFolder(), _environment, args);
         }
 
         [Fact]
