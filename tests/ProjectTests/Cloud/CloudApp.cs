@@ -149,7 +149,7 @@ namespace ProjectTests.Cloud
         }
 
         /// <summary>The app's static events outlive a run; a new run starts without the old handlers.</summary>
-        private static void ClearStaticHandlers()
+        internal static void ClearStaticHandlers()
         {
             typeof(Application).GetField("wantsToQuit", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
             foreach (var type in new[] { typeof(ProfileController), typeof(LambdAuthLogin), typeof(SyncStatusObserver), typeof(UserSyncPersistentState), typeof(Settings), typeof(ProfileDialogues), typeof(ProfileDialogMessages) })

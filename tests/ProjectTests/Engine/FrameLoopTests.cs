@@ -1,14 +1,28 @@
 using System;
+using System.Reflection;
 using Assets.Scripts.UI.GUI.Mobile;
 using UnityEngine;
 using Xunit;
+using Xunit.Sdk;
 
 namespace ProjectTests.Engine
 {
     /// <summary>The engine stand-in keeps one static world, so its tests run one at a time.</summary>
     [CollectionDefinition("Engine", DisableParallelization = true)]
+    [AppStaticEventsCleared]
     public class EngineCollection
     {
+    }
+
+    /// <summary>After each test the app's static events (and the process-wide paired computer
+    /// list's) drop the handlers of its now destroyed objects, as a new run starts without them.</summary>
+    public sealed class AppStaticEventsClearedAttribute : BeforeAfterTestAttribute
+    {
+        public override void After(MethodInfo methodUnderTest)
+        {
+            ProjectTests.Cloud.CloudApp.ClearStaticHandlers();
+            typeof(PairedDiveComputers).GetField("OnListChanged", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(PairedDiveComputers.instance, null);
+        }
     }
 
     /// <summary>The app's scripts hosted by the engine stand-in's frame loop, each test a fresh run.</summary>
