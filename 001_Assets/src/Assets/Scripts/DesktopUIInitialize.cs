@@ -82,30 +82,30 @@ namespace Assets.Scripts
         public IProfileView Initialize(ILocalCache localCache, UserProfiles userProfiles, SelectionState selectionState,
             DiveLogStatisticsController statsController, ProfileController profileController, MonoBehaviour coroutineRunner)
         {
-            UIObjects.Assigned(ref _diveList);
-            UIObjects.Assigned(ref _filter);
-            UIObjects.Assigned(ref _statisticsView);
-            UIObjects.Assigned(ref _diveGraphPanelController);
-            UIObjects.Assigned(ref _summaryPanelController);
-            UIObjects.Assigned(ref _environmentPanelController);
-            UIObjects.Assigned(ref _gasesPanelController);
-            UIObjects.Assigned(ref _gearPanelController);
-            UIObjects.Assigned(ref _problemsPanelController);
-            UIObjects.Assigned(ref _computerPanelController);
-            UIObjects.Assigned(ref _profileView);
-            UIObjects.Assigned(ref _connectedPanelView);
-            UIObjects.Assigned(ref _aobtConnectedPanelView);
-            UIObjects.Assigned(ref _aobtConnectedDebugPanelView);
-            UIObjects.Assigned(ref _scanningPanelView);
-            UIObjects.Assigned(ref _connectPanelParentView);
-            UIObjects.Assigned(ref _toastStatusController);
-            UIObjects.Assigned(ref _noDivesTips);
-            UIObjects.Assigned(ref _dynamicPanelView);
-            UIObjects.Assigned(ref _headerMenu);
-            UIObjects.Assigned(ref _fileMenuController);
-            UIObjects.Assigned(ref _layoutMenuView, "LayoutMenu");
-            UIObjects.Assigned(ref _connectMenuView, "ConnectMenu");
-            UIObjects.Assigned(ref _settingsMenuView, "SettingsMenu");
+            UIObjects.Create(ref _diveList);
+            UIObjects.Create(ref _filter);
+            UIObjects.Create(ref _statisticsView);
+            UIObjects.Create(ref _diveGraphPanelController);
+            UIObjects.Create(ref _summaryPanelController);
+            UIObjects.Create(ref _environmentPanelController);
+            UIObjects.Create(ref _gasesPanelController);
+            UIObjects.Create(ref _gearPanelController);
+            UIObjects.Create(ref _problemsPanelController);
+            UIObjects.Create(ref _computerPanelController);
+            UIObjects.Create(ref _profileView);
+            UIObjects.Create(ref _connectedPanelView);
+            UIObjects.Create(ref _aobtConnectedPanelView);
+            UIObjects.Create(ref _aobtConnectedDebugPanelView);
+            UIObjects.Create(ref _scanningPanelView);
+            UIObjects.Create(ref _connectPanelParentView);
+            UIObjects.Create(ref _toastStatusController);
+            UIObjects.Create(ref _noDivesTips);
+            UIObjects.Create(ref _dynamicPanelView);
+            UIObjects.Create(ref _headerMenu);
+            UIObjects.Create(ref _fileMenuController);
+            UIObjects.Create(ref _layoutMenuView, "LayoutMenu");
+            UIObjects.Create(ref _connectMenuView, "ConnectMenu");
+            UIObjects.Create(ref _settingsMenuView, "SettingsMenu");
             // The dive list's column object carries its column set, as its saved content would.
             if (_diveList.ColumnComponentGameObject.GetComponent<DesktopDiveList.IColumnComponent>() == null)
             {

@@ -41,16 +41,16 @@ namespace Assets.Scripts
         public IProfileView Initialize(ILocalCache localCache, UserProfiles userProfiles, SelectionState selectionState,
             DiveLogStatisticsController statsController, ProfileController profileController, MonoBehaviour coroutineRunner)
         {
-            UIObjects.Assigned(ref _navigation);
-            UIObjects.Assigned(ref _diveListPanelController);
-            UIObjects.Assigned(ref _statisticsView);
-            UIObjects.Assigned(ref _aboutWindow);
-            UIObjects.Assigned(ref _profileView);
-            UIObjects.Assigned(ref _connectedPanelView);
-            UIObjects.Assigned(ref _aobtConnectedPanelView);
-            UIObjects.Assigned(ref _aobtConnectedDebugPanelView);
-            UIObjects.Assigned(ref _scanningPanelView);
-            UIObjects.Assigned(ref _connectPanelParentView);
+            UIObjects.Create(ref _navigation);
+            UIObjects.Create(ref _diveListPanelController);
+            UIObjects.Create(ref _statisticsView);
+            UIObjects.Create(ref _aboutWindow);
+            UIObjects.Create(ref _profileView);
+            UIObjects.Create(ref _connectedPanelView);
+            UIObjects.Create(ref _aobtConnectedPanelView);
+            UIObjects.Create(ref _aobtConnectedDebugPanelView);
+            UIObjects.Create(ref _scanningPanelView);
+            UIObjects.Create(ref _connectPanelParentView);
             // One profile menu behind both the profile tab and the header.
             _profileView.mobileProfileMenuController = _navigation.mobileProfileWindow;
             // The tab bar's five icons and labels, in tab order.

@@ -8,7 +8,7 @@ namespace Assets.Scripts
     /// </summary>
     internal static class UIObjects
     {
-        public static T Assigned<T>(ref T field, string name = null) where T : Component
+        public static T Create<T>(ref T field, string name = null) where T : Component
         {
             if (field == null)
             {
