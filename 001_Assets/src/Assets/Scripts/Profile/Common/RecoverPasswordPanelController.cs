@@ -1,6 +1,5 @@
 using System;
 using MaterialUI;
-using UnityEngine;
 using UnityEngine.UI;
 
 namespace Assets.Scripts.Profile.Common
@@ -9,14 +8,11 @@ namespace Assets.Scripts.Profile.Common
     /// Forgotten password form: asks the cloud to mail a password reset to the email, then hands
     /// back to the login panel with that email.
     /// </summary>
-    public class RecoverPasswordPanelController : MonoBehaviour
+    public class RecoverPasswordPanelController : ProfileFormPanelController
     {
         public InputField EmailInputField;
-        public Text FeedbackTextForUser;
-        public CircularProgressIndicator ProgressIndicator;
         public Button SendButton;
         public Button BackButton;
-        public FormSubmissionController FormSubmissionController;
 
         private const string MUST_BE_VALID_EMAIL_STRING = "Please ensure you have written a valid email address";
         private const string NO_CONNECTION_STRING = "Unable to contact server. \nPlease check your internet connection and try again";
@@ -51,34 +47,21 @@ namespace Assets.Scripts.Profile.Common
                 SetLoadingState(false);
                 DialogManager.ShowAlert(RECOVER_SENT_BODY_STRING, () => { }, "OK", RECOVER_SENT_TITLE_STRING, MaterialIconHelper.GetIcon(MaterialIconEnum.EMAIL));
                 _onDone(ProfileModelFactory.CreateProfile(email.ToLower()));
-            }, (errorCode, reason) =>
-            {
-                SetLoadingState(false);
-                Debug.LogError(reason);
-                FeedbackTextForUser.text = $"\n[Error: {errorCode}] " +
-                    (errorCode == ForgotPasswordResponse.SERVER_CANNOT_BE_CONTACTED_ERROR_CODE ? NO_CONNECTION_STRING : RECOVER_ERROR_DEFAULT_STRING);
-            });
+            }, (errorCode, reason) => ShowError(errorCode, reason,
+                errorCode == ForgotPasswordResponse.SERVER_CANNOT_BE_CONTACTED_ERROR_CODE ? NO_CONNECTION_STRING : RECOVER_ERROR_DEFAULT_STRING));
         }
 
         public void Open(string email)
         {
             EmailInputField.text = email;
-            FeedbackTextForUser.text = string.Empty;
-            gameObject.SetActive(true);
-            FormSubmissionController?.Open();
+            Show(string.Empty);
         }
 
-        public void Close()
+        protected override void SetInputsInteractable(bool isInteractable)
         {
-            gameObject.SetActive(false);
-        }
-
-        private void SetLoadingState(bool loadingState)
-        {
-            ProgressIndicator.gameObject.SetActive(loadingState);
-            EmailInputField.interactable = !loadingState;
-            SendButton.interactable = !loadingState;
-            BackButton.interactable = !loadingState;
+            EmailInputField.interactable = isInteractable;
+            SendButton.interactable = isInteractable;
+            BackButton.interactable = isInteractable;
         }
     }
 }

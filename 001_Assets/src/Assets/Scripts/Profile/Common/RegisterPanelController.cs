@@ -1,6 +1,5 @@
 using System;
 using MaterialUI;
-using UnityEngine;
 using UnityEngine.UI;
 
 namespace Assets.Scripts.Profile.Common
@@ -10,16 +9,13 @@ namespace Assets.Scripts.Profile.Common
     /// tells the user to verify their email before handing back to the login panel with the new
     /// account's email.
     /// </summary>
-    public class RegisterPanelController : MonoBehaviour
+    public class RegisterPanelController : ProfileFormPanelController
     {
         public InputField EmailInputField;
         public InputField PasswordInputField;
         public InputField ConfirmPasswordInputField;
-        public Text FeedbackTextForUser;
-        public CircularProgressIndicator ProgressIndicator;
         public Button RegisterButton;
         public Button BackButton;
-        public FormSubmissionController FormSubmissionController;
 
         private const string MUST_BE_VALID_EMAIL_STRING = "Please ensure you have written a valid email address";
         private const string PASSWORD_CANNOT_BE_EMPTY_STRING = "Please ensure you have written a password";
@@ -71,25 +67,23 @@ namespace Assets.Scripts.Profile.Common
                 _onRegistered(ProfileModelFactory.CreateProfile(email));
             }, (errorCode, reason) =>
             {
-                SetLoadingState(false);
-                Debug.LogError(reason);
-                var message = $"\n[Error: {errorCode}] ";
+                string message;
                 switch (errorCode)
                 {
                     case RegistrationResponse.USER_ALREADY_CREATED_ERROR_CODE:
-                        message += USER_ALREADY_EXISTS_STRING;
+                        message = USER_ALREADY_EXISTS_STRING;
                         break;
                     case RegistrationResponse.VERIFICATION_EMAIL_COULD_NOT_BE_SENT_ERROR_CODE:
-                        message += VERIFICATION_NOT_SENT_STRING;
+                        message = VERIFICATION_NOT_SENT_STRING;
                         break;
                     case RegistrationResponse.SERVER_CANNOT_BE_CONTACTED_ERROR_CODE:
-                        message += NO_CONNECTION_STRING;
+                        message = NO_CONNECTION_STRING;
                         break;
                     default:
-                        message += REGISTER_ERROR_DEFAULT_STRING;
+                        message = REGISTER_ERROR_DEFAULT_STRING;
                         break;
                 }
-                FeedbackTextForUser.text = message;
+                ShowError(errorCode, reason, message);
             });
         }
 
@@ -98,24 +92,16 @@ namespace Assets.Scripts.Profile.Common
             EmailInputField.text = email;
             PasswordInputField.text = string.Empty;
             ConfirmPasswordInputField.text = string.Empty;
-            FeedbackTextForUser.text = string.Empty;
-            gameObject.SetActive(true);
-            FormSubmissionController?.Open();
+            Show(string.Empty);
         }
 
-        public void Close()
+        protected override void SetInputsInteractable(bool isInteractable)
         {
-            gameObject.SetActive(false);
-        }
-
-        private void SetLoadingState(bool loadingState)
-        {
-            ProgressIndicator.gameObject.SetActive(loadingState);
-            EmailInputField.interactable = !loadingState;
-            PasswordInputField.interactable = !loadingState;
-            ConfirmPasswordInputField.interactable = !loadingState;
-            RegisterButton.interactable = !loadingState;
-            BackButton.interactable = !loadingState;
+            EmailInputField.interactable = isInteractable;
+            PasswordInputField.interactable = isInteractable;
+            ConfirmPasswordInputField.interactable = isInteractable;
+            RegisterButton.interactable = isInteractable;
+            BackButton.interactable = isInteractable;
         }
     }
 }

@@ -1,6 +1,4 @@
 using System;
-using MaterialUI;
-using UnityEngine;
 using UnityEngine.UI;
 
 namespace Assets.Scripts.Profile.Common
@@ -9,15 +7,12 @@ namespace Assets.Scripts.Profile.Common
     /// Shown when the cloud no longer accepts a signed-in user's session: the user signs in again
     /// with their password, or logs out.
     /// </summary>
-    public class SessionExpiredPanelController : MonoBehaviour
+    public class SessionExpiredPanelController : ProfileFormPanelController
     {
         public Text UsernameText;
         public InputField PasswordInputField;
-        public Text FeedbackTextForUser;
-        public CircularProgressIndicator ProgressIndicator;
         public Button SignInButton;
         public Button LogOutButton;
-        public FormSubmissionController FormSubmissionController;
 
         public const string SESSION_EXPIRED_STRING = "Your session has expired. Please sign in again.";
         private const string PASSWORD_CANNOT_BE_EMPTY_STRING = "Please ensure you have written a password";
@@ -45,35 +40,22 @@ namespace Assets.Scripts.Profile.Common
             }
 
             SetLoadingState(true);
-            _onLoginAction(password, true, profileModel => SetLoadingState(false), (errorCode, reason) =>
-            {
-                SetLoadingState(false);
-                Debug.LogError(reason);
-                FeedbackTextForUser.text = $"\n[Error: {errorCode}] " +
-                    (errorCode == LOGIN_INCORRECT_PASSWORD_ERROR_CODE ? INCORRECT_PASSWORD_ERROR_STRING : LOGIN_ERROR_DEFAULT_ERROR_STRING);
-            });
+            _onLoginAction(password, true, profileModel => SetLoadingState(false), (errorCode, reason) => ShowError(errorCode, reason,
+                errorCode == LOGIN_INCORRECT_PASSWORD_ERROR_CODE ? INCORRECT_PASSWORD_ERROR_STRING : LOGIN_ERROR_DEFAULT_ERROR_STRING));
         }
 
         public void Open(ProfileModel profileModel)
         {
             UsernameText.text = profileModel.Username;
             PasswordInputField.text = string.Empty;
-            FeedbackTextForUser.text = SESSION_EXPIRED_STRING;
-            gameObject.SetActive(true);
-            FormSubmissionController?.Open();
+            Show(SESSION_EXPIRED_STRING);
         }
 
-        public void Close()
+        protected override void SetInputsInteractable(bool isInteractable)
         {
-            gameObject.SetActive(false);
-        }
-
-        private void SetLoadingState(bool loadingState)
-        {
-            ProgressIndicator.gameObject.SetActive(loadingState);
-            PasswordInputField.interactable = !loadingState;
-            SignInButton.interactable = !loadingState;
-            LogOutButton.interactable = !loadingState;
+            PasswordInputField.interactable = isInteractable;
+            SignInButton.interactable = isInteractable;
+            LogOutButton.interactable = isInteractable;
         }
     }
 }
