@@ -20,6 +20,19 @@ namespace Assets.Scripts.Autocomplete.View.Common
 
         public List<string> Suggestions { get; } = new List<string>();
 
+        /// <summary>
+        /// A hidden list on a new child of the parent.
+        /// </summary>
+        public static SuggestionsListView Create(Transform parent, Action<string> onSelectCallback)
+        {
+            var suggestionsObject = new GameObject("Suggestions");
+            suggestionsObject.transform.SetParent(parent, false);
+            var suggestionsView = suggestionsObject.AddComponent<SuggestionsListView>();
+            suggestionsView.Initialize(onSelectCallback);
+            suggestionsView.Hide();
+            return suggestionsView;
+        }
+
         public void Initialize(Action<string> onSelectCallback)
         {
             _onSelectCallback = onSelectCallback;
@@ -33,6 +46,21 @@ namespace Assets.Scripts.Autocomplete.View.Common
         public void Hide()
         {
             gameObject.SetActive(false);
+        }
+
+        /// <summary>
+        /// Lists the suggestions, or hides the list when there are none.
+        /// </summary>
+        public void ShowSuggestions(List<string> suggestions)
+        {
+            if (suggestions.Count == 0)
+            {
+                Hide();
+                return;
+            }
+
+            UpdateSuggestionList(suggestions);
+            Show();
         }
 
         /// <summary>

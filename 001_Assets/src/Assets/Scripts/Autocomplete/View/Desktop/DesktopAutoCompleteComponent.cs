@@ -28,11 +28,7 @@ namespace Assets.Scripts.Autocomplete.View.Desktop
             _inputField = inputField;
             _model = model;
 
-            var suggestionsObject = new GameObject("Suggestions");
-            suggestionsObject.transform.SetParent(inputField.transform, false);
-            SuggestionsView = suggestionsObject.AddComponent<SuggestionsListView>();
-            SuggestionsView.Initialize(OnSuggestionSelected);
-            SuggestionsView.Hide();
+            SuggestionsView = SuggestionsListView.Create(inputField.transform, OnSuggestionSelected);
 
             _inputField.onValueChanged.AddListener(OnTextChanged);
             _inputField.onEndEdit.AddListener(OnEndEdit);
@@ -49,15 +45,7 @@ namespace Assets.Scripts.Autocomplete.View.Desktop
                 return;
             }
 
-            var suggestions = _model.GetSuggestions(text);
-            if (suggestions.Count == 0)
-            {
-                SuggestionsView.Hide();
-                return;
-            }
-
-            SuggestionsView.UpdateSuggestionList(suggestions);
-            SuggestionsView.Show();
+            SuggestionsView.ShowSuggestions(_model.GetSuggestions(text));
         }
 
         private void OnEndEdit(string text)

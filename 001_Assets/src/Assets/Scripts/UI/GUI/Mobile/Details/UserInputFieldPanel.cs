@@ -41,10 +41,7 @@ namespace Assets.Scripts.UI.GUI.Mobile.Details
                 _isWired = true;
                 OkButton.onClick.AddListener(() => Finish(InputFieldUserResult.ACTION_OK));
                 CancelButton.onClick.AddListener(() => Finish(InputFieldUserResult.ACTION_CANCEL));
-                var suggestionsObject = new GameObject("Suggestions");
-                suggestionsObject.transform.SetParent(transform, false);
-                SuggestionsView = suggestionsObject.AddComponent<SuggestionsListView>();
-                SuggestionsView.Initialize(suggestion =>
+                SuggestionsView = SuggestionsListView.Create(transform, suggestion =>
                 {
                     InputField.text = suggestion;
                     SuggestionsView.Hide();
@@ -76,15 +73,7 @@ namespace Assets.Scripts.UI.GUI.Mobile.Details
                 return;
             }
 
-            var suggestions = AutoCompleteController.GetSuggestions(_fieldData.FieldName, text);
-            if (suggestions.Count == 0)
-            {
-                SuggestionsView.Hide();
-                return;
-            }
-
-            SuggestionsView.UpdateSuggestionList(suggestions);
-            SuggestionsView.Show();
+            SuggestionsView.ShowSuggestions(AutoCompleteController.GetSuggestions(_fieldData.FieldName, text));
         }
 
         private void Finish(int userAction)
