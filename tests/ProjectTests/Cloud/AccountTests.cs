@@ -1,11 +1,11 @@
 using System.IO;
-using Assets.Scripts.DiveLogParser.Utility;
 using Assets.Scripts.Persistence.LocalCache;
 using System.Linq;
 using Assets.Scripts.Profile;
 using Assets.Scripts.Profile.Common;
 using UnityEngine;
 using Xunit;
+using ProjectTests.LocalStore;
 
 namespace ProjectTests.Cloud
 {
@@ -154,8 +154,7 @@ namespace ProjectTests.Cloud
             using (var cloud = new CloudStandIn())
             using (var app = new CloudApp(_folder))
             {
-                var log = DiveLogUtil.ParseRawDiveLog(ProjectTests.DiveLogs.DiveLogParsingTests.PnfLog(10, 2000, 100, 250, 120),
-                    0x1A2B3C4D, "Model", 42, new System.DateTime(2026, 1, 1, 9, 30, 0, System.DateTimeKind.Utc), "0E-0E", 0x30).Single();
+                var log = LocalStoreTests.Parse(42, new System.DateTime(2026, 1, 1, 9, 30, 0, System.DateTimeKind.Utc), new[] { 100, 250, 120 });
                 app.LocalCache.AddOrUpdate(log);
                 app.SignUp(cloud, Email, "secret");
                 app.SignIn(Email, "secret");

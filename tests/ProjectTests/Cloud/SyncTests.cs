@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Assets.Scripts.Cloud;
-using Assets.Scripts.DiveLogParser.Utility;
 using Assets.Scripts.Profile;
 using Assets.Scripts.Sync;
 using Assets.Scripts.Sync.SyncV3;
@@ -10,7 +9,7 @@ using Assets.Scripts.Sync.SyncV4;
 using Assets.Scripts.UI.GUI.CommonUI;
 using Assets.Scripts.UI.GUI.LanguageSource;
 using Assets.Scripts.UI.Helpers;
-using ProjectTests.DiveLogs;
+using ProjectTests.LocalStore;
 using Xunit;
 
 namespace ProjectTests.Cloud
@@ -27,8 +26,7 @@ namespace ProjectTests.Cloud
 
         internal static DiveLog Dive(int number)
         {
-            return DiveLogUtil.ParseRawDiveLog(DiveLogParsingTests.PnfLog(10, 2000, 100, 250, 120), 0x1A2B3C4D, "Model", number,
-                new DateTime(2026, 1, number, 9, 30, 0, DateTimeKind.Utc), "0E-0E", 0x30).Single();
+            return LocalStoreTests.Parse(number, new DateTime(2026, 1, number, 9, 30, 0, DateTimeKind.Utc), new[] { 100, 250, 120 });
         }
 
         /// <summary>Starts the device's app signed in online (the first run signs up or in).</summary>

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Assets.Scripts.Autocomplete.Controller.Desktop;
 using Assets.Scripts.Autocomplete.View.Desktop;
-using Assets.Scripts.DiveLogParser.Utility;
 using Assets.Scripts.Persistence.LocalCache.SyncV2;
 using Assets.Scripts.UI.GUI.Desktop;
 using Assets.Scripts.UI.GUI.Desktop.Panels.Computer;
@@ -15,7 +14,7 @@ using Assets.Scripts.UI.GUI.Desktop.Panels.Problems;
 using Assets.Scripts.UI.GUI.Desktop.Panels.Summary;
 using Assets.Scripts.UI.ViewState;
 using MaterialUI;
-using ProjectTests.DiveLogs;
+using ProjectTests.LocalStore;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -43,8 +42,7 @@ namespace ProjectTests.DiveDetails
         /// <summary>Stores a dive numbered number with the given site and returns its id.</summary>
         internal static long AddDive(LocalCacheToSyncableAdaptor store, int number, string site = null)
         {
-            var log = DiveLogUtil.ParseRawDiveLog(DiveLogParsingTests.PnfLog(10, 2000, 100, 250, 120), 0x1A2B3C4D, "Model",
-                number, Start.AddDays(number), "0E-0E", 0x30).Single();
+            var log = LocalStoreTests.Parse(number, Start.AddDays(number), new[] { 100, 250, 120 });
             store.AddOrUpdate(log);
             if (site != null)
             {

@@ -4,13 +4,12 @@ using System.IO;
 using System.Linq;
 using System.Xml.Linq;
 using System.Xml.Serialization;
-using Assets.Scripts.DiveLogParser.Utility;
 using Assets.Scripts.Export;
 using Assets.Scripts.Persistence.BriviNor;
 using Assets.Scripts.Persistence.DAN;
 using Assets.Scripts.Persistence.LocalCache;
 using Assets.Scripts.Persistence.LocalCache.SyncV2;
-using ProjectTests.DiveLogs;
+using ProjectTests.LocalStore;
 using UnityEngine;
 using Xunit;
 
@@ -36,7 +35,7 @@ namespace ProjectTests.Exchange
         internal static List<DiveLog> ParsedDives()
         {
             return new[] { (42, Start, new[] { 100, 250, 120 }), (43, Start.AddHours(3), new[] { 80, 180 }) }
-                .Select(dive => DiveLogUtil.ParseRawDiveLog(DiveLogParsingTests.PnfLog(10, 2000, dive.Item3), 0x1A2B3C4D, "Model", dive.Item1, dive.Item2, "0E-0E", 0x30).Single())
+                .Select(dive => LocalStoreTests.Parse(dive.Item1, dive.Item2, dive.Item3))
                 .ToList();
         }
 

@@ -29,7 +29,7 @@ namespace ProjectTests.LocalStore
         }
 
         /// <summary>A PNF v10 log; with a raw record (unknown type 0x30, kept unparsed) after its samples.</summary>
-        private static DiveLog Parse(int diveNumber, DateTime start, int[] depths, bool withRawRecord = false)
+        internal static DiveLog Parse(int diveNumber, DateTime start, int[] depths, bool withRawRecord = false)
         {
             var bytes = DiveLogParsingTests.PnfLog(10, 2000, depths).ToList();
             if (withRawRecord) bytes.InsertRange((6 + depths.Length) * 32, LogBytes.Rec(32, (0, 0x30, 1)));
