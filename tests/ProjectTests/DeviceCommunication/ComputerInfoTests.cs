@@ -89,7 +89,7 @@ namespace ProjectTests.DeviceCommunication
             RunUntil(() => DialogManager.showing.OfType<DialogAlert>().Any());
             Assert.Equal("Perdix\nBluetooth LE\nSerial:3A5C19F2\nFW V92 English\nFWID 0C-0D", DialogManager.showing.OfType<DialogAlert>().Last().bodyText.text);
 
-            // A Perdix has no AI to enable: the command answers "not supported".
+            // This model has no AI to enable: the command answers "not supported".
             Assert.Equal("Command Failed: 800", Press(view, Field<Button>(view, "EnableAiButton")));
 
             // With dive 1 in the store only dives 2 and 3 are offered; checking the first gets dive 2.

@@ -49,7 +49,7 @@ namespace ProjectTests.Selection
         [Fact]
         public void DesktopStatisticsShowTheCategoryColumnsForTheSelectedDives()
         {
-            PairedDiveComputers.instance.Add(new DiveComputer { SerialNumber = "1A2B3C4D", FriendlyName = "My Perdix" });
+            PairedDiveComputers.instance.Add(new DiveComputer { SerialNumber = "1A2B3C4D", FriendlyName = "My Computer" });
             var view = Desktop();
             Assert.Equal("Dives Included: 3/3", view.NumberOfDivesText.text);
             Assert.Equal("Dive Mode", view.CategoryDropdown.options[0].text);
@@ -64,7 +64,7 @@ namespace ProjectTests.Selection
             Assert.Equal("Dives Included: 2/3", view.NumberOfDivesText.text);
             var headers = view.DiveLogStatisticsTable.columns.Select(c => c.header).ToList();
             Assert.Equal(3, headers.Count);
-            Assert.EndsWith("(My Perdix)", headers[2]);
+            Assert.EndsWith("(My Computer)", headers[2]);
             Assert.Equal(new[] { "2", "2" }, Row(view, "Total Dives").Select(Plain));
             Assert.Equal(new[] { "Bay", "Bay" }, Row(view, "Most Visited Location").Select(Plain));
         }

@@ -3,7 +3,7 @@ using MaterialUI;
 namespace Assets.Scripts.UI.Helpers
 {
     /// <summary>
-    /// The picture of a dive computer model, named after the model (e.g. "Perdix"); the art is not
+    /// The picture of a dive computer model, named after the model; the art is not
     /// shipped, so the named image is blank.
     /// </summary>
     public class SWDiveComputerImageHelper
