@@ -11,6 +11,7 @@ using Assets.Scripts.UI.DeviceCommunication;
 using Assets.Scripts.UI.DeviceCommunication.ConnectPanelParent;
 using Assets.Scripts.UI.DeviceCommunication.ScanningPanel;
 using Assets.Scripts.UI.DeviceCommunication.ScanningPanel.DeviceList;
+using Assets.Scripts.UI.DeviceCommunication.ScanningPanel.LinkedDevicesList;
 using ProjectTests.Cloud;
 using UnityEngine;
 using UnityEngine.UI;
@@ -49,6 +50,7 @@ namespace ProjectTests.DeviceLayer
         {
             _platform?.Shutdown();
             Environment.SetEnvironmentVariable(DeviceCommunicationPlatform.MOCK_DIVE_COMPUTERS_SETTING, null);
+            Environment.SetEnvironmentVariable("TORDEFEN_BLUETOOTH_DEVICES", null);
         }
 
         /// <summary>The connect tab opened as the app opens it: scanning starts.</summary>
@@ -156,9 +158,14 @@ namespace ProjectTests.DeviceLayer
 
             _scanning.Open();
             Discovered.Items[LE].OnPointerClick(null);
-            RunUntil(() => Shown(Linked, LE) == "Connected", "the linked AOBT device");
+            // The row may show the automatic sync's download progress by the time it is listed.
+            RunUntil(() => Linked.Items.TryGetValue(LE, out var listed) && ((LinkedDeviceModel)listed.DiscoveredDeviceModel).Connected, "the linked AOBT device");
             Assert.True(_platform.BackgroundReconnectController.connectedLinkedDevices.ContainsKey(LE));
             Assert.False(_aobtPanel.gameObject.activeSelf);
+            // The row's info and the automatic sync's dives come over the one link at once.
+            var row = (LinkedDeviceModel)Linked.Items[LE].DiscoveredDeviceModel;
+            Assert.Equal(("Perdix", "0C-0D"), (row.diveComputerText, row.FirmwareInfo));
+            RunUntil(() => ((LocalCacheToSyncableAdaptor)LocalCacheToSyncableAdaptor.SyncableInstance).GetDiveLogList().Count == 3, "the synced dives");
 
             // A linked device that is connected opens its AOBT panel without connecting again; the
             // panel lists the firmware that the cloud's firmware server offers.
