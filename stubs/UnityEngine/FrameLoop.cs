@@ -25,6 +25,9 @@ namespace UnityEngine
         /// <summary>True once Application.Quit went through; the host stops ticking.</summary>
         public static bool HasQuit { get; private set; }
 
+        /// <summary>The window has the focus: given once, at the end of the first frame.</summary>
+        private static bool _focused;
+
         /// <summary>Runs one frame with the real time passed since the previous one (at most 1/3 s).</summary>
         public static void Tick()
         {
@@ -50,6 +53,11 @@ namespace UnityEngine
             {
                 co.EndOfFrame = false;
                 Step(co);
+            }
+            if (!_focused)
+            {
+                _focused = true;
+                foreach (var b in behaviours.Where(b => b.Started && b.isActiveAndEnabled)) Send(b, "OnApplicationFocus", true);
             }
             foreach (var o in _pendingDestroy.ToList()) DestroyNow(o);
             _pendingDestroy.Clear();
@@ -80,6 +88,7 @@ namespace UnityEngine
             _pendingDestroy.Clear();
             FrameCount = 0;
             HasQuit = false;
+            _focused = false;
             Time.Reset();
             Input.EndFrame();
             PlayerPrefs.Unload();
@@ -122,20 +131,21 @@ namespace UnityEngine
 
         /// <summary>Calls the named message method (any access) of the component, if it has one;
         /// an exception is logged, as the engine does.</summary>
-        internal static object Send(Component component, string message)
+        internal static object Send(Component component, string message, params object[] args)
         {
             var type = component.GetType();
             if (!_messages.TryGetValue((type, message), out var method))
             {
+                var types = args.Select(a => a.GetType()).ToArray();
                 for (var t = type; method == null && t != null; t = t.BaseType)
                 {
-                    method = t.GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
+                    method = t.GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, types, null);
                 }
                 _messages[(type, message)] = method;
             }
             try
             {
-                return method?.Invoke(component, null);
+                return method?.Invoke(component, args.Length == 0 ? null : args);
             }
             catch (TargetInvocationException e)
             {

@@ -55,9 +55,18 @@ namespace Assets.Scripts
             var syncController = new SyncController(syncThreadController, LocalCache, cloudService);
             ProfileController = new ProfileController();
 
-            UIInitialize ui = Application.isMobilePlatform
-                ? (UIInitialize)gameObject.AddComponent<MobileUIInitialize>()
-                : gameObject.AddComponent<DesktopUIInitialize>();
+            UIInitialize ui;
+            if (Application.isMobilePlatform)
+            {
+                ui = gameObject.AddComponent<MobileUIInitialize>();
+            }
+            else
+            {
+                // The desktop's sync toast follows the sync thread.
+                var desktop = gameObject.AddComponent<DesktopUIInitialize>();
+                desktop.SyncThreadController = syncThreadController;
+                ui = desktop;
+            }
             var profileView = ui.Initialize(LocalCache, UserProfiles, SelectionState, StatisticsController, ProfileController, this);
 
             ProfileController.Initialize(cloudService, lambdAuthLogin, LocalCache, profileView, UserProfiles, SelectionState,
@@ -66,6 +75,22 @@ namespace Assets.Scripts
             ProfileController.DetermineActiveUser(
                 profile => LogManager.Trace("Active profile: " + profile.Username),
                 (code, reason) => LogManager.Trace("Active profile failed: " + code + " " + reason, LogManager.LOGLEVEL.ERROR));
+        }
+
+        /// <summary>
+        /// Regaining the focus lets auto-sync reconnect its push channel.
+        /// </summary>
+        private void OnApplicationFocus(bool hasFocus)
+        {
+            _autoSyncWatchDog?.HasFocus(hasFocus);
+        }
+
+        /// <summary>
+        /// Auto-sync's push channel closes with the app.
+        /// </summary>
+        private void OnApplicationQuit()
+        {
+            _autoSyncWatchDog?.Dispose();
         }
     }
 }

@@ -9,6 +9,7 @@ using Assets.Scripts.Persistence.DAN;
 using Assets.Scripts.Profile;
 using Assets.Scripts.UI;
 using Assets.Scripts.Profile.Desktop;
+using Assets.Scripts.Sync.SyncV4;
 using Assets.Scripts.UI.DeviceCommunication;
 using Assets.Scripts.UI.DeviceCommunication.ConnectPanelParent;
 using Assets.Scripts.UI.DeviceCommunication.ScanningPanel;
@@ -78,6 +79,11 @@ namespace Assets.Scripts
         private DeviceCommunicationPlatform _deviceCommunicationPlatform;
 
         public DeviceCommunicationViewController DeviceCommunicationViewController { get; private set; }
+
+        /// <summary>
+        /// The composition root's sync thread, which the sync toast is given; set before Initialize.
+        /// </summary>
+        public SyncThreadController SyncThreadController { get; set; }
 
         public IProfileView Initialize(ILocalCache localCache, UserProfiles userProfiles, SelectionState selectionState,
             DiveLogStatisticsController statsController, ProfileController profileController, MonoBehaviour coroutineRunner)
@@ -153,8 +159,7 @@ namespace Assets.Scripts
             _headerMenu.Initialize(_fileMenuController, _profileView.DesktopProfileMenuController);
 
             BuildSettingsMenu(_settingsMenuView.gameObject);
-            // The toast follows the sync status by itself; it takes no sync controller.
-            _toastStatusController.Init(null);
+            _toastStatusController.Init(SyncThreadController);
             _noDivesTips.Initialize(localCache, userProfiles, selectionState, profileController);
             return _profileView;
         }
