@@ -304,6 +304,9 @@ namespace UnityEngine.UI
         public CharacterValidation characterValidation;
         public LineType lineType;
 
+        /// <summary>The Text that shows the field's text.</summary>
+        public Text textComponent;
+
         /// <summary>Checks a typed character: the returned one is inserted, '\0' drops it. Setting
         /// text from code does not pass through it, as in the engine.</summary>
         public delegate char OnValidateInput(string text, int charIndex, char addedChar);
@@ -330,6 +333,7 @@ namespace UnityEngine.UI
                 var filtered = Validate(value ?? "");
                 if (filtered == _text) return;
                 _text = filtered;
+                if (textComponent) textComponent.text = _text;
                 _caretPosition = Math.Min(_caretPosition, _text.Length);
                 _selectionAnchorPosition = Math.Min(_selectionAnchorPosition, _text.Length);
                 _onValueChanged.Invoke(_text);

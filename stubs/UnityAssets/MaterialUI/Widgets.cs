@@ -81,14 +81,24 @@ namespace MaterialUI
         [SerializeField] private Text m_InputText;
         [SerializeField] private Text m_ValidationText;
 
+        /// <summary>Unassigned: the InputField on this object.</summary>
         public InputField inputField
         {
-            get { return m_InputField; }
+            get
+            {
+                if (!m_InputField) m_InputField = GetComponent<InputField>();
+                return m_InputField;
+            }
         }
 
+        /// <summary>Unassigned: the Text that shows the input field's text.</summary>
         public Text inputText
         {
-            get { return m_InputText; }
+            get
+            {
+                if (!m_InputText && inputField) m_InputText = inputField.textComponent;
+                return m_InputText;
+            }
         }
 
         public Text validationText

@@ -7,6 +7,8 @@ using Assets.Scripts;
 using Assets.Scripts.UI.GUI.Desktop;
 using Assets.Scripts.UI.GUI.Mobile;
 using Assets.Scripts.UI.DeviceCommunication.ConnectPanelParent;
+using Assets.Scripts.UI.DeviceCommunication.ScanningPanel;
+using Assets.Scripts.UI.DeviceCommunication.ScanningPanel.DeviceList;
 using ProjectTests.DiveLogs;
 using Assets.Scripts.UI.GUI.Desktop.Panels.DiveGraph;
 using Assets.Scripts.UI.ViewState;
@@ -31,6 +33,10 @@ namespace ProjectTests.App
         public AppStartTests()
         {
             Environment.SetEnvironmentVariable("TORDEFEN_PERSISTENT_DATA_PATH", _root);
+            // No bonded dive computer, so the start downloads no dives.
+            var devices = Path.Combine(_root, "devices.csv");
+            File.WriteAllLines(devices, new[] { "E4A1B2C3D4F5,Tordefen LE,le,0,123456,false" });
+            Environment.SetEnvironmentVariable("TORDEFEN_BLUETOOTH_DEVICES", devices);
             FrameLoop.Reset();
         }
 
@@ -44,6 +50,8 @@ namespace ProjectTests.App
 
         private static void Start(bool mobile)
         {
+            // The engine's thread: the scripts' async void work is not the test runner's to await.
+            System.Threading.SynchronizationContext.SetSynchronizationContext(null);
             FrameLoop.Reset();
             Program.Start(mobile);
             for (var i = 0; i < 3; i++) FrameLoop.Tick(0.05f);
@@ -151,6 +159,24 @@ namespace ProjectTests.App
             Settings.DateFormat = Settings.DateTimeUnits.YMD;
         }
     
+        /// <summary>A16 from the start: the bonded dive computer is listed at the connect tab and
+        /// reconnected, and its dives are downloaded into the store the dive list shows.</summary>
+        [Fact]
+        public void TheBondedDiveComputerIsListedAtTheConnectMenuAndItsDivesDownloadedIntoTheList()
+        {
+            Environment.SetEnvironmentVariable("TORDEFEN_BLUETOOTH_DEVICES", Path.Combine(AppContext.BaseDirectory, "BluetoothDevices.csv"));
+            Start(false);
+            Run("call HeaderMenu ConnectButton");
+            var linked = (BTDeviceSimpleList)typeof(ScanningPanelView).GetField("linkedDeviceList", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .GetValue(Find<ScanningPanelView>());
+            WaitFor(() => linked.Items.ContainsKey("C0FFEE123456"));
+            var table = Find<DesktopDiveList>().Table;
+            WaitFor(() => table.data.Count == 3);
+            Assert.Equal(3, Find<AppInitializer>().LocalCache.GetDiveLogList().Count());
+            Run("quit");
+            Assert.True(FrameLoop.HasQuit);
+        }
+
         [Fact]
         public void MobileTabsOpenTheirWindowsAndMoreOpensSettingsAndAbout()
         {

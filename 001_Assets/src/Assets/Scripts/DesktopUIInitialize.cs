@@ -27,6 +27,7 @@ using Assets.Scripts.UI.GUI.Desktop.Panels.Summary;
 using Assets.Scripts.UI.GUI.Table;
 using Assets.Scripts.UI.ViewState;
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace Assets.Scripts
 {
@@ -147,7 +148,21 @@ namespace Assets.Scripts
             DeviceCommunicationViewController.Initialize(_connectedPanelView, _aobtConnectedPanelView, _aobtConnectedDebugPanelView,
                 _scanningPanelView, _connectPanelParentView, localCache, _deviceCommunicationPlatform.BackgroundReconnectController,
                 _deviceCommunicationPlatform.DeviceConnector, _deviceCommunicationPlatform.DeviceDiscoverer, false);
+            // The bonded devices are listed (and the AOBT ones reconnected) from the start.
+            _ = _deviceCommunicationPlatform.BackgroundReconnectController.ReconnectBondedDevicesAsync();
 
+            // The file menu's print button is greyed and relabelled while no dive is selected.
+            if (!_fileMenuController.PrintSelectedDiveLogsToPdfButton)
+            {
+                var print = new GameObject("PrintSelectedDiveLogsToPdfButton");
+                print.SetActive(false);
+                _fileMenuController.PrintSelectedDiveLogsToPdfButton = print.AddComponent<Button>();
+                print.AddComponent<Text>().text = "Print Selected Dives";
+                print.AddComponent<DisableIfNoDivesSelected>();
+                print.AddComponent<ReLabelIfNoDivesSelected>().DisabledText = DesktopFileMenuController.NO_DIVES_SELECTED;
+                print.transform.SetParent(_fileMenuController.transform, false);
+                print.SetActive(true);
+            }
             _fileMenuController.Initialize(coroutineRunner, localCache, EventProcessor.instance, new CSVExporter(), new UDDFExporter(),
                 new BriviNorExporter(), new DL7Exporter(), userProfiles);
             _connectMenuView.OnOpen = DeviceCommunicationViewController.Open;

@@ -4,7 +4,9 @@ using Assets.Scripts.DiveLogStatistics.Mobile;
 using Assets.Scripts.Persistence.LocalCache;
 using Assets.Scripts.Profile;
 using Assets.Scripts.Profile.Mobile;
+using System.Linq;
 using Assets.Scripts.UI.DeviceCommunication;
+using Assets.Scripts.UI.DiveDetails;
 using Assets.Scripts.UI.DeviceCommunication.ConnectPanelParent;
 using Assets.Scripts.UI.DeviceCommunication.ScanningPanel;
 using Assets.Scripts.UI.GUI.Mobile;
@@ -67,11 +69,20 @@ namespace Assets.Scripts
                     _navigation.BottomIconTexts[i].transform.SetParent(tab.transform, false);
                 }
             }
-            // The statistics card prefab carries its card view, as its saved content would.
+            // The statistics card prefab carries its card view with its own texts, arrows and
+            // title button, as its saved content would, so each pooled card has its own.
             var cardPrefab = _statisticsView.StatsMobileRenderPrefabPackage.StatsCategoryPrefab;
             if (cardPrefab.GetComponent<StatCategoryView>() == null)
             {
-                cardPrefab.AddComponent<StatCategoryView>();
+                var card = cardPrefab.AddComponent<StatCategoryView>();
+                card.CategoryTitleText = Child<Text>(cardPrefab, "CategoryTitleText");
+                card.LabelText = Child<Text>(cardPrefab, "LabelText");
+                card.ValueText = Child<Text>(cardPrefab, "ValueText");
+                card.NumOfDivesSelectedText = Child<Text>(cardPrefab, "NumOfDivesSelectedText");
+                card.DownArrow = Child<Image>(cardPrefab, "DownArrow").gameObject;
+                card.UpArrow = Child<Image>(cardPrefab, "UpArrow").gameObject;
+                card.CategoryTitleButton = Child<Button>(cardPrefab, "CategoryTitleButton");
+                card.CategoryBodyLayoutElement = Child<LayoutElement>(cardPrefab, "CategoryBody");
             }
 
             // The dive details screen's header, which the scene gives it.
@@ -81,6 +92,7 @@ namespace Assets.Scripts
                 details.HeaderObject = new GameObject("DiveDetailsHeader");
                 details.HeaderObject.transform.SetParent(details.transform, false);
             }
+            SetUpDetailFields(details);
             _diveListPanelController.Initialize(localCache, selectionState);
             statsController.Initialize(_statisticsView, new MobileStatisticRowsFactory(), localCache, selectionState);
 
@@ -89,14 +101,63 @@ namespace Assets.Scripts
             DeviceCommunicationViewController.Initialize(_connectedPanelView, _aobtConnectedPanelView, _aobtConnectedDebugPanelView,
                 _scanningPanelView, _connectPanelParentView, localCache, _deviceCommunicationPlatform.BackgroundReconnectController,
                 _deviceCommunicationPlatform.DeviceConnector, _deviceCommunicationPlatform.DeviceDiscoverer, false);
+            // The bonded devices are listed (and the AOBT ones reconnected) from the start.
+            _ = _deviceCommunicationPlatform.BackgroundReconnectController.ReconnectBondedDevicesAsync();
 
             _navigation.Initialize(_diveListPanelController, statsController, DeviceCommunicationViewController);
+            // The delete button deletes from the app's store.
+            _navigation.DeleteDiveButton.Initialize(_navigation.OpenDiveListWindow, localCache);
             _aboutWindow.Initialize(_navigation.MoreWindowController);
             DesktopUIInitialize.BuildSettingsMenu(_navigation.SettingsWindow.gameObject);
             _navigation.OpenDiveListWindow();
             _navigation.SettingsWindow.Close();
             _aboutWindow.Close();
             return _profileView;
+        }
+
+        /// <summary>
+        /// The detail fields as the scene sets them up: each field's id (its member's name), title
+        /// and editor (notes multi-line, site, location, buddy and visibility single-line, the rest
+        /// numbers edited in place); a tank field is its own input field, showing its text, with its
+        /// units beside it.
+        /// </summary>
+        private static void SetUpDetailFields(MobileDetailsController details)
+        {
+            var tankFields = new[]
+            {
+                details.Tank1PressureStart_InputFieldData, details.Tank1PressureEnd_InputFieldData, details.Tank1AverageSac_InputFieldData,
+                details.Tank2PressureStart_InputFieldData, details.Tank2PressureEnd_InputFieldData, details.Tank2AverageSac_InputFieldData
+            };
+            foreach (var member in typeof(MobileDetailsController).GetFields().Where(f => f.FieldType == typeof(InputFieldData)))
+            {
+                var field = (InputFieldData)member.GetValue(details);
+                if (!string.IsNullOrEmpty(field.FieldName) && field.FieldName != DiveLogDetailFieldIds.None) continue;
+                var id = member.Name.Replace("_InputFieldData", "").Replace("InputFieldData", "").Replace("InputField", "");
+                var isTank = tankFields.Contains(field);
+                if (isTank)
+                {
+                    field = new GameObject(id).AddComponent<InputFieldData>();
+                    field.transform.SetParent(details.transform, false);
+                    field.InputField = field.gameObject.AddComponent<InputField>();
+                    field.InputField.textComponent = Child<Text>(field.gameObject, "Text");
+                    Child<Text>(field.gameObject, "Units");
+                    field.gameObject.AddComponent<MaterialInputField>();
+                    member.SetValue(details, field);
+                }
+                field.FieldName = (string)typeof(DiveLogDetailFieldIds).GetField(id).GetValue(null);
+                field.Title = (string)typeof(DiveLogDetailElementTitle).GetField(id).GetValue(null);
+                field.ElementFieldType = id.EndsWith("Notes") ? ElementFieldType.TextArea
+                    : id == nameof(DiveLogDetailFieldIds.Site) || id == nameof(DiveLogDetailFieldIds.Location) ||
+                      id == nameof(DiveLogDetailFieldIds.Buddy) || id == nameof(DiveLogDetailFieldIds.Visibility) ? ElementFieldType.InputField
+                    : ElementFieldType.Number;
+            }
+        }
+
+        private static T Child<T>(GameObject parent, string name) where T : Component
+        {
+            var child = new GameObject(name).AddComponent<T>();
+            child.transform.SetParent(parent.transform, false);
+            return child;
         }
 
         /// <summary>
