@@ -113,6 +113,14 @@ namespace Assets.Scripts
             UIObjects.Create(ref _layoutMenuView, "LayoutMenu");
             UIObjects.Create(ref _connectMenuView, "ConnectMenu");
             UIObjects.Create(ref _settingsMenuView, "SettingsMenu");
+            // Each detail panel's controller shows its dive in the view beside it.
+            UIObjects.Join(ref _diveGraphPanelController.DiveGraphView, _diveGraphPanelController);
+            UIObjects.Join(ref _summaryPanelController.DiveSummaryPanelView, _summaryPanelController);
+            UIObjects.Join(ref _environmentPanelController.EnvironmentPanelView, _environmentPanelController);
+            UIObjects.Join(ref _gasesPanelController.GasesPanelView, _gasesPanelController);
+            UIObjects.Join(ref _gearPanelController.GearPanelView, _gearPanelController);
+            UIObjects.Join(ref _problemsPanelController.ProblemsPanelView, _problemsPanelController);
+            UIObjects.Join(ref _computerPanelController.ComputerPanelView, _computerPanelController);
             // The dive list's column object carries its column set, as its saved content would.
             if (_diveList.ColumnComponentGameObject.GetComponent<DesktopDiveList.IColumnComponent>() == null)
             {

@@ -16,5 +16,17 @@ namespace Assets.Scripts
             }
             return field;
         }
+
+        /// <summary>
+        /// An unassigned view field gets the view its owner requires on the same object, as the
+        /// scene assigns it.
+        /// </summary>
+        public static void Join<T>(ref T field, Component owner) where T : Component
+        {
+            if (!field)
+            {
+                field = owner.GetComponent<T>();
+            }
+        }
     }
 }
