@@ -85,6 +85,20 @@ namespace Assets.Scripts
                 card.CategoryBodyLayoutElement = Child<LayoutElement>(cardPrefab, "CategoryBody");
             }
 
+            // The dive list's row template: a button with its texts as children, as its prefab.
+            var row = _diveListPanelController.MobileDiveList.DiveListItemGameObjectTemplate;
+            if (row.GetComponent<DiveListItemView>() == null)
+            {
+                var rowView = row.AddComponent<DiveListItemView>();
+                rowView.Button = row.AddComponent<Button>();
+                rowView.DiveNumberText = Child<Text>(row, "DiveNumberText");
+                rowView.TopLeftText = Child<Text>(row, "TopLeftText");
+                rowView.TopRightText = Child<Text>(row, "TopRightText");
+                rowView.BottomLeftText = Child<Text>(row, "BottomLeftText");
+                rowView.BottomRightText = Child<Text>(row, "BottomRightText");
+                row.SetActive(false);
+            }
+
             // The dive details screen's header, which the scene gives it.
             var details = _diveListPanelController.DetailsController;
             if (!details.HeaderObject)
