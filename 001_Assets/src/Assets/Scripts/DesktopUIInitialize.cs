@@ -27,6 +27,7 @@ using Assets.Scripts.UI.GUI.Desktop.Panels.Summary;
 using Assets.Scripts.UI.GUI.Table;
 using Assets.Scripts.UI.ViewState;
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace Assets.Scripts
 {
@@ -112,6 +113,14 @@ namespace Assets.Scripts
             UIObjects.Create(ref _layoutMenuView, "LayoutMenu");
             UIObjects.Create(ref _connectMenuView, "ConnectMenu");
             UIObjects.Create(ref _settingsMenuView, "SettingsMenu");
+            // Each detail panel's controller shows its dive in the view beside it.
+            UIObjects.Join(ref _diveGraphPanelController.DiveGraphView, _diveGraphPanelController);
+            UIObjects.Join(ref _summaryPanelController.DiveSummaryPanelView, _summaryPanelController);
+            UIObjects.Join(ref _environmentPanelController.EnvironmentPanelView, _environmentPanelController);
+            UIObjects.Join(ref _gasesPanelController.GasesPanelView, _gasesPanelController);
+            UIObjects.Join(ref _gearPanelController.GearPanelView, _gearPanelController);
+            UIObjects.Join(ref _problemsPanelController.ProblemsPanelView, _problemsPanelController);
+            UIObjects.Join(ref _computerPanelController.ComputerPanelView, _computerPanelController);
             // The dive list's column object carries its column set, as its saved content would.
             if (_diveList.ColumnComponentGameObject.GetComponent<DesktopDiveList.IColumnComponent>() == null)
             {
@@ -147,7 +156,21 @@ namespace Assets.Scripts
             DeviceCommunicationViewController.Initialize(_connectedPanelView, _aobtConnectedPanelView, _aobtConnectedDebugPanelView,
                 _scanningPanelView, _connectPanelParentView, localCache, _deviceCommunicationPlatform.BackgroundReconnectController,
                 _deviceCommunicationPlatform.DeviceConnector, _deviceCommunicationPlatform.DeviceDiscoverer, false);
+            // The bonded devices are listed (and the AOBT ones reconnected) from the start.
+            _ = _deviceCommunicationPlatform.BackgroundReconnectController.ReconnectBondedDevicesAsync();
 
+            // The file menu's print button is greyed and relabelled while no dive is selected.
+            if (!_fileMenuController.PrintSelectedDiveLogsToPdfButton)
+            {
+                var print = new GameObject("PrintSelectedDiveLogsToPdfButton");
+                print.SetActive(false);
+                _fileMenuController.PrintSelectedDiveLogsToPdfButton = print.AddComponent<Button>();
+                print.AddComponent<Text>().text = "Print Selected Dives";
+                print.AddComponent<DisableIfNoDivesSelected>();
+                print.AddComponent<ReLabelIfNoDivesSelected>().DisabledText = DesktopFileMenuController.NO_DIVES_SELECTED;
+                print.transform.SetParent(_fileMenuController.transform, false);
+                print.SetActive(true);
+            }
             _fileMenuController.Initialize(coroutineRunner, localCache, EventProcessor.instance, new CSVExporter(), new UDDFExporter(),
                 new BriviNorExporter(), new DL7Exporter(), userProfiles);
             _connectMenuView.OnOpen = DeviceCommunicationViewController.Open;
