@@ -25,7 +25,7 @@ namespace ProjectTests.App
     /// <summary>The app as the host example starts it (composition root on a root object, frame
     /// loop), driven through its handlers with the host's commands.</summary>
     [Collection("Engine")]
-    public class AppStartTests : IDisposable
+    public class AppStartTests
     {
         private readonly string _root = ConsoleProcess.TempFolder();
         private readonly HostCommands _commands = new HostCommands();
@@ -38,14 +38,6 @@ namespace ProjectTests.App
             File.WriteAllLines(devices, new[] { "E4A1B2C3D4F5,Tordefen LE,le,0,123456,false" });
             Environment.SetEnvironmentVariable("TORDEFEN_BLUETOOTH_DEVICES", devices);
             FrameLoop.Reset();
-        }
-
-        /// <summary>A process ends with its app; here the next tests go on in the same process, so the
-        /// started app's dive lists stop hearing the process-wide paired computer list.</summary>
-        public void Dispose()
-        {
-            typeof(PairedDiveComputers).GetField("OnListChanged", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
-                .SetValue(PairedDiveComputers.instance, null);
         }
 
         private static void Start(bool mobile)

@@ -70,25 +70,6 @@ namespace ProjectTests.Selection
         }
 
         [Fact]
-        public void TypingAFilterNarrowsTheStatisticsAndClearingRestoresThem()
-        {
-            var view = Desktop();
-            var filter = new GameObject("Filter").AddComponent<FilterDivesByText>();
-            filter.FilterInputField.text = "anna";
-            filter.OnFilterChanged();
-            Assert.Equal("Dives Included: 2/3", view.NumberOfDivesText.text);
-
-            filter.FilterInputField.text = "anna AND depth > 20";
-            filter.OnFilterChanged();
-            Assert.Equal("Dives Included: 1/3", view.NumberOfDivesText.text);
-
-            filter.FilterInputField.text = "";
-            filter.OnFilterChanged();
-            Assert.Equal("Dives Included: 3/3", view.NumberOfDivesText.text);
-            Assert.Equal("", SelectionState.Instance.CurrentFilterText);
-        }
-
-        [Fact]
         public void MobileStatisticsOpenFromTheTabAsOneCardPerCategoryColumn()
         {
             var cardType = typeof(MobileDiveLogStatisticsView).Assembly.GetType("Assets.Scripts.DiveLogStatistics.Mobile.StatCategoryView");

@@ -152,12 +152,8 @@ namespace Assets.Scripts
             panel.AddTab(ComputerTab, (RectTransform)_computerPanelController.transform);
 
             _deviceCommunicationPlatform = new DeviceCommunicationPlatform(localCache);
-            DeviceCommunicationViewController = new DeviceCommunicationViewController();
-            DeviceCommunicationViewController.Initialize(_connectedPanelView, _aobtConnectedPanelView, _aobtConnectedDebugPanelView,
-                _scanningPanelView, _connectPanelParentView, localCache, _deviceCommunicationPlatform.BackgroundReconnectController,
-                _deviceCommunicationPlatform.DeviceConnector, _deviceCommunicationPlatform.DeviceDiscoverer, false);
-            // The bonded devices are listed (and the AOBT ones reconnected) from the start.
-            _ = _deviceCommunicationPlatform.BackgroundReconnectController.ReconnectBondedDevicesAsync();
+            DeviceCommunicationViewController = _deviceCommunicationPlatform.CreateViewController(_connectedPanelView,
+                _aobtConnectedPanelView, _aobtConnectedDebugPanelView, _scanningPanelView, _connectPanelParentView, localCache);
 
             // The file menu's print button is greyed and relabelled while no dive is selected.
             if (!_fileMenuController.PrintSelectedDiveLogsToPdfButton)

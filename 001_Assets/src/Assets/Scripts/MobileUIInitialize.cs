@@ -111,12 +111,8 @@ namespace Assets.Scripts
             statsController.Initialize(_statisticsView, new MobileStatisticRowsFactory(), localCache, selectionState);
 
             _deviceCommunicationPlatform = new DeviceCommunicationPlatform(localCache);
-            DeviceCommunicationViewController = new DeviceCommunicationViewController();
-            DeviceCommunicationViewController.Initialize(_connectedPanelView, _aobtConnectedPanelView, _aobtConnectedDebugPanelView,
-                _scanningPanelView, _connectPanelParentView, localCache, _deviceCommunicationPlatform.BackgroundReconnectController,
-                _deviceCommunicationPlatform.DeviceConnector, _deviceCommunicationPlatform.DeviceDiscoverer, false);
-            // The bonded devices are listed (and the AOBT ones reconnected) from the start.
-            _ = _deviceCommunicationPlatform.BackgroundReconnectController.ReconnectBondedDevicesAsync();
+            DeviceCommunicationViewController = _deviceCommunicationPlatform.CreateViewController(_connectedPanelView,
+                _aobtConnectedPanelView, _aobtConnectedDebugPanelView, _scanningPanelView, _connectPanelParentView, localCache);
 
             _navigation.Initialize(_diveListPanelController, statsController, DeviceCommunicationViewController);
             // The delete button deletes from the app's store.

@@ -9,6 +9,9 @@ using Assets.Scripts.DeviceCommunication.Discovery.Mock;
 using Assets.Scripts.DeviceCommunication.Discovery.Windows;
 using Assets.Scripts.DeviceCommunication.PlatformHelpers.Windows10;
 using Assets.Scripts.Persistence.LocalCache;
+using Assets.Scripts.UI.DeviceCommunication;
+using Assets.Scripts.UI.DeviceCommunication.ConnectPanelParent;
+using Assets.Scripts.UI.DeviceCommunication.ScanningPanel;
 using Newtonsoft.Json;
 
 namespace Assets.Scripts.DeviceCommunication
@@ -55,6 +58,21 @@ namespace Assets.Scripts.DeviceCommunication
             }
 
             BackgroundReconnectController = new BackgroundReconnectController(DeviceDiscoverer, DeviceConnector);
+        }
+
+        /// <summary>
+        /// The connect tab's view controller over these pieces; the bonded devices are listed (and
+        /// the AOBT ones reconnected) from the start.
+        /// </summary>
+        public DeviceCommunicationViewController CreateViewController(ConnectedPanelView connectedPanelView,
+            AOBTConnectedPanelView aobtConnectedPanelView, AOBTConnectedDebugPanelView aobtConnectedDebugPanelView,
+            ScanningPanelView scanningPanelView, ConnectPanelParentView connectPanelParentView, ILocalCache localCache)
+        {
+            var viewController = new DeviceCommunicationViewController();
+            viewController.Initialize(connectedPanelView, aobtConnectedPanelView, aobtConnectedDebugPanelView, scanningPanelView,
+                connectPanelParentView, localCache, BackgroundReconnectController, DeviceConnector, DeviceDiscoverer, false);
+            _ = BackgroundReconnectController.ReconnectBondedDevicesAsync();
+            return viewController;
         }
 
         /// <summary>
