@@ -1,12 +1,14 @@
 // Stand-in for the engine's player loop, which hosts the scripts: FrameLoop.Tick() runs one frame
 // (Start before the first Update, Update, coroutines, end-of-frame coroutines, pending destroys);
-// the host program and the tests call it. Also Time, coroutines and the yield instructions.
+// the host program and the tests call it. As in the engine, the ticking thread's synchronization
+// context runs the code after an await on that thread, in the next frame. Also Time, coroutines and the yield instructions.
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using UnityEngine.Events;
 
 namespace UnityEngine
@@ -19,6 +21,7 @@ namespace UnityEngine
         private static readonly Dictionary<(Type, string), MethodInfo> _messages = new Dictionary<(Type, string), MethodInfo>();
         private static readonly Stack<Type> _filling = new Stack<Type>();
         private static readonly Stopwatch _clock = Stopwatch.StartNew();
+        private static readonly LoopContext _context = new LoopContext();
 
         public static int FrameCount { get; private set; }
 
@@ -39,8 +42,10 @@ namespace UnityEngine
         /// <summary>Runs one frame that lasts deltaTime seconds.</summary>
         public static void Tick(float deltaTime)
         {
+            if (SynchronizationContext.Current != _context) SynchronizationContext.SetSynchronizationContext(_context);
             FrameCount++;
             Time.Advance(deltaTime);
+            _context.RunPosted();
             var behaviours = _objects.Where(o => o.activeInHierarchy).SelectMany(o => o.Components).OfType<Behaviour>().ToList();
             foreach (var b in behaviours.Where(b => !b.Started && b.isActiveAndEnabled))
             {
@@ -86,6 +91,7 @@ namespace UnityEngine
             DestroyAll();
             _coroutines.Clear();
             _pendingDestroy.Clear();
+            _context.Clear();
             FrameCount = 0;
             HasQuit = false;
             _focused = false;
@@ -404,6 +410,42 @@ namespace UnityEngine
             holder.IsPlaceholder = true;
             holder.Components.ForEach(c => c.IsPlaceholder = true);
             return placeholder;
+        }
+    }
+
+    /// <summary>Queues the continuations posted to the frame loop's thread until its next frame.</summary>
+    internal sealed class LoopContext : SynchronizationContext
+    {
+        private readonly System.Collections.Concurrent.ConcurrentQueue<(SendOrPostCallback, object)> _posted = new System.Collections.Concurrent.ConcurrentQueue<(SendOrPostCallback, object)>();
+
+        public override void Post(SendOrPostCallback d, object state)
+        {
+            _posted.Enqueue((d, state));
+        }
+
+        public override SynchronizationContext CreateCopy()
+        {
+            return this;
+        }
+
+        internal void RunPosted()
+        {
+            for (var n = _posted.Count; n > 0 && _posted.TryDequeue(out var item); n--)
+            {
+                try
+                {
+                    item.Item1(item.Item2);
+                }
+                catch (Exception e)
+                {
+                    Debug.LogError(e);
+                }
+            }
+        }
+
+        internal void Clear()
+        {
+            _posted.Clear();
         }
     }
 

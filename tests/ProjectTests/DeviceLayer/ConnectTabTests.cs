@@ -3,7 +3,6 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
-using System.Threading.Tasks;
 using Assets.Scripts.DeviceCommunication;
 using Assets.Scripts.DeviceCommunication.Discovery.Mock;
 using Assets.Scripts.Persistence.LocalCache.SyncV2;
@@ -99,7 +98,7 @@ namespace ProjectTests.DeviceLayer
         }
 
         [Fact]
-        public async Task ScanListsTheRadiosDevicesUntilItFinishesAndTheBondedOnesAreListedAsLinked()
+        public void ScanListsTheRadiosDevicesUntilItFinishesAndTheBondedOnesAreListedAsLinked()
         {
             OpenConnectTab();
             Assert.True(ScanToggle.isOn);
@@ -117,13 +116,14 @@ namespace ProjectTests.DeviceLayer
             Assert.Empty(Discovered.Items);
             RunUntil(() => !ScanToggle.isOn && Discovered.Items.Count == 4, "the second scan");
 
-            await _platform.BackgroundReconnectController.ReconnectBondedDevicesAsync();
+            var reconnect = _platform.BackgroundReconnectController.ReconnectBondedDevicesAsync();
+            RunUntil(() => reconnect.IsCompleted, "the reconnect");
             RunUntil(() => Linked.Items.Count == 2, "the bonded devices");
             Assert.Equal(new[] { BONDED_CLASSIC, BONDED_LE }.OrderBy(id => id), Linked.Items.Keys.OrderBy(id => id));
         }
 
         [Fact]
-        public async Task MockDiscovererListsItsCompatibleDevicesAndItsBondedOnes()
+        public void MockDiscovererListsItsCompatibleDevicesAndItsBondedOnes()
         {
             var mockFile = Path.Combine(ConsoleProcess.TempFolder(), "mock.json");
             File.WriteAllText(mockFile, "{\"DiveComputers\":[" +
@@ -142,7 +142,8 @@ namespace ProjectTests.DeviceLayer
             // The updates that follow the discovery carry the falling signal strengths.
             Assert.Equal(-33, Discovered.Items["MOCK-LE"].DiscoveredDeviceModel.SignalStrength);
 
-            await _platform.BackgroundReconnectController.ReconnectBondedDevicesAsync();
+            var reconnect = _platform.BackgroundReconnectController.ReconnectBondedDevicesAsync();
+            RunUntil(() => reconnect.IsCompleted, "the reconnect");
             RunUntil(() => Linked.Items.ContainsKey("MOCK-BONDED"), "the mock bonded device");
         }
 
