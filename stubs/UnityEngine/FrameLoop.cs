@@ -216,6 +216,9 @@ namespace UnityEngine
                 go.IsDestroyed = true;
                 go.transform.parent?.Children.RemoveAll(t => ReferenceEquals(t, go.transform));
                 _objects.RemoveAll(o => ReferenceEquals(o, go));
+                // A placeholder's own placeholders were made for it alone and go with it.
+                var blanks = go.IsPlaceholder ? go.Components.SelectMany(c => SerializedFields(c.GetType()).Select(f => f.GetValue(c))).OfType<Object>().Where(o => o.IsPlaceholder).ToList() : new List<Object>();
+                foreach (var blank in blanks) DestroyNow(blank is Component placeholder ? placeholder.gameObject : blank);
             }
             else if (obj is Transform)
             {

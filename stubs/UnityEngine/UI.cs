@@ -412,6 +412,19 @@ namespace UnityEngine.UI
 
         /// <summary>The scroll position from (0, 0) bottom left to (1, 1) top right.</summary>
         public Vector2 normalizedPosition { get; set; }
+
+        /// <summary>The vertical scroll position, 1 top to 0 bottom; setting it moves the content
+        /// up by that part of its height past the viewport's, as a drag does.</summary>
+        public float verticalNormalizedPosition
+        {
+            get { return normalizedPosition.y; }
+            set
+            {
+                normalizedPosition = new Vector2(normalizedPosition.x, value);
+                var hidden = Mathf.Max(0f, content.rect.height - viewport.rect.height);
+                content.localPosition = new Vector3(content.localPosition.x, (1f - value) * hidden, content.localPosition.z);
+            }
+        }
     }
 
     public abstract class LayoutGroup : UIBehaviour

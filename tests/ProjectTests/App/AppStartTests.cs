@@ -18,6 +18,7 @@ using DynamicPanels;
 using Host;
 using MaterialUI;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace ProjectTests.App
@@ -169,21 +170,39 @@ namespace ProjectTests.App
             Assert.True(FrameLoop.HasQuit);
         }
 
+        /// <summary>The mobile tabs (A4, A6, A8, A19) after the start-up download of the bonded
+        /// computer's dives: the list in the sort setting's order and units, updated on an edit in
+        /// the details screen; each tab shows its window only.</summary>
         [Fact]
         public void MobileTabsOpenTheirWindowsAndMoreOpensSettingsAndAbout()
         {
+            Environment.SetEnvironmentVariable("TORDEFEN_BLUETOOTH_DEVICES", Path.Combine(AppContext.BaseDirectory, "BluetoothDevices.csv"));
+            Settings.sortSetting = Settings.SORT_SETTINGS.None;
             Start(true);
             var navigation = Find<HomeNavigationControllerAOBT>();
             var more = navigation.MoreWindowController;
             var settings = navigation.SettingsWindow;
             var about = Find<AboutWindow>();
             var diveList = Find<DiveListPanelController>();
+            var cards = Find<global::Assets.Scripts.DiveLogStatistics.Mobile.MobileDiveLogStatisticsView>().StatsMobileRenderPrefabPackage.StatsCategoryParent.gameObject;
+            string Rows(Func<DiveListItemView, Text> text) => string.Join(",", diveList.gameObject.GetComponentsInChildren<DiveListItemView>(false)
+                .OrderByDescending(r => r.transform.localPosition.y).Select(r => text(r).text));
+            WaitFor(() => Rows(r => r.DiveNumberText) == "#3,#2,#1");
             Assert.True(diveList.gameObject.activeSelf);
             Assert.False(settings.gameObject.activeSelf);
+            Assert.False(navigation.DiveDetailsWindow.activeSelf);
+            Run("call DiveListPanelController OnFilterButtonClicked", "answer 3", "answer ok");
+            Assert.Equal("#2,#1,#3", Rows(r => r.DiveNumberText));
+            Run("call DiveListItemView@#2 Button");
+            Assert.True(navigation.DiveDetailsWindow.activeSelf);
+            Run("call InputFieldData@Site OnSelect", "type UserInputFieldPanel InputField Shark Reef", "call UserInputFieldPanel OkButton");
+            WaitFor(() => Rows(r => r.BottomLeftText).Split(',')[0].Contains("Shark Reef"));
 
             Run("call HomeNavigationControllerAOBT StatsButton");
             Assert.True(navigation.StatsWindowController.gameObject.activeSelf);
             Assert.False(diveList.gameObject.activeSelf);
+            Assert.False(navigation.DiveDetailsWindow.activeSelf);
+            Assert.Contains("3 of 3", cards.GetComponentsInChildren<Text>(false).Select(t => t.text));
             Run("call HomeNavigationControllerAOBT ConnectButton");
             Assert.False(navigation.StatsWindowController.gameObject.activeSelf);
             Assert.True(Find<ConnectPanelParentView>().gameObject.activeSelf);
@@ -201,18 +220,21 @@ namespace ProjectTests.App
 
             Run("call AboutWindow Open");
             Assert.True(about.gameObject.activeSelf);
+            Assert.True(more.VersionText && about.VersionText);
+            Assert.Equal("Version: 1.0.0", more.VersionText.text);
             Assert.Equal("Version: 1.0.0", about.VersionText.text);
             Run("call AboutWindow BackButton");
             Assert.False(about.gameObject.activeSelf);
             Assert.True(more.gameObject.activeSelf);
 
-            Run("call MoreWindowController@MoreWindowController SettingsButton", "call InputSelectionWidget@TankUnit _button", "answer 1");
-            Assert.Equal(Settings.TankUnits.Bar, Settings.TankUnit);
+            Run("call MoreWindowController@MoreWindowController SettingsButton", "call InputSelectionWidget@LengthUnit _button", "answer 1");
             Run("call HomeNavigationControllerAOBT DiveListButton");
             Assert.True(diveList.gameObject.activeSelf);
             Assert.False(more.gameObject.activeSelf);
             Assert.False(settings.gameObject.activeSelf);
-            Settings.TankUnit = Settings.TankUnits.PSI;
+            Assert.Empty(cards.GetComponentsInChildren<Text>(false));
+            Assert.All(Rows(r => r.BottomRightText).Split(','), depth => Assert.Contains(">ft<", depth));
+            Settings.LengthUnit = Settings.LengthUnits.Metric;
             Run("quit");
             Assert.True(FrameLoop.HasQuit);
         }

@@ -53,6 +53,24 @@ namespace Assets.Scripts
             UIObjects.Create(ref _aobtConnectedDebugPanelView);
             UIObjects.Create(ref _scanningPanelView);
             UIObjects.Create(ref _connectPanelParentView);
+            // The windows as the scene nests them: More, Settings, Stats, About and the details
+            // screen under the navigation, the statistics cards in the Stats window, the list in
+            // the Dives window with its viewport as high as the screen.
+            UIObjects.Children(_navigation, nameof(MoreWindowController), nameof(SettingsWindow), nameof(StatsWindowController));
+            UIObjects.Children(_navigation.MoreWindowController, "VersionText");
+            UIObjects.Children(_aboutWindow, "VersionText");
+            _aboutWindow.transform.SetParent(_navigation.transform, false);
+            _statisticsView.transform.SetParent(_navigation.StatsWindowController.transform, false);
+            UIObjects.Children(_statisticsView, nameof(StatsMobileRenderPrefabPackage));
+            UIObjects.Children(_statisticsView.StatsMobileRenderPrefabPackage, "StatsCategoryParent");
+            UIObjects.Children(_diveListPanelController, nameof(MobileDiveList), nameof(DiveListPanelController.DetailsController));
+            _diveListPanelController.DetailsController.transform.SetParent(_navigation.transform, false);
+            _navigation.DiveDetailsWindow = _diveListPanelController.DetailsController.gameObject;
+            UIObjects.Children(_diveListPanelController.MobileDiveList, nameof(ScrollRect));
+            var scroll = _diveListPanelController.MobileDiveList.ScrollRect;
+            scroll.viewport = Child<RectTransform>(scroll.gameObject, "Viewport");
+            scroll.viewport.sizeDelta = new Vector2(Screen.width, Screen.height);
+            scroll.content = Child<RectTransform>(scroll.viewport.gameObject, "Content");
             // One profile menu behind both the profile tab and the header.
             _profileView.mobileProfileMenuController = _navigation.mobileProfileWindow;
             // The tab bar's five icons and labels, in tab order.

@@ -28,5 +28,24 @@ namespace Assets.Scripts
                 field = owner.GetComponent<T>();
             }
         }
+
+        /// <summary>
+        /// The view's named fields that are unassigned get real objects as children of the view,
+        /// named by the field, as the scene holds them: a GameObject field the object itself, any
+        /// other the field's component on it. The blank placeholder each replaces goes.
+        /// </summary>
+        public static void Children(Component view, params string[] fields)
+        {
+            foreach (var name in fields)
+            {
+                var field = view.GetType().GetField(name);
+                var blank = (Object)field.GetValue(view);
+                if (blank != null) continue;
+                Object.DestroyImmediate(blank is Component component ? component.gameObject : blank);
+                var child = new GameObject(name);
+                child.transform.SetParent(view.transform, false);
+                field.SetValue(view, field.FieldType == typeof(GameObject) ? child : (object)child.AddComponent(field.FieldType));
+            }
+        }
     }
 }

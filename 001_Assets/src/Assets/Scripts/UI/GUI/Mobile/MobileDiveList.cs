@@ -103,7 +103,8 @@ namespace Assets.Scripts.UI.GUI.Mobile
 
         public void Deinitialize()
         {
-            DiveListItemView[] listItems = gameObject.GetComponentsInChildren<DiveListItemView>(false);
+            // Inactive ones included: the list refreshes while its window is closed too.
+            DiveListItemView[] listItems = gameObject.GetComponentsInChildren<DiveListItemView>(true);
             
             _mobileDiveListVoList = new List<MobileDiveListItemModel>();
             
