@@ -54,7 +54,7 @@ namespace ProjectTests.App
             foreach (var line in lines)
             {
                 var frames = _commands.Run(line);
-                Assert.Null(_commands.LastError);
+                Assert.True(_commands.LastError == null, _commands.LastError);
                 for (var i = 0; i < frames; i++) FrameLoop.Tick(0.05f);
             }
         }
@@ -115,6 +115,38 @@ namespace ProjectTests.App
             Assert.True(FrameLoop.HasQuit);
             Assert.Contains("\"savedEmail\":\"guest\"", File.ReadAllText(Path.Combine(_root, "PlayerPrefs.json")));
             Assert.True(File.Exists(Path.Combine(_root, "guest", "currentLayout.Layout")));
+        }
+
+        /// <summary>The host's verbs: show reads the table, held keys make ctrl- and shift-clicks,
+        /// the pickers take typed values, and each export goes to the path picked before it.</summary>
+        [Fact]
+        public void HostShowsTheTableHoldsKeysAnswersPickersAndPicksPaths()
+        {
+            TestDives.AddThree(LocalCacheToSyncableAdaptor.SyncableInstance);
+            Start(false);
+            var output = new StringWriter();
+            _commands.Output = output;
+            var table = Find<DesktopDiveList>().Table;
+            WaitFor(() => table.data.Count == 3);
+            Run("call Table@Table ClickCell 0 1", "key LeftControl", "call Table@Table ClickCell 2 1", "key", "show Table");
+            Assert.StartsWith("  | # | Date | Site", output.ToString());
+            Assert.Equal(2, output.ToString().Split('\n').Count(l => l.StartsWith("  * ")));
+            output.GetStringBuilder().Clear();
+            Run("key LeftShift", "call Table@Table ClickCell 0 1", "key", "show Table");
+            Assert.Equal(3, output.ToString().Split('\n').Count(l => l.StartsWith("  * ")));
+
+            Run("call Table@Table ClickCell 1 1", "call DiveSummaryPanelView ChangeDiveDateButton", "answer 2026-07-04",
+                "call DiveSummaryPanelView ChangeDiveTimeButton", "answer 15:45");
+            var dive = SelectionState.Instance.SelectedDives.Single();
+            Assert.Equal(new DateTime(2026, 7, 4, 15, 45, 0), Find<AppInitializer>().LocalCache.GetDiveLog(dive).DiveLogDetails.DiveDate);
+
+            var exports = new[] { Path.Combine(_root, "a.uddf"), Path.Combine(_root, "b.uddf") };
+            foreach (var export in exports)
+            {
+                Run("pick " + export, "call HeaderMenu FileButton", "call DesktopFileMenuController ExportAsUDDF", "tick 5", "answer cancel");
+            }
+            Run("pick", "quit");
+            Assert.All(exports, export => Assert.True(File.Exists(export)));
         }
 
         [Fact]
