@@ -57,6 +57,8 @@ namespace ProjectTests.Selection
         [InlineData("location != bay", "2")]
         [InlineData("Buddy = anna AND depth > 20", "3")]
         [InlineData("computer:1a2b", "1,3")]
+        [InlineData("computer = 1A2B3C4D", "1,3")]  // the serial, name or model, each whole
+        [InlineData("computer != 1a2b3c4d", "2")]
         public void PropertyComparisons(string text, string expected)
         {
             Assert.Equal(expected, Matches(text));

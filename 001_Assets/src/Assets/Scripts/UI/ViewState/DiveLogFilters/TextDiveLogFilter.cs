@@ -17,14 +17,14 @@ namespace Assets.Scripts.UI.ViewState.DiveLogFilters
     /// </summary>
     public class TextDiveLogFilter : IDiveLogFilter
     {
-        private static readonly Dictionary<string, Func<DiveLog, string>> TextProperties = new Dictionary<string, Func<DiveLog, string>>
+        private static readonly Dictionary<string, Func<DiveLog, IEnumerable<string>>> TextProperties = new Dictionary<string, Func<DiveLog, IEnumerable<string>>>
         {
-            { "site", log => log.DiveLogDetails?.Site?.Value },
-            { "location", log => log.DiveLogDetails?.Location?.Value },
-            { "buddy", log => log.DiveLogDetails?.Buddy?.Value },
-            { "notes", log => log.DiveLogDetails?.Notes?.Value },
-            { "computer", log => string.Join("\n", ComputerTexts(log)) },
-            { "mode", log => DiveLogHeader.GetModeName(log.DiveLogHeader.Mode, log.DiveLogHeader.OCRecSubMode, log.GetLogVersion()) }
+            { "site", log => new[] { log.DiveLogDetails?.Site?.Value } },
+            { "location", log => new[] { log.DiveLogDetails?.Location?.Value } },
+            { "buddy", log => new[] { log.DiveLogDetails?.Buddy?.Value } },
+            { "notes", log => new[] { log.DiveLogDetails?.Notes?.Value } },
+            { "computer", ComputerTexts },
+            { "mode", log => new[] { DiveLogHeader.GetModeName(log.DiveLogHeader.Mode, log.DiveLogHeader.OCRecSubMode, log.GetLogVersion()) } }
         };
 
         private static readonly Dictionary<string, Func<DiveLog, double>> NumberProperties = new Dictionary<string, Func<DiveLog, double>>
@@ -107,11 +107,11 @@ namespace Assets.Scripts.UI.ViewState.DiveLogFilters
                 switch (op)
                 {
                     case ":":
-                        return log => (text(log) ?? string.Empty).IndexOf(value, StringComparison.OrdinalIgnoreCase) >= 0;
+                        return log => text(log).Any(field => (field ?? string.Empty).IndexOf(value, StringComparison.OrdinalIgnoreCase) >= 0);
                     case "=":
-                        return log => string.Equals(text(log) ?? string.Empty, value, StringComparison.OrdinalIgnoreCase);
+                        return log => text(log).Any(field => string.Equals(field ?? string.Empty, value, StringComparison.OrdinalIgnoreCase));
                     case "!=":
-                        return log => !string.Equals(text(log) ?? string.Empty, value, StringComparison.OrdinalIgnoreCase);
+                        return log => !text(log).Any(field => string.Equals(field ?? string.Empty, value, StringComparison.OrdinalIgnoreCase));
                     default:
                         throw new DiveLogFilterParseException("'" + op + "' does not apply to the text property " + property);
                 }
