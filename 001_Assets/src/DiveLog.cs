@@ -28,10 +28,20 @@ public class DiveLog : IDateTimeProvider
     public IEnumerable<DiveLogRecord> DiveLogRecords = new List<DiveLogRecord>();
     public string FileName;
 
-    public float MinimumTemperature;
-    public float MaximumTemperature;
-    public float AverageTemperature;
-    public float AverageDepth;
+    private float _minimumTemperature;
+    private float _maximumTemperature;
+    private float _averageTemperature;
+    private float _averageDepth;
+    private bool _statsCalculated;
+
+    /// <summary>
+    /// The temperature and depth stats: worked out from the dive's samples when first read, unless
+    /// CalculateTemperatureAndDepthStats set them before.
+    /// </summary>
+    public float MinimumTemperature => Stat(ref _minimumTemperature);
+    public float MaximumTemperature => Stat(ref _maximumTemperature);
+    public float AverageTemperature => Stat(ref _averageTemperature);
+    public float AverageDepth => Stat(ref _averageDepth);
 
     /// <summary>
     /// The computer that logged the dive: the paired one with the dive's serial number, else one
@@ -68,10 +78,24 @@ public class DiveLog : IDateTimeProvider
         }
 
         var temperatures = samples.Select(record => (float)ParsingUtil.CorrectByteForNegativeTemperature(record.WaterTemperature)).ToList();
-        MinimumTemperature = temperatures.Min();
-        MaximumTemperature = temperatures.Max();
-        AverageTemperature = temperatures.Average();
-        AverageDepth = samples.Average(record => record.Depth);
+        _minimumTemperature = temperatures.Min();
+        _maximumTemperature = temperatures.Max();
+        _averageTemperature = temperatures.Average();
+        _averageDepth = samples.Average(record => record.Depth);
+        _statsCalculated = true;
+    }
+
+    /// <summary>
+    /// One stat, its dive's stats worked out from the samples first when nothing set them yet.
+    /// </summary>
+    private float Stat(ref float value)
+    {
+        if (!_statsCalculated)
+        {
+            CalculateTemperatureAndDepthStats(DisplayableDiveLogRecords);
+        }
+
+        return value;
     }
 
     /// <summary>

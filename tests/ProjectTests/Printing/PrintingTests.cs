@@ -42,7 +42,12 @@ namespace ProjectTests.Printing
             FrameLoop.Reset();
 
             var cache = LocalCacheToSyncableAdaptor.Instance;
-            ExportTests.ParsedDives().ForEach(cache.AddOrUpdate);
+            foreach (var dive in ExportTests.ParsedDives())
+            {
+                // Samples at 18 °C: the printed stats come from the stored dive's samples.
+                dive.DiveLogRecords.ToList().ForEach(record => record.WaterTemperature = 18);
+                cache.AddOrUpdate(dive);
+            }
             _dives = cache.GetDiveLogList().OrderBy(dive => dive.DiveID).ToList();
             var details = _dives[1].DiveLogDetails;
             details.Location.Value = "Blue Hole";
@@ -125,6 +130,7 @@ namespace ProjectTests.Printing
                     var second = string.Join(" ", Words(document.Pages[1]));
                     Assert.Contains("Dive number Date Time", first);
                     Assert.Contains("42 01/01/2026 09:30:00", first);
+                    Assert.Contains("18°C 18°C 18°C", first);
                     Assert.Contains("43 01/01/2026 12:30:00 Blue Hole", second);
                     Assert.Contains("Turtle at the wall", second);
                     Assert.DoesNotContain("Blue", first);
