@@ -87,10 +87,13 @@ namespace ProjectTests.App
             var log = Path.Combine(_root, "1A2B3C4D_42_20260101093000.swlogdata");
             File.WriteAllBytes(log, DiveLogParsingTests.PnfLog(10, 2000, 100, 250, 120));
             var csv = Path.Combine(_root, "dive.csv");
+            // A saved user without a profile folder: the start falls back to the guest and makes no folder for it.
+            File.WriteAllText(Path.Combine(_root, "PlayerPrefs.json"), "{\"savedEmail\":\"nobody@example.com\"}");
             Start(false);
             var app = Find<AppInitializer>();
             Assert.True(app.UserProfiles.GetLastActiveUser().IsGuest);
             Assert.True(File.Exists(Path.Combine(_root, "guest", "TordefenDesktop.db")));
+            Assert.False(Directory.Exists(Path.Combine(_root, "nobody@example.com")));
             var table = Find<DesktopDiveList>().Table;
             Assert.Equal(0, table.data.Count);
 

@@ -11,9 +11,9 @@ using UnityEngine;
 namespace Assets.Scripts
 {
     /// <summary>
-    /// The app's composition root, on the scene's root object: loads the settings, opens the active
-    /// user's dive store, creates the shared state, the profiles (with the guest) and the profile
-    /// controller with its cloud, sign-in and sync collaborators, hands them to the platform's
+    /// The app's composition root, on the scene's root object: loads the settings, creates the
+    /// profiles (with the guest), opens the active user's dive store, creates the shared state and
+    /// the profile controller with its cloud, sign-in and sync collaborators, hands them to the platform's
     /// UIInitialize (desktop, or mobile when Application.isMobilePlatform) and makes the last user
     /// active.
     /// </summary>
@@ -42,12 +42,14 @@ namespace Assets.Scripts
 
         private void Start()
         {
+            UserProfiles = new UserProfiles();
+            UserProfiles.Initialize();
+            // A saved user without a profile folder is replaced by the guest before a folder is made.
+            UserProfiles.SetActiveProfile(UserProfiles.GetLastActiveUser());
             var dataService = new DataService(AccountManager.Instance.GetCurrentDataPath() + "/" + DATABASE_NAME);
             LocalCache = new LocalCacheToSyncableAdaptor(new TordefenCloudDataServiceSyncable(dataService));
             SelectionState = new SelectionState();
             StatisticsController = new DiveLogStatisticsController();
-            UserProfiles = new UserProfiles();
-            UserProfiles.Initialize();
 
             var cloudService = new CloudService();
             var lambdAuthLogin = new LambdAuthLogin();
