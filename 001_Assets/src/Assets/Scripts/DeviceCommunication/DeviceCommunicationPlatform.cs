@@ -70,7 +70,7 @@ namespace Assets.Scripts.DeviceCommunication
         {
             var viewController = new DeviceCommunicationViewController();
             viewController.Initialize(connectedPanelView, aobtConnectedPanelView, aobtConnectedDebugPanelView, scanningPanelView,
-                connectPanelParentView, localCache, BackgroundReconnectController, DeviceConnector, DeviceDiscoverer, false);
+                connectPanelParentView, localCache, BackgroundReconnectController, DeviceConnector, DeviceDiscoverer, Settings.DebugMode);
             _ = BackgroundReconnectController.ReconnectBondedDevicesAsync();
             return viewController;
         }
