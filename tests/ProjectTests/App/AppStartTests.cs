@@ -206,46 +206,49 @@ namespace ProjectTests.App
         }
 
         /// <summary>The mobile tabs (A4, A6, A8, A19) after the start-up download of the bonded
-        /// computer's dives: the list in the sort setting's order and units, updated on an edit in
-        /// the details screen; each tab shows its window only.</summary>
+        /// computer's dives, read with show: the list in the sort setting's order and units, updated
+        /// on an edit in the details screen; each tab shows its window only.</summary>
         [Fact]
         public void MobileTabsOpenTheirWindowsAndMoreOpensSettingsAndAbout()
         {
             Environment.SetEnvironmentVariable("TORDEFEN_BLUETOOTH_DEVICES", Path.Combine(AppContext.BaseDirectory, "BluetoothDevices.csv"));
             Settings.sortSetting = Settings.SORT_SETTINGS.None;
             Start(true);
+            var output = new StringWriter();
+            _commands.Output = output;
+            string Show(string selector)
+            {
+                output.GetStringBuilder().Clear();
+                Run("show " + selector);
+                return output.ToString();
+            }
+            string Dives() => string.Join(",", Show("DiveListPanelController").Split('\n').Where(l => l.StartsWith("  #")).Select(l => l.Trim()));
             var navigation = Find<HomeNavigationControllerAOBT>();
             var more = navigation.MoreWindowController;
             var settings = navigation.SettingsWindow;
             var about = Find<AboutWindow>();
             var diveList = Find<DiveListPanelController>();
-            var cards = Find<global::Assets.Scripts.DiveLogStatistics.Mobile.MobileDiveLogStatisticsView>().StatsMobileRenderPrefabPackage.StatsCategoryParent.gameObject;
-            string Rows(Func<DiveListItemView, Text> text) => string.Join(",", diveList.gameObject.GetComponentsInChildren<DiveListItemView>(false)
-                .OrderByDescending(r => r.transform.localPosition.y).Select(r => text(r).text));
-            WaitFor(() => Rows(r => r.DiveNumberText) == "#3,#2,#1");
-            Assert.True(diveList.gameObject.activeSelf);
+            WaitFor(() => Dives() == "#3,#2,#1");
             Assert.False(settings.gameObject.activeSelf);
-            Assert.False(navigation.DiveDetailsWindow.activeSelf);
+            Assert.Empty(Show("MobileDetailsController"));
             Run("call DiveListPanelController OnFilterButtonClicked", "answer 3", "answer ok");
-            Assert.Equal("#2,#1,#3", Rows(r => r.DiveNumberText));
+            Assert.Equal("#2,#1,#3", Dives());
             Run("call DiveListItemView@#2 Button");
-            Assert.True(navigation.DiveDetailsWindow.activeSelf);
+            Assert.StartsWith("  [2]", Show("MobileDetailsController"));
             Run("call InputFieldData@Site OnSelect", "type UserInputFieldPanel InputField Shark Reef", "call UserInputFieldPanel OkButton");
-            WaitFor(() => Rows(r => r.BottomLeftText).Split(',')[0].Contains("Shark Reef"));
+            WaitFor(() => Show("DiveListPanelController").Contains("Shark Reef"));
 
             Run("call HomeNavigationControllerAOBT StatsButton");
-            Assert.True(navigation.StatsWindowController.gameObject.activeSelf);
-            Assert.False(diveList.gameObject.activeSelf);
-            Assert.False(navigation.DiveDetailsWindow.activeSelf);
-            Assert.Contains("3 of 3", cards.GetComponentsInChildren<Text>(false).Select(t => t.text));
+            Assert.Empty(Show("DiveListPanelController") + Show("MobileDetailsController"));
+            Assert.Contains("  3 of 3", Show("StatsWindowController"));
             Run("call HomeNavigationControllerAOBT ConnectButton");
-            Assert.False(navigation.StatsWindowController.gameObject.activeSelf);
+            Assert.Empty(Show("StatsWindowController"));
             Assert.True(Find<ConnectPanelParentView>().gameObject.activeSelf);
             Run("call HomeNavigationControllerAOBT ProfileButton");
             Assert.True(navigation.mobileProfileWindow.LoginPanel.gameObject.activeSelf);
             Assert.False(Find<ConnectPanelParentView>().gameObject.activeSelf);
             Run("call HomeNavigationControllerAOBT MoreButton");
-            Assert.True(more.gameObject.activeSelf);
+            Assert.Equal("  Version: 1.0.0", Show("MoreWindowController").TrimEnd());
 
             Run("call MoreWindowController@MoreWindowController SettingsButton");
             Assert.True(settings.gameObject.activeSelf);
@@ -254,21 +257,16 @@ namespace ProjectTests.App
             Assert.True(more.gameObject.activeSelf);
 
             Run("call AboutWindow Open");
-            Assert.True(about.gameObject.activeSelf);
-            Assert.True(more.VersionText && about.VersionText);
-            Assert.Equal("Version: 1.0.0", more.VersionText.text);
-            Assert.Equal("Version: 1.0.0", about.VersionText.text);
+            Assert.Contains("  Version: 1.0.0", Show("AboutWindow"));
             Run("call AboutWindow BackButton");
             Assert.False(about.gameObject.activeSelf);
             Assert.True(more.gameObject.activeSelf);
 
-            Run("call MoreWindowController@MoreWindowController SettingsButton", "call InputSelectionWidget@LengthUnit _button", "answer 1");
+            Run("call AboutWindow Open", "call MoreWindowController@MoreWindowController SettingsButton", "call InputSelectionWidget@LengthUnit _button", "answer 1");
             Run("call HomeNavigationControllerAOBT DiveListButton");
-            Assert.True(diveList.gameObject.activeSelf);
-            Assert.False(more.gameObject.activeSelf);
-            Assert.False(settings.gameObject.activeSelf);
-            Assert.Empty(cards.GetComponentsInChildren<Text>(false));
-            Assert.All(Rows(r => r.BottomRightText).Split(','), depth => Assert.Contains(">ft<", depth));
+            Assert.Empty(Show("MoreWindowController") + Show("SettingsWindow") + Show("AboutWindow") + Show("StatsWindowController"));
+            Assert.Equal("#2,#1,#3", Dives());
+            Assert.Equal(3, Show("DiveListPanelController").Split('\n').Count(l => l.Contains(">ft<")));
             Settings.LengthUnit = Settings.LengthUnits.Metric;
             Run("quit");
             Assert.True(FrameLoop.HasQuit);

@@ -53,13 +53,13 @@ namespace Assets.Scripts
             UIObjects.Create(ref _aobtConnectedDebugPanelView);
             UIObjects.Create(ref _scanningPanelView);
             UIObjects.Create(ref _connectPanelParentView);
-            // The windows as the scene nests them: More, Settings, Stats, About and the details
-            // screen under the navigation, the statistics cards in the Stats window, the list in
-            // the Dives window with its viewport as high as the screen.
+            // The windows as the scene nests them: More, Settings, Stats and the details screen
+            // under the navigation, About in More, the statistics cards in the Stats window, the
+            // list in the Dives window with its viewport as high as the screen.
             UIObjects.Children(_navigation, nameof(MoreWindowController), nameof(SettingsWindow), nameof(StatsWindowController));
             UIObjects.Children(_navigation.MoreWindowController, "VersionText");
             UIObjects.Children(_aboutWindow, "VersionText");
-            _aboutWindow.transform.SetParent(_navigation.transform, false);
+            _aboutWindow.transform.SetParent(_navigation.MoreWindowController.transform, false);
             _statisticsView.transform.SetParent(_navigation.StatsWindowController.transform, false);
             UIObjects.Children(_statisticsView, nameof(StatsMobileRenderPrefabPackage));
             UIObjects.Children(_statisticsView.StatsMobileRenderPrefabPackage, "StatsCategoryParent");
