@@ -129,7 +129,7 @@ namespace UnityEngine
             return (T)AddComponent(typeof(T));
         }
 
-        internal Component AddComponent(Type type)
+        public Component AddComponent(Type type)
         {
             if (typeof(Transform).IsAssignableFrom(type)) return transform;
             foreach (RequireComponent require in type.GetCustomAttributes(typeof(RequireComponent), true))

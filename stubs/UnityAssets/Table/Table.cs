@@ -1,12 +1,13 @@
 // Stand-in for the SLS.Widgets.Table asset package (a data table widget). Nothing is drawn: the
 // table keeps its columns and rows in order and calls back on a cell or header click, which a test
-// or the host makes with ClickCell / ClickHeader.
+// or the host makes with ClickCell / ClickHeader (the press focuses the table's selectable first).
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.UI;
 
 namespace SLS.Widgets.Table
 {
@@ -190,13 +191,23 @@ namespace SLS.Widgets.Table
         /// <summary>The user clicks a cell.</summary>
         public void ClickCell(int row, int column, PointerEventData eventData)
         {
+            Press(eventData);
             _onCellSelect?.Invoke(eventData, data[row], columns[column]);
         }
 
         /// <summary>The user clicks a column header.</summary>
         public void ClickHeader(int column, PointerEventData eventData)
         {
+            Press(eventData);
             _onHeaderClick?.Invoke(columns[column], eventData);
+        }
+
+        /// <summary>As in the engine, the press gives the focus to the nearest selectable on the
+        /// table or above it.</summary>
+        private void Press(PointerEventData eventData)
+        {
+            var selectable = GetComponentInParent<Selectable>();
+            if (selectable != null && selectable.IsInteractable()) EventSystem.current?.SetSelectedGameObject(selectable.gameObject, eventData);
         }
     }
 }

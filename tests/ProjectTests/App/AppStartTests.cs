@@ -6,6 +6,9 @@ using Assets.Scripts.UI.GUI.CommonUI.SettingsSelection;
 using Assets.Scripts;
 using Assets.Scripts.UI.GUI.Desktop;
 using Assets.Scripts.UI.GUI.Mobile;
+using Assets.Scripts.Autocomplete.View.Common;
+using Assets.Scripts.Profile.Common;
+using Assets.Scripts.UI.DeviceCommunication;
 using Assets.Scripts.UI.DeviceCommunication.ConnectPanelParent;
 using Assets.Scripts.UI.DeviceCommunication.ScanningPanel;
 using Assets.Scripts.UI.DeviceCommunication.ScanningPanel.DeviceList;
@@ -18,6 +21,7 @@ using DynamicPanels;
 using Host;
 using MaterialUI;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace ProjectTests.App
@@ -167,6 +171,59 @@ namespace ProjectTests.App
             Assert.Equal(3, Find<AppInitializer>().LocalCache.GetDiveLogList().Count());
             Run("quit");
             Assert.True(FrameLoop.HasQuit);
+        }
+
+        /// <summary>The texts shown inside a view: its active Text children, depth first.</summary>
+        private static string[] Shown(Component view)
+        {
+            return view.gameObject.GetComponentsInChildren<Text>(false).Select(t => t.text).ToArray();
+        }
+
+        /// <summary>A15-A17, A4, A6, A12 on screen: the desktop views show what they write inside
+        /// themselves; the focused site field lists earlier sites; a clicked table takes the keys.</summary>
+        [Fact]
+        public void DesktopViewsShowTheirTextsAndTheFocusedFieldAndTableTakeTheUsersInput()
+        {
+            Environment.SetEnvironmentVariable("TORDEFEN_BLUETOOTH_DEVICES", Path.Combine(AppContext.BaseDirectory, "BluetoothDevices.csv"));
+            Start(false);
+            var table = Find<DesktopDiveList>().Table;
+            WaitFor(() => table.data.Count == 3);
+            Run("call Table@Table ClickCell 2 1", "type DiveSummaryPanelView SiteInputField Blue Hole", "call Table@Table ClickCell 0 1");
+            Console.WriteLine("GRAPH " + string.Join("|", Shown(Find<DiveGraphPanelView>())));
+            Run("call InputField@SiteInputField OnPointerClick", "type DiveSummaryPanelView SiteInputField bl");
+            var site = Find<InputField>("SiteInputField");
+            Console.WriteLine("SUGG " + string.Join("|", Shown(site)));
+            site.gameObject.GetComponentsInChildren<Button>(false)[0].onClick.Invoke();
+            Console.WriteLine("SITE " + Find<AppInitializer>().LocalCache.GetDiveLog(long.Parse(table.data[0].uid)).DiveLogDetails.Site.Value);
+            Run("call Table@Table ClickCell 0 1");
+            Input.SetKey(KeyCode.DownArrow, true);
+            FrameLoop.Tick(0.05f);
+            Input.SetKey(KeyCode.DownArrow, false);
+            Assert.Equal(new[] { table.data[1].uid }, table.selectedUids);
+
+            Run("call HeaderMenu SettingsButton");
+            Console.WriteLine("SET " + string.Join("|", Shown(Find<InputSelectionWidget>("LengthUnit"))));
+            Run("call InputSelectionWidget@LengthUnit _button", "answer 1");
+            Console.WriteLine("SET " + string.Join("|", Shown(Find<InputSelectionWidget>("LengthUnit"))));
+            Run("call HeaderMenu ProfileButton", "call LoginPanelController SignInButton");
+            Console.WriteLine("LOGIN " + string.Join("|", Shown(Find<LoginPanelController>())));
+
+            Run("call HeaderMenu ConnectButton");
+            WaitFor(() => Shown(Find<ScanningPanelView>()).Contains("Tordefen Classic"));
+            Console.WriteLine("SCAN " + string.Join("|", Shown(Find<ScanningPanelView>())));
+            Run("call DiscoveredDeviceComponent@Tordefen_Classic OnPointerClick");
+            var connected = Find<ConnectedPanelView>();
+            WaitFor(() => connected.gameObject.activeSelf && Shown(connected)[0] != "");
+            Console.WriteLine("CONN " + string.Join("|", Shown(connected)));
+            Run("call ConnectedPanelView DisconnectButton");
+            WaitFor(() => Find<ScanningPanelView>().gameObject.activeSelf);
+            Run("call DiscoveredDeviceComponent@C0FFEE123456 OnPointerClick");
+            var aobt = Find<AOBTConnectedPanelView>();
+            WaitFor(() => aobt.gameObject.activeSelf && Shown(aobt)[1] != "");
+            Run("tick 5");
+            Console.WriteLine("AOBT " + string.Join("|", Shown(aobt)));
+            Settings.LengthUnit = Settings.LengthUnits.Metric;
+            Run("quit");
         }
 
         [Fact]

@@ -121,6 +121,14 @@ namespace Assets.Scripts
             UIObjects.Join(ref _gearPanelController.GearPanelView, _gearPanelController);
             UIObjects.Join(ref _problemsPanelController.ProblemsPanelView, _problemsPanelController);
             UIObjects.Join(ref _computerPanelController.ComputerPanelView, _computerPanelController);
+            // The graph's header and the sign-in forms' feedback hold the texts they write.
+            UIObjects.Children(_diveGraphPanelController.DiveGraphView, "DiveNumberHeader", "DateHeader", "TimeHeader",
+                "MaxDepthHeader", "ModelHeader", "LengthHeader");
+            var loginPanel = _profileView.DesktopProfileMenuController.LoginPanel;
+            UIObjects.Children(loginPanel, "FeedbackTextForUser");
+            UIObjects.Children(loginPanel.RegisterPanelController, "FeedbackTextForUser");
+            // The table's selectable sits on the table, so a click on the table gives it the focus.
+            _diveList.TableSelectableCallbackComponent = _diveList.Table.gameObject.AddComponent<SelectableCallbackComponent>();
             // The dive list's column object carries its column set, as its saved content would.
             if (_diveList.ColumnComponentGameObject.GetComponent<DesktopDiveList.IColumnComponent>() == null)
             {
@@ -198,7 +206,7 @@ namespace Assets.Scripts
                 var property = item.AddComponent<SettingPropertyMaster>();
                 JsonUtility.FromJsonOverwrite("{\"_propertyId\":\"" + id + "\"}", property);
                 item.AddComponent<PromptWidgetMaterialUiIntSelection>();
-                item.AddComponent<InputSelectionWidget>();
+                UIObjects.Children(item.AddComponent<InputSelectionWidget>(), "_label", "_textState");
                 item.transform.SetParent(menu.transform, false);
                 item.SetActive(true);
             }

@@ -1,3 +1,4 @@
+using System.Reflection;
 using UnityEngine;
 
 namespace Assets.Scripts
@@ -27,6 +28,29 @@ namespace Assets.Scripts
             {
                 field = owner.GetComponent<T>();
             }
+        }
+
+        /// <summary>
+        /// The view's named serialized fields get real objects as its children, as its prefab holds
+        /// them: a child named by the field, with a component of the field's type. Assigned fields
+        /// keep theirs. Returns the fields' objects in the order named.
+        /// </summary>
+        public static Component[] Children(Component view, params string[] fields)
+        {
+            var objects = new Component[fields.Length];
+            for (var i = 0; i < fields.Length; i++)
+            {
+                var field = view.GetType().GetField(fields[i], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+                objects[i] = (Component)field.GetValue(view);
+                if (!objects[i])
+                {
+                    var child = new GameObject(fields[i]);
+                    child.transform.SetParent(view.transform, false);
+                    objects[i] = child.AddComponent(field.FieldType);
+                    field.SetValue(view, objects[i]);
+                }
+            }
+            return objects;
         }
     }
 }

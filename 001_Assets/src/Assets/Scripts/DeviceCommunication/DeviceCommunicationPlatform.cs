@@ -68,6 +68,16 @@ namespace Assets.Scripts.DeviceCommunication
             AOBTConnectedPanelView aobtConnectedPanelView, AOBTConnectedDebugPanelView aobtConnectedDebugPanelView,
             ScanningPanelView scanningPanelView, ConnectPanelParentView connectPanelParentView, ILocalCache localCache)
         {
+            // The panels hold the texts they write and the device lists with their row template, as
+            // their prefabs do; each row a copy of the template with its texts.
+            UIObjects.Children(connectedPanelView, "ConnectedText", "OptionText");
+            UIObjects.Children(aobtConnectedPanelView, "OptionText", "AdvancedStatusText");
+            foreach (var list in UIObjects.Children(scanningPanelView, "discoveredDeviceList", "linkedDeviceList"))
+            {
+                var row = UIObjects.Children(list, "itemContainer", "itemPrefab")[1];
+                UIObjects.Children(row, "m_DiveComputerName", "_mItem", "_mDeviceState", "SignalStrength");
+                row.gameObject.SetActive(false);
+            }
             var viewController = new DeviceCommunicationViewController();
             viewController.Initialize(connectedPanelView, aobtConnectedPanelView, aobtConnectedDebugPanelView, scanningPanelView,
                 connectPanelParentView, localCache, BackgroundReconnectController, DeviceConnector, DeviceDiscoverer, false);
