@@ -147,7 +147,7 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Button : Selectable
+    public class Button : Selectable, IPointerClickHandler
     {
         [Serializable]
         public class ButtonClickedEvent : UnityEvent
@@ -160,6 +160,12 @@ namespace UnityEngine.UI
         {
             get { return _onClick; }
             set { _onClick = value; }
+        }
+
+        /// <summary>A click on an active, interactable button calls its listeners.</summary>
+        public virtual void OnPointerClick(PointerEventData eventData)
+        {
+            if (isActiveAndEnabled && IsInteractable()) _onClick.Invoke();
         }
     }
 

@@ -6,9 +6,6 @@ using Assets.Scripts.UI.GUI.CommonUI.SettingsSelection;
 using Assets.Scripts;
 using Assets.Scripts.UI.GUI.Desktop;
 using Assets.Scripts.UI.GUI.Mobile;
-using Assets.Scripts.Autocomplete.View.Common;
-using Assets.Scripts.Profile.Common;
-using Assets.Scripts.UI.DeviceCommunication;
 using Assets.Scripts.UI.DeviceCommunication.ConnectPanelParent;
 using Assets.Scripts.UI.DeviceCommunication.ScanningPanel;
 using Assets.Scripts.UI.DeviceCommunication.ScanningPanel.DeviceList;
@@ -21,7 +18,6 @@ using DynamicPanels;
 using Host;
 using MaterialUI;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 namespace ProjectTests.App
@@ -205,14 +201,17 @@ namespace ProjectTests.App
             Assert.True(FrameLoop.HasQuit);
         }
 
-        /// <summary>The texts shown inside a view: its active Text children, depth first.</summary>
-        private static string[] Shown(Component view)
+        /// <summary>The lines the host's show prints for the selector.</summary>
+        private string[] Show(string selector)
         {
-            return view.gameObject.GetComponentsInChildren<Text>(false).Select(t => t.text).ToArray();
+            var output = new StringWriter();
+            _commands.Output = output;
+            _commands.Run("show " + selector);
+            return output.ToString().Split('\n', StringSplitOptions.RemoveEmptyEntries);
         }
 
-        /// <summary>A15-A17, A4, A6, A12 on screen: the desktop views show what they write inside
-        /// themselves; the focused site field lists earlier sites; a clicked table takes the keys.</summary>
+        /// <summary>A4, A6, A12, A15-A17 on screen: the desktop views show the texts they write; the
+        /// focused site field lists an earlier site; a clicked table takes the arrow keys.</summary>
         [Fact]
         public void DesktopViewsShowTheirTextsAndTheFocusedFieldAndTableTakeTheUsersInput()
         {
@@ -220,41 +219,34 @@ namespace ProjectTests.App
             Start(false);
             var table = Find<DesktopDiveList>().Table;
             WaitFor(() => table.data.Count == 3);
-            Run("call Table@Table ClickCell 2 1", "type DiveSummaryPanelView SiteInputField Blue Hole", "call Table@Table ClickCell 0 1");
-            Console.WriteLine("GRAPH " + string.Join("|", Shown(Find<DiveGraphPanelView>())));
-            Run("call InputField@SiteInputField OnPointerClick", "type DiveSummaryPanelView SiteInputField bl");
-            var site = Find<InputField>("SiteInputField");
-            Console.WriteLine("SUGG " + string.Join("|", Shown(site)));
-            site.gameObject.GetComponentsInChildren<Button>(false)[0].onClick.Invoke();
-            Console.WriteLine("SITE " + Find<AppInitializer>().LocalCache.GetDiveLog(long.Parse(table.data[0].uid)).DiveLogDetails.Site.Value);
-            Run("call Table@Table ClickCell 0 1");
-            Input.SetKey(KeyCode.DownArrow, true);
-            FrameLoop.Tick(0.05f);
-            Input.SetKey(KeyCode.DownArrow, false);
+            Run("call Table@Table ClickCell 2 1", "type DiveSummaryPanelView SiteInputField Blue Hole", "call Table@Table ClickCell 0 1",
+                "key DownArrow", "key");
             Assert.Equal(new[] { table.data[1].uid }, table.selectedUids);
+            WaitFor(() => Show("DiveGraphPanelView").Length == 6 && Show("DiveGraphPanelView")[0] == "  " + table.data[1].elements[0]);
+            Run("call InputField@SiteInputField OnPointerClick", "type DiveSummaryPanelView SiteInputField bl");
+            Assert.Equal(new[] { "  [bl]", "  Blue Hole" }, Show("InputField@SiteInputField"));
+            Run("call Button@Blue_Hole OnPointerClick");
+            Assert.Equal("Blue Hole", Find<AppInitializer>().LocalCache.GetDiveLog(long.Parse(table.data[1].uid)).DiveLogDetails.Site.Value);
 
             Run("call HeaderMenu SettingsButton");
-            Console.WriteLine("SET " + string.Join("|", Shown(Find<InputSelectionWidget>("LengthUnit"))));
+            Assert.Equal(new[] { "  Depth Units", "  Meters" }, Show("InputSelectionWidget@LengthUnit"));
             Run("call InputSelectionWidget@LengthUnit _button", "answer 1");
-            Console.WriteLine("SET " + string.Join("|", Shown(Find<InputSelectionWidget>("LengthUnit"))));
+            Assert.Equal(new[] { "  Depth Units", "  Feet" }, Show("InputSelectionWidget@LengthUnit"));
+            Settings.LengthUnit = Settings.LengthUnits.Metric;
             Run("call HeaderMenu ProfileButton", "call LoginPanelController SignInButton");
-            Console.WriteLine("LOGIN " + string.Join("|", Shown(Find<LoginPanelController>())));
+            Assert.Equal(new[] { "  Please ensure you have written a valid email address" }, Show("LoginPanelController"));
 
             Run("call HeaderMenu ConnectButton");
-            WaitFor(() => Shown(Find<ScanningPanelView>()).Contains("Tordefen Classic"));
-            Console.WriteLine("SCAN " + string.Join("|", Shown(Find<ScanningPanelView>())));
+            WaitFor(() => Show("DiscoveredDeviceComponent@Tordefen_Classic").Length == 4);
+            Assert.Equal(new[] { "  Tordefen Classic", "  1A2B3C4D5E6F", "  Bluetooth Classic", "  0" }, Show("DiscoveredDeviceComponent@Tordefen_Classic"));
             Run("call DiscoveredDeviceComponent@Tordefen_Classic OnPointerClick");
-            var connected = Find<ConnectedPanelView>();
-            WaitFor(() => connected.gameObject.activeSelf && Shown(connected)[0] != "");
-            Console.WriteLine("CONN " + string.Join("|", Shown(connected)));
+            WaitFor(() => Show("ConnectedPanelView").FirstOrDefault()?.StartsWith("  Connected to ") == true);
+            Assert.EndsWith("Bluetooth Classic", Show("ConnectedPanelView")[0]);
             Run("call ConnectedPanelView DisconnectButton");
             WaitFor(() => Find<ScanningPanelView>().gameObject.activeSelf);
             Run("call DiscoveredDeviceComponent@C0FFEE123456 OnPointerClick");
-            var aobt = Find<AOBTConnectedPanelView>();
-            WaitFor(() => aobt.gameObject.activeSelf && Shown(aobt)[1] != "");
-            Run("tick 5");
-            Console.WriteLine("AOBT " + string.Join("|", Shown(aobt)));
-            Settings.LengthUnit = Settings.LengthUnits.Metric;
+            WaitFor(() => Show("AOBTConnectedPanelView").Any(line => line.StartsWith("  Current FW: ")));
+            Assert.Equal("  All dives have been downloaded.", Show("AOBTConnectedPanelView")[0]);
             Run("quit");
         }
 
