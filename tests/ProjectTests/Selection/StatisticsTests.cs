@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using Assets.Scripts.DiveLogStatistics.Common;
 using Assets.Scripts.DiveLogStatistics.Desktop;
 using Assets.Scripts.DiveLogStatistics.Mobile;
@@ -74,7 +73,7 @@ namespace ProjectTests.Selection
         {
             var cardType = typeof(MobileDiveLogStatisticsView).Assembly.GetType("Assets.Scripts.DiveLogStatistics.Mobile.StatCategoryView");
             var card = new GameObject("CardPrefab");
-            var cardView = typeof(GameObject).GetMethod("AddComponent", BindingFlags.NonPublic | BindingFlags.Instance, new[] { typeof(Type) }).Invoke(card, new object[] { cardType });
+            var cardView = card.AddComponent(cardType);
             foreach (var field in cardType.GetFields().Where(f => f.FieldType == typeof(Text)))
             {
                 var text = new GameObject(field.Name).AddComponent<Text>();
