@@ -205,6 +205,55 @@ namespace ProjectTests.App
             Assert.True(FrameLoop.HasQuit);
         }
 
+        /// <summary>The lines the host's show prints for the selector.</summary>
+        private string[] Show(string selector)
+        {
+            var output = new StringWriter();
+            _commands.Output = output;
+            _commands.Run("show " + selector);
+            return output.ToString().Split('\n', StringSplitOptions.RemoveEmptyEntries);
+        }
+
+        /// <summary>A4, A6, A12, A15-A17 on screen: the desktop views show the texts they write; the
+        /// focused site field lists an earlier site; a clicked table takes the arrow keys.</summary>
+        [Fact]
+        public void DesktopViewsShowTheirTextsAndTheFocusedFieldAndTableTakeTheUsersInput()
+        {
+            Environment.SetEnvironmentVariable("TORDEFEN_BLUETOOTH_DEVICES", Path.Combine(AppContext.BaseDirectory, "BluetoothDevices.csv"));
+            Start(false);
+            var table = Find<DesktopDiveList>().Table;
+            WaitFor(() => table.data.Count == 3);
+            Run("call Table@Table ClickCell 2 1", "type DiveSummaryPanelView SiteInputField Blue Hole", "call Table@Table ClickCell 0 1",
+                "key DownArrow", "key");
+            Assert.Equal(new[] { table.data[1].uid }, table.selectedUids);
+            WaitFor(() => Show("DiveGraphPanelView").Length == 6 && Show("DiveGraphPanelView")[0] == "  " + table.data[1].elements[0]);
+            Run("call InputField@SiteInputField OnPointerClick", "type DiveSummaryPanelView SiteInputField bl");
+            Assert.Equal(new[] { "  [bl]", "  Blue Hole" }, Show("InputField@SiteInputField"));
+            Run("call Button@Blue_Hole OnPointerClick");
+            Assert.Equal("Blue Hole", Find<AppInitializer>().LocalCache.GetDiveLog(long.Parse(table.data[1].uid)).DiveLogDetails.Site.Value);
+
+            Run("call HeaderMenu SettingsButton");
+            Assert.Equal(new[] { "  Depth Units", "  Meters" }, Show("InputSelectionWidget@LengthUnit"));
+            Run("call InputSelectionWidget@LengthUnit _button", "answer 1");
+            Assert.Equal(new[] { "  Depth Units", "  Feet" }, Show("InputSelectionWidget@LengthUnit"));
+            Settings.LengthUnit = Settings.LengthUnits.Metric;
+            Run("call HeaderMenu ProfileButton", "call LoginPanelController SignInButton");
+            Assert.Equal(new[] { "  Please ensure you have written a valid email address" }, Show("LoginPanelController"));
+
+            Run("call HeaderMenu ConnectButton");
+            WaitFor(() => Show("DiscoveredDeviceComponent@Tordefen_Classic").Length == 4);
+            Assert.Equal(new[] { "  Tordefen Classic", "  1A2B3C4D5E6F", "  Bluetooth Classic", "  0" }, Show("DiscoveredDeviceComponent@Tordefen_Classic"));
+            Run("call DiscoveredDeviceComponent@Tordefen_Classic OnPointerClick");
+            WaitFor(() => Show("ConnectedPanelView").FirstOrDefault()?.StartsWith("  Connected to ") == true);
+            Assert.EndsWith("Bluetooth Classic", Show("ConnectedPanelView")[0]);
+            Run("call ConnectedPanelView DisconnectButton");
+            WaitFor(() => Find<ScanningPanelView>().gameObject.activeSelf);
+            Run("call DiscoveredDeviceComponent@C0FFEE123456 OnPointerClick");
+            WaitFor(() => Show("AOBTConnectedPanelView").Any(line => line.StartsWith("  Current FW: ")));
+            Assert.Equal("  All dives have been downloaded.", Show("AOBTConnectedPanelView")[0]);
+            Run("quit");
+        }
+
         /// <summary>The mobile tabs (A4, A6, A8, A19) after the start-up download of the bonded
         /// computer's dives, read with show: the list in the sort setting's order and units, updated
         /// on an edit in the details screen; each tab shows its window only.</summary>
@@ -214,15 +263,7 @@ namespace ProjectTests.App
             Environment.SetEnvironmentVariable("TORDEFEN_BLUETOOTH_DEVICES", Path.Combine(AppContext.BaseDirectory, "BluetoothDevices.csv"));
             Settings.sortSetting = Settings.SORT_SETTINGS.None;
             Start(true);
-            var output = new StringWriter();
-            _commands.Output = output;
-            string Show(string selector)
-            {
-                output.GetStringBuilder().Clear();
-                Run("show " + selector);
-                return output.ToString();
-            }
-            string Dives() => string.Join(",", Show("DiveListPanelController").Split('\n').Where(l => l.StartsWith("  #")).Select(l => l.Trim()));
+            string Dives() => string.Join(",", Show("DiveListPanelController").Where(l => l.StartsWith("  #")).Select(l => l.Trim()));
             var navigation = Find<HomeNavigationControllerAOBT>();
             var more = navigation.MoreWindowController;
             var settings = navigation.SettingsWindow;
@@ -234,12 +275,12 @@ namespace ProjectTests.App
             Run("call DiveListPanelController OnFilterButtonClicked", "answer 3", "answer ok");
             Assert.Equal("#2,#1,#3", Dives());
             Run("call DiveListItemView@#2 Button");
-            Assert.StartsWith("  [2]", Show("MobileDetailsController"));
+            Assert.Equal("  [2]", Show("MobileDetailsController")[0]);
             Run("call InputFieldData@Site OnSelect", "type UserInputFieldPanel InputField Shark Reef", "call UserInputFieldPanel OkButton");
-            WaitFor(() => Show("DiveListPanelController").Contains("Shark Reef"));
+            WaitFor(() => Show("DiveListPanelController").Any(l => l.Contains("Shark Reef")));
 
             Run("call HomeNavigationControllerAOBT StatsButton");
-            Assert.Empty(Show("DiveListPanelController") + Show("MobileDetailsController"));
+            Assert.Empty(Show("DiveListPanelController").Concat(Show("MobileDetailsController")));
             Assert.Contains("  3 of 3", Show("StatsWindowController"));
             Run("call HomeNavigationControllerAOBT ConnectButton");
             Assert.Empty(Show("StatsWindowController"));
@@ -248,7 +289,7 @@ namespace ProjectTests.App
             Assert.True(navigation.mobileProfileWindow.LoginPanel.gameObject.activeSelf);
             Assert.False(Find<ConnectPanelParentView>().gameObject.activeSelf);
             Run("call HomeNavigationControllerAOBT MoreButton");
-            Assert.Equal("  Version: 1.0.0", Show("MoreWindowController").TrimEnd());
+            Assert.Equal(new[] { "  Version: 1.0.0" }, Show("MoreWindowController"));
 
             Run("call MoreWindowController@MoreWindowController SettingsButton");
             Assert.True(settings.gameObject.activeSelf);
@@ -264,9 +305,9 @@ namespace ProjectTests.App
 
             Run("call AboutWindow Open", "call MoreWindowController@MoreWindowController SettingsButton", "call InputSelectionWidget@LengthUnit _button", "answer 1");
             Run("call HomeNavigationControllerAOBT DiveListButton");
-            Assert.Empty(Show("MoreWindowController") + Show("SettingsWindow") + Show("AboutWindow") + Show("StatsWindowController"));
+            Assert.Empty(Show("MoreWindowController").Concat(Show("SettingsWindow")).Concat(Show("AboutWindow")).Concat(Show("StatsWindowController")));
             Assert.Equal("#2,#1,#3", Dives());
-            Assert.Equal(3, Show("DiveListPanelController").Split('\n').Count(l => l.Contains(">ft<")));
+            Assert.Equal(3, Show("DiveListPanelController").Count(l => l.Contains(">ft<")));
             Settings.LengthUnit = Settings.LengthUnits.Metric;
             Run("quit");
             Assert.True(FrameLoop.HasQuit);

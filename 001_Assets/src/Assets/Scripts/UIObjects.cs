@@ -1,3 +1,4 @@
+using System.Reflection;
 using UnityEngine;
 
 namespace Assets.Scripts
@@ -30,22 +31,28 @@ namespace Assets.Scripts
         }
 
         /// <summary>
-        /// The view's named fields that are unassigned get real objects as children of the view,
-        /// named by the field, as the scene holds them: a GameObject field the object itself, any
-        /// other the field's component on it. The blank placeholder each replaces goes.
+        /// The view's named serialized fields get real objects as its children, as its prefab holds
+        /// them: a child named by the field, with a component of the field's type. Assigned fields
+        /// keep theirs; the blank placeholder each replaces goes. Returns the fields' objects in the
+        /// order named.
         /// </summary>
-        public static void Children(Component view, params string[] fields)
+        public static Component[] Children(Component view, params string[] fields)
         {
-            foreach (var name in fields)
+            var objects = new Component[fields.Length];
+            for (var i = 0; i < fields.Length; i++)
             {
-                var field = view.GetType().GetField(name);
-                var blank = (Object)field.GetValue(view);
-                if (blank != null) continue;
-                Object.DestroyImmediate(blank is Component component ? component.gameObject : blank);
-                var child = new GameObject(name);
-                child.transform.SetParent(view.transform, false);
-                field.SetValue(view, field.FieldType == typeof(GameObject) ? child : (object)child.AddComponent(field.FieldType));
+                var field = view.GetType().GetField(fields[i], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+                objects[i] = (Component)field.GetValue(view);
+                if (!objects[i])
+                {
+                    Object.DestroyImmediate(objects[i]?.gameObject);
+                    var child = new GameObject(fields[i]);
+                    child.transform.SetParent(view.transform, false);
+                    objects[i] = child.AddComponent(field.FieldType);
+                    field.SetValue(view, objects[i]);
+                }
             }
+            return objects;
         }
     }
 }
