@@ -114,11 +114,17 @@ namespace UnityEngine.EventSystems
 
         public GameObject currentSelectedGameObject { get; private set; }
 
-        /// <summary>A newly selected object gets OnSelect.</summary>
+        /// <summary>A newly selected object gets OnSelect; an input field that loses the focus ends
+        /// its edit.</summary>
         public void SetSelectedGameObject(GameObject selected, BaseEventData pointer)
         {
             if (ReferenceEquals(selected, currentSelectedGameObject)) return;
+            var previous = currentSelectedGameObject;
             currentSelectedGameObject = selected;
+            foreach (var field in previous?.Components.OfType<UnityEngine.UI.InputField>().ToList() ?? new List<UnityEngine.UI.InputField>())
+            {
+                field.onEndEdit.Invoke(field.text);
+            }
             if (!(selected is null)) Send<ISelectHandler>(selected, h => h.OnSelect(pointer));
         }
 

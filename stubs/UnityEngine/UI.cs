@@ -162,10 +162,12 @@ namespace UnityEngine.UI
             set { _onClick = value; }
         }
 
-        /// <summary>A click on an active, interactable button calls its listeners.</summary>
+        /// <summary>A click on an active, interactable button takes the focus and calls its listeners.</summary>
         public virtual void OnPointerClick(PointerEventData eventData)
         {
-            if (isActiveAndEnabled && IsInteractable()) _onClick.Invoke();
+            if (!isActiveAndEnabled || !IsInteractable()) return;
+            EventSystem.current?.SetSelectedGameObject(gameObject, eventData);
+            _onClick.Invoke();
         }
     }
 
