@@ -284,10 +284,10 @@ namespace ProjectTests.App
             Assert.Contains("  3 of 3", Show("StatsWindowController"));
             Run("call HomeNavigationControllerAOBT ConnectButton");
             Assert.Empty(Show("StatsWindowController"));
-            Assert.True(Find<ConnectPanelParentView>().gameObject.activeSelf);
+            WaitFor(() => Show("ConnectPanelParentView").Contains("  Tordefen LE"));
             Run("call HomeNavigationControllerAOBT ProfileButton");
             Assert.True(navigation.mobileProfileWindow.LoginPanel.gameObject.activeSelf);
-            Assert.False(Find<ConnectPanelParentView>().gameObject.activeSelf);
+            Assert.Empty(Show("ScanningPanelView"));
             Run("call HomeNavigationControllerAOBT MoreButton");
             Assert.Equal(new[] { "  Version: 1.0.0" }, Show("MoreWindowController"));
 
@@ -307,7 +307,7 @@ namespace ProjectTests.App
             Run("call HomeNavigationControllerAOBT DiveListButton");
             Assert.Empty(Show("MoreWindowController").Concat(Show("SettingsWindow")).Concat(Show("AboutWindow")).Concat(Show("StatsWindowController")));
             Assert.Equal("#2,#1,#3", Dives());
-            Assert.Equal(3, Show("DiveListPanelController").Count(l => l.Contains(">ft<")));
+            Assert.Equal(3, Show("DiveListPanelController").Count(l => l.EndsWith(" ft")));
             Settings.LengthUnit = Settings.LengthUnits.Metric;
             Run("quit");
             Assert.True(FrameLoop.HasQuit);

@@ -78,6 +78,11 @@ namespace Assets.Scripts.DeviceCommunication
                 UIObjects.Children(row, "m_DiveComputerName", "_mItem", "_mDeviceState", "SignalStrength");
                 row.gameObject.SetActive(false);
             }
+            // The connect tab's frame holds its panels, which show and hide with it.
+            foreach (var panel in new UnityEngine.Component[] { connectedPanelView, aobtConnectedPanelView, aobtConnectedDebugPanelView, scanningPanelView })
+            {
+                panel.transform.SetParent(connectPanelParentView.transform, false);
+            }
             var viewController = new DeviceCommunicationViewController();
             viewController.Initialize(connectedPanelView, aobtConnectedPanelView, aobtConnectedDebugPanelView, scanningPanelView,
                 connectPanelParentView, localCache, BackgroundReconnectController, DeviceConnector, DeviceDiscoverer, Settings.DebugMode);
