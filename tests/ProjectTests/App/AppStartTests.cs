@@ -18,7 +18,6 @@ using DynamicPanels;
 using Host;
 using MaterialUI;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 namespace ProjectTests.App
@@ -128,16 +127,13 @@ namespace ProjectTests.App
         {
             TestDives.AddThree(LocalCacheToSyncableAdaptor.SyncableInstance);
             Start(false);
-            var output = new StringWriter();
-            _commands.Output = output;
             var table = Find<DesktopDiveList>().Table;
             WaitFor(() => table.data.Count == 3);
-            Run("call Table@Table ClickCell 0 1", "key LeftControl", "call Table@Table ClickCell 2 1", "key", "show Table");
-            Assert.StartsWith("  | # | Date | Site", output.ToString());
-            Assert.Equal(2, output.ToString().Split('\n').Count(l => l.StartsWith("  * ")));
-            output.GetStringBuilder().Clear();
-            Run("key LeftShift", "call Table@Table ClickCell 0 1", "key", "show Table");
-            Assert.Equal(3, output.ToString().Split('\n').Count(l => l.StartsWith("  * ")));
+            Run("call Table@Table ClickCell 0 1", "key LeftControl", "call Table@Table ClickCell 2 1", "key");
+            Assert.StartsWith("  | # | Date | Site", Show("Table")[0]);
+            Assert.Equal(2, Show("Table").Count(l => l.StartsWith("  * ")));
+            Run("key LeftShift", "call Table@Table ClickCell 0 1", "key");
+            Assert.Equal(3, Show("Table").Count(l => l.StartsWith("  * ")));
 
             Run("call Table@Table ClickCell 1 1", "call DiveSummaryPanelView ChangeDiveDateButton", "answer 2026-07-04",
                 "call DiveSummaryPanelView ChangeDiveTimeButton", "answer 15:45");
