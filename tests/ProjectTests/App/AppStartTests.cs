@@ -120,12 +120,14 @@ namespace ProjectTests.App
             Assert.True(File.Exists(Path.Combine(_root, "guest", "currentLayout.Layout")));
         }
 
-        /// <summary>The host's verbs: show reads the table, held keys make ctrl- and shift-clicks,
-        /// the pickers take typed values, and each export goes to the path picked before it.</summary>
+        /// <summary>The host's verbs: show reads the table, the detail panels (a tab picked by its
+        /// id) and the account panels, held keys make ctrl- and shift-clicks, the pickers take typed
+        /// values, and each export goes to the path picked before it.</summary>
         [Fact]
-        public void HostShowsTheTableHoldsKeysAnswersPickersAndPicksPaths()
+        public void HostShowsTheTableAndPanelsHoldsKeysAnswersPickersAndPicksPaths()
         {
             TestDives.AddThree(LocalCacheToSyncableAdaptor.SyncableInstance);
+            using var cloud = new ProjectTests.Cloud.CloudStandIn();
             Start(false);
             var table = Find<DesktopDiveList>().Table;
             WaitFor(() => table.data.Count == 3);
@@ -137,15 +139,32 @@ namespace ProjectTests.App
 
             Run("call Table@Table ClickCell 1 1", "call DiveSummaryPanelView ChangeDiveDateButton", "answer 2026-07-04",
                 "call DiveSummaryPanelView ChangeDiveTimeButton", "answer 15:45");
-            var dive = SelectionState.Instance.SelectedDives.Single();
-            Assert.Equal(new DateTime(2026, 7, 4, 15, 45, 0), Find<AppInitializer>().LocalCache.GetDiveLog(dive).DiveLogDetails.DiveDate);
+            var dive = Find<AppInitializer>().LocalCache.GetDiveLog(SelectionState.Instance.SelectedDives.Single());
+            Assert.Equal(new DateTime(2026, 7, 4, 15, 45, 0), dive.DiveLogDetails.DiveDate);
+            Run("type DiveSummaryPanelView SiteInputField Blue Hole");
+            Assert.Equal(new[] { "  " + dive.GetDiveNumber() }, Show("Text@DiveNumberHeader"));
+            Assert.Contains("  2026-07-04", Show("DiveSummaryPanelView"));
+            Assert.Contains("  [Blue Hole]", Show("DiveSummaryPanelView"));
+            Run("call Panel@Environment set_ActiveTab 1", "type EnvironmentPanelView AirTempInputField 28", "call Dropdown@WeatherDropdown set_value 2");
+            Assert.Contains("  [28]", Show("EnvironmentPanelView"));
+            Assert.Contains("  Cloudy", Show("EnvironmentPanelView"));
+            Assert.Equal("28", Find<AppInitializer>().LocalCache.GetDiveLog(dive.DiveID).DiveLogDetails.AirTemperature.Value);
 
             var exports = new[] { Path.Combine(_root, "a.uddf"), Path.Combine(_root, "b.uddf") };
             foreach (var export in exports)
             {
                 Run("pick " + export, "call HeaderMenu FileButton", "call DesktopFileMenuController ExportAsUDDF", "tick 5", "answer cancel");
             }
-            Run("pick", "quit");
+            Run("call HeaderMenu ProfileButton", "call LoginPanelController ForgotPasswordButton", "call RecoverPasswordPanelController SendButton");
+            Assert.Equal(new[] { "  Please ensure you have written a valid email address" }, Show("RecoverPasswordPanelController"));
+            Run("type RecoverPasswordPanelController EmailInputField diver@example.org", "call RecoverPasswordPanelController BackButton",
+                "call LoginPanelController RegisterButton", "type RegisterPanelController PasswordInputField secret",
+                "type RegisterPanelController ConfirmPasswordInputField secret", "call RegisterPanelController RegisterButton");
+            WaitFor(() => DialogManager.showing.Count == 1);
+            cloud.Verify("diver@example.org");
+            Run("answer ok", "type LoginPanelController PasswordInputField secret", "call LoginPanelController SignInButton");
+            WaitFor(() => Show("DesktopLoggedInProfilePanelController").Contains("  diver@example.org"));
+            Run("answer cancel", "pick", "quit");
             Assert.All(exports, export => Assert.True(File.Exists(export)));
         }
 
@@ -271,7 +290,7 @@ namespace ProjectTests.App
             Run("call DiveListPanelController OnFilterButtonClicked", "answer 3", "answer ok");
             Assert.Equal("#2,#1,#3", Dives());
             Run("call DiveListItemView@#2 Button");
-            Assert.Equal("  [2]", Show("MobileDetailsController")[0]);
+            Assert.Equal("  Dive #2", Show("MobileDetailsController")[0]);
             Run("call InputFieldData@Site OnSelect", "type UserInputFieldPanel InputField Shark Reef", "call UserInputFieldPanel OkButton");
             WaitFor(() => Show("DiveListPanelController").Any(l => l.Contains("Shark Reef")));
 

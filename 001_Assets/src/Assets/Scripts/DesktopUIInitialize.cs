@@ -121,12 +121,33 @@ namespace Assets.Scripts
             UIObjects.Join(ref _gearPanelController.GearPanelView, _gearPanelController);
             UIObjects.Join(ref _problemsPanelController.ProblemsPanelView, _problemsPanelController);
             UIObjects.Join(ref _computerPanelController.ComputerPanelView, _computerPanelController);
-            // The graph's header and the sign-in forms' feedback hold the texts they write.
+            // The graph's header, the detail panels and the account forms hold the texts, fields and
+            // dropdowns they write.
             UIObjects.Children(_diveGraphPanelController.DiveGraphView, "DiveNumberHeader", "DateHeader", "TimeHeader",
                 "MaxDepthHeader", "ModelHeader", "LengthHeader");
-            var loginPanel = _profileView.DesktopProfileMenuController.LoginPanel;
+            UIObjects.Children(_summaryPanelController.DiveSummaryPanelView, "MaxDepthText", "AvgDepthText", "DiveLengthText",
+                "SurfaceIntervalText", "ChangeDiveDateText", "ChangeDiveTimeText", "DiveNumberInputField", "LocationInputField",
+                "SiteInputField", "BuddyInputField", "NotesInputField");
+            UIObjects.Children(_environmentPanelController.EnvironmentPanelView, "EnvInfoLabelsText", "EnvInfoValuesText",
+                "WeatherDropdown", "PlatformDropdown", "EnvironmentDropdown", "ConditionsDropdown", "AirTempInputField",
+                "VisibilityInputField", "EnvironmentNotesInputField");
+            UIObjects.Children(_gasesPanelController.GasesPanelView, "OcGasInfoLabelsText", "OcGasInfoValuesText", "CcGasInfoLabelsText",
+                "CcGasInfoValuesText", "AverageSacT1Text", "AverageSacT2Text", "Tank1PressureStartInputField", "Tank1PressureStartUnitsText",
+                "Tank1PressureEndInputField", "Tank1PressureEndUnitsText", "Tank2PressureStartInputField", "Tank2PressureStartUnitsText",
+                "Tank2PressureEndInputField", "Tank2PressureEndUnitsText", "GasNotesInputField");
+            UIObjects.Children(_gearPanelController.GearPanelView, "DressDropdown", "ApparatusDropDown", "TankSizeInputField",
+                "WeightInputField", "GearNotesInputField");
+            UIObjects.Children(_problemsPanelController.ProblemsPanelView, "ThermalComfortDropdown", "WorkloadDropdown", "ProblemsDropdown",
+                "EquipmentMalfunctionsDropdown", "AnySymptomsDropdown", "ExposureToAltitudeDropdown", "IssueNotesInputField");
+            UIObjects.Children(_computerPanelController.ComputerPanelView, "CompInfoGroup1LabelsDesktopText", "CompInfoGroup1ValuesText",
+                "CompInfoGroup2LabelsDesktopText", "CompInfoGroup2ValuesText");
+            var profileMenu = _profileView.DesktopProfileMenuController;
+            var loginPanel = profileMenu.LoginPanel;
             UIObjects.Children(loginPanel, "FeedbackTextForUser");
             UIObjects.Children(loginPanel.RegisterPanelController, "FeedbackTextForUser");
+            UIObjects.Children(loginPanel.RecoverPasswordPanelController, "FeedbackTextForUser");
+            UIObjects.Children(profileMenu.SessionExpiredPanelController, "FeedbackTextForUser");
+            UIObjects.Children(profileMenu.LoggedInProfilePanel, "UsernameText");
             // The table's selectable sits on the table, so a click on the table gives it the focus.
             _diveList.TableSelectableCallbackComponent = _diveList.Table.gameObject.AddComponent<SelectableCallbackComponent>();
             // The dive list's column object carries its column set, as its saved content would.

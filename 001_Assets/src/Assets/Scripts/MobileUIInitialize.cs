@@ -124,6 +124,13 @@ namespace Assets.Scripts
                 details.HeaderObject = new GameObject("DiveDetailsHeader");
                 details.HeaderObject.transform.SetParent(details.transform, false);
             }
+            // Its header, info texts and dropdowns, as the screen holds them.
+            UIObjects.Children(details, "DiveInfoTitleHeader", "DiveInfoLabelsText", "DiveInfoValuesText", "TempInfoLabelsText",
+                "TempInfoValuesText", "WeatherDropdown", "PlatformDropdown", "EnvironmentDropdown", "ConditionsDropdown",
+                "OCGasInfoLabelsText", "OCGasInfoValuesText", "CCGasInfoLabelsText", "CCGasInfoValuesText", "DressDropdown",
+                "ApparatusDropdown", "ThermalComfortDropdown", "WorkloadDropdown", "ProblemsDropdown", "EquipmentMalfunctionsDropdown",
+                "AnySymptomsDropdown", "ExposureToAltitudeOptionsDropdown", "ComputerInfoLabelsText1", "ComputerInfoValuesText1",
+                "ComputerInfoLabelsText2", "ComputerInfoValuesText2");
             SetUpDetailFields(details);
             _diveListPanelController.Initialize(localCache, selectionState);
             statsController.Initialize(_statisticsView, new MobileStatisticRowsFactory(), localCache, selectionState);
