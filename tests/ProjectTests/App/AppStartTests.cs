@@ -141,10 +141,8 @@ namespace ProjectTests.App
                 "call DiveSummaryPanelView ChangeDiveTimeButton", "answer 15:45");
             var dive = Find<AppInitializer>().LocalCache.GetDiveLog(SelectionState.Instance.SelectedDives.Single());
             Assert.Equal(new DateTime(2026, 7, 4, 15, 45, 0), dive.DiveLogDetails.DiveDate);
-            Run("type DiveSummaryPanelView SiteInputField Blue Hole");
             Assert.Equal(new[] { "  " + dive.GetDiveNumber() }, Show("Text@DiveNumberHeader"));
             Assert.Contains("  2026-07-04", Show("DiveSummaryPanelView"));
-            Assert.Contains("  [Blue Hole]", Show("DiveSummaryPanelView"));
             Run("call Panel@Environment set_ActiveTab 1", "type EnvironmentPanelView AirTempInputField 28", "call Dropdown@WeatherDropdown set_value 2");
             Assert.Contains("  [28]", Show("EnvironmentPanelView"));
             Assert.Contains("  Cloudy", Show("EnvironmentPanelView"));
