@@ -121,8 +121,8 @@ namespace ProjectTests.App
         }
 
         /// <summary>The host's verbs: show reads the table, the detail panels (a tab picked by its
-        /// id) and the account panels, held keys make ctrl- and shift-clicks, the pickers take typed
-        /// values, and each export goes to the path picked before it.</summary>
+        /// id), the account panels and the sync line, held keys make ctrl- and shift-clicks, the
+        /// pickers take typed values, and each export goes to the path picked before it.</summary>
         [Fact]
         public void HostShowsTheTableAndPanelsHoldsKeysAnswersPickersAndPicksPaths()
         {
@@ -162,7 +162,9 @@ namespace ProjectTests.App
             cloud.Verify("diver@example.org");
             Run("answer ok", "type LoginPanelController PasswordInputField secret", "call LoginPanelController SignInButton");
             WaitFor(() => Show("DesktopLoggedInProfilePanelController").Contains("  diver@example.org"));
-            Run("answer cancel", "pick", "quit");
+            Run("answer cancel", "call DesktopProfileView SyncButton");
+            WaitFor(() => Show("DesktopProfileView").Any(l => l.StartsWith("  Last Time Synced: ")));
+            Run("pick", "quit");
             Assert.All(exports, export => Assert.True(File.Exists(export)));
         }
 

@@ -7,6 +7,7 @@ using Assets.Scripts.Persistence.LocalCache;
 using Assets.Scripts.Export;
 using Assets.Scripts.Persistence.DAN;
 using Assets.Scripts.Profile;
+using Assets.Scripts.Profile.Common;
 using Assets.Scripts.UI;
 using Assets.Scripts.Profile.Desktop;
 using Assets.Scripts.Sync.SyncV4;
@@ -121,8 +122,8 @@ namespace Assets.Scripts
             UIObjects.Join(ref _gearPanelController.GearPanelView, _gearPanelController);
             UIObjects.Join(ref _problemsPanelController.ProblemsPanelView, _problemsPanelController);
             UIObjects.Join(ref _computerPanelController.ComputerPanelView, _computerPanelController);
-            // The graph's header, the detail panels and the account forms hold the texts, fields and
-            // dropdowns they write.
+            // The graph's header, the detail panels, the account forms and the sync line hold the
+            // texts, fields and dropdowns they write.
             UIObjects.Children(_diveGraphPanelController.DiveGraphView, "DiveNumberHeader", "DateHeader", "TimeHeader",
                 "MaxDepthHeader", "ModelHeader", "LengthHeader");
             UIObjects.Children(_summaryPanelController.DiveSummaryPanelView, "MaxDepthText", "AvgDepthText", "DiveLengthText",
@@ -142,12 +143,9 @@ namespace Assets.Scripts
             UIObjects.Children(_computerPanelController.ComputerPanelView, "CompInfoGroup1LabelsDesktopText", "CompInfoGroup1ValuesText",
                 "CompInfoGroup2LabelsDesktopText", "CompInfoGroup2ValuesText");
             var profileMenu = _profileView.DesktopProfileMenuController;
-            var loginPanel = profileMenu.LoginPanel;
-            UIObjects.Children(loginPanel, "FeedbackTextForUser");
-            UIObjects.Children(loginPanel.RegisterPanelController, "FeedbackTextForUser");
-            UIObjects.Children(loginPanel.RecoverPasswordPanelController, "FeedbackTextForUser");
-            UIObjects.Children(profileMenu.SessionExpiredPanelController, "FeedbackTextForUser");
+            AccountFormChildren(profileMenu.LoginPanel, profileMenu.SessionExpiredPanelController);
             UIObjects.Children(profileMenu.LoggedInProfilePanel, "UsernameText");
+            UIObjects.Children(UIObjects.Children(_profileView, "_syncStatusViewController")[0], "LastTimeSyncText");
             // The table's selectable sits on the table, so a click on the table gives it the focus.
             _diveList.TableSelectableCallbackComponent = _diveList.Table.gameObject.AddComponent<SelectableCallbackComponent>();
             // The dive list's column object carries its column set, as its saved content would.
@@ -210,6 +208,17 @@ namespace Assets.Scripts
             _toastStatusController.Init(SyncThreadController);
             _noDivesTips.Initialize(localCache, userProfiles, selectionState, profileController);
             return _profileView;
+        }
+
+        /// <summary>
+        /// The sign-in, register, recover and session-expired forms hold the feedback text each writes.
+        /// </summary>
+        internal static void AccountFormChildren(LoginPanelController loginPanel, SessionExpiredPanelController sessionExpiredPanel)
+        {
+            UIObjects.Children(loginPanel, "FeedbackTextForUser");
+            UIObjects.Children(loginPanel.RegisterPanelController, "FeedbackTextForUser");
+            UIObjects.Children(loginPanel.RecoverPasswordPanelController, "FeedbackTextForUser");
+            UIObjects.Children(sessionExpiredPanel, "FeedbackTextForUser");
         }
 
         /// <summary>

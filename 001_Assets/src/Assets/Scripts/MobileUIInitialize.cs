@@ -73,6 +73,12 @@ namespace Assets.Scripts
             scroll.content = Child<RectTransform>(scroll.viewport.gameObject, "Content");
             // One profile menu behind both the profile tab and the header.
             _profileView.mobileProfileMenuController = _navigation.mobileProfileWindow;
+            // Its forms, signed-in panel with its sync line, and the header hold what they write.
+            var profileMenu = _navigation.mobileProfileWindow;
+            DesktopUIInitialize.AccountFormChildren(profileMenu.LoginPanel, profileMenu.SessionExpiredPanelController);
+            UIObjects.Children(UIObjects.Children(profileMenu.LoggedInProfilePanel, "UsernameText", "_syncStatusViewController")[1],
+                "LastTimeSyncText");
+            UIObjects.Children(_profileView, "UsernameText");
             // The tab bar's five icons and labels, in tab order.
             if (_navigation.BottomIconButtons.Length == 0)
             {
