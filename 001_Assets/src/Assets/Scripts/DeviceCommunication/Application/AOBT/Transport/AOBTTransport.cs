@@ -291,10 +291,13 @@ namespace Assets.Scripts.DeviceCommunication.Application.AOBT.Transport {
 									STANDARD_TIMEOUT_MS);
 							}
 
+							var errorCode = possibleError.Response != null
+								? possibleError.Response.ErrorCode
+								: possibleError.ErrorCode;
 							return new AOBTResponse<BlockDownloadAcknowledge>() {
-								ErrorCode = possibleError.Response.ErrorCode,
+								ErrorCode = errorCode,
 								ErrorMessage =
-									$"Recieved an error from DC:{possibleError.Response.ErrorCode}",
+									$"Recieved an error from DC:{errorCode}",
 								Success = false
 							};
 						}
