@@ -103,7 +103,7 @@ namespace Assets.Scripts.DeviceCommunication.Connection.Android
         public async Task<byte[]> readCharacteristicAsync(string bluetoothAddress, string service, string characteristic)
         {
             AndroidJNI.AttachCurrentThread();
-            return _connector.Call<byte[]>("subscribeToCharacteristic", bluetoothAddress, service, characteristic);
+            return _connector.Call<byte[]>("readCharacteristic", bluetoothAddress, service, characteristic);
         }
 
         public async Task ChangeLeMtuAsync(string bluetoothAddress, int newMtu)
