@@ -594,6 +594,7 @@ namespace Assets.Scripts.DiveLogParser.PNF
             };
 
             List<DiveLogRecord> records = new List<DiveLogRecord>();
+            int diveSampleCount = 0;
             // All event records are 32 bytes wide
             uint logDataLength = (uint)logData.Length;
 
@@ -632,32 +633,34 @@ namespace Assets.Scripts.DiveLogParser.PNF
                     // Sample time is the sample's index times SampleRateMs, so opening record 5
                     // must come before the first sample. Otherwise SampleRateMs is still 0 and
                     // every sample gets time 0. For example, with SampleRateMs = 10000, the fourth
-                    // sample (index 3) gets time 30000. Records.Count also counts unknown records,
-                    // because those are added to the same list, so each of them pushes later
-                    // sample times forward by one interval. AI_Mode is likewise read from the
+                    // sample (index 3) gets time 30000. Only dive samples advance this index, so
+                    // event and unknown records in the same list do not shift later sample
+                    // times. AI_Mode is likewise read from the
                     // header at this point, so opening record 4 must be parsed first.
                     case (byte)LOG_RECORD_TYPE_DIVE_SAMPLE:
                         records.Add(parseDiveSample(
                             logData,
                             logOffset,
-                            (records.Count * diveLog.DiveLogHeader.SampleRateMs),
+                            (diveSampleCount++ * diveLog.DiveLogHeader.SampleRateMs),
                             diveLog.DiveLogHeader.AI_Mode
                         ));
                         break;
                     // One freedive record packs up to four 8-byte samples. The start time uses
-                    // records.Count before they are added, and each inner sample adds one more
+                    // the sample count before they are added, and each inner sample adds one more
                     // interval on top of it. The argument passed as the temperature unit is
                     // DepthUnitSystem from opening record 0.
                     case LOG_RECORD_TYPE_FREEDIVE_SAMPLE:
+                        var recordsBefore = records.Count;
                         records.AddRange(
                             parseFreeDiveSample(
                                 logData,
                                 logOffset,
-                                records.Count * diveLog.DiveLogHeader.SampleRateMs,
+                                diveSampleCount * diveLog.DiveLogHeader.SampleRateMs,
                                 diveLog.DiveLogHeader.SampleRateMs,
                                 diveLog.DiveLogHeader.DepthUnitSystem
                             )
                         );
+                        diveSampleCount += records.Count - recordsBefore;
                         break;
                     case LOG_RECORD_TYPE_CLOSING_0:
                         diveLog = parseClosingRecord0(logData, logOffset, diveLog);
