@@ -723,8 +723,8 @@ namespace Assets.Scripts.DiveLogParser.PNF
             diveLogHeader.O2Sensor2Status = Convert.ToBoolean((logData[offset + 16] >> 1) & ((uint)1 << 0));
             diveLogHeader.O2Sensor3Status = Convert.ToBoolean((logData[offset + 16] >> 2) & ((uint)1 << 0));
 
-            diveLogHeader.LowPPO2Setpoint = logData[offset + 17] / 100;
-            diveLogHeader.HighPPO2Setpoint = logData[offset + 18] / 100;
+            diveLogHeader.LowPPO2Setpoint = logData[offset + 17] / 100.0;
+            diveLogHeader.HighPPO2Setpoint = logData[offset + 18] / 100.0;
 
             diveLogHeader.FirmwareVersion = logData[offset + 19];
             // Firmware version is mirrored into FinalLog so it is kept even without a final log
@@ -822,12 +822,12 @@ namespace Assets.Scripts.DiveLogParser.PNF
             diveLogHeader.VpmbConservatism = logData[offset + HEADER_VPMB_CONSERVATISM];
             diveLogHeader.SolenoidDepthCompensation = logData[offset + HEADER_SOLENOID_DEPTH_COMPENSATION] != 0 ? true : false;
 
-            diveLogHeader.OcMinimumPPO2 = logData[offset + HEADER_OCSC_MINIMUM_PPO2] / 100;
-            diveLogHeader.OcMaximumPPO2 = logData[offset + HEADER_OCSC_MAXIMUM_PPO2] / 100;
-            diveLogHeader.OcDecoPPO2 = logData[offset + HEADER_OCSC_DECO_PPO2] / 100;
+            diveLogHeader.OcMinimumPPO2 = logData[offset + HEADER_OCSC_MINIMUM_PPO2] / 100.0;
+            diveLogHeader.OcMaximumPPO2 = logData[offset + HEADER_OCSC_MAXIMUM_PPO2] / 100.0;
+            diveLogHeader.OcDecoPPO2 = logData[offset + HEADER_OCSC_DECO_PPO2] / 100.0;
 
-            diveLogHeader.CcMinimumPPO2 = logData[offset + HEADER_CC_MINIMUM_PPO2] / 100;
-            diveLogHeader.CcMaximumPPO2 = logData[offset + HEADER_CC_MAXIMUM_PPO2] / 100;
+            diveLogHeader.CcMinimumPPO2 = logData[offset + HEADER_CC_MINIMUM_PPO2] / 100.0;
+            diveLogHeader.CcMaximumPPO2 = logData[offset + HEADER_CC_MAXIMUM_PPO2] / 100.0;
 
             diveLogHeader.SensorDisplay = logData[offset + HEADER_SENSOR_DISPLAY];
 
@@ -1100,8 +1100,8 @@ namespace Assets.Scripts.DiveLogParser.PNF
             diveLogFooter.O2Sensor2Status = Convert.ToBoolean((logData[offset + 16] >> 1) & ((uint)1 << 0));
             diveLogFooter.O2Sensor3Status = Convert.ToBoolean((logData[offset + 16] >> 2) & ((uint)1 << 0));
 
-            diveLogFooter.LowPPO2Setpoint = logData[offset + 17] / 100;
-            diveLogFooter.HighPPO2Setpoint = logData[offset + 18] / 100;
+            diveLogFooter.LowPPO2Setpoint = logData[offset + 17] / 100.0;
+            diveLogFooter.HighPPO2Setpoint = logData[offset + 18] / 100.0;
 
             // Firmware version is not used for a closing record
             diveLogFooter.FirmwareVersion = "";
@@ -1194,12 +1194,12 @@ namespace Assets.Scripts.DiveLogParser.PNF
             diveLogFooter.VpmbConservatism = 0;
             diveLogFooter.SolenoidDepthCompensation = logData[offset + 20] != 0 ? true : false;
 
-            diveLogFooter.OcMinimumPPO2 = logData[offset + HEADER_OCSC_MINIMUM_PPO2] / 100;
-            diveLogFooter.OcMaximumPPO2 = logData[offset + HEADER_OCSC_MAXIMUM_PPO2] / 100;
-            diveLogFooter.OcDecoPPO2 = logData[offset + HEADER_OCSC_DECO_PPO2] / 100;
+            diveLogFooter.OcMinimumPPO2 = logData[offset + HEADER_OCSC_MINIMUM_PPO2] / 100.0;
+            diveLogFooter.OcMaximumPPO2 = logData[offset + HEADER_OCSC_MAXIMUM_PPO2] / 100.0;
+            diveLogFooter.OcDecoPPO2 = logData[offset + HEADER_OCSC_DECO_PPO2] / 100.0;
 
-            diveLogFooter.CcMinimumPPO2 = logData[offset + HEADER_CC_MINIMUM_PPO2] / 100;
-            diveLogFooter.CcMaximumPPO2 = logData[offset + HEADER_CC_MAXIMUM_PPO2] / 100;
+            diveLogFooter.CcMinimumPPO2 = logData[offset + HEADER_CC_MINIMUM_PPO2] / 100.0;
+            diveLogFooter.CcMaximumPPO2 = logData[offset + HEADER_CC_MAXIMUM_PPO2] / 100.0;
 
             diveLogFooter.SensorDisplay = logData[offset + HEADER_SENSOR_DISPLAY];
 
