@@ -92,14 +92,21 @@ namespace Assets.Scripts.Export
         private static readonly string CsvLogHeaderRow = string.Join(",", LogHeaderLabels);
         private static readonly string CsvRecordsHeaderRow = string.Join(",", RecordRowLabels);
 
+        private static string CsvField(string value)
+        {
+            if (value == null || value.IndexOfAny(new[] { ',', '"', '\r', '\n' }) < 0)
+                return value;
+            return "\"" + value.Replace("\"", "\"\"") + "\"";
+        }
+
         public static string ConvertToCsvString(DiveLog diveLog, List<DiveLogRecord> diveLogRecords)
         {
             // The duration is the footer timestamp minus the header timestamp. For example, 1000
             // and 4600 seconds give 1 hour, which is added to DiveDate to produce the end date.
             TimeSpan diveDuration = default(DateTime).FromUnixTimeStamp(diveLog.DiveLogFooter.Timestamp) - default(DateTime).FromUnixTimeStamp(diveLog.DiveLogHeader.Timestamp);
 
-            // Values are joined with plain commas and not quoted, so any value containing a comma,
-            // such as ProductName, shifts every later column.
+            // Values are joined with commas, and any value containing a comma, such as ProductName,
+            // is quoted so later columns stay aligned.
             List<string> logValues = new List<string>
             {
                 diveLog.GetDiveNumber(),
@@ -134,7 +141,7 @@ namespace Assets.Scripts.Export
                 diveLog.FinalLog?.ProductName
             };
             string csv = CsvLogHeaderRow + Environment.NewLine
-                + string.Join(",", logValues) + Environment.NewLine;
+                + string.Join(",", logValues.Select(CsvField)) + Environment.NewLine;
 
             csv += CsvRecordsHeaderRow + Environment.NewLine;
 
@@ -174,7 +181,7 @@ namespace Assets.Scripts.Export
                     diveLogRecord.AscentRate.ToString()
                 };
 
-                csv += string.Join(",", recordValues) + Environment.NewLine;
+                csv += string.Join(",", recordValues.Select(CsvField)) + Environment.NewLine;
             }
 
             return csv;
@@ -222,7 +229,7 @@ namespace Assets.Scripts.Export
                 diveLog.FinalLog?.ProductName
             };
             string csv = CsvLogHeaderRow + Environment.NewLine
-                + string.Join(",", logValues) + Environment.NewLine;
+                + string.Join(",", logValues.Select(CsvField)) + Environment.NewLine;
 
             csv += CsvRecordsHeaderRow + Environment.NewLine;
             return csv;
