@@ -549,7 +549,21 @@ namespace Assets.Scripts.Persistence.LocalCache
             foreach (var diveLog in diveLogs)
             {
                 count++;
-                AddOrUpdateDiveLogAndDetails(diveLog);
+                var failed = false;
+                try
+                {
+                    AddOrUpdateDiveLogAndDetails(diveLog);
+                }
+                catch (Exception exception)
+                {
+                    Debug.LogError("Exception when updating dive logs: " + exception.Message + exception.StackTrace);
+                    failed = true;
+                }
+                if (failed)
+                {
+                    onFailure();
+                    yield break;
+                }
                 EmitOnProgress(count, diveLogList.Count);
                 yield return new WaitForEndOfFrame();
             }
@@ -700,7 +714,15 @@ namespace Assets.Scripts.Persistence.LocalCache
                 Debug.Log("Writing : " + diveLog.DiveID);
 #endif                
                 _connection.BeginTransaction();
-                AddOrUpdateDiveLog(diveLog);
+                try
+                {
+                    AddOrUpdateDiveLog(diveLog);
+                }
+                catch
+                {
+                    _connection.Rollback();
+                    throw;
+                }
                 _connection.Commit();
                 OnProgress(count, logs, "DataService");
             }
@@ -821,6 +843,7 @@ namespace Assets.Scripts.Persistence.LocalCache
                 catch (Exception exception)
                 {
                     Debug.LogError("Exception when adding dive_details: " + exception.Message + exception.StackTrace);
+                    _connection.Rollback();
                     throw;
                 }
 #if UNITY_EDITOR
