@@ -53,7 +53,7 @@ namespace Assets.Scripts.Printing.Controller {
             // Sort dive logs by dive number ascending.
             diveLogs.Sort(delegate (DiveLog a, DiveLog b) {
                 if (a == null || b == null) {
-                    return 0;
+                    return a == null ? (b == null ? 0 : 1) : -1;
                 }
                 var numA = Convert.ToInt32(a.DiveLogDetails.DiveNumber.Value);
                 var numB = Convert.ToInt32(b.DiveLogDetails.DiveNumber.Value);
