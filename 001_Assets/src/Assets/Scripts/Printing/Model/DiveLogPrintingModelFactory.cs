@@ -157,9 +157,8 @@ namespace Assets.Scripts.Printing.Model {
             // Serial number is printed in hexadecimal.
             diveLogPrintingModel.TextFieldsDictionary.Add("serial_number", diveLog.GetSerialNumber().ToString("X"));
             diveLogPrintingModel.TextFieldsDictionary.Add("firmware_version", diveLog.DiveLogHeader.FirmwareVersion.ToString());
-            // Both firmware_version and log_version are filled from the same FirmwareVersion
-            // value.
-            diveLogPrintingModel.TextFieldsDictionary.Add("log_version", diveLog.DiveLogHeader.FirmwareVersion.ToString());
+            // log_version is filled from the log's own version, not from FirmwareVersion.
+            diveLogPrintingModel.TextFieldsDictionary.Add("log_version", diveLog.GetLogVersion().ToString());
             diveLogPrintingModel.TextFieldsDictionary.Add("battery_type", diveLog.DiveLogHeader.GetBatteryType());
             diveLogPrintingModel.TextFieldsDictionary.Add("battery_v_start", diveLog.DiveLogHeader.InternalBatteryVoltage.ToString());
             diveLogPrintingModel.TextFieldsDictionary.Add("battery_v_end", diveLog.DiveLogFooter.InternalBatteryVoltage.ToString());
