@@ -23,25 +23,32 @@ namespace Assets.Scripts.Profile.Mobile
             _syncThreadController = syncThreadController;
             mobileProfileMenuController.Initialize(profileController, userProfiles, _syncThreadController);
             
-            // This lambda cannot be unsubscribed and holds this view, so it stays subscribed to
-            // the static event.
-            ProfileController.OnProfileSwitch += (sender, profileUpdateEvent) =>
-            {
-                UpdateUserViewStrings(profileUpdateEvent);
-                
-                var previousUser = profileUpdateEvent.PreviousProfileModel;
-                var newUser = profileUpdateEvent.NewProfileModel;
-                
-                // Dialogs appear on the first switch or a real change of user, not when the same
-                // profile is raised again.
-                if (previousUser == null ||previousUser.Username != newUser.Username)
-                {
-                    DisplayStartupDialogs(profileUpdateEvent);
-                }
-            };
+            // The handler is registered once per view and removed when the view is destroyed.
+            ProfileController.OnProfileSwitch -= HandleProfileSwitch;
+            ProfileController.OnProfileSwitch += HandleProfileSwitch;
             
             // A static callback registration; it is invoked when an online login times out.
             LambdAuthLogin.LoginOnlineTimeoutCallback += LoginOnlineTimeoutCallback;
+        }
+
+        private void HandleProfileSwitch(object sender, ProfileController.ProfileSwitchEvent profileUpdateEvent)
+        {
+            UpdateUserViewStrings(profileUpdateEvent);
+            
+            var previousUser = profileUpdateEvent.PreviousProfileModel;
+            var newUser = profileUpdateEvent.NewProfileModel;
+            
+            // Dialogs appear on the first switch or a real change of user, not when the same
+            // profile is raised again.
+            if (previousUser == null ||previousUser.Username != newUser.Username)
+            {
+                DisplayStartupDialogs(profileUpdateEvent);
+            }
+        }
+
+        private void OnDestroy()
+        {
+            ProfileController.OnProfileSwitch -= HandleProfileSwitch;
         }
 
         private void DisplayStartupDialogs(ProfileController.ProfileSwitchEvent profileUpdateEvent)
