@@ -22,7 +22,11 @@ namespace Assets.Scripts.Profile
         public static string FormattedSettingsUserVisibleLastTimeSynced
         {
             // Settings keeps the time in UTC; it is converted to local time only for display.
-            get { return FormatLastSyncedString(Settings.UserVisibleLastTimeSynced.ToLocalTime()); }
+            get
+            {
+                DateTime lastSynced = Settings.UserVisibleLastTimeSynced;
+                return FormatLastSyncedString(lastSynced == DateTime.MinValue ? lastSynced : lastSynced.ToLocalTime());
+            }
         }
     }
 }
