@@ -297,10 +297,13 @@ namespace Assets.Scripts.Sync
         {
             _autoSyncPollTimer.Start();
             var syncLastModifiedTime = context.GetLatestModifiedDateTime();
-            // A context with no modified time neither updates the stored time nor runs the pending
-            // continue action.
+            // A context with no modified time does not update the stored time, but still runs the
+            // pending continue action.
             if (syncLastModifiedTime <= DateTime.MinValue.ToUniversalTime())
+            {
+                _promptSyncContinueAction?.Invoke();
                 return;
+            }
             _currentProfileModel.SyncLastKnownModifiedDateTimeAssumeUtc = syncLastModifiedTime;
             _promptSyncContinueAction?.Invoke();
             _autoAppSync.AppSyncLastTimeUpdate(_currentProfileModel.IdentityId, _currentProfileModel.DeviceId, _currentProfileModel.Credentials, syncLastModifiedTime, (resultJson) =>
