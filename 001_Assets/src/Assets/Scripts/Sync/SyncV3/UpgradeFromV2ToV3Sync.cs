@@ -23,8 +23,8 @@ namespace Assets.Scripts.Sync.SyncV3
         }
 
         /// <summary>
-        /// async void means an exception thrown in the task is not returned to any caller, and the
-        /// progress dialog then stays open.
+        /// async void means an exception thrown in the task is not returned to any caller, so it is
+        /// caught here, the progress dialog is closed and an alert is shown.
         /// </summary>
         static async void OnAffirmativeButtonClicked(IDataService dataservice) {
             loadingDialogProgress = DialogManager.ShowProgressLinear("Upgrading your database to the latest version. This should only take a minute.",
@@ -33,6 +33,7 @@ namespace Assets.Scripts.Sync.SyncV3
             int numerator = 0;
             // Read before Task.Run so the settings value is taken on the calling thread.
             var createdDevice = Settings.DeviceUniqueIdentifier;
+            try {
             await System.Threading.Tasks.Task.Run(async () =>
             {
 
@@ -75,6 +76,12 @@ namespace Assets.Scripts.Sync.SyncV3
                 }
 
             }).ConfigureAwait(true);
+            } catch (Exception) {
+                HideLoadingBar();
+                DialogManager.ShowAlert("The database update could not be completed. Please try again later.", () => { },
+                    "Ok", "Update failed", MaterialIconHelper.GetIcon(MaterialIconEnum.INFO));
+                return;
+            }
             HideLoadingBar();
         }
 
