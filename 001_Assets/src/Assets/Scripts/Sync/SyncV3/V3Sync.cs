@@ -256,10 +256,11 @@ namespace Assets.Scripts.Sync.SyncV3
 
             //Second pass if we have unprocessedIds
             var secondPassDiveLogDetailsResult = await PerformSecondPassGetDiveLogDetailsByIds(retrieveDetailsResult.UnprocessedIds);
-            // This branch depends on leftover ids, not on the error code. Ids still unprocessed
+            // This branch is taken on a nonzero error code or on leftover ids. Ids still unprocessed
             // after the retries fail the details step even when the last call's ErrorCode is 0.
             // The reason then carries that code and message as they stand.
-            if (secondPassDiveLogDetailsResult.UnprocessedIds.Count > 0)
+            if (secondPassDiveLogDetailsResult.ErrorCode > 0 ||
+                (secondPassDiveLogDetailsResult.UnprocessedIds?.Count ?? 0) > 0)
             {
                 return new LocalSyncV3Report
                 {
