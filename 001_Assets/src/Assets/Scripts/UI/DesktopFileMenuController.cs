@@ -183,8 +183,7 @@ namespace Assets.Scripts.UI
         private void SelectPdfTemplatePathFromFileBrowser(Action<string> onSelected)
         {
             var loadLastLocationString = PlayerPrefs.GetString(PDF_TEMPLATE_LAST_USED_FOLDER_PATH_KEY, Path.Combine(Application.streamingAssetsPath, PDF_TEMPLATES_FOLDER));
-            _loadingDialogProgress = MaterialUI.DialogManager.CreateProgressLinear();
-            _loadingDialogProgress.Initialize(PDF_MESSAGE_LOADING_FILE_SELECT, PDF_TITLE_LOADING, MaterialIconHelper.GetIcon(MaterialIconEnum.HOURGLASS_EMPTY), false, HideLoadingBar);
+            _loadingDialogProgress = MaterialUI.DialogManager.ShowProgressLinear(PDF_MESSAGE_LOADING_FILE_SELECT, PDF_TITLE_LOADING, MaterialIconHelper.GetIcon(MaterialIconEnum.HOURGLASS_EMPTY), false, HideLoadingBar);
             FileBrowser.OpenFilePanel(PDF_TITLE_LOAD_TEMPLATE, loadLastLocationString, PdfExtensionsArray, OK_STRING, (canceled, templateFilePath) =>
             {
                 // Hides the "Opening documents folder" message as soon as the panel returns,
@@ -531,6 +530,7 @@ namespace Assets.Scripts.UI
                         (syncFailureReason) => 
                         {
                             UnityEngine.Debug.LogError("Somehow syncing the db failed. Huh. : " + syncFailureReason.DeveloperMessage);
+                            ShowFailedAlert("Error importing this file: \n\n" + filePath + "\n\nThe file may be corrupt.", GENERIC_ERROR_TITLE);
                         });
                   
                 }
