@@ -114,6 +114,7 @@ namespace Assets.Scripts.UI.DeviceCommunication
 		private async void OnDownloadSelectedDivesClicked(List<ManifestRecord> manifestRecords)
 		{
 			var loadedDives = 0;
+			var allLoaded = true;
 
 			//Do a get serial number
 			var serialResult = await _connectedOneTimeOtcDevice.Communicator.GetSerialNumberAsync();
@@ -149,13 +150,17 @@ namespace Assets.Scripts.UI.DeviceCommunication
 					{
 						Debug.LogError($"Oh no, no dive! {diveResult.ErrorCode}");
 						// A failed dive is reported but the loop continues with the remaining
-						// records; the success result at the end is still shown.
+						// records; the success result at the end is then not shown.
+						allLoaded = false;
 						_connectedPanelView.DisplayResult(diveResult);
 					}
 				}
 				_connectedPanelView.HideLoadingDialog();
 
-				_connectedPanelView.DisplayResult(new DiveComputerResponse<bool>() { Success = true });
+				if (allLoaded)
+				{
+					_connectedPanelView.DisplayResult(new DiveComputerResponse<bool>() { Success = true });
+				}
 			}
 			else if (_connectedOneTimeOtcDevice.Communicator.SupportsCommand(nameof(_connectedOneTimeOtcDevice.Communicator.GetSelectivePredatorLogAsync)))
 			{
@@ -280,9 +285,11 @@ namespace Assets.Scripts.UI.DeviceCommunication
 
 						if (!manifestResult.Success)
 						{
+							_connectedPanelView.HideLoadingDialog();
+							_manifestCache.Clear();
 							_connectedPanelView.DisplayResult(manifestResult);
-							// Same early return: the loading dialog is not hidden, and records
-							// from earlier pages remain cached.
+							// Early return: the loading dialog is hidden and records from earlier
+							// pages are dropped from the cache.
 							return;
 						}
 						else
@@ -290,12 +297,13 @@ namespace Assets.Scripts.UI.DeviceCommunication
 							var parser = new DiveLogParser.Utility.ManifestParser(manifestResult.Data);
 							var manifestParserResult = parser.GetManifestRecords();
 
-							// Returning here leaves the loading dialog shown, and any pages
-							// already added stay in the cache, so the next click displays that
-							// partial list instead of refetching.
+							// Returning here hides the loading dialog and drops any pages
+							// already added, so the next click refetches the full list.
 							if (manifestParserResult.ResultCode != ResultCode.Ok)
 							{
 								Debug.Log($"Couldn't Parse the manifests! {manifestParserResult.ResultCode}");
+								_connectedPanelView.HideLoadingDialog();
+								_manifestCache.Clear();
 								return;
 							}
 							else
