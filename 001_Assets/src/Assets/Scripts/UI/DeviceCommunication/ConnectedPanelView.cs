@@ -142,6 +142,7 @@ namespace Assets.Scripts.UI.DeviceCommunication
 			else
 			{
 				Debug.Log("manifestRecords array was empty in OnManifestDownloadComplete in ImportDesktopWindowUI");
+				SetButtonsEnabled(true);
 			}
 		}
 
