@@ -238,9 +238,9 @@ namespace Assets.Scripts.UI
             // Only the time changes. The date part of DiveDate is kept.
             DialogManager.ShowTimePicker(CurrentDiveLog.DiveLogDetails.DiveDate, pickedTime =>
             {
-                // A stored 3 May 2010 09:00 with 14:30 picked gives 3 May 2010 14:30. Unlike the
-                // date picker, this path does not call UpdateMainTimestamp.
+                // A stored 3 May 2010 09:00 with 14:30 picked gives 3 May 2010 14:30.
                 CurrentDiveLog.DiveLogDetails.DiveDate = CurrentDiveLog.DiveLogDetails.DiveDate.Date + pickedTime.TimeOfDay;
+                CurrentDiveLog.DiveLogDetails.UpdateMainTimestamp();
 
                 _localCache.UpdateDiveLogDetails(CurrentDiveLog.DiveLogDetails);
             });
