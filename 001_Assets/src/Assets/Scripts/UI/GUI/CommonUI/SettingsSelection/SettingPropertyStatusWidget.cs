@@ -22,8 +22,13 @@ namespace Assets.Scripts.UI.GUI.CommonUI.SettingsSelection
         public void Init()
         {
             UpdateStateLabel();
-            // Subscribes once per Init call and never unsubscribes.
+            // Subscribes once per Init call; unsubscribed in OnDestroy.
             Settings.SettingsChanged += UpdateStateLabel;
+        }
+
+        private void OnDestroy()
+        {
+            Settings.SettingsChanged -= UpdateStateLabel;
         }
 
         private void UpdateStateLabel()
