@@ -20,11 +20,17 @@ namespace Assets.Scripts.UI.GUI.CommonUI
 
         /// <summary>
         /// The passed controller is not used; this only subscribes to the static status event, and
-        /// calling it twice subscribes twice.
+        /// calling it twice still leaves a single subscription.
         /// </summary>
         public void Init(SyncThreadController syncThreadController)
         {
+            SyncStatusObserver.syncStatusChange -= SyncStatusChange;
             SyncStatusObserver.syncStatusChange += SyncStatusChange;
+        }
+
+        private void OnDestroy()
+        {
+            SyncStatusObserver.syncStatusChange -= SyncStatusChange;
         }
 
         private void SyncStatusChange(SyncStatusObserver.SyncStatus status)
