@@ -42,9 +42,13 @@ namespace Assets.Scripts.UI.GUI.CommonWidgets
 
         private void Start()
         {
-            // Subscribed in Start and never removed, so the handler stays registered after the
-            // widget is destroyed.
+            // Subscribed in Start and removed in OnDestroy.
             Settings.SettingsChanged += UpdateTextToTime;
+        }
+
+        private void OnDestroy()
+        {
+            Settings.SettingsChanged -= UpdateTextToTime;
         }
 
         public void SetDateTime(DateTime dateTime)
