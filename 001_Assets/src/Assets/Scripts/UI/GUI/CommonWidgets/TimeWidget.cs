@@ -46,9 +46,14 @@ namespace Assets.Scripts.UI.GUI.CommonWidgets
         void Start()
 	    {
             // Re-renders when settings change so a 12/24 hour switch shows at once; the handler is
-            // never removed here.
+            // removed in OnDestroy.
             Settings.SettingsChanged += UpdateTextToTime;
 	    }
+
+        void OnDestroy()
+        {
+            Settings.SettingsChanged -= UpdateTextToTime;
+        }
 
         /// <summary>
         /// Same effect as setting the DateTime property.
