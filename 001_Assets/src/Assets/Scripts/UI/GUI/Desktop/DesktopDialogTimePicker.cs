@@ -120,15 +120,17 @@ namespace Assets.Scripts.UI.GUI.Desktop{
         public void Awake()
 		{
 			InputHours.onEndEdit.AddListener(value=>{
-                // int.Parse throws on an empty or too long entry; Decimal validation alone does
-                // not stop that.
-                SetHourValue(int.Parse(value));
+                // An empty or too long entry does not parse; Decimal validation alone does
+                // not stop that, so the model keeps its previous hour.
+                int parsedHours;
+                if (int.TryParse(value, out parsedHours)) SetHourValue(parsedHours);
                 UpdateView();
                 // Moves focus straight to minutes after hours are entered.
                 InputMinutes.ActivateInputField();
 			});
 			InputMinutes.onEndEdit.AddListener(value=>{
-                SetMinuteValue(int.Parse(value));
+                int parsedMinutes;
+                if (int.TryParse(value, out parsedMinutes)) SetMinuteValue(parsedMinutes);
                 UpdateView();
 			});
 		}
