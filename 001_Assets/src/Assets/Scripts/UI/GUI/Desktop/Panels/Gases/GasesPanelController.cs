@@ -132,14 +132,14 @@ namespace Assets.Scripts.UI.GUI.Desktop.Panels.Gases
             // The getters return -1 or less when the computer has no reading, which is shown as
             // "N/A".
             var tank1PressureStart = diveLog.GetT0StartPressurePsi(diveLogRecords);
-            // Invariant culture keeps the decimal point the same whatever the user's locale.
-            var tank1PressureStartString = tank1PressureStart > -1 ? UnitConverter.ConvertTankUnits(tank1PressureStart).ToString(CultureInfo.InvariantCulture) : "N/A";
+            // Current culture matches the culture in which the user's edits are parsed.
+            var tank1PressureStartString = tank1PressureStart > -1 ? UnitConverter.ConvertTankUnits(tank1PressureStart).ToString(CultureInfo.CurrentCulture) : "N/A";
             var tank2PressureStart = diveLog.GetT1StartPressurePsi(diveLogRecords);
-            var tank2PressureStartString = tank2PressureStart > -1 ? UnitConverter.ConvertTankUnits(tank2PressureStart).ToString(CultureInfo.InvariantCulture) : "N/A";
+            var tank2PressureStartString = tank2PressureStart > -1 ? UnitConverter.ConvertTankUnits(tank2PressureStart).ToString(CultureInfo.CurrentCulture) : "N/A";
             var tank1PressureEnd = diveLog.GetT0EndPressurePsi(diveLogRecords);
-            var tank1PressureEndString = tank1PressureEnd > -1 ? UnitConverter.ConvertTankUnits(tank1PressureEnd).ToString(CultureInfo.InvariantCulture) : "N/A";
+            var tank1PressureEndString = tank1PressureEnd > -1 ? UnitConverter.ConvertTankUnits(tank1PressureEnd).ToString(CultureInfo.CurrentCulture) : "N/A";
             var tank2PressureEnd = diveLog.GetT1EndPressurePsi(diveLogRecords);
-            var tank2PressureEndString = tank2PressureEnd > -1 ? UnitConverter.ConvertTankUnits(tank2PressureEnd).ToString(CultureInfo.InvariantCulture) : "N/A";
+            var tank2PressureEndString = tank2PressureEnd > -1 ? UnitConverter.ConvertTankUnits(tank2PressureEnd).ToString(CultureInfo.CurrentCulture) : "N/A";
             // SAC takes both the computer pressures and the manually entered pressures, so either
             // source can feed the rate.
             var gasUsedTank1String = DiveLogDisplayFieldFormatter.GetSacRateString(tank1PressureStart, tank1PressureEnd, diveLog.DiveLogDetails.Tank1PressureStart.Value, diveLog.DiveLogDetails.Tank1PressureEnd.Value, diveLog);
