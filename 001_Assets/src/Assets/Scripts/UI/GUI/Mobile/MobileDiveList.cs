@@ -53,6 +53,10 @@ namespace Assets.Scripts.UI.GUI.Mobile
 
             if (_windowedClickableOptions.Count <= onScreenItems)
             {
+                foreach (DiveListItemView oldItem in _windowedClickableOptions)
+                {
+                    Object.Destroy(oldItem.gameObject);
+                }
                 _windowedClickableOptions = new List<DiveListItemView>();
                 // The pool never holds more views than there are dives.
                 for (int i = 0; i < Math.Min(_mobileDiveListVoList.Count, onScreenItems); i++)
