@@ -13,10 +13,17 @@ public class DisableIfNoDives : MonoBehaviour
     {
         _localCache = LocalCacheToSyncableAdaptor.Instance;
         // Rechecks on every cache invalidation, even while the object is inactive.
-        _localCache.Invalidated += (obj, args) =>
-        {
-            FadeDiveListButtonWhenNoDivesPresent();
-        };
+        _localCache.Invalidated += OnCacheInvalidated;
+    }
+
+    private void OnDestroy()
+    {
+        _localCache.Invalidated -= OnCacheInvalidated;
+    }
+
+    private void OnCacheInvalidated(object obj, object args)
+    {
+        FadeDiveListButtonWhenNoDivesPresent();
     }
 
     private void OnEnable()
