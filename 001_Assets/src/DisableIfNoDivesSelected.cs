@@ -26,6 +26,11 @@ public class DisableIfNoDivesSelected : MonoBehaviour
         OnDivesSelected(_selectionState.SelectedDives.ToList());
     }
 
+    void OnDestroy()
+    {
+        _selectionState.OnDivesSelected -= OnDivesSelected;
+    }
+
     private void OnDivesSelected(System.Collections.Generic.List<long> list)
     {
         var isEnabled = list.Any();
