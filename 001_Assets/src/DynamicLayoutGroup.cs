@@ -14,7 +14,7 @@ public class DynamicLayoutGroup : UIBehaviour
     private bool childForceExpandHeight;
     private bool childForceExpandWidth;
 
-    RectOffset padding;
+    RectOffset padding = new RectOffset();
     float spacing;
     TextAnchor childAlignment;
 
@@ -38,7 +38,8 @@ public class DynamicLayoutGroup : UIBehaviour
     private void InitParameters()
     {
         CurrentLayout = GetComponent<HorizontalOrVerticalLayoutGroup>();
-        GetParameters(CurrentLayout);
+        if (CurrentLayout)
+            GetParameters(CurrentLayout);
 
         RectTransform = GetComponent<RectTransform>();
         Canvas = GetComponentInParent<Canvas>();
