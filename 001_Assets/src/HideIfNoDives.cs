@@ -13,10 +13,20 @@ public class HideIfNoDives : MonoBehaviour
         _localCache = LocalCacheToSyncableAdaptor.Instance;
         // Once Awake has run, this handler fires even while the object is inactive, so
         // invalidation can reactivate it.
-        _localCache.Invalidated += (obj, args) =>
+        _localCache.Invalidated += OnInvalidated;
+    }
+
+    private void OnInvalidated(object obj, object args)
+    {
+        doIt();
+    }
+
+    void OnDestroy()
+    {
+        if (_localCache != null)
         {
-            doIt();
-        };
+            _localCache.Invalidated -= OnInvalidated;
+        }
     }
 
     void OnEnable()
