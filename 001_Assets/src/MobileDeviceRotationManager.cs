@@ -14,13 +14,14 @@ public class MobileDeviceRotationManager : MonoBehaviour
 
     public bool EditorRedraw;
     /// <summary>
-    /// Static and never set back to true, so destroying any instance ends polling for all later
-    /// instances too.
+    /// Static and set back to true in Awake, so destroying any instance ends polling until a new
+    /// instance wakes.
     /// </summary>
     private static bool _isAlive = true;
     
     protected void Awake()
     {
+	    _isAlive = true;
 	    StartCoroutine(CheckForChange());
 	}
 
