@@ -25,6 +25,11 @@ public class ReLabelIfNoDivesSelected : MonoBehaviour
         OnDivesSelected(_selectionState.SelectedDives.ToList());
     }
 
+    void OnDestroy()
+    {
+        _selectionState.OnDivesSelected -= OnDivesSelected;
+    }
+
     private void OnDivesSelected(List<long> list)
     {
         var isEnabled = list.Any();
