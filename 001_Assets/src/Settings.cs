@@ -384,9 +384,11 @@ public class Settings : MonoBehaviour {
         }
     }
     // The chosen scale is multiplied by Screen.dpi / 100. For example, Medium at 200 dpi gives 0.8
-    // * 2 = 1.6. Unity reports 0 dpi when it cannot determine it, and then the result is 0.
-    desiredDpi = desiredDpi *
-                 (Screen.dpi / 100f); //Make smaller for high resultion devices.
+    // * 2 = 1.6. Unity reports 0 dpi when it cannot determine it, and then the chosen scale is used as is.
+    if (Screen.dpi > 0f) {
+      desiredDpi = desiredDpi *
+                   (Screen.dpi / 100f); //Make smaller for high resultion devices.
+    }
     return desiredDpi;
   }
 
