@@ -14,10 +14,20 @@ public class ShowIfNoDives : MonoBehaviour
         _localCache = LocalCacheToSyncableAdaptor.Instance;
         // Once Awake has run, this handler fires even while the object is inactive, so
         // invalidation can reactivate it.
-        _localCache.Invalidated += (obj, args) =>
+        _localCache.Invalidated += OnCacheInvalidated;
+    }
+
+    private void OnCacheInvalidated(object obj, System.EventArgs args)
+    {
+        ShowObject();
+    }
+
+    void OnDestroy()
+    {
+        if (_localCache != null)
         {
-            ShowObject();
-        };
+            _localCache.Invalidated -= OnCacheInvalidated;
+        }
     }
 
     void OnEnable()
