@@ -10,16 +10,26 @@ public class hideIfThereAreDives : MonoBehaviour
     void Awake()
     {
         _localCache = LocalCacheToSyncableAdaptor.Instance;
-        _localCache.Invalidated += (obj, args) =>
-        {
-            doIt();
-        };
+        _localCache.Invalidated += OnInvalidated;
         // Checked once in Awake and again in OnEnable right after it.
         doIt();
     }
 
 
     void OnEnable()
+    {
+        doIt();
+    }
+
+    void OnDestroy()
+    {
+        if (_localCache != null)
+        {
+            _localCache.Invalidated -= OnInvalidated;
+        }
+    }
+
+    private void OnInvalidated(object obj, System.EventArgs args)
     {
         doIt();
     }
