@@ -14,10 +14,10 @@ namespace IxmeFen.SelviNor.connection.bluetooth
     {
         
         /// <summary>
-        /// Every operation except pairing and device removal goes through this one client, which
-        /// the caller supplies.
+        /// Every operation except pairing and device removal goes through this client. The caller
+        /// supplies the first one, and a new one replaces it after each disconnect.
         /// </summary>
-        private readonly BluetoothClient _client;
+        private BluetoothClient _client;
 
         /// <summary>
         /// Creates new instance of ThirtyTwoFeetBluetoothService object
@@ -79,6 +79,7 @@ namespace IxmeFen.SelviNor.connection.bluetooth
         public void Disconnect()
         {
             _client.Close();
+            _client = new BluetoothClient();
         }
 
 
