@@ -256,9 +256,9 @@ namespace IxmeFen.SelviNor.connection.windows10btle
 
                 if (dataToSend.Length > 57)
                 {
-                    // For example, 120 bytes gives 120/57 + 1 = 3 frames, carrying 57, 57 and 6
+                    // For example, 120 bytes gives (120 + 56)/57 = 3 frames, carrying 57, 57 and 6
                     // payload bytes.
-                    totalNumberFrames = (dataToSend.Length / 57) + 1;
+                    totalNumberFrames = (dataToSend.Length + 56) / 57;
                 }
 
                 while (sendDataIndex < dataToSend.Length)
