@@ -147,6 +147,10 @@ namespace TELRELOR_Console
 			try
 			{
 				command = JsonConvert.DeserializeObject<Command>(input);
+				if (command == null)
+				{
+					throw new JsonSerializationException("Empty command");
+				}
 			}
 			catch(Exception e)
 			{
@@ -511,7 +515,16 @@ namespace TELRELOR_Console
 						break;
 					}
 
-					byte[] bytes    = StringToByteArray(args[1]);
+					byte[] bytes;
+					try
+					{
+						bytes = StringToByteArray(args[1]);
+					}
+					catch (FormatException)
+					{
+						Console.WriteLine("Frame data is invalid. Data must be hex digit pairs e.g., 34f354");
+						break;
+					}
 					var    sendResult = await _connectedComputers[args[0]].SendAsync(bytes);
 					if (sendResult.Success == false)
 					{
