@@ -38,14 +38,24 @@ namespace SELNOTOR.DeviceCommunication.Connection.Pairing.Windows10
                     {
                         var device = await BluetoothDevice.FromBluetoothAddressAsync(address);
 
+                        if (device == null)
+                        {
+                            return new PairingResult()
+                            {
+                                Success = false,
+                                ErrorCode = 1,
+                                ErrorMessage = "Could not find device [" + addressString + "]"
+                            };
+                        }
+
                         var result = await PairDevice(device.DeviceInformation, DevicePairingKinds.ProvidePin,
                         (pairing, eventArgs) =>
                         {
                             eventArgs.Accept("0000");
                         });
 
-                        if (result.Status == DevicePairingResultStatus.Paired ||
-                            result.Status == DevicePairingResultStatus.AlreadyPaired)
+                        if (result != null && (result.Status == DevicePairingResultStatus.Paired ||
+                            result.Status == DevicePairingResultStatus.AlreadyPaired))
                         {
                             return new PairingResult()
                             {
@@ -58,13 +68,23 @@ namespace SELNOTOR.DeviceCommunication.Connection.Pairing.Windows10
                             {
                                 Success = false,
                                 ErrorCode = 1,
-                                ErrorMessage = String.Format("Could not pair the device. Try pairing from settings({0})", result.Status.ToString())
+                                ErrorMessage = String.Format("Could not pair the device. Try pairing from settings({0})", result?.Status.ToString())
                             };
                         }
                     }
                 case 2: // Bluetooth Low Energy
                     {
                         var device = await BluetoothLEDevice.FromBluetoothAddressAsync(address);
+
+                        if (device == null)
+                        {
+                            return new PairingResult()
+                            {
+                                Success = false,
+                                ErrorCode = 1,
+                                ErrorMessage = "Could not find device [" + addressString + "]"
+                            };
+                        }
 
                         var result = await PairDevice(device.DeviceInformation, DevicePairingKinds.ConfirmPinMatch | DevicePairingKinds.ProvidePin,
                             async (pairing, eventArgs) =>
@@ -108,8 +128,8 @@ namespace SELNOTOR.DeviceCommunication.Connection.Pairing.Windows10
                             }
                         );
 
-                        if (result.Status == DevicePairingResultStatus.Paired ||
-                            result.Status == DevicePairingResultStatus.AlreadyPaired)
+                        if (result != null && (result.Status == DevicePairingResultStatus.Paired ||
+                            result.Status == DevicePairingResultStatus.AlreadyPaired))
                         {
                             return new PairingResult()
                             {
@@ -159,13 +179,13 @@ namespace SELNOTOR.DeviceCommunication.Connection.Pairing.Windows10
                 case 1: // Bluetooth Classic
                     {
                         var device = await BluetoothDevice.FromBluetoothAddressAsync(address);
-                        deviceInfo = device.DeviceInformation;
+                        deviceInfo = device?.DeviceInformation;
                     }
                     break;
                 case 2: // Bluetooth Low Energy
                     {
                         var device = await BluetoothLEDevice.FromBluetoothAddressAsync(address);
-                        deviceInfo = device.DeviceInformation;
+                        deviceInfo = device?.DeviceInformation;
                     }
                     break;
                 default:
@@ -175,6 +195,16 @@ namespace SELNOTOR.DeviceCommunication.Connection.Pairing.Windows10
                         ErrorCode = 1,
                         ErrorMessage = "Unsupported connection type. Cannot pair."
                     };
+            }
+
+            if (deviceInfo == null)
+            {
+                return new PairingResult()
+                {
+                    Success = false,
+                    ErrorCode = 1,
+                    ErrorMessage = "Could not find device [" + addressString + "]"
+                };
             }
 
             if (!deviceInfo.Pairing.IsPaired)
