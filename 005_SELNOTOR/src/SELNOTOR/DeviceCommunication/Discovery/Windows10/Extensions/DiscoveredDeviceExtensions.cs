@@ -27,7 +27,8 @@ namespace SELNOTOR.DeviceCommunication.Discovery.Windows10.Extensions
                 Debug.WriteLine("No protocol found??!?");
             }
 
-            if (!deviceInformation.Properties.ContainsKey("System.Devices.AepService.ProtocolId"))
+            if (!deviceInformation.Properties.ContainsKey("System.Devices.AepService.ProtocolId") ||
+                deviceInformation.Properties["System.Devices.AepService.ProtocolId"] == null)
                 return new DiscoveredDevice
                 {
                     Id = deviceInformation.Id,
