@@ -8,7 +8,7 @@ using Windows.Storage.Streams;
 
 namespace Windows.Networking.Sockets
 {
-    public class StreamSocket
+    public class StreamSocket : IDisposable
     {
         private RfcommLink _link;
 
@@ -25,6 +25,14 @@ namespace Windows.Networking.Sockets
                 throw new InvalidOperationException("No connection could be made to " + remoteHostName.RawName + " " + remoteServiceName);
             _link = device.OpenRfcomm();
             return Task.CompletedTask;
+        }
+
+        /// <summary>
+        /// Closes the connection.
+        /// </summary>
+        public void Dispose()
+        {
+            _link?.Close();
         }
     }
 }

@@ -1,5 +1,6 @@
 // Stand-in for Windows.Storage.Streams.DataReader of the Windows Runtime: loads bytes from an input
 // stream into its buffer and hands them out.
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.InteropServices.WindowsRuntime;
@@ -7,7 +8,7 @@ using System.Threading.Tasks;
 
 namespace Windows.Storage.Streams
 {
-    public class DataReader
+    public class DataReader : IDisposable
     {
         private readonly IInputStream _stream;
         private readonly List<byte> _loaded = new List<byte>();
@@ -36,6 +37,11 @@ namespace Windows.Storage.Streams
             var data = _loaded.Take((int)length).ToArray();
             _loaded.RemoveRange(0, data.Length);
             return data.AsBuffer();
+        }
+
+        public void Dispose()
+        {
+            _loaded.Clear();
         }
     }
 }

@@ -1,12 +1,13 @@
 // Stand-in for Windows.Storage.Streams.DataWriter of the Windows Runtime: collects bytes and
 // writes them to the output stream on StoreAsync.
+using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices.WindowsRuntime;
 using System.Threading.Tasks;
 
 namespace Windows.Storage.Streams
 {
-    public class DataWriter
+    public class DataWriter : IDisposable
     {
         private readonly IOutputStream _stream;
         private readonly List<byte> _pending = new List<byte>();
@@ -29,6 +30,11 @@ namespace Windows.Storage.Streams
             var data = _pending.ToArray();
             _pending.Clear();
             return await _stream.WriteAsync(data.AsBuffer());
+        }
+
+        public void Dispose()
+        {
+            _pending.Clear();
         }
     }
 }

@@ -15,7 +15,7 @@ namespace TELRELOR.DeviceCommunication.DataLink.BluetoothClassic.Windows10
 {
     /// <summary>
     /// Classic RFCOMM-style link over a stream socket: a background loop collects bytes and queues
-    /// a frame whenever the collected data ends with SLIP_END.
+    /// a frame at each SLIP_END byte.
     /// </summary>
     public class Win10BTClassicDatalink : IDiveComputerDataLink
     {
@@ -106,12 +106,13 @@ namespace TELRELOR.DeviceCommunication.DataLink.BluetoothClassic.Windows10
                     ex = err;
                 }
                 
-                _btFrameBufferChunk.AddRange(_BytesList.ToArray());
-                // A frame is closed only when a read ends exactly on SLIP_END; if one read holds
-                // the end of one frame and the start of the next, both stay together in one queued
-                // entry.
-                if (_btFrameBufferChunk.Count > 0 && _btFrameBufferChunk[_btFrameBufferChunk.Count - 1] == SLIP_END)
+                // A frame is closed at each SLIP_END byte, so one read may close several frames
+                // and leave the start of the next one in the chunk.
+                foreach (var b in _BytesList)
                 {
+                    _btFrameBufferChunk.Add(b);
+                    if (b != SLIP_END)
+                        continue;
                     var readNow = DateTime.Now;
                     lock (_btFrameBufferLock)
                     {
@@ -120,8 +121,8 @@ namespace TELRELOR.DeviceCommunication.DataLink.BluetoothClassic.Windows10
                     }
 
                     OnFrameReady?.Invoke(this, EventArgs.Empty);
-                    _BytesList = null;
                 }
+                _BytesList = null;
             }
             
 
@@ -180,6 +181,9 @@ namespace TELRELOR.DeviceCommunication.DataLink.BluetoothClassic.Windows10
                 };
             }
 
+            _reader?.Dispose();
+            _writer?.Dispose();
+            _socket?.Dispose();
             _btDevice.Dispose();
             return new DisconnectFromDiveComputerResult() {Success = true};
         }
