@@ -212,7 +212,7 @@ namespace IxmeFen.SelviNor.connection.windows8btle
 			sendDataIndex = 0;
 			if (dataToSend.Length > NOTIFY_MTU - 2)
 			{
-				totalNumberFrames = dataToSend.Length / (NOTIFY_MTU - 2) + 1;
+				totalNumberFrames = (dataToSend.Length + NOTIFY_MTU - 3) / (NOTIFY_MTU - 2);
 			}
 			while (sendDataIndex < dataToSend.Length)
 			{
