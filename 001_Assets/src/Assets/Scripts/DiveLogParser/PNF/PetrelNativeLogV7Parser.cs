@@ -757,9 +757,8 @@ namespace Assets.Scripts.DiveLogParser.PNF
       diveLogHeader.O2Sensor3Status =
         Convert.ToBoolean(logData[offset + HEADER_O2_SENSOR_STATUS_OFFSET] & O2_SENSOR_3_MASK);
 
-      // Integer division by 100 drops the fraction, so a stored 130 gives 1 and 90 gives 0.
-      diveLogHeader.LowPPO2Setpoint = logData[offset + HEADER_LOW_PPO2_SET_POINT_OFFSET] / 100;
-      diveLogHeader.HighPPO2Setpoint = logData[offset + HEADER_HIGH_PPO2_SET_POINT_OFFSET] / 100;
+      diveLogHeader.LowPPO2Setpoint = logData[offset + HEADER_LOW_PPO2_SET_POINT_OFFSET] / 100.0;
+      diveLogHeader.HighPPO2Setpoint = logData[offset + HEADER_HIGH_PPO2_SET_POINT_OFFSET] / 100.0;
 
       diveLogHeader.FirmwareVersion = logData[offset + HEADER_FIRMWARE_VERSION_OFFSET];
       // This copies the firmware byte into FinalLog. It survives only if no final record later
@@ -915,12 +914,11 @@ namespace Assets.Scripts.DiveLogParser.PNF
       // Any nonzero byte counts as enabled, not only 1.
       diveLog.DiveLogHeader.SolenoidDepthCompensation =
         (logData[offset + HEADER_SOLENOID_DEPTH_COMPENSATION] == 0 ? false : true);
-      // Integer division by 100 keeps only whole units, as with the setpoints.
-      diveLog.DiveLogHeader.OcMinimumPPO2 = logData[offset + HEADER_OCSC_MINIMUM_PPO2] / 100;
-      diveLog.DiveLogHeader.OcMaximumPPO2 = logData[offset + HEADER_OCSC_MAXIMUM_PPO2] / 100;
-      diveLog.DiveLogHeader.OcDecoPPO2 = logData[offset + HEADER_OCSC_DECO_PPO2] / 100;
-      diveLog.DiveLogHeader.CcMinimumPPO2 = logData[offset + HEADER_CC_MINIMUM_PPO2] / 100;
-      diveLog.DiveLogHeader.CcMaximumPPO2 = logData[offset + HEADER_CC_MAXIMUM_PPO2] / 100;
+      diveLog.DiveLogHeader.OcMinimumPPO2 = logData[offset + HEADER_OCSC_MINIMUM_PPO2] / 100.0;
+      diveLog.DiveLogHeader.OcMaximumPPO2 = logData[offset + HEADER_OCSC_MAXIMUM_PPO2] / 100.0;
+      diveLog.DiveLogHeader.OcDecoPPO2 = logData[offset + HEADER_OCSC_DECO_PPO2] / 100.0;
+      diveLog.DiveLogHeader.CcMinimumPPO2 = logData[offset + HEADER_CC_MINIMUM_PPO2] / 100.0;
+      diveLog.DiveLogHeader.CcMaximumPPO2 = logData[offset + HEADER_CC_MAXIMUM_PPO2] / 100.0;
       diveLog.DiveLogHeader.SensorDisplay = logData[offset + HEADER_SENSOR_DISPLAY];
       diveLog.DiveLogHeader.DecoViolatedDisplayed =
         (logData[offset + HEADER_DECO_VIOLATED_MESSAGE] == 0 ? false : true);
@@ -1280,11 +1278,10 @@ namespace Assets.Scripts.DiveLogParser.PNF
       diveLog.DiveLogFooter.O2Sensor3Status =
         Convert.ToBoolean(logData[offset + FOOTER_O2_SENSOR_STATUS_OFFSET] & O2_SENSOR_3_MASK);
 
-      // Integer division drops the fraction, as in the header.
       diveLog.DiveLogFooter.LowPPO2Setpoint =
-        logData[offset + FOOTER_LOW_PPO2_SET_POINT_OFFSET] / 100;
+        logData[offset + FOOTER_LOW_PPO2_SET_POINT_OFFSET] / 100.0;
       diveLog.DiveLogFooter.HighPPO2Setpoint =
-        logData[offset + FOOTER_HIGH_PPO2_SET_POINT_OFFSET] / 100;
+        logData[offset + FOOTER_HIGH_PPO2_SET_POINT_OFFSET] / 100.0;
 
       //Software version is not retrived from the dive computer.
       diveLog.DiveLogFooter.FirmwareVersion = "";
@@ -1428,11 +1425,11 @@ namespace Assets.Scripts.DiveLogParser.PNF
       // Any nonzero byte counts as true.
       diveLog.DiveLogFooter.SolenoidDepthCompensation =
         (logData[offset + FOOTER_SOLENOID_DEPTH_COMPENSATION] != 0);
-      diveLog.DiveLogFooter.OcMinimumPPO2 = logData[offset + FOOTER_OCSC_MINIMUM_PPO2] / 100;
-      diveLog.DiveLogFooter.OcMaximumPPO2 = logData[offset + FOOTER_OCSC_MAXIMUM_PPO2] / 100;
-      diveLog.DiveLogFooter.OcDecoPPO2 = logData[offset + FOOTER_OCSC_DECO_PPO2] / 100;
-      diveLog.DiveLogFooter.CcMinimumPPO2 = logData[offset + FOOTER_CC_MINIMUM_PPO2] / 100;
-      diveLog.DiveLogFooter.CcMaximumPPO2 = logData[offset + FOOTER_CC_MAXIMUM_PPO2] / 100;
+      diveLog.DiveLogFooter.OcMinimumPPO2 = logData[offset + FOOTER_OCSC_MINIMUM_PPO2] / 100.0;
+      diveLog.DiveLogFooter.OcMaximumPPO2 = logData[offset + FOOTER_OCSC_MAXIMUM_PPO2] / 100.0;
+      diveLog.DiveLogFooter.OcDecoPPO2 = logData[offset + FOOTER_OCSC_DECO_PPO2] / 100.0;
+      diveLog.DiveLogFooter.CcMinimumPPO2 = logData[offset + FOOTER_CC_MINIMUM_PPO2] / 100.0;
+      diveLog.DiveLogFooter.CcMaximumPPO2 = logData[offset + FOOTER_CC_MAXIMUM_PPO2] / 100.0;
       diveLog.DiveLogFooter.SensorDisplay = logData[offset + FOOTER_SENSOR_DISPLAY];
       diveLog.DiveLogFooter.DecoViolatedDisplayed =
         (logData[offset + FOOTER_DECO_VIOLATED_MESSAGE] != 0);
