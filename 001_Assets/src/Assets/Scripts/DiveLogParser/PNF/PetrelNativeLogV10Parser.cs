@@ -548,6 +548,7 @@ namespace Assets.Scripts.DiveLogParser.PNF
 
             // Samples for creating a dive graph
             List<DiveLogRecord> diveLogRecords = new List<DiveLogRecord>();
+            int diveSampleCount = 0;
 
             uint logOffset = 0;
 
@@ -593,16 +594,18 @@ namespace Assets.Scripts.DiveLogParser.PNF
                         // Note that Z1 only has ONE dive sample log record,
                         // Z2 and Z3 both have four dive sample records in a single 32 byte packet.
 
-                        // We use the DiveLogRecords count to determine the time of each record.
-                        diveLogRecords.Add(parseDiveSample(logData, logOffset, diveLogRecords.Count * diveLog.DiveLogHeader.SampleRateMs));
+                        // We use the dive sample count to determine the time of each record.
+                        diveLogRecords.Add(parseDiveSample(logData, logOffset, diveSampleCount++ * diveLog.DiveLogHeader.SampleRateMs));
                         break;
 
                     case LOG_RECORD_TYPE_FREEDIVE_SAMPLE:
                         // One free-dive record gives up to four 8-byte samples. The starting time
-                        // uses the same list count, and each sample in the record then adds one
+                        // uses the same sample count, and each sample in the record then adds one
                         // SampleRateMs.
+                        var recordsBefore = diveLogRecords.Count;
                         diveLogRecords.AddRange(
-                            parseFreeDiveSample(logData, logOffset, diveLogRecords.Count * diveLog.DiveLogHeader.SampleRateMs, diveLog.DiveLogHeader.SampleRateMs, diveLog.DiveLogHeader.DepthUnitSystem));
+                            parseFreeDiveSample(logData, logOffset, diveSampleCount * diveLog.DiveLogHeader.SampleRateMs, diveLog.DiveLogHeader.SampleRateMs, diveLog.DiveLogHeader.DepthUnitSystem));
+                        diveSampleCount += diveLogRecords.Count - recordsBefore;
                         break;
 
                     case LOG_RECORD_TYPE_CLOSING_0:

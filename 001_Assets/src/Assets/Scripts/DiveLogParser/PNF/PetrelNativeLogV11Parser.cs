@@ -506,6 +506,7 @@ namespace Assets.Scripts.DiveLogParser.PNF
 
             var diveLog = new DiveLog() { DiveLogHeader = new DiveLogHeader(), FinalLog = new FinalLog { Product = -1 }, DiveLogFooter = new DiveLogFooter() };
             var diveLogRecords = new List<DiveLogRecord>();
+            int diveSampleCount = 0;
 
             UInt32 i = 0;
             // The log is a run of fixed 32-byte records whose first byte is the record type. Each
@@ -538,27 +539,29 @@ namespace Assets.Scripts.DiveLogParser.PNF
                         diveLog = parseOpeningRecord6(rawData, i, diveLog);
                         break;
                     case LOG_RECORD_TYPE_DIVE_SAMPLE:
-                        // Sample time is the number of records already collected times the header
-                        // sample rate. With 3 records before this one and SampleRateMs = 10000,
-                        // this sample gets time 30000. Unknown records are added to the same list,
-                        // so they also move the time forward. SampleRateMs comes from opening
+                        // Sample time is the number of samples already collected times the header
+                        // sample rate. With 3 samples before this one and SampleRateMs = 10000,
+                        // this sample gets time 30000. Unknown records added to the same list do
+                        // not move the time forward. SampleRateMs comes from opening
                         // record 5, and AI_Mode and Oem come from opening record 4. A sample that
                         // appears before those records is parsed with whatever values the header
                         // held at that moment.
-                        diveLogRecords.Add(parseDiveSample(rawData, i, diveLogRecords.Count * diveLog.DiveLogHeader.SampleRateMs, diveLog.DiveLogHeader.AI_Mode, diveLog.DiveLogHeader.Oem));
+                        diveLogRecords.Add(parseDiveSample(rawData, i, diveSampleCount++ * diveLog.DiveLogHeader.SampleRateMs, diveLog.DiveLogHeader.AI_Mode, diveLog.DiveLogHeader.Oem));
                         break;
                     case LOG_RECORD_TYPE_FREEDIVE_SAMPLE:
                         // One 32-byte freedive record can carry up to four 8-byte samples. Their
-                        // times continue from the current record count, spaced one sample rate
+                        // times continue from the current sample count, spaced one sample rate
                         // apart. The depth unit system is passed in as the temperature unit
                         // argument.
+                        var recordsBefore = diveLogRecords.Count;
                         diveLogRecords.AddRange(
                                 parseFreeDiveSample(
                                 rawData,
                                 i,
-                                diveLogRecords.Count * diveLog.DiveLogHeader.SampleRateMs,
+                                diveSampleCount * diveLog.DiveLogHeader.SampleRateMs,
                                 diveLog.DiveLogHeader.SampleRateMs,
                                 diveLog.DiveLogHeader.DepthUnitSystem));
+                        diveSampleCount += diveLogRecords.Count - recordsBefore;
                         break;
                     case LOG_RECORD_TYPE_CLOSING_0:
                         diveLog = parseClosingRecord0(rawData, i, diveLog);
@@ -604,8 +607,7 @@ namespace Assets.Scripts.DiveLogParser.PNF
                     case LOG_RECORD_TYPE_DIVE_SAMPLE_VALIDITY_MAP:
                     default:
                         // Event, button, validity-map and any unrecognised types are kept as raw
-                        // 32-byte records. They count toward the record total that drives sample
-                        // times.
+                        // 32-byte records.
                         diveLogRecords.Add(parseUnknownRecord(rawData, i, PNF_RECORD_SIZE));
                         break;
                     // A zero type byte is skipped without adding a record, so it does not move
@@ -876,7 +878,7 @@ namespace Assets.Scripts.DiveLogParser.PNF
             diveLog.DiveLogHeader.AI_T2_TankSize = Convert.ToInt32(logData[offset + HEADER_AI_T2_TANK_SIZE_1ST_BYTE_OFFSET] << 8 | logData[offset + HEADER_AI_T2_TANK_SIZE_2ND_BYTE_OFFSET]);
             diveLog.DiveLogHeader.AI_T2_MaxPressure = Convert.ToInt32(logData[offset + HEADER_AI_T2_MAX_PRESSURE_1ST_BYTE_OFFSET] << 8 | logData[offset + HEADER_AI_T2_MAX_PRESSURE_2ND_BYTE_OFFSET]);
             diveLog.DiveLogHeader.AI_T2_ReservePressure = Convert.ToInt32(logData[offset + HEADER_AI_T2_RESERVE_PRESSURE_1ST_BYTE_OFFSET] << 8 | logData[offset + HEADER_AI_T2_RESERVE_PRESSURE_2ND_BYTE_OFFSET]);
-            // SampleRateMs is the time step that GetDiveLogs multiplies by the record count.
+            // SampleRateMs is the time step that GetDiveLogs multiplies by the sample count.
             // Samples read before this record see the header's earlier value.
             diveLog.DiveLogHeader.SampleRateMs = Convert.ToInt32(logData[offset + SAMPLE_RATE_OFFSET_1ST_BYTE] << 8 | logData[offset + SAMPLE_RATE_OFFSET_2ND_BYTE]);
             // The four bytes are combined into a signed int, so a set top bit gives a negative

@@ -503,6 +503,7 @@ namespace Assets.Scripts.DiveLogParser.PNF
                 DiveLogFooter = new DiveLogFooter()
             };
             var diveLogRecords = new List<DiveLogRecord>();
+            int diveSampleCount = 0;
             
             // Walks the log as fixed 32-byte records. Byte 0 of each record is its type, and every
             // parse method reads its fields at fixed offsets from readOffset. The only exception
@@ -531,17 +532,18 @@ namespace Assets.Scripts.DiveLogParser.PNF
                         diveLog = parseOpeningRecord5(logData, readOffset, diveLog);
                         break;
                     case LOG_RECORD_TYPE_DIVE_SAMPLE:
-                        // A sample's time is the number of entries already in the list multiplied
-                        // by the sample rate. The list also holds raw records and each free-dive
-                        // sub-sample, so every list entry advances time by one interval. For
-                        // example, 12 entries at 10000 ms gives 120000.
-                        diveLogRecords.Add(parseDiveSample(logData, readOffset, diveLogRecords.Count * diveLog.DiveLogHeader.SampleRateMs));
+                        // A sample's time is the number of samples already read multiplied by the
+                        // sample rate. Each free-dive sub-sample counts as a sample, raw records do
+                        // not. For example, 12 samples at 10000 ms gives 120000.
+                        diveLogRecords.Add(parseDiveSample(logData, readOffset, diveSampleCount++ * diveLog.DiveLogHeader.SampleRateMs));
                         break;
                     case LOG_RECORD_TYPE_FREEDIVE_SAMPLE:
                         // The header's depth unit system is passed in as the heading unit. The
                         // free-dive parser converts it to a temperature unit itself. Several
                         // records can be added here, one per sub-sample.
-                        diveLogRecords.AddRange(parseFreeDiveSample(logData, readOffset, diveLogRecords.Count * diveLog.DiveLogHeader.SampleRateMs, diveLog.DiveLogHeader.SampleRateMs, diveLog.DiveLogHeader.DepthUnitSystem));
+                        var recordsBefore = diveLogRecords.Count;
+                        diveLogRecords.AddRange(parseFreeDiveSample(logData, readOffset, diveSampleCount * diveLog.DiveLogHeader.SampleRateMs, diveLog.DiveLogHeader.SampleRateMs, diveLog.DiveLogHeader.DepthUnitSystem));
+                        diveSampleCount += diveLogRecords.Count - recordsBefore;
                         break;
                     case LOG_RECORD_TYPE_CLOSING_0:
                         diveLog = parseClosingRecord0(logData, readOffset, diveLog);
@@ -584,7 +586,7 @@ namespace Assets.Scripts.DiveLogParser.PNF
                     case LOG_RECORD_TYPE_OPENING_7_VALIDITY_MAP:
                     case LOG_RECORD_TYPE_DIVE_SAMPLE_VALIDITY_MAP:
                     // These known types and any unrecognised type are all kept as raw 32-byte
-                    // records, so they still count toward sample timing.
+                    // records.
                     default:
                         diveLogRecords.Add(parseUnknownRecord(logData, readOffset, PNF_RECORD_SIZE));
                         break;
