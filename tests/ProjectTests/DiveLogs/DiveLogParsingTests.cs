@@ -17,8 +17,9 @@ namespace ProjectTests.DiveLogs
         private static readonly DateTime Start = new DateTime(2026, 1, 1, 9, 30, 0, DateTimeKind.Utc);
 
         /// <summary>
-        /// A PNF log: opening records 0x10-0x15 (marker 0xFF, device start 1000 s, version at
-        /// record 4 byte 16, sample rate at record 5), one 0x01 sample per depth (tenths), closing
+        /// A PNF log: opening records 0x10-0x15 (marker 0xFF, setpoints 0.7 and 1.3 at bytes 17
+        /// and 18, device start 1000 s, version at record 4 byte 16, sample rate at record 5), one
+        /// 0x01 sample per depth (tenths), closing
         /// records 0x20-0x25 (max depth 31.5, 1234 s), then the 128-byte final record. V11 and
         /// V12 add opening and closing record 6.
         /// </summary>
@@ -26,7 +27,7 @@ namespace ProjectTests.DiveLogs
         {
             var records = new List<byte[]>
             {
-                Rec(32, (0, 0x10, 1), (1, 0xFF, 1), (2, 7, 2), (12, 1000, 4)),
+                Rec(32, (0, 0x10, 1), (1, 0xFF, 1), (2, 7, 2), (12, 1000, 4), (17, 70, 1), (18, 130, 1)),
                 Rec(32, (0, 0x11, 1)), Rec(32, (0, 0x12, 1)), Rec(32, (0, 0x13, 1)),
                 Rec(32, (0, 0x14, 1), (16, version, 1)),
                 Rec(32, (0, 0x15, 1), (23, sampleRateMs, 2))
@@ -49,7 +50,10 @@ namespace ProjectTests.DiveLogs
         [InlineData(12, 2000)]
         public void ParsesEachPnfVersion(int version, int sampleStep)
         {
-            var log = DiveLogUtil.ParseRawDiveLog(PnfLog(version, 2000, 100, 250, 120), Serial, "Model", 42, Start, "0E-0E", 0x30).Single();
+            var bytes = PnfLog(version, 2000, 100, 250, 120).ToList();
+            // An info event (0x30) between the first two samples takes no sample time.
+            bytes.InsertRange((version >= 11 ? 8 : 7) * 32, Rec(32, (0, 0x30, 1)));
+            var log = DiveLogUtil.ParseRawDiveLog(bytes.ToArray(), Serial, "Model", 42, Start, "0E-0E", 0x30).Single();
 
             Assert.Equal("42", log.GetDiveNumber());
             Assert.Equal(version, log.GetLogVersion());
@@ -57,6 +61,7 @@ namespace ProjectTests.DiveLogs
             Assert.Equal(0x30u, log.DbVersion);
             Assert.Equal(new[] { 0, sampleStep, 2 * sampleStep }, log.DisplayableDiveLogRecords.Select(r => r.Time));
             Assert.Equal(new[] { 10f, 25f, 12f }, log.DisplayableDiveLogRecords.Select(r => r.Depth));
+            Assert.Equal(new[] { 0.7, 1.3 }, new[] { log.DiveLogHeader.LowPPO2Setpoint, log.DiveLogHeader.HighPPO2Setpoint });
             Assert.Equal(31.5f, log.DiveLogFooter.MaxDiveDepth, 3);
             Assert.Equal(1234, log.DiveLogFooter.DiveTimeInSeconds);
             Assert.Equal(Start.ToUnixTimeStamp(), log.DiveLogHeader.Timestamp);
