@@ -123,6 +123,21 @@ namespace ProjectTests.TELRELOR
         }
 
         [Fact]
+        public void TwoClassicFramesArrivingInOneReadAreReadOneByOne()
+        {
+            using (var console = Start())
+            {
+                console.Type("connect " + CLASSIC + " 1");
+                console.WaitFor("Connected:");
+                // Both requests go out in one write, so both replies come back in one read.
+                console.Type("sendframe " + CLASSIC + " " + RDBI_FIRMWARE_VERSION + RDBI_FIRMWARE_VERSION);
+                console.Type("readframe " + CLASSIC + " 2000");
+                console.Type("readframe " + CLASSIC + " 2000");
+                console.WaitFor("read:" + FIRMWARE_VERSION_REPLY, nth: 2);
+            }
+        }
+
+        [Fact]
         public void JsonModeAnswersWithReceiptsAndNamedEvents()
         {
             using (var console = Start("-j"))
@@ -158,6 +173,8 @@ namespace ProjectTests.TELRELOR
             {
                 console.Type("{\"CommandName\":");
                 console.WaitFor("{\"ErrorCode\":1,\"ErrorMessage\":\"Malformed Command. Check Syntax: {\\\"CommandName\\\":\"}");
+                console.Type("");
+                console.WaitFor("{\"ErrorCode\":1,\"ErrorMessage\":\"Malformed Command. Check Syntax: \"}");
                 console.Type("{\"CommandName\":\"scan\",\"ReceiptNumber\":1,\"ConnectionType\":\"many\"}");
                 console.WaitFor("Malformed Command. Check Syntax: {\\\"CommandName\\\":\\\"scan\\\"");
                 // Names are case-sensitive, and "version" is not offered in JSON mode.
