@@ -18,7 +18,7 @@ public class HideIfNoDives : MonoBehaviour
 
     private void OnInvalidated(object obj, object args)
     {
-        doIt();
+        UpdateVisibility();
     }
 
     void OnDestroy()
@@ -31,10 +31,10 @@ public class HideIfNoDives : MonoBehaviour
 
     void OnEnable()
     {
-        doIt();
+        UpdateVisibility();
     }
 
-    private void doIt()
+    private void UpdateVisibility()
     {
         var diveLogs = _localCache.GetDiveLogList();
         if (diveLogs == null)

@@ -12,13 +12,13 @@ public class hideIfThereAreDives : MonoBehaviour
         _localCache = LocalCacheToSyncableAdaptor.Instance;
         _localCache.Invalidated += OnInvalidated;
         // Checked once in Awake and again in OnEnable right after it.
-        doIt();
+        UpdateVisibility();
     }
 
 
     void OnEnable()
     {
-        doIt();
+        UpdateVisibility();
     }
 
     void OnDestroy()
@@ -31,10 +31,10 @@ public class hideIfThereAreDives : MonoBehaviour
 
     private void OnInvalidated(object obj, System.EventArgs args)
     {
-        doIt();
+        UpdateVisibility();
     }
 
-    private void doIt()
+    private void UpdateVisibility()
     {
         var diveLogs = _localCache.GetDiveLogList();
         // A null or empty list shows the object, and any dives hide it; this is the opposite of
