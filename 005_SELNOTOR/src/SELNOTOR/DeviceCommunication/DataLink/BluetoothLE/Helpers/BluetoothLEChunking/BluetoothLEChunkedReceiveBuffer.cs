@@ -3,8 +3,8 @@ using System.Collections.Generic;
 namespace SELNOTOR.DeviceCommunication.DataLink.BluetoothLE.Helpers.BluetoothLEChunking
 {
     /// <summary>
-    /// Joins packets whose first byte is the frame number and second the total frame count; Data is
-    /// empty until Complete is set.
+    /// Joins packets whose first byte is the total frame count and second the frame number, as
+    /// BluetoothLeChunker writes them; Data is empty until Complete is set.
     /// </summary>
     public class BluetoothLEChunkedReceiveBuffer
     {
@@ -21,13 +21,12 @@ namespace SELNOTOR.DeviceCommunication.DataLink.BluetoothLE.Helpers.BluetoothLEC
                 return;
             }
 
-            var thisFrame = data[0];
-            var totalFrames = data[1];
+            var totalFrames = data[0];
+            var thisFrame = data[1];
             var content = new byte[data.Length - 2];
             System.Array.Copy(data, 2, content, 0, data.Length - 2);
-            // Frame 0 starts a new message and marks it complete at once, so a single-packet
-            // message needs no further frames.
-            if (thisFrame == 0)
+            // A packet announcing no frames starts a new message and marks it complete at once.
+            if (totalFrames == 0)
             {
                 // Discard old buffer
                 _bt_receiveDataBuffer = new List<byte>();
@@ -51,7 +50,7 @@ namespace SELNOTOR.DeviceCommunication.DataLink.BluetoothLE.Helpers.BluetoothLEC
                 }
             }
 
-            if (thisFrame == totalFrames + 1)
+            if (totalFrames == thisFrame + 1)
             {
                 Complete = true;
             }
