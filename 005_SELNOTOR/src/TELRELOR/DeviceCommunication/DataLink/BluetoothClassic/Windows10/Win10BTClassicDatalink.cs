@@ -92,14 +92,13 @@ namespace TELRELOR.DeviceCommunication.DataLink.BluetoothClassic.Windows10
                 var _BytesList = new List<byte>();
                 try
                 {
-                    var _ReadCount = await _reader.LoadAsync(_BufferSize);
+                    await _reader.LoadAsync(_BufferSize);
                     var readBuffer = _reader.ReadBuffer(_reader.UnconsumedBufferLength);
 
                     
                     byte[] data = readBuffer.ToArray();
 
                     _BytesList.AddRange(data);
-                    data = null;
                 }
                 catch (Exception err)
                 {
@@ -113,7 +112,6 @@ namespace TELRELOR.DeviceCommunication.DataLink.BluetoothClassic.Windows10
                     _btFrameBufferChunk.Add(b);
                     if (b != SLIP_END)
                         continue;
-                    var readNow = DateTime.Now;
                     lock (_btFrameBufferLock)
                     {
                         _btFrameBuffer.Add(_btFrameBufferChunk.ToArray());
@@ -122,7 +120,6 @@ namespace TELRELOR.DeviceCommunication.DataLink.BluetoothClassic.Windows10
 
                     OnFrameReady?.Invoke(this, EventArgs.Empty);
                 }
-                _BytesList = null;
             }
             
 
@@ -141,7 +138,6 @@ namespace TELRELOR.DeviceCommunication.DataLink.BluetoothClassic.Windows10
                     // and FramesReady keep growing for the whole connection.
                     if (_btFrameBuffer.Count > _consumeIndex)
                     {
-                        DateTime writeNow = DateTime.Now;
                         byte[] packet = _btFrameBuffer[_consumeIndex];
                         _consumeIndex++;
                         return new DataLinkReadResult<byte[]> {Success = true, Data = packet};
