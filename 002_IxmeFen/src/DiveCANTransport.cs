@@ -370,8 +370,8 @@ namespace IxmeFen
                 _deviceListPos = 0;
                 _deviceListGatewayAddress = targetAddress;
                 OnLinkStatusInfo(new LinkStatusInfoEventArgs("400,Listing Dive CAN devices..."));
-                ReadDataByIdentifierMessage readDeviceInfoMessage = new ReadDataByIdentifierMessage(0x8000);
-                sendDCLinkMessage(CLIENT_CAN_ID, _deviceListGatewayAddress, DiveCANLinkMessage.MESSAGE_TYPE_UDS, readDeviceInfoMessage.DataGram);
+                ReadDataByIdentifierMessage readBusDevicesMessage = new ReadDataByIdentifierMessage(0x8000);
+                sendDCLinkMessage(CLIENT_CAN_ID, _deviceListGatewayAddress, DiveCANLinkMessage.MESSAGE_TYPE_UDS, readBusDevicesMessage.DataGram);
             }
         }
 
@@ -382,7 +382,7 @@ namespace IxmeFen
         private void sendDCLinkMessage(int sourceAddress, int targetAddress, int messageType, byte[] data)
         {
             if (targetAddress == 0x81)
-                targetAddress = 0x80;
+                targetAddress = GATEWAY_CAN_ID;
             DiveCANLinkMessage linkMessage = new DiveCANLinkMessage(sourceAddress, targetAddress, messageType, data);
             byte[] message = SLIPUtil.Encode(datagramHack(linkMessage));
             _deviceConnection.Send(message);
@@ -1013,10 +1013,10 @@ namespace IxmeFen
 
                                 if (readDataByIdentifierResponse.DataRecords.Length == 9) // size is not always present.
                                 {
-                                    byte[] addrBytes = new byte[4];
-                                    Array.Copy(readDataByIdentifierResponse.DataRecords, 5, addrBytes, 0, addrBytes.Length);
-                                    Array.Reverse(addrBytes);
-                                    _deviceList[_deviceListPos].LogMemSize= BitConverter.ToUInt32(addrBytes, 0);
+                                    byte[] sizeBytes = new byte[4];
+                                    Array.Copy(readDataByIdentifierResponse.DataRecords, 5, sizeBytes, 0, sizeBytes.Length);
+                                    Array.Reverse(sizeBytes);
+                                    _deviceList[_deviceListPos].LogMemSize= BitConverter.ToUInt32(sizeBytes, 0);
 
                                 }                                
 
@@ -1051,10 +1051,10 @@ namespace IxmeFen
 
                                 if (readDataByIdentifierResponse.DataRecords.Length == 9) // size is not always present.
                                 {
-                                    byte[] addrBytes = new byte[4];
-                                    Array.Copy(readDataByIdentifierResponse.DataRecords, 5, addrBytes, 0, addrBytes.Length);
-                                    Array.Reverse(addrBytes);
-                                    _deviceList[_deviceListPos].FirmwareMemMaxSize= BitConverter.ToUInt32(addrBytes, 0);
+                                    byte[] sizeBytes = new byte[4];
+                                    Array.Copy(readDataByIdentifierResponse.DataRecords, 5, sizeBytes, 0, sizeBytes.Length);
+                                    Array.Reverse(sizeBytes);
+                                    _deviceList[_deviceListPos].FirmwareMemMaxSize= BitConverter.ToUInt32(sizeBytes, 0);
 
                                 }
                                 break;
