@@ -208,15 +208,15 @@ namespace IxmeFen.SelviNor.connection.windows10btle
             if ((numberOfFramesReceived == bt_header[0]))
             {
                 //Sort datalist first.
-                List<List<byte>> tempList = _bt_receiveDataBuffer_List.OrderBy(o => o[1]).ToList();
+                List<List<byte>> sortedFrames = _bt_receiveDataBuffer_List.OrderBy(o => o[1]).ToList();
 
-                for (int i = 0; i < tempList.Count; i++)
+                for (int i = 0; i < sortedFrames.Count; i++)
                 {
-                    List<byte> tempList2 = tempList[i];
-                    List<byte> tempList3 = new List<byte>();
+                    List<byte> frame = sortedFrames[i];
+                    List<byte> payload = new List<byte>();
                     // Strips the 2-byte header and keeps only the payload.
-                    tempList3 = tempList2.GetRange(2, tempList2.Count - 2);
-                    _bt_receiveDataBuffer2.AddRange(tempList3);
+                    payload = frame.GetRange(2, frame.Count - 2);
+                    _bt_receiveDataBuffer2.AddRange(payload);
                 }
 
                 System.Diagnostics.Trace.TraceInformation("[BluetoothConnection] Received data of length " + _bt_receiveDataBuffer2.Count);
@@ -249,7 +249,7 @@ namespace IxmeFen.SelviNor.connection.windows10btle
             {
 
                 int totalNumberFrames = 1;
-                int count = 0;
+                int frameIndex = 0;
                 dataToSend = data;
                 sendDataIndex = 0;
                 
@@ -276,8 +276,8 @@ namespace IxmeFen.SelviNor.connection.windows10btle
                     byte[] bt_header = new byte[2];
                     bt_header[0] = (byte)totalNumberFrames;
                     // The cast keeps only the low 8 bits of the frame index.
-                    bt_header[1] = (byte)count;
-                    count++;
+                    bt_header[1] = (byte)frameIndex;
+                    frameIndex++;
                     byte[] value = new byte[notificationSize];
                     bt_header.CopyTo(value, 0);
                     bt_data.CopyTo(value, bt_header.Length);

@@ -83,30 +83,30 @@ namespace IxmeFen.SelviNor.connection.windows8btle
 		/// </summary>
 		private void bluetoothClient_OnData(GattCharacteristic sender, GattValueChangedEventArgs args)
 		{
-			byte[] array = args.CharacteristicValue.ToArray();
-			if (array == null || array.Length < 2)
+			byte[] data = args.CharacteristicValue.ToArray();
+			if (data == null || data.Length < 2)
 			{
 				return;
 			}
-			byte[] array2 = new byte[2];
-			array2[0] = array[0];
-			array2[1] = array[1];
-			byte[] array3 = new byte[array.Length - 2];
-			Array.Copy(array, 2, array3, 0, array.Length - 2);
+			byte[] bt_header = new byte[2];
+			bt_header[0] = data[0];
+			bt_header[1] = data[1];
+			byte[] value = new byte[data.Length - 2];
+			Array.Copy(data, 2, value, 0, data.Length - 2);
 			if (!inTransferProgress)
 			{
 				inTransferProgress = true;
-				_bt_receiveDataBuffer_List.Add(new List<byte>(array));
+				_bt_receiveDataBuffer_List.Add(new List<byte>(data));
 				numberOfFramesReceived++;
 			}
 			else
 			{
-				_bt_receiveDataBuffer_List.Add(new List<byte>(array));
+				_bt_receiveDataBuffer_List.Add(new List<byte>(data));
 				numberOfFramesReceived++;
 			}
 			// If more frames arrive than the header announces (including a header total of 0), the
 			// whole partial message is dropped and state reset.
-			if (numberOfFramesReceived > array2[0])
+			if (numberOfFramesReceived > bt_header[0])
 			{
 				currentFrame = 0;
 				numberOfFramesReceived = 0;
@@ -115,16 +115,16 @@ namespace IxmeFen.SelviNor.connection.windows8btle
 				inTransferProgress = false;
 				return;
 			}
-			if (numberOfFramesReceived == array2[0])
+			if (numberOfFramesReceived == bt_header[0])
 			{
 				// OrderBy is stable, so frames sharing an index keep their arrival order.
-				List<List<byte>> list = _bt_receiveDataBuffer_List.OrderBy((List<byte> o) => o[1]).ToList();
+				List<List<byte>> sortedFrames = _bt_receiveDataBuffer_List.OrderBy((List<byte> o) => o[1]).ToList();
 
-				foreach (List<byte> item in list)
+				foreach (List<byte> item in sortedFrames)
 				{
-					List<byte> list2 = new List<byte>();
-					list2 = item.GetRange(2, item.Count - 2);
-					_bt_receiveDataBuffer2.AddRange(list2);
+					List<byte> payload = new List<byte>();
+					payload = item.GetRange(2, item.Count - 2);
+					_bt_receiveDataBuffer2.AddRange(payload);
 				}
 				OnDataReceived(new DataReceivedEventArgs(_bt_receiveDataBuffer2.ToArray()));
 				currentFrame = 0;
@@ -146,27 +146,27 @@ namespace IxmeFen.SelviNor.connection.windows8btle
 			{
 				return;
 			}
-			byte[] array = new byte[2];
-			array[0] = data[0];
-			array[1] = data[1];
-			byte[] array2 = new byte[data.Length - 2];
-			Array.Copy(data, 2, array2, 0, data.Length - 2);
-			if (array[1] == 0)
+			byte[] bt_header = new byte[2];
+			bt_header[0] = data[0];
+			bt_header[1] = data[1];
+			byte[] value = new byte[data.Length - 2];
+			Array.Copy(data, 2, value, 0, data.Length - 2);
+			if (bt_header[1] == 0)
 			{
 				_bt_receiveDataBuffer = new List<byte>();
-				for (int i = 0; i < array2.Length; i++)
+				for (int i = 0; i < value.Length; i++)
 				{
-					_bt_receiveDataBuffer.Add(array2[i]);
+					_bt_receiveDataBuffer.Add(value[i]);
 				}
 			}
 			else if (_bt_receiveDataBuffer != null)
 			{
-				foreach (byte item in array2)
+				foreach (byte item in value)
 				{
 					_bt_receiveDataBuffer.Add(item);
 				}
 			}
-			if (array[0] == array[1] + 1)
+			if (bt_header[0] == bt_header[1] + 1)
 			{
 				dataReceived(_bt_receiveDataBuffer);
 			}
@@ -207,7 +207,7 @@ namespace IxmeFen.SelviNor.connection.windows8btle
 				return;
 			}
 			int totalNumberFrames = 1;
-			int count = 0;
+			int frameIndex = 0;
 			dataToSend = data;
 			sendDataIndex = 0;
 			if (dataToSend.Length > NOTIFY_MTU - 2)
@@ -216,25 +216,25 @@ namespace IxmeFen.SelviNor.connection.windows8btle
 			}
 			while (sendDataIndex < dataToSend.Length)
 			{
-				int num = dataToSend.Length - sendDataIndex + 2;
-				if (num > NOTIFY_MTU)
+				int notificationSize = dataToSend.Length - sendDataIndex + 2;
+				if (notificationSize > NOTIFY_MTU)
 				{
-					num = NOTIFY_MTU;
+					notificationSize = NOTIFY_MTU;
 				}
-				byte[] array = new byte[num - 2];
-				Array.Copy(dataToSend, sendDataIndex, array, 0, num - 2);
-				byte[] array2 = new byte[2];
+				byte[] bt_data = new byte[notificationSize - 2];
+				Array.Copy(dataToSend, sendDataIndex, bt_data, 0, notificationSize - 2);
+				byte[] bt_header = new byte[2];
 				// Count and index are cast to byte, so only their low 8 bits are sent.
-				array2[0] = (byte)totalNumberFrames;
-				array2[1] = (byte)count;
-				count++;
-				byte[] array3 = new byte[num];
-				array2.CopyTo(array3, 0);
-				array.CopyTo(array3, array2.Length);
-				sendDataIndex += num - 2;
+				bt_header[0] = (byte)totalNumberFrames;
+				bt_header[1] = (byte)frameIndex;
+				frameIndex++;
+				byte[] value = new byte[notificationSize];
+				bt_header.CopyTo(value, 0);
+				bt_data.CopyTo(value, bt_header.Length);
+				sendDataIndex += notificationSize - 2;
 				// Each write is awaited before the next frame is built, so frames leave in index
 				// order.
-				await write(array3);
+				await write(value);
 			}
 		}
 
@@ -258,10 +258,10 @@ namespace IxmeFen.SelviNor.connection.windows8btle
 		{
 			try
 			{
-				ulong num = Convert.ToUInt64(deviceid, 16);
-				if (deviceid != string.Empty && num != 0L)
+				ulong address = Convert.ToUInt64(deviceid, 16);
+				if (deviceid != string.Empty && address != 0L)
 				{
-					ConnectToDevice(num);
+					ConnectToDevice(address);
 				}
 				else
 				{
