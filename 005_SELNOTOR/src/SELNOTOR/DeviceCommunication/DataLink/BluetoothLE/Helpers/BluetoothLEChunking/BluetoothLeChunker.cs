@@ -21,25 +21,25 @@ namespace SELNOTOR.DeviceCommunication.DataLink.BluetoothLE.Helpers.BluetoothLEC
             int chunkCount = data.Length <= mtuBytes - HEADER_FRAMES_LENGTH
                     ? 1
                     : (int)Math.Ceiling(data.Length / (float)(mtuBytes - HEADER_FRAMES_LENGTH));
-            var dataChunk = 0;
+            var chunkIndex = 0;
             var dataPackets = new List<byte[]>();
             for (var i = 0; i < chunkCount; i++)
             {
                 // Break into chunks
                 var chunkLength = mtuBytes - HEADER_FRAMES_LENGTH;
                 var chunkStart = i * chunkLength;
-                var insertIntoPacket = Math.Min(chunkLength, data.Length - chunkStart) + HEADER_FRAMES_LENGTH;
-                if (insertIntoPacket <= 0)
+                var packetLength = Math.Min(chunkLength, data.Length - chunkStart) + HEADER_FRAMES_LENGTH;
+                if (packetLength <= 0)
                 {
                     Debug.WriteLine("this probaby wont work.");
                 }
-                var bytesToSend = new byte[insertIntoPacket];
+                var bytesToSend = new byte[packetLength];
                 Array.Copy(data, chunkStart, bytesToSend, HEADER_FRAMES_LENGTH,
                     Math.Min(chunkLength, data.Length - chunkStart));
                 // Header bytes are cast to byte, so counts above 255 wrap.
                 bytesToSend[0] = (byte)chunkCount;
-                bytesToSend[1] = (byte)dataChunk;
-                dataChunk += 1;
+                bytesToSend[1] = (byte)chunkIndex;
+                chunkIndex += 1;
                 dataPackets.Add(bytesToSend);
             }
 
