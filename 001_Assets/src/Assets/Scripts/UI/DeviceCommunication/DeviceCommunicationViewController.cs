@@ -29,7 +29,7 @@ namespace Assets.Scripts.UI.DeviceCommunication
 
         private IDeviceConnector _deviceConnector;
         private IDeviceDiscoverer _deviceDiscoverer;
-        private bool _everOpenedYesVelbeRexIKNow;
+        private bool _everOpened;
 
         public void Initialize(ConnectedPanelView connectedPanelView,
             AOBTConnectedPanelView aobtConnectedPanelView,
@@ -154,9 +154,9 @@ namespace Assets.Scripts.UI.DeviceCommunication
 
             // Scanning opens only on the first Open. Later opens show the parent view with
             // whatever panel was left showing, such as a connected panel.
-            if (!_everOpenedYesVelbeRexIKNow)
+            if (!_everOpened)
             {
-                _everOpenedYesVelbeRexIKNow = true;
+                _everOpened = true;
                 _scanningPanelController.Open();
             }
         }

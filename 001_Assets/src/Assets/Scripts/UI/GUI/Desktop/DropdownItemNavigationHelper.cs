@@ -32,33 +32,33 @@ namespace Assets.Scripts.UI.GUI.Desktop
                 ScrollRect = scrollRect;   
             }
             float height = ScrollRect.content.rect.height;
-            float height2 = ScrollRect.viewport.rect.height;
+            float viewportHeight = ScrollRect.viewport.rect.height;
             float y = eventData.selectedObject.transform.localPosition.y;
-            float num = y + eventData.selectedObject.GetComponent<RectTransform>().rect.height / 2f;
-            float num2 = y - eventData.selectedObject.GetComponent<RectTransform>().rect.height / 2f;
-            // num3 and num4 are the visible bottom and top edges in content-local y, worked out
+            float itemTop = y + eventData.selectedObject.GetComponent<RectTransform>().rect.height / 2f;
+            float itemBottom = y - eventData.selectedObject.GetComponent<RectTransform>().rect.height / 2f;
+            // The visible bottom and top edges in content-local y, worked out
             // from the normalized scroll position.
-            float num3 = (height - height2) * ScrollRect.normalizedPosition.y - height;
-            float num4 = num3 + height2;
-            float num5;
-            if (num > num4)
+            float visibleBottom = (height - viewportHeight) * ScrollRect.normalizedPosition.y - height;
+            float visibleTop = visibleBottom + viewportHeight;
+            float targetEdge;
+            if (itemTop > visibleTop)
             {
                 // Scrolls by an extra 30 % of the item height beyond the edge, so the next item is
                 // partly visible too.
-                num5 = num - height2 + eventData.selectedObject.GetComponent<RectTransform>().rect.height * SCROLL_MARGIN;
+                targetEdge = itemTop - viewportHeight + eventData.selectedObject.GetComponent<RectTransform>().rect.height * SCROLL_MARGIN;
             }
             else
             {
-                if (!(num2 < num3))
+                if (!(itemBottom < visibleBottom))
                 {
                     return;
                 }
-                num5 = num2 - eventData.selectedObject.GetComponent<RectTransform>().rect.height * SCROLL_MARGIN;
+                targetEdge = itemBottom - eventData.selectedObject.GetComponent<RectTransform>().rect.height * SCROLL_MARGIN;
             }
             // Converts the target edge back to a normalized position and clamps it to 0..1. A
             // content area no taller than the viewport would divide by zero or less here.
-            float num6 = (num5 + height) / (height - height2);
-            ScrollRect.normalizedPosition = new Vector2(0f, Mathf.Clamp01(num6));
+            float normalizedY = (targetEdge + height) / (height - viewportHeight);
+            ScrollRect.normalizedPosition = new Vector2(0f, Mathf.Clamp01(normalizedY));
         }
     }
 }
