@@ -390,7 +390,7 @@ namespace Assets.Scripts.ManifestParser {
 			LogManager.Trace("-=-=-=-=-=-=-=-=-=-=-=-=-=-=|| GetDiveLogs (Predator Style) ||=-=-=-=-=-=-=-=-=-=-=-=-=-=-");
 			int logVersion = DiveLogUtil.GetLogVersion(logData);
 			uint currParseOffset = 0;
-			int isStartDecripted = -1;
+			int firstOpeningOffset = -1;
 
 			#region Get the final log
 			// 131072 bytes of log memory. Arrays longer than 131200 bytes (that size plus one
@@ -412,7 +412,7 @@ namespace Assets.Scripts.ManifestParser {
 			DiveLog currDiveLog = new DiveLog();
 			List<DiveLogRecord> records = new List<DiveLogRecord>();
 			// Final tank info
-			FinalLog finalTankInfo = GetFinalLog(logData);
+			FinalLog finalLog = GetFinalLog(logData);
 			bool isInLogData = false;
 			// The step is the numeric value of these header constants. It is 32 bytes (two 16-byte
 			// rows, as in SELECTIVE_LOG_DATA_LENGTH) for selective logs and 16 otherwise. Opening
@@ -421,15 +421,15 @@ namespace Assets.Scripts.ManifestParser {
 			uint offsetIncrement = (uint)(DiveLogUtil.isSelectiveDive(logData) ? HEADER_OC_GAS_2_HEPERCENT_OFFSET : HEADER_O2_SENSOR_STATUS_OFFSET);
 
 			// The memory is treated as a ring. The loop ends only when the parse offset comes back
-			// exactly to the first opening block found. Until then isStartDecripted is -1, which
+			// exactly to the first opening block found. Until then firstOpeningOffset is -1, which
 			// no uint offset equals, so only the MaxOffset check can end the scan. Every step must
 			// keep offsets on row boundaries, or the loop never meets that block again.
-			while (currParseOffset != isStartDecripted) {
+			while (currParseOffset != firstOpeningOffset) {
 
 				if (this.isPredatorStyleOpeningBlock(logData, currParseOffset)) {
 					// Appending nearest dive record data to the previous one
-					if (isStartDecripted == -1) {                            
-						isStartDecripted = (int)currParseOffset;
+					if (firstOpeningOffset == -1) {                            
+						firstOpeningOffset = (int)currParseOffset;
 					}
 
 					// A new opening block starts a fresh DiveLog. A dive still open without a
@@ -438,7 +438,7 @@ namespace Assets.Scripts.ManifestParser {
 					records = new List<DiveLogRecord>();
 					// All dives share the one FinalLog instance, read once from the end of the
 					// array.
-					currDiveLog.FinalLog = finalTankInfo;
+					currDiveLog.FinalLog = finalLog;
 
 					currDiveLog.DiveLogHeader = this.createPredatorStyleDiveLogHeader(logData, currParseOffset, logVersion);
 
@@ -489,7 +489,7 @@ namespace Assets.Scripts.ManifestParser {
 				// pass found no opening block, there is nothing to wrap for, so the scan stops and
 				// returns an empty list.
 				if(currParseOffset >= MaxOffset) {
-					if(isStartDecripted == -1) {
+					if(firstOpeningOffset == -1) {
 						break;
 					}
 					//restart at the beginning
@@ -523,7 +523,7 @@ namespace Assets.Scripts.ManifestParser {
 			DiveLogHeader header = new DiveLogHeader();
 			header.LogVersion = logVersion;
 			// 10000 ms matches the 10-second RECORD_TIME_INCREMENT used to time records.
-			header.SampleRateMs = (int)10000;
+			header.SampleRateMs = 10000;
 
 			// Example: bytes 0x01 0x2C give dive number 300.
 			header.DiveNumber = Convert.ToInt32((logData[offset + 2] << 8) | logData[offset + 3]);
@@ -816,9 +816,9 @@ namespace Assets.Scripts.ManifestParser {
 						record.WAISensor0Pressure = (wai_0_hi & 0xFFF) << 1;
 
 						// Byte 21, which is 26 - 5.
-						int t_data = Convert.ToInt32(logData[(int)offset + HEADER_OC_GAS_1_O2PERCENT_OFFSET]);
-						record.gasTimeData = DiveLogUtil.ParseGasTimeMessage(t_data);
-						record.WAISensorGasTimeRemaining = t_data;
+						int gasTime = Convert.ToInt32(logData[(int)offset + HEADER_OC_GAS_1_O2PERCENT_OFFSET]);
+						record.gasTimeData = DiveLogUtil.ParseGasTimeMessage(gasTime);
+						record.WAISensorGasTimeRemaining = gasTime;
 						
 						// Bytes 19 and 20, matching PREDATOR_FRMT_7_WAI_SENSOR_1 (26 - 7).
 						int wai_1_hi = Convert.ToInt32((logData[(int)offset + HEADER_FIRMWARE_VERSION_OFFSET] << 8) | logData[(int)offset + HEADER_OC_GAS_0_O2PERCENT_OFFSET]);
@@ -863,7 +863,7 @@ namespace Assets.Scripts.ManifestParser {
 		public FinalLog GetFinalLog(byte[] logData) {
 			FinalLog finalLog = new FinalLog();
 
-			long offset = logData.Length - 128;
+			long offset = logData.Length - FINAL_RECORD_LENGTH;
 			if (logData != null && 
 				Convert.ToUInt32((logData[offset] << 8) | logData[offset+1]) == FINAL_RECORD_ID) {
 				int logVersion = DiveLogUtil.GetLogVersion(logData);

@@ -697,7 +697,7 @@ namespace Assets.Scripts.DiveLogParser.PNF
             // keeps the same distance from the new start. For example, header 1000 and footer 4600
             // give a delta of 3600. With DiveStartTime 50000 the footer becomes 53600. The
             // subtraction is on uint values.
-            uint diveSampleTimeDelta = diveLog.DiveLogFooter.Timestamp - diveLog.DiveLogHeader.Timestamp;
+            uint diveDurationSeconds = diveLog.DiveLogFooter.Timestamp - diveLog.DiveLogHeader.Timestamp;
             // With no stored start time, the timestamps from the log are kept and DbVersion is not
             // set. The dive number above is still applied.
             if (metaData.DiveStartTime == 0)
@@ -705,7 +705,7 @@ namespace Assets.Scripts.DiveLogParser.PNF
                 return diveLog;
             }
             diveLog.DiveLogHeader.Timestamp = metaData.DiveStartTime;
-            diveLog.DiveLogFooter.Timestamp = diveLog.DiveLogHeader.Timestamp + diveSampleTimeDelta;
+            diveLog.DiveLogFooter.Timestamp = diveLog.DiveLogHeader.Timestamp + diveDurationSeconds;
             diveLog.DbVersion = metaData.DbVersion;
 
             return diveLog;
@@ -1077,18 +1077,18 @@ namespace Assets.Scripts.DiveLogParser.PNF
             uint offset = startingOffset;
             // A 32-byte record holds four 8-byte slots, at offsets 0, 8, 16 and 24 from the start
             // of the record.
-            for (int freediveSampleCount = 0; freediveSampleCount < 4; freediveSampleCount++)
+            for (int slotIndex = 0; slotIndex < 4; slotIndex++)
             {
                 // Parsing stops at the first 8-byte slot whose id byte is not 0x02. The remaining
                 // slots are ignored, and fewer than four samples are returned.
-                if (logData[offset] != 0x02)
+                if (logData[offset] != LOG_RECORD_TYPE_FREEDIVE_SAMPLE)
                 {
                     // Samples are recorded one at a time, there's a log that says to stop recording, 
                     // when this happens the record id will change and we should stop parsing samples.
                     break;
                 }
                 DiveLogRecord freediveLogRecord = new DiveLogRecord();
-                freediveLogRecord.Time = startingTime + (freediveSampleCount * sampleRate);
+                freediveLogRecord.Time = startingTime + (slotIndex * sampleRate);
                 // 0-1	Data Sample Identifier	1 Byte	fixed value 0x02
                 // 1	Depth (sensor 1)	2 Bytes	high byte,low byte 
                 freediveLogRecord.Depth = Convert.ToInt32(logData[offset + 1] << 8 | logData[offset + 2]);

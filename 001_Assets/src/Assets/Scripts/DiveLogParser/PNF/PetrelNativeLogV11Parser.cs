@@ -836,7 +836,7 @@ namespace Assets.Scripts.DiveLogParser.PNF
             diveLog.DiveLogHeader.LogVersion = logData[offset + HEADER_LOG_VERSION];
             // The log version is copied into FinalLog for the same reason as the software version.
             // It is lost if a final-log record is parsed later.
-            diveLog.FinalLog.LogVersion = (int)diveLog.DiveLogHeader.LogVersion;
+            diveLog.FinalLog.LogVersion = diveLog.DiveLogHeader.LogVersion;
             diveLog.DiveLogHeader.GasState = Convert.ToInt32(logData[offset + HEADER_GAS_STATE_1ST_BYTE_OFFSET] << 8 | logData[offset + HEADER_GAS_STATE_2ND_BYTE_OFFSET]);
             diveLog.DiveLogHeader.TempUnitSystem = logData[offset + HEADER_CURRENT_TEMPERATURE_UNITS];
             diveLog.DiveLogHeader.ErrorFlags2 = new List<bool>();
@@ -961,12 +961,12 @@ namespace Assets.Scripts.DiveLogParser.PNF
                 // The top four bits are kept in place, not shifted down, and the low 12 bits are
                 // pressure in steps of 2. For example, 0x30FA gives battery 0x3000 and pressure
                 // 0x0FA * 2 = 500.
-                result.WAISensor0Battery = sensor0 & (int)0xF000;
+                result.WAISensor0Battery = sensor0 & 0xF000;
                 result.WAISensor0Pressure = (sensor0 & 0xFFF) * 2;
 
                 Int32 sensor1 = Convert.ToInt32(logData[offset + WAI_SENSOR_1_1ST_BYTE_OFFSET] << 8 | logData[offset + WAI_SENSOR_1_2ND_BYTE_OFFSET]);
                 result.sensor1_data = DiveLogUtil.ParseTankMessage(sensor1);
-                result.WAISensor1Battery = sensor1 & (int)0xF000;
+                result.WAISensor1Battery = sensor1 & 0xF000;
                 result.WAISensor1Pressure = (sensor1 & 0xFFF) * 2;
 
                 Int32 sacMessage = Convert.ToInt32(logData[offset + RESPIRATORY_MINUTE_VOLUME_1ST_BYTE_OFFSET] << 8 | logData[offset + RESPIRATORY_MINUTE_VOLUME_2ND_BYTE_OFFSET]);
@@ -1008,9 +1008,9 @@ namespace Assets.Scripts.DiveLogParser.PNF
 
                 // Temperature is stored in tenths of a degree Celsius. It is converted to the unit
                 // that matches the header's unit system and then truncated to an int.
-                var temperaturefh = Convert.ToInt32(logData[offset + 3] << 8 | logData[offset + 4]) / 10f;
-                var t = (int)UnitConverter.ConvertTemperature(temperaturefh, Settings.TemperatureUnits.Celcius, Settings.ToTemperatureUnits((Settings.LengthUnits)headingTemperatureUnit));
-                result.WaterTemperature = t;
+                var temperatureCelsius = Convert.ToInt32(logData[offset + 3] << 8 | logData[offset + 4]) / 10f;
+                var temperature = (int)UnitConverter.ConvertTemperature(temperatureCelsius, Settings.TemperatureUnits.Celcius, Settings.ToTemperatureUnits((Settings.LengthUnits)headingTemperatureUnit));
+                result.WaterTemperature = temperature;
 
                 // Ascent rate is a signed 16-bit value in tenths. For example, 0xFF 0xF6 is -10,
                 // which gives -1.0.

@@ -100,7 +100,7 @@ namespace Assets.Scripts.DiveLogParser.Utility
         {
             if (gasTime > DiveLogRecord.WAI_VALID_RANGE)
             {
-                return ParseTankMessage_concise(0, (int)(TANK_SENTINEL_BASE + gasTime) * 2);
+                return ParseTankMessage_concise(0, (TANK_SENTINEL_BASE + gasTime) * 2);
             }
 
             return gasTime > GAS_TIME_MAX_MINUTES ? "N>240" : "";
@@ -110,7 +110,7 @@ namespace Assets.Scripts.DiveLogParser.Utility
         {
             if (gasTime > DiveLogRecord.WAI_VALID_RANGE)
             {
-                return ParseTankMessage_verbose(0, (int)(TANK_SENTINEL_BASE + gasTime) * 2);
+                return ParseTankMessage_verbose(0, (TANK_SENTINEL_BASE + gasTime) * 2);
             }
 
             return gasTime > GAS_TIME_MAX_MINUTES ? "OVER 240" : "";
