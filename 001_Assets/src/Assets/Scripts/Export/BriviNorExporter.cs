@@ -18,12 +18,12 @@ namespace Assets.Scripts.Export
         public bool ExportDive(DiveLog diveLog, string filename)
         {
             dive dive = diveLog.ToBriviNor();
-            XmlSerializer uddfSerializer = new XmlSerializer(typeof(Persistence.BriviNor.dive));
+            XmlSerializer diveSerializer = new XmlSerializer(typeof(Persistence.BriviNor.dive));
             // StreamWriter overwrites the file, and if Serialize throws, Close is skipped and the
             // file stays open.
-            TextWriter stringWriter = new StreamWriter(filename);
-            uddfSerializer.Serialize(stringWriter, dive);
-            stringWriter.Close();
+            TextWriter fileWriter = new StreamWriter(filename);
+            diveSerializer.Serialize(fileWriter, dive);
+            fileWriter.Close();
             return true;
         }
     }

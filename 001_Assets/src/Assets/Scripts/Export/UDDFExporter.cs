@@ -20,9 +20,9 @@ namespace Assets.Scripts.Export
             uddf xml = diveLog.ToUDDF();
             XmlSerializer uddfSerializer = new XmlSerializer(typeof(uddf));
             // If Serialize throws, Close is skipped and the writer is left open.
-            TextWriter stringWriter = new StreamWriter(filename);
-            uddfSerializer.Serialize(stringWriter, xml);
-            stringWriter.Close();
+            TextWriter fileWriter = new StreamWriter(filename);
+            uddfSerializer.Serialize(fileWriter, xml);
+            fileWriter.Close();
             return true;
         }
     }

@@ -39,9 +39,9 @@ namespace Assets.Scripts.Sync
         private ProfileModel _currentProfileModel;
         private AutoAppSync _autoAppSync;
 
-        public AutoSyncWatchDog(ProfileController profileController, SyncController syncControllerController, SyncThreadController syncThreadController, UserProfiles userProfiles, ILocalCache localCache, float syncStartDelayOnLogin = 3000f)
+        public AutoSyncWatchDog(ProfileController profileController, SyncController syncController, SyncThreadController syncThreadController, UserProfiles userProfiles, ILocalCache localCache, float syncStartDelayOnLogin = 3000f)
         {
-            _syncController = syncControllerController;
+            _syncController = syncController;
             _userProfiles = userProfiles;
             _syncStartDelayOnLogin = syncStartDelayOnLogin;
             _profileController = profileController;
@@ -123,10 +123,10 @@ namespace Assets.Scripts.Sync
         private bool ApplicationOnWantsToQuit()
         {
             // Assumes a profile has been set by a profile switch; with none, this throws on quit.
-            var syncStatus = UserSyncPersistentState.GetSyncChangeCount(_currentProfileModel.Username);
+            var pendingChangeCount = UserSyncPersistentState.GetSyncChangeCount(_currentProfileModel.Username);
             bool quit = 
                 !Settings.IsAutoSyncEnabled || 
-                syncStatus <= 0 || 
+                pendingChangeCount <= 0 || 
                 _userHasConfirmedQuit;
             if (quit)
                 return true;
@@ -185,18 +185,18 @@ namespace Assets.Scripts.Sync
             lastObservedAutoSyncEnabledValue = Settings.IsAutoSyncEnabled;
         }
 
-        private void OnInvalidatedDiveList(object sender, InvalidateEvent<long> diveIds)
+        private void OnInvalidatedDiveList(object sender, InvalidateEvent<long> invalidateEvent)
         {
             // Changes that came from a sync are not counted again, or every sync would schedule
             // another one.
             if (_currentProfileModel == null ||
                 _currentProfileModel.IsGuest || 
-                diveIds.ChangeSource == InvalidateEvent<long>.ChangeSources.Remote)
+                invalidateEvent.ChangeSource == InvalidateEvent<long>.ChangeSources.Remote)
                 return;
-            if (diveIds.InvalidateAll)
+            if (invalidateEvent.InvalidateAll)
                 return;
             // A null Ids list still counts as a change; only an empty list is ignored.
-            if (diveIds.Ids != null && !diveIds.Ids.Any())
+            if (invalidateEvent.Ids != null && !invalidateEvent.Ids.Any())
                 return;
             UserSyncPersistentState.IncrementSyncChangeCount(_currentProfileModel.Username);
             TriggerAutoSyncTimer();

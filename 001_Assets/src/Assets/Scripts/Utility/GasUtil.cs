@@ -31,13 +31,13 @@ namespace Assets.Scripts.Utility
         {
             //surface_pressure is in millibars - so 1 ATM/bar = 1013.25; 
             //about 10m extra pressure for every 1 bar, and 30 feet
-            int ptwat = 10;
+            int metresPerAtmosphere = 10;
             // With 1013.25 mbar at the surface and 20 m depth, this gives 20/10 + 1 = 3 ATA. The
             // result ignores water density.
             float atmPressure = surfacePressureMillibar / MILLIBARS_PER_ATM;
 
             //find pressure in bars from depth
-            return (depthMetres / ptwat) + atmPressure;
+            return (depthMetres / metresPerAtmosphere) + atmPressure;
         }
 
         /// <summary>

@@ -274,18 +274,18 @@ namespace Assets.Scripts.Utility
         public static string ConvertUserGasInput_ToCultureInvariantPsiStringForStorage(string userPressureString, Settings.TankUnits sourceUnits, CultureInfo currentCulture)
         {
             const NumberStyles VALID_NUMBER_STYLE = NumberStyles.Any;
-            float tankPressurePsi;
+            float tankPressureUi;
             if(!float.TryParse(
                 userPressureString,
                 VALID_NUMBER_STYLE,
                 currentCulture,
-                out tankPressurePsi)) {
+                out tankPressureUi)) {
                 return null;
             }
 
-            float tankPressureUi = ConvertTankUnitsToPSI(tankPressurePsi, sourceUnits);
+            float tankPressurePsi = ConvertTankUnitsToPSI(tankPressureUi, sourceUnits);
             
-            return tankPressureUi.ToString(("F"), CultureInfo.InvariantCulture);
+            return tankPressurePsi.ToString(("F"), CultureInfo.InvariantCulture);
         }
 
         public static float SecondsToMinutes(float value)
@@ -313,9 +313,9 @@ namespace Assets.Scripts.Utility
         {
             return (ms / 1000);
         }
-        public static float SecondsToMs(float ms)
+        public static float SecondsToMs(float seconds)
         {
-            return (ms * 1000);
+            return (seconds * 1000);
         }
 
     }

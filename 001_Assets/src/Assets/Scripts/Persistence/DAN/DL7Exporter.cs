@@ -21,10 +21,10 @@ namespace Assets.Scripts.Persistence.DAN
         public bool ExportDive(DiveLog diveLog, string filename)
         {
             DL7 dl7 = new DL7(diveLog);
-            string xmlString = dl7.ToString();
+            string dl7Text = dl7.ToString();
             // Overwrites any existing file at the path, and the method returns true whenever no
             // exception is thrown.
-            System.IO.File.WriteAllText(filename, xmlString);
+            System.IO.File.WriteAllText(filename, dl7Text);
             return true;
         }
     }

@@ -706,7 +706,7 @@ namespace Assets.Scripts.Persistence.LocalCache
             }
 
             var count = 0;
-            var logs = diveLogs.Count;
+            var logCount = diveLogs.Count;
             foreach (var diveLog in diveLogs)
             {
                 count++;
@@ -724,7 +724,7 @@ namespace Assets.Scripts.Persistence.LocalCache
                     throw;
                 }
                 _connection.Commit();
-                OnProgress(count, logs, "DataService");
+                OnProgress(count, logCount, "DataService");
             }
 
 
@@ -1086,9 +1086,9 @@ namespace Assets.Scripts.Persistence.LocalCache
                     // Skips the rows that carry raw data.
                     items = _connection.Query<dive_log_records>($"select * from {"dive_log_records"} where diveLogId={_diveId} and RawBytes is null order by id");
                 }
-                var eventsDefer = items.Select(record => record.ToDiveLogRecord());
+                var records = items.Select(record => record.ToDiveLogRecord());
 
-                foreach (var diveLogRecord in eventsDefer)
+                foreach (var diveLogRecord in records)
                 {
                     yield return diveLogRecord;
                 }

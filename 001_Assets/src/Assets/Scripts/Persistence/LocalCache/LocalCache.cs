@@ -143,8 +143,8 @@ namespace Assets.Scripts.Persistence.LocalCache
         {
             for (int i = 0; i < diveLogs.Count; ++i)
             {
-                var res = diveLogs[i];
-                AddOrUpdate(res, lastModifiedServerDateTime[i]);
+                var diveLog = diveLogs[i];
+                AddOrUpdate(diveLog, lastModifiedServerDateTime[i]);
                 progressCallback?.Invoke(i, diveLogs.Count);
             }
         }
@@ -171,8 +171,8 @@ namespace Assets.Scripts.Persistence.LocalCache
         {
             for (int i = 0; i < details.Count; ++i)
             {
-                var val = details[i];
-                UpdateDiveLogDetails(val, lastModifiedServerDataTime[i]);
+                var detail = details[i];
+                UpdateDiveLogDetails(detail, lastModifiedServerDataTime[i]);
                 progressCallback?.Invoke(i, details.Count);
             }
         }

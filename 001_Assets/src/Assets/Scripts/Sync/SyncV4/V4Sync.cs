@@ -110,21 +110,21 @@ namespace Assets.Scripts.Sync.SyncV4
             dataService.Progress += progressRelay;
             cloudService.Progress += progressRelay;
 
-            // Despite the "local" names, these dictionaries merge local and cloud metadata into
-            // one entry per id. The diff below treats that merged entry as the global state.
-            Dictionary<long, SyncV3Metadata> localLogMetas = GlobalSyncMetaListFactory.AssembleGlobalDictionary(localDiveLogSyncMeta, cloudDiveLogSyncMetaResult.SyncV3Metadata);
-            Dictionary<long, SyncV3Metadata> localDetailMetas = GlobalSyncMetaListFactory.AssembleGlobalDictionary(localDiveLogDetailsSyncMeta, cloudDiveLogDetailsSyncMetaResult.SyncV3Metadata);
-            Dictionary<long, SyncV3Metadata> localDeleteMetas = GlobalSyncMetaListFactory.AssembleGlobalDictionary(localDeletesSyncMeta, cloudDeleteSyncMetaResult.SyncV3Metadata);
-            Dictionary<long, bool> allGlobalMetadataIds = GlobalSyncMetaListFactory.GetUniqueGlobalIds(localLogMetas, localDetailMetas, localDeleteMetas);
+            // These dictionaries merge local and cloud metadata into one entry per id. The diff
+            // below treats that merged entry as the global state.
+            Dictionary<long, SyncV3Metadata> globalLogMetas = GlobalSyncMetaListFactory.AssembleGlobalDictionary(localDiveLogSyncMeta, cloudDiveLogSyncMetaResult.SyncV3Metadata);
+            Dictionary<long, SyncV3Metadata> globalDetailMetas = GlobalSyncMetaListFactory.AssembleGlobalDictionary(localDiveLogDetailsSyncMeta, cloudDiveLogDetailsSyncMetaResult.SyncV3Metadata);
+            Dictionary<long, SyncV3Metadata> globalDeleteMetas = GlobalSyncMetaListFactory.AssembleGlobalDictionary(localDeletesSyncMeta, cloudDeleteSyncMetaResult.SyncV3Metadata);
+            Dictionary<long, bool> allGlobalMetadataIds = GlobalSyncMetaListFactory.GetUniqueGlobalIds(globalLogMetas, globalDetailMetas, globalDeleteMetas);
             
             
             // First diff: global state compared with local metadata. It gives the dive logs,
             // details and deletes the device must download or apply.
             DiffGlobalMetadata(
                 allGlobalMetadataIds, 
-                localLogMetas, 
-                localDetailMetas, 
-                localDeleteMetas, 
+                globalLogMetas, 
+                globalDetailMetas, 
+                globalDeleteMetas, 
                 localDiveLogSyncMeta, 
                 localDiveLogDetailsSyncMeta, 
                 localDeletesSyncMeta,
@@ -144,9 +144,9 @@ namespace Assets.Scripts.Sync.SyncV4
             // Second diff: the same global state compared with the cloud metadata. It gives the
             // items the cloud is behind on, which are uploaded.
             DiffGlobalMetadata(allGlobalMetadataIds, 
-                localLogMetas, 
-                localDetailMetas, 
-                localDeleteMetas, 
+                globalLogMetas, 
+                globalDetailMetas, 
+                globalDeleteMetas, 
                 cloudLogs, 
                 cloudDetails, 
                 cloudDeletes,

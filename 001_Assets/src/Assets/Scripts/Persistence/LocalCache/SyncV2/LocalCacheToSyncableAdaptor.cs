@@ -283,11 +283,11 @@ namespace Assets.Scripts.Persistence.LocalCache.SyncV2
             {
                 // Matches by FileName against in-memory items; records with no match are skipped
                 // without error.
-                var diveLogRecord = _tordefenCloudDataServiceSyncable.items.Where(x =>
+                var diveLog = _tordefenCloudDataServiceSyncable.items.Where(x =>
                     x.Value.FileName == record.FileName).Select(x => x.Value).FirstOrDefault();
-                if (diveLogRecord != null)
+                if (diveLog != null)
                 {
-                    _tordefenCloudDataServiceSyncable.Delete(diveLogRecord.DiveID);
+                    _tordefenCloudDataServiceSyncable.Delete(diveLog.DiveID);
                 }
             }
         }

@@ -131,12 +131,12 @@ namespace Assets.Scripts.Persistence.UDDF.Extensions
         {
             List<waypointType> samples = new List<waypointType>();
 
-            List<DiveLogRecord> diveLogs = diveLog.DisplayableDiveLogRecords.ToList();
-            for (int i = 0; i < diveLogs.Count; i++)
+            List<DiveLogRecord> records = diveLog.DisplayableDiveLogRecords.ToList();
+            for (int i = 0; i < records.Count; i++)
             {
                 // Each record is converted to SI units using the parent log's settings before its
                 // values are read.
-                DiveLogRecord diveLogRecord = diveLogs[i].ToSIUnits(diveLog);
+                DiveLogRecord diveLogRecord = records[i].ToSIUnits(diveLog);
                 samples.Add(
                     new waypointType
                     {
