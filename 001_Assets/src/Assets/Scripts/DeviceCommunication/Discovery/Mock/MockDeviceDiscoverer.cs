@@ -53,7 +53,7 @@ namespace Assets.Scripts.DeviceCommunication.Discovery.Mock
         public async Task<ScanForDevicesResult> ScanForDevicesAsync(int preferredScanType)
         {
             // Fake signal strengths fall by 5 per device: -30, -35, -40 and so on.
-            int delay = -30;
+            int signalStrength = -30;
             foreach (var cmp in _mockComputers.Where(x =>
                 MockHelpers.AreCompatibleBtProtocols(x.ConnectionType, preferredScanType)))
             {
@@ -64,14 +64,14 @@ namespace Assets.Scripts.DeviceCommunication.Discovery.Mock
                     Connected = true,
                     Id = cmp.ConnectionId,
                     Name = cmp.Description,
-                    SignalStrength = delay
+                    SignalStrength = signalStrength
                 });
 
-                delay = delay - 5;
+                signalStrength = signalStrength - 5;
             }
 
             // Updates restart at -33, so device k (counting from 0) moves from -30-5k to -33-5k.
-            delay = -33;
+            signalStrength = -33;
             foreach (var cmp in _mockComputers.Where(x =>
                 MockHelpers.AreCompatibleBtProtocols(x.ConnectionType, preferredScanType)))
             {
@@ -83,9 +83,9 @@ namespace Assets.Scripts.DeviceCommunication.Discovery.Mock
                     Connected = true,
                     Id = cmp.ConnectionId,
                     Name = cmp.Description,
-                    SignalStrength = delay
+                    SignalStrength = signalStrength
                 });
-                delay = delay - 5;
+                signalStrength = signalStrength - 5;
             }
 
 

@@ -38,14 +38,14 @@ namespace Assets.Scripts.DeviceCommunication.Application.AOBT.Transport {
 			dataLink) {
 			await mutex.WaitAsync().ConfigureAwait(false);
 			try {
-				var queryAvailableHandlers = new SimpleAOBTMessage() {
+				var queryProtocolVersion = new SimpleAOBTMessage() {
 					HandlerId = HandlerIds.EXEC,
 					MessageId = AOBTExecHandlerMessageIds.QueryProtocolVersion
 				};
 				UnityEngine.Debug.Log("Sending QueryProtocolVersion request!");
 				var sendResult =
 					await sendMessage(
-						Common.SerializeSimpleAOBTMessage(queryAvailableHandlers),
+						Common.SerializeSimpleAOBTMessage(queryProtocolVersion),
 						dataLink
 					);
 				if (!sendResult.Success) {
@@ -74,14 +74,14 @@ namespace Assets.Scripts.DeviceCommunication.Application.AOBT.Transport {
 			IDiveComputerDataLink dataLink) {
 			await mutex.WaitAsync().ConfigureAwait(false);
 			try {
-				var queryAvailableHandlers = new SimpleAOBTMessage() {
+				var malformedExecMessage = new SimpleAOBTMessage() {
 					HandlerId = HandlerIds.EXEC,
 					MessageId = AOBTFirmwareHanderMessageIds.QueryFirmwareTargets
 				};
 				UnityEngine.Debug.Log("Sending Malformed Exec request (incorrect message id) request!");
 				var sendResult =
 					await sendMessage(
-						Common.SerializeSimpleAOBTMessage(queryAvailableHandlers),
+						Common.SerializeSimpleAOBTMessage(malformedExecMessage),
 						dataLink
 					);
 				if (!sendResult.Success) {
@@ -318,14 +318,14 @@ namespace Assets.Scripts.DeviceCommunication.Application.AOBT.Transport {
 		public static async Task<AOBTResponse<DataDownloadResetAcknowledge>> DataDownloadResetAsync(IDiveComputerDataLink dataLink) {
 			await mutex.WaitAsync().ConfigureAwait(false);
 			try {
-				var prepForDataDownloadMessage = new DataDownloadResetMessage() {
+				var dataDownloadResetMessage = new DataDownloadResetMessage() {
 					HandlerId = HandlerIds.FIRMWARE,
 					MessageId = AOBTFirmwareHanderMessageIds.DataDownloadReset
 				};
 
 				var sendResult =
 					await sendMessage(
-						AOBTSerializer.Serialize(prepForDataDownloadMessage),
+						AOBTSerializer.Serialize(dataDownloadResetMessage),
 						dataLink
 					);
 				if (!sendResult.Success) {

@@ -158,8 +158,8 @@ namespace Assets.Scripts.DeviceCommunication.Application.DiveCAN.Transport
                 // MaxBlockLength counts the whole transfer data message, so each block is the
                 // smaller of MaxBlockLength less its 2 header bytes and the bytes still left. For
                 // example, 1000 bytes with a limit of 258 go as 256, 256, 256 and 232.
-                var blockIndex = (int)Math.Min(maxBlockLength - 2, dataBytes.Length - totalBytesSent);
-                var blocktoSend = new ArraySegment<byte>(dataBytes, totalBytesSent, blockIndex).ToArray();
+                var blockLength = (int)Math.Min(maxBlockLength - 2, dataBytes.Length - totalBytesSent);
+                var blocktoSend = new ArraySegment<byte>(dataBytes, totalBytesSent, blockLength).ToArray();
 
                 TransferDataMessage transferDataMessage = new TransferDataMessage(transferBlockCounter, blocktoSend);
                 DataLinkSendResult transferDataSendResult = await sendDCLinkMessage(CLIENT_CAN_ID, targetAddress, 0, transferDataMessage.DataGram, dataLink);
