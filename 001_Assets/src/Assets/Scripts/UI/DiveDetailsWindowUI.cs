@@ -541,15 +541,15 @@ namespace Assets.Scripts.UI
             var averageDepth = UnitConverter.ConvertDepth(CurrentDiveLog.AverageDepth, CurrentDiveLog.DiveLogHeader.DepthUnitSystem, (int)Settings.LengthUnit).ToString("#.0") + UIStandards.ApplyUnitsColour(UnitFormatter.GetUnitString((int)Settings.LengthUnit));
             averageDepth = UIStandards.ApplyValueColour(averageDepth);
 
-            var totalSeconds = TimeSpan.FromSeconds(CurrentDiveLog.DiveLogFooter.DiveTimeInSeconds);
+            var diveDuration = TimeSpan.FromSeconds(CurrentDiveLog.DiveLogFooter.DiveTimeInSeconds);
             // The hours use "#", which prints nothing for 0. For 3725 s this gives "1h 02min".
-            var hourMinute = ((int)totalSeconds.TotalHours).ToString("#") + UIStandards.ApplyUnitsColour("h") + " " + totalSeconds.Minutes.ToString("00") + UIStandards.ApplyUnitsColour("min");
+            var hourMinute = ((int)diveDuration.TotalHours).ToString("#") + UIStandards.ApplyUnitsColour("h") + " " + diveDuration.Minutes.ToString("00") + UIStandards.ApplyUnitsColour("min");
 
             // Under one hour only minutes are shown, so 1500 s gives "25min". Hours is the hour
             // component, so exactly 24 h also takes this branch.
-            if (totalSeconds.Hours == 0)
+            if (diveDuration.Hours == 0)
             {
-                hourMinute = totalSeconds.Minutes.ToString("#") + UIStandards.ApplyUnitsColour("min");
+                hourMinute = diveDuration.Minutes.ToString("#") + UIStandards.ApplyUnitsColour("min");
             }
 
             var diveInfoString = maximumDepth + Environment.NewLine +
@@ -737,8 +737,8 @@ namespace Assets.Scripts.UI
             var combinedCompInfo2 = string.Join("\n", compInfo2Labels);
             CompInfoGroup2LabelsDesktopText.text = UIStandards.ApplyTitleColour(combinedCompInfo2);
             // SurfaceTime is in minutes. For example, 95 gives 5700 s, shown as "01h 35min".
-            var surfaceInSeconds = TimeSpan.FromSeconds(diveLog.DiveLogHeader.SurfaceTime * 60);
-            var surfaceTimeString = ((int)surfaceInSeconds.TotalHours).ToString("00") + UIStandards.ApplyUnitsColour("h") + " " + surfaceInSeconds.Minutes.ToString("00") + UIStandards.ApplyUnitsColour("min");
+            var surfaceInterval = TimeSpan.FromSeconds(diveLog.DiveLogHeader.SurfaceTime * 60);
+            var surfaceTimeString = ((int)surfaceInterval.TotalHours).ToString("00") + UIStandards.ApplyUnitsColour("h") + " " + surfaceInterval.Minutes.ToString("00") + UIStandards.ApplyUnitsColour("min");
 
             var averageDepth = UnitConverter.ConvertDepth(diveLog.AverageDepth, diveLog.DiveLogHeader.DepthUnitSystem, (int)Settings.LengthUnit).ToString("#.0") + UIStandards.ApplyUnitsColour(Utility.UnitFormatter.GetUnitString((int)Settings.LengthUnit));
 

@@ -50,8 +50,8 @@ namespace Assets.Scripts.Printing.Model {
 
             // The temperature unit of the log is taken from its depth unit system: a metric log is
             // treated as recorded in metric temperature.
-            var logTemperatureUnits = (Settings.LengthUnits)diveLog.DiveLogHeader.DepthUnitSystem;
-            var logTemperatureSystem = Settings.ToTemperatureUnits(logTemperatureUnits);
+            var logLengthUnits = (Settings.LengthUnits)diveLog.DiveLogHeader.DepthUnitSystem;
+            var logTemperatureSystem = Settings.ToTemperatureUnits(logLengthUnits);
 
             // Rounded to one decimal after conversion to the display unit, so e.g. 21.456 becomes
             // 21.5.
@@ -153,7 +153,7 @@ namespace Assets.Scripts.Printing.Model {
                 issuesNotes = "Problems Notes:\n" + diveLog.DiveLogDetails.IssueNotes.Value + "\n\n";
             }
 
-            diveLogPrintingModel.TextFieldsDictionary.Add("model", DiveCANDeviceVOExtensions.ModelName((DiveCANDeviceVO)diveLog.DiveComputer));
+            diveLogPrintingModel.TextFieldsDictionary.Add("model", DiveCANDeviceVOExtensions.ModelName(diveLog.DiveComputer));
             // Serial number is printed in hexadecimal.
             diveLogPrintingModel.TextFieldsDictionary.Add("serial_number", diveLog.GetSerialNumber().ToString("X"));
             diveLogPrintingModel.TextFieldsDictionary.Add("firmware_version", diveLog.DiveLogHeader.FirmwareVersion.ToString());

@@ -104,8 +104,8 @@ namespace Assets.Scripts.UI.DeviceCommunication {
                     // so the loop asks for another page; any shorter page ends the listing. A
                     // device whose total is an exact multiple of 48 therefore needs one extra,
                     // shorter or empty, reply to finish.
-                    var allRecords = parseResult.ManifestRecords.Length == 48;
-                    if (allRecords) {
+                    var pageWasFull = parseResult.ManifestRecords.Length == 48;
+                    if (pageWasFull) {
                         continue;
                     }
                     // Check if we downloaded previously!
@@ -121,8 +121,8 @@ namespace Assets.Scripts.UI.DeviceCommunication {
                 // The serial number arrives as a hexadecimal string; parsing it as a uint lets it
                 // be compared with the serial stored in each dive log. Non-hex text throws here.
                 var serialInt = uint.Parse(serialResponse.Data, NumberStyles.HexNumber);
-                // The model number is not known on this path and is passed as -1.
-                var dcModel = -1;
+                // The dive number is not known on this path and is passed as -1.
+                var diveNumber = -1;
                 var fwidResponse = await _connectedDevice.Communicator.GetFWIDCodeAsync();
                 var hwId = fwidResponse.Data;
                 if (_connectedDevice.Communicator.SupportsCommand("GetPredatorLogsAsync")) {
@@ -132,7 +132,7 @@ namespace Assets.Scripts.UI.DeviceCommunication {
                     if (predResult.Success) {
                         Debug.Log("Got some pred logs!");
                         var logList = DiveLogUtil.ParseRawDiveLog(predResult.Data, serialInt,
-                            hwId.ModelName(), dcModel, System.DateTime.MinValue, hwId.ModelName(), 16);
+                            hwId.ModelName(), diveNumber, System.DateTime.MinValue, hwId.ModelName(), 16);
                         foreach (var dl in logList) {
                             _localCache.AddOrUpdate(dl);
                         }

@@ -431,10 +431,10 @@ namespace Assets.Scripts.UI.DiveDetails
                     UnitConverter.ConvertTemperature(diveLog.AverageTemperature, units, Settings.TemperatureUnit), 1) +
                 unitsColour,
             };
-            var envTitle = string.Join("\n", tempString);
-            envTitle = UIStandards.ApplyValueColour(envTitle);
+            var temperatureValuesText = string.Join("\n", tempString);
+            temperatureValuesText = UIStandards.ApplyValueColour(temperatureValuesText);
 
-            TempInfoValuesText.text = envTitle;
+            TempInfoValuesText.text = temperatureValuesText;
             Visibility_InputFieldData.InputField.text = diveLog.DiveLogDetails.Visibility.Value;
             AirTemperature_InputFieldData.InputField.text = diveLog.DiveLogDetails.AirTemperature.Value;
 

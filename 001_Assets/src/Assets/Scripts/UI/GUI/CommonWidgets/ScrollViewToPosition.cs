@@ -47,11 +47,11 @@ namespace Assets.Scripts.UI.GUI.CommonWidgets
             newContentPosition.y += DiveDetailsConfig.MobileSnapToFieldOffset;
 
             float minHeight = Math.Abs(minPosition.y);
-            // Despite its name, this flag is true when the child is already within the minimum
+            // This flag is true when the child is already within the minimum
             // distance of the viewport top, in which case no scroll happens.
-            bool tooFarFromTarget = Math.Abs(childPosition.y - minHeight) < DiveDetailsConfig.MobileSnapToMinimumDifferenceToMove;
+            bool alreadyNearTarget = Math.Abs(childPosition.y - minHeight) < DiveDetailsConfig.MobileSnapToMinimumDifferenceToMove;
             
-            if (tooFarFromTarget)
+            if (alreadyNearTarget)
                 return;
             
             _scrollRect.content.anchoredPosition = newContentPosition;

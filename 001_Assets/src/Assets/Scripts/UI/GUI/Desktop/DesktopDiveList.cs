@@ -402,14 +402,14 @@ namespace Assets.Scripts.UI.GUI.Desktop
                 return new List<long>();
             }
             List<long> list = new List<long>();
-            int num = fromIndex;
-            int num2 = toIndex;
+            int lowIndex = fromIndex;
+            int highIndex = toIndex;
             if (fromIndex > toIndex)
             {
-                num = toIndex;
-                num2 = fromIndex;
+                lowIndex = toIndex;
+                highIndex = fromIndex;
             }
-            for (int i = num; i <= num2; i++)
+            for (int i = lowIndex; i <= highIndex; i++)
             {
                 list.Add(long.Parse(sortedDiveList[i].uid));
             }

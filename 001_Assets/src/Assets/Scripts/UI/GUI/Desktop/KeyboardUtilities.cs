@@ -15,11 +15,11 @@ namespace Assets.Scripts.UI.GUI.Desktop
         public static bool IsKeystrokeDelayPassed(DateTime now, DateTime lastNavigation, ref bool isRepeatingNavigationKeyPress)
         {
             double totalSeconds = (now - lastNavigation).TotalSeconds;
-            if (isRepeatingNavigationKeyPress && totalSeconds >= (double)0.05f)
+            if (isRepeatingNavigationKeyPress && totalSeconds >= (double)KeystrokeRepeatTime)
             {
                 return true;
             }
-            if (totalSeconds >= 0.5f)
+            if (totalSeconds >= KeyboardDelayBeforeRepeating)
             {
                 isRepeatingNavigationKeyPress = true;
                 return true;

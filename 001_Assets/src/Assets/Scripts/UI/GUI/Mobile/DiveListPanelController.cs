@@ -123,9 +123,9 @@ namespace Assets.Scripts.UI.GUI.Mobile
 
             string topRightTextString = UnitFormatter.FriendlyTimeFromSecondsWithUIStandards(diveLog.DiveLogFooter.DiveTimeInSeconds) ?? "";
             
-            // A non-numeric dive number leaves diveNumberIndex at 0, but DiveNumberText still
+            // A non-numeric dive number leaves diveNumber at 0, but DiveNumberText still
             // shows the raw value after "#".
-            int.TryParse(details.DiveNumber.Value, out int diveNumberIndex);
+            int.TryParse(details.DiveNumber.Value, out int diveNumber);
 
             return new MobileDiveListItemModel
             {
@@ -133,7 +133,7 @@ namespace Assets.Scripts.UI.GUI.Mobile
                 Depth = UnitConverter.ConvertDepth(diveLog.DiveLogFooter.MaxDiveDepth, diveLog.DiveLogHeader.DepthUnitSystem),
                 DiveTime = TimeSpan.FromSeconds(diveLog.DiveLogFooter.DiveTimeInSeconds),
                 Date = details.DiveDate, 
-                DiveNumber = diveNumberIndex,
+                DiveNumber = diveNumber,
                 DiveNumberText =  "#" + details.DiveNumber.Value,
                 TopLeftText = topLeftTextString,
                 TopRightText = topRightTextString,

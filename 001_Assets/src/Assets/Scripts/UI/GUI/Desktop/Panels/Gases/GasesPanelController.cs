@@ -142,8 +142,8 @@ namespace Assets.Scripts.UI.GUI.Desktop.Panels.Gases
             var tank2PressureEndString = tank2PressureEnd > -1 ? UnitConverter.ConvertTankUnits(tank2PressureEnd).ToString(CultureInfo.CurrentCulture) : "N/A";
             // SAC takes both the computer pressures and the manually entered pressures, so either
             // source can feed the rate.
-            var gasUsedTank1String = DiveLogDisplayFieldFormatter.GetSacRateString(tank1PressureStart, tank1PressureEnd, diveLog.DiveLogDetails.Tank1PressureStart.Value, diveLog.DiveLogDetails.Tank1PressureEnd.Value, diveLog);
-            var gasUsedTank2String = DiveLogDisplayFieldFormatter.GetSacRateString(tank2PressureStart, tank2PressureEnd, diveLog.DiveLogDetails.Tank2PressureStart.Value, diveLog.DiveLogDetails.Tank2PressureEnd.Value, diveLog);
+            var sacRateTank1String = DiveLogDisplayFieldFormatter.GetSacRateString(tank1PressureStart, tank1PressureEnd, diveLog.DiveLogDetails.Tank1PressureStart.Value, diveLog.DiveLogDetails.Tank1PressureEnd.Value, diveLog);
+            var sacRateTank2String = DiveLogDisplayFieldFormatter.GetSacRateString(tank2PressureStart, tank2PressureEnd, diveLog.DiveLogDetails.Tank2PressureStart.Value, diveLog.DiveLogDetails.Tank2PressureEnd.Value, diveLog);
 
             // Each pressure field chooses between the manually entered detail value and the
             // computer-derived string.
@@ -156,8 +156,8 @@ namespace Assets.Scripts.UI.GUI.Desktop.Panels.Gases
                 GasNotes = diveLog.DiveLogDetails.GasNotes.Value,
                 CcGases = DiveLogDisplayFieldFormatter.GetCcGasses(diveLog.DiveLogHeader),
                 OcGases = DiveLogDisplayFieldFormatter.GetOcGasses(diveLog.DiveLogHeader),
-                Tank1AverageSacRateString = gasUsedTank1String,
-                Tank2AverageSacRateString = gasUsedTank2String
+                Tank1AverageSacRateString = sacRateTank1String,
+                Tank2AverageSacRateString = sacRateTank2String
             };
             GasesPanelView.DisplayModel(gasesPanelModel);
         }
