@@ -86,13 +86,14 @@ namespace ProjectTests.DeviceCommunication
         }
 
         [Fact]
-        public void ABlockTheDeviceDropsIsSentAgainFromTheOffsetItReports()
+        public void BlocksTheDeviceDropsAreSentAgainFromTheOffsetItReports()
         {
             var link = new SimulatedComputerLink();
             link.Computer.DamagedBlocks = 1;
             var communicator = new AOBTCommunicator(link, new BluetoothCommunicator(link), Store(), false);
             var progress = new List<FirmwareProgress>();
-            communicator.OnFirmwareProgress += (sender, p) => progress.Add(p);
+            // The last block is dropped too: the one sent after 68 percent.
+            communicator.OnFirmwareProgress += (sender, p) => { progress.Add(p); if (p.PercentComplete == 68) link.Computer.DamagedBlocks = 1; };
             var info = communicator.GetConnectedComputerInfo();
             RunUntil(() => info.IsCompleted);
             var install = communicator.InstallLatestFirmware();

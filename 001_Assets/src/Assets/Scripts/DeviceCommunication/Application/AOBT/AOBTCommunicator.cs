@@ -560,6 +560,13 @@ namespace Assets.Scripts.DeviceCommunication.Application.AOBT
                         newestApplicableFirmware);
                 firmwareDownloadInformation = await PrepFirmwareUpdateIfNeeded(firmwareDownloadInformation,
                     newestApplicableFirmware, (uint) firmwareBytes.Length, firmwareTarget);
+                // A failed query after the reset or the prep leaves no download information.
+                if (firmwareDownloadInformation == null)
+                {
+                    LogManager.Trace("Could not get download information!", LogManager.LOGLEVEL.ERROR);
+                    return new DiveComputerResponse<FirmwareDownloadInformation>
+                        {Success = false, ErrorCode = -1, ErrorMessage = "Could not get download information!"};
+                }
                 // Upload runs only when the device reached Prepared. Any other state is returned
                 // as a successful result carrying that state.
                 if (firmwareDownloadInformation.Status == (byte) DownloadState.Prepared)
@@ -629,8 +636,8 @@ namespace Assets.Scripts.DeviceCommunication.Application.AOBT
             bool isLastBlock;
             do
             {
-                // This is decided from the offset before sending. The loop ends after this block
-                // is attempted, whether or not the device then advances past it.
+                // This is decided from the offset before sending. The loop ends once this block
+                // is sent, unless the device stays Prepared after a failure and takes it again.
                 isLastBlock = offset + blockSizeToSend >= firmwareBytes.Length;
                 LogManager.Trace($"Next Offset address: {offset}");
                 // try to send block
@@ -653,6 +660,7 @@ namespace Assets.Scripts.DeviceCommunication.Application.AOBT
                         // After an error the device's maximum packet size is used. A successful
                         // block resets it to the 200-byte throttle.
                         maxPacketSize = firmwareDownloadInformationResult.Response.MaxPacketPayloadSize;
+                        isLastBlock = false;
                     }
                     else
                     {
@@ -726,8 +734,8 @@ namespace Assets.Scripts.DeviceCommunication.Application.AOBT
         /// </summary>
         private async Task<FirmwareDownloadInformation> PrepFirmwareUpdateIfNeeded(FirmwareDownloadInformation firmwareDownloadInformation, FirmwareInformation firmwareUpdateMeta, uint firmwareSize, byte firmwareTarget)
         {
-            // Prep is sent only from Idle. Any other state is passed through unchanged.
-            if (firmwareDownloadInformation.Status == (byte) DownloadState.Idle)
+            // Prep is sent only from Idle. Any other state, or none, is passed through unchanged.
+            if (firmwareDownloadInformation?.Status == (byte) DownloadState.Idle)
             {
                 LogManager.Trace("Firmware prep is needed!");
 
