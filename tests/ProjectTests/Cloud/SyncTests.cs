@@ -183,7 +183,10 @@ namespace ProjectTests.Cloud
 
                 var errors = 0;
                 a.SyncThread.OnSyncFlowError += context => errors++;
+                a.LocalCache.AddOrUpdate(Dive(5));
                 var failed = SyncNow(a);
+                // The edit is still pending after the failed sync.
+                Assert.Equal(1, UserSyncPersistentState.GetSyncChangeCount(Email));
                 Assert.Equal(1, failed.SyncV3Result.StatusCode);
                 Assert.Equal(401, failed.SyncV3Result.SyncFailReason.Code);
                 Assert.Equal(SyncThreadController.SYNC_MESSAGE_FAIL, failed.ProcessMessageStatus);

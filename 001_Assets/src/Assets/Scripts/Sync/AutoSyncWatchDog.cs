@@ -37,6 +37,7 @@ namespace Assets.Scripts.Sync
         private readonly float _syncStartDelayOnLogin;
 
         private ProfileModel _currentProfileModel;
+        private int _syncChangeCountAtStart;
         private AutoAppSync _autoAppSync;
 
         public AutoSyncWatchDog(ProfileController profileController, SyncController syncController, SyncThreadController syncThreadController, UserProfiles userProfiles, ILocalCache localCache, float syncStartDelayOnLogin = 3000f)
@@ -55,6 +56,7 @@ namespace Assets.Scripts.Sync
 
             syncThreadController.OnSyncFlowStart += OnSyncFlowStart;
             syncThreadController.OnSyncFlowSuccess += OnSyncFlowSuccessUpdate;
+            syncThreadController.OnSyncFlowError += OnSyncFlowError;
             // The timer is built with the local change delay, the one TriggerAutoSyncTimer also
             // restarts it with; a start without a delay reuses it.
             _autoSyncTimer = new AutoSyncTimer(AutoSyncTimeElapsedCallback, //On timer elapsed, go do my thing 
@@ -207,8 +209,15 @@ namespace Assets.Scripts.Sync
             _autoSyncPollTimer.Stop();
             _autoSyncTimer.Stop();
             // The count is cleared when a sync starts, so edits made during the sync count toward
-            // the next one.
+            // the next one. A failed sync puts the cleared count back.
+            _syncChangeCountAtStart = UserSyncPersistentState.GetSyncChangeCount(_currentProfileModel.Username);
             UserSyncPersistentState.SetSyncChangeCount(_currentProfileModel.Username, 0);
+        }
+
+        private void OnSyncFlowError(SyncProcessContext context)
+        {
+            UserSyncPersistentState.SetSyncChangeCount(_currentProfileModel.Username,
+                UserSyncPersistentState.GetSyncChangeCount(_currentProfileModel.Username) + _syncChangeCountAtStart);
         }
 
         private void OnProfileControllerSetUserDeclinedGuestMerge(bool state)
