@@ -76,6 +76,10 @@ namespace ProjectTests.LocalStore
             Assert.Equal(log.DiveID, reopened.GetCurrentDeleteList().Records.Single().DiveID);
             Assert.Equal(log.DiveID, new DataService(path).GetDeletesByIds(new List<long> { log.DiveID }).Single().DiveID);
             Assert.Equal(new[] { log.DiveID, log.DiveID, log.DiveID }, events.Select(e => e.Ids.Single()));
+
+            // Another user's database has no samples for this dive.
+            store.UseThisDataService(new DataService(Path.Combine(_root, "other.db")));
+            Assert.Empty(store.GetRawDiveLogRecords(log.DiveID));
         }
 
         [Fact]

@@ -130,8 +130,10 @@ namespace Assets.Scripts.Persistence.LocalCache.SyncV2
         public void UseThisDataService(IDataService dataService)
         {
             // Replacing the syncable reloads items and the delete list from the new connection.
-            // Invalidating everything makes the list cache rebuild from it.
+            // Invalidating everything makes the list cache rebuild from it, and the samples are
+            // read from it again.
             _tordefenCloudDataServiceSyncable = new TordefenCloudDataServiceSyncable(dataService);
+            _rawDiveLogRecordsCacheId = -1;
             InvalidateRecordList(null, true);
         }
 
