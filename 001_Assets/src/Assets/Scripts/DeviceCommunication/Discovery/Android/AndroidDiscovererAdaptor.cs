@@ -116,11 +116,9 @@ namespace Assets.Scripts.DeviceCommunication.Discovery.Android
                 ScanFinished?.Invoke(sender, args);
             });
 
-            // Native discoveries are re-raised as DeviceUpdated, so subscribers receive every
-            // Android device through DeviceUpdated.
             scanForDevicesCallback.OnDeviceDiscoveredEvent += new EventHandler<DiscoveredDevice>((sender, device) =>
             {
-                DeviceUpdated?.Invoke(sender, device);
+                DeviceDiscovered?.Invoke(sender, device);
             });
 
             scanForDevicesCallback.OnDeviceUpdatedEvent += new EventHandler<DiscoveredDevice>((sender, device) =>
