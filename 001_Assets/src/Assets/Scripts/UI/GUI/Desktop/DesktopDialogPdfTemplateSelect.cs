@@ -96,15 +96,9 @@ namespace Assets.Scripts.UI.GUI.Desktop
             CustomTemplateFilePath = previousSelectedTemplateFilePath;
             _presetTemplateFolderPath = presetTemplateFolderPath;
             
-            // Cancel gets two listeners, this one and the one added below, so onCancelClicked runs
-            // twice per click and only the second one hides the dialog.
             CustomTemplateSelectFileButton.onClick.AddListener(() =>
             {
                 onCustomTemplateSelectFileButtonClicked();
-            });
-            CancelButton.onClick.AddListener(() =>
-            {
-                onCancelClicked();
             });
             // Every dictionary value is non-null, so with these entries this always picks the
             // preset state.
