@@ -20,23 +20,39 @@ public class NoDivesTipsUI : MonoBehaviour
         _userProfiles = userProfiles;
         _selectionState = selectionState;
 
-        // Each Initialize call adds another set of handlers to these events.
-        _localCache.Invalidated += (sender, args) =>
-        {
-            UpdateViewState();
-        };
+        // Each Initialize call adds another set of handlers to these events; OnDestroy removes them.
+        _localCache.Invalidated += OnInvalidated;
 
-        selectionState.OnFilterChanged += filter =>
-        {
-            UpdateViewState();
-        };
+        selectionState.OnFilterChanged += OnFilterChanged;
 
-        ProfileController.OnProfileSwitch += (sender, args) =>
-        {
-            UpdateViewState();
-        };
+        ProfileController.OnProfileSwitch += OnProfileSwitch;
 
         // Sets the view once now, before any event has fired.
+        UpdateViewState();
+    }
+
+    void OnDestroy()
+    {
+        if (_localCache != null)
+        {
+            _localCache.Invalidated -= OnInvalidated;
+            _selectionState.OnFilterChanged -= OnFilterChanged;
+            ProfileController.OnProfileSwitch -= OnProfileSwitch;
+        }
+    }
+
+    private void OnInvalidated(object sender, InvalidateEvent<long> args)
+    {
+        UpdateViewState();
+    }
+
+    private void OnFilterChanged(System.Func<DiveLog, bool> filter)
+    {
+        UpdateViewState();
+    }
+
+    private void OnProfileSwitch(object sender, ProfileController.ProfileSwitchEvent args)
+    {
         UpdateViewState();
     }
 
