@@ -210,7 +210,7 @@ namespace Assets.Scripts.UI.DeviceCommunication.ScanningPanel
         {
             // Progress is passed as (complete, total); for example 30 of 120 becomes (30, 120),
             // and the view works out the fraction. Any direction other than DOWNLOAD is shown as
-            // UPLOAD.
+            // UPLOADING.
             _scanningPanelView.OnTransferProgress(new LinkedDeviceModel()
             {
                 deviceId = device.DeviceId,
