@@ -25,8 +25,8 @@ namespace SELNOTOR.DeviceCommunication.DataLink.BluetoothLE.Helpers.BluetoothLEC
             var thisFrame = data[1];
             var content = new byte[data.Length - 2];
             System.Array.Copy(data, 2, content, 0, data.Length - 2);
-            // A packet announcing no frames starts a new message and marks it complete at once.
-            if (totalFrames == 0)
+            // Frame 0 starts a new message; a single-frame message is complete below.
+            if (thisFrame == 0)
             {
                 // Discard old buffer
                 _bt_receiveDataBuffer = new List<byte>();
@@ -34,8 +34,6 @@ namespace SELNOTOR.DeviceCommunication.DataLink.BluetoothLE.Helpers.BluetoothLEC
                 {
                     _bt_receiveDataBuffer.Add(content_byte);
                 }
-
-                Complete = true;
             }
             else
             {
